@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Controls.Primitives;
+using BRANELOR.Cyrarex.Util;
+using System.Windows.Markup;
+
+namespace BRANELOR.Cyrarex.DynDispImage
+   {
+   /// <summary>
+   /// Interaction logic for FindNodeElementDialog.xaml
+   /// </summary>
+   public class FindNodeElementDialog : Popup, IComponentConnector
+      {
+      #region Data
+      private BRANELORDynDisp3DView m_dynDispCont;
+
+      private int m_itemNumber;
+
+      private int m_numbersOfItems;
+
+      private List<string> m_nodeLabels;
+
+      private string m_selectedNodeLabel;
+
+      private List<string> m_elementLabels;
+
+      private string m_selectedElementLabel;
+
+      internal FindNodeElementDialog dialogRoot;
+
+      internal TextBox firstItemTextBox;
+
+      internal TextBox itemCountTextBox;
+
+      internal Button applyButton;
+
+      internal Button nextButton;
+
+      internal Button setOptionsButton;
+
+      internal Button selectNodeButton;
+
+      internal Button selectElementButton;
+      #endregion
+
+      #region Constructor and properties
+      public FindNodeElementDialog(BRANELORDynDisp3DView dynDispContent)
+         {
+         m_dynDispCont = dynDispContent;
+
+         this.NodeLabels = m_dynDispCont.GetModelSetNames();
+         this.ElementLabels = m_dynDispCont.GetModelItemNames();
+
+         if (NodeLabels != null && NodeLabels.Count > 0)
+            {
+            this.SelectedNodeLabel = NodeLabels[0];
+            }
+         if (ElementLabels != null && ElementLabels.Count > 0)
+            {
+            this.SelectedElementLabel = ElementLabels[0];
+            }
+
+         this.FirstItemNumber = 1;
+         this.ItemCount = 1;
+
+         this.InitializeComponent();
+         }
+
+      public int FirstItemNumber
+         {
+         get { return m_itemNumber; }
+         set { m_itemNumber = value; }
+         }
+
+      public int ItemCount
+         {
+         get { return m_numbersOfItems; }
+         set { m_numbersOfItems = value; }
+         }
+
+      public List<string> NodeLabels
+         {
+         get { return m_nodeLabels; }
+         set
+            {
+            m_nodeLabels = value;
+            }
+         }
+
+      public string SelectedNodeLabel
+         {
+         get { return m_selectedNodeLabel; }
+         set { m_selectedNodeLabel = value; }
+         }
+
+      public List<string> ElementLabels
+         {
+         get { return m_elementLabels; }
+         set { m_elementLabels = value; }
+         }
+
+      public string SelectedElementLabel
+         {
+         get { return m_selectedElementLabel; }
+         set { m_selectedElementLabel = value; }
+         }
+      #endregion
+
+      #region Event handlers
+      void OnFindElementsWithCurElementLabel( object sender, RoutedEventArgs e )
+         {
+         if (m_dynDispCont == null)
+            return;
+
+         m_dynDispCont.SetPanOffset(
+                           FirstItemNumber
+                           , ItemCount
+                           );
+         }
+
+      void OnNextClicked( object sender, RoutedEventArgs e )
+         {
+         if (m_dynDispCont == null)
+            return;
+
+         m_dynDispCont.SetZoomCentre(
+                           FirstItemNumber
+                           , ItemCount
+                           );
+         }
+
+      void OnFindNodesWithCurNodeLabel( object sender, RoutedEventArgs e )
+         {
+         if (m_dynDispCont == null)
+            return;
+
+         DynDispInterop.SafeFindPanel(
+                              m_dynDispCont.GetModelViewId()
+                              , FirstItemNumber
+                              , ItemCount
+                              );
+         m_dynDispCont.SyncPropsToViewOptions();
+
+         }
+
+      protected override void OnClosed( EventArgs e )
+         {
+         base.OnClosed( e );
+         
+         m_dynDispCont.SetFindDialogOpen( false);
+         }
+
+      private void OnFindElementsEndingAtSelectedNode( object sender, RoutedEventArgs e )
+         {
+         if (m_dynDispCont == null)
+            return;
+
+         DynDispInterop.SafeFindElementLabel(
+                              m_dynDispCont.GetModelViewId()
+                              , SelectedElementLabel
+                              );
+         m_dynDispCont.SyncPropsToViewOptions();
+         }
+
+      private void OnFindNodesWithSelectedLabel( object sender, RoutedEventArgs e )
+         {
+         if (m_dynDispCont == null)
+            return;
+
+         DynDispInterop.SafeFindNodeLabel(
+                        m_dynDispCont.GetModelViewId()
+                        , SelectedNodeLabel
+                        );
+
+         m_dynDispCont.SyncPropsToViewOptions();
+         }
+      #endregion
+      #region InitializeComponent
+
+      [System.Diagnostics.DebuggerNonUserCode()]
+      [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+      public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/MsNet.dll;component/dynamicdispimage/findnodeelementdialog.xaml"
+                                                        , System.UriKind.Relative);
+
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+        }
+
+      [System.Diagnostics.DebuggerNonUserCode()]
+      [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+      [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+      void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+            case 1:
+            this.dialogRoot = ((BRANELOR.Cyrarex.DynDispImage.FindNodeElementDialog)(target));
+            return;
+            case 2:
+            this.firstItemTextBox = ((System.Windows.Controls.TextBox)(target));
+            return;
+            case 3:
+            this.itemCountTextBox = ((System.Windows.Controls.TextBox)(target));
+            return;
+            case 4:
+            this.applyButton = ((System.Windows.Controls.Button)(target));
+            this.applyButton.Click += new System.Windows.RoutedEventHandler(this.OnFindElementsWithCurElementLabel);
+            return;
+            case 5:
+            this.nextButton = ((System.Windows.Controls.Button)(target));
+            this.nextButton.Click += new System.Windows.RoutedEventHandler(this.OnNextClicked);
+            return;
+            case 6:
+            this.setOptionsButton = ((System.Windows.Controls.Button)(target));
+            this.setOptionsButton.Click += new System.Windows.RoutedEventHandler(this.OnFindNodesWithCurNodeLabel);
+            return;
+            case 7:
+            this.selectNodeButton = ((System.Windows.Controls.Button)(target));
+            this.selectNodeButton.Click += new System.Windows.RoutedEventHandler(this.OnFindNodesWithSelectedLabel);
+            return;
+            case 8:
+            this.selectElementButton = ((System.Windows.Controls.Button)(target));
+            this.selectElementButton.Click += new System.Windows.RoutedEventHandler(this.OnFindElementsEndingAtSelectedNode);
+            return;
+            }
+            this._contentLoaded = true;
+        }
+
+      bool _contentLoaded;
+      #endregion
+      }
+   }

@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using System.IO.Packaging;
+using System.Windows;
+using System.Windows.Xps.Packaging;
+using System.Windows.Controls;
+
+namespace BRANELOR.Cyrarex.Controls
+{
+    /// <summary>
+    /// Interaction logic for PrintPreview.xaml
+    /// </summary>
+    public partial class PrintPreview : Window
+    {
+        
+
+        public PrintPreview()
+        {
+            InitializeComponent();
+            
+        }
+
+        /// <summary>
+        /// Does nothing for a null path. The package is opened read-only and closed once its
+        /// document sequence has been handed to the viewer.
+        /// </summary>
+        public void LoadDocumentViewer(String FileToPrint)
+        {
+            if (FileToPrint == null)
+                return;
+
+            XpsDocument xpsDoc = new XpsDocument(FileToPrint, FileAccess.Read, CompressionOption.NotCompressed);
+            
+            this.LoadDocumentViewer(xpsDoc);
+            xpsDoc.Close();
+        }
+        /// <summary>
+        /// Shows the package's fixed document sequence in the viewer. The caller keeps ownership of
+        /// the package.
+        /// </summary>
+        public void LoadDocumentViewer(XpsDocument xpsPackage)
+        {
+            System.Windows.Documents.FixedDocumentSequence fds = xpsPackage.GetFixedDocumentSequence();
+            this.DocumentViewer.Document = fds;
+        }
+
+        
+
+        
+
+    }
+}

@@ -1,0 +1,45 @@
+using System.Text.RegularExpressions;
+
+namespace BRANELOR.Cyrarex.Core
+{
+    public static class MenuGenSplitter
+    {
+        private static string TrimWhiteSpace = "\\s*";
+        /// <summary>
+        /// The first group is greedy, so it runs to the last colon. For "a:b:c" it captures "a:b"
+        /// and the second group captures "c". Trailing spaces stay inside the captured text.
+        /// </summary>
+        private static Regex _NormalMenuRegex = new Regex("^" + TrimWhiteSpace + "(.*)\\s*:" + TrimWhiteSpace
+                                                      + "(.*)\\s*(:\\s*(.*))?" + TrimWhiteSpace
+                                                      + "$", RegexOptions.Compiled);
+
+        public static bool IsGenPattern(string input)
+        {
+            return _NormalMenuRegex.IsMatch(input);
+        }
+
+        public static string[] Split(string input)
+        {
+            Match result = _NormalMenuRegex.Match(input);
+            if (!result.Success)
+            {
+                // A string with no colon gives an empty array, never null.
+                return new string[0];
+            }
+
+            if (result.Groups[6].Success)
+            {
+                return new string[3] {
+                    result.Groups[1].Value,
+                    result.Groups[3].Value,
+                    result.Groups[6].Value
+                };
+            }
+
+            return new string[2] {
+                result.Groups[1].Value,
+                result.Groups[3].Value
+            };
+        }
+    }
+}

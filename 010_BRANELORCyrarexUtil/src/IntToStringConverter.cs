@@ -1,0 +1,27 @@
+using System;
+using System.Windows.Data;
+using System.Globalization;
+
+namespace BRANELOR.Cyrarex.Util
+{
+    [ValueConversion(typeof(int), typeof(string))]
+    public class IntToStringConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // The unboxing cast throws if value is null or not a boxed int.
+            return string.Format(ap.ic(1661406971), (int)value);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            int retEnum = 0;
+            if (int.TryParse(value as string, out retEnum))
+            {
+                return retEnum;
+            }
+            // A null result is returned for unparsable text.
+            return null;
+        }
+    }
+}
