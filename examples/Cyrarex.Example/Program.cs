@@ -1,0 +1,23 @@
+using System;
+
+namespace Cyrarex.Example
+{
+    /// <summary>One short command per library; see the README.</summary>
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            if (args.Length == 0)
+            {
+                Console.WriteLine("usage: Cyrarex.Example <command> [arguments]");
+                return 1;
+            }
+            switch (args[0])
+            {
+                default:
+                    Console.WriteLine("unknown command: " + args[0]);
+                    return 1;
+            }
+        }
+    }
+}
