@@ -5,7 +5,7 @@ using System.Security.Principal;
 using System.Text;
 using System.Text.RegularExpressions;
 
-using BRANELOR.Cyrarex.Util.Win32;
+using static BRANELOR.Cyrarex.Util.Win32;
 
 namespace BRANELOR.Cyrarex.Util
 {

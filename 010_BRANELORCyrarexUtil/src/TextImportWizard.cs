@@ -64,6 +64,24 @@ namespace BRANELOR.Cyrarex.Util
         }
 
         /// <summary>
+        /// The preview of a wizard page: the text transformed with the column mode of that page.
+        /// </summary>
+        internal static string[][] GetPreviewText( IEnumerable<string> lines, int maxCols, TextImportWizardData.Page page, int startAtRow, bool stopAtFirstBlank,
+                                                   bool useCommentC, bool useCommentAsterisk, bool useCommentDollar, bool useCommentForwardSlashes, bool useCommentCustom,
+                                                   string customComment, bool allowWhitespaceBeforeComment, bool respDblQuote, bool respSingleQuote, bool stripQuotes,
+                                                   bool useSpaceDelim, bool useTabDelim, bool useCommaDelim, bool useSemicolonDelim, bool useCustomDelim,
+                                                   string customDelim, bool conDelimAsOne, int tabSize, int forms )
+        {
+            var colDelims = page == TextImportWizardData.Page.FixedWidth
+                                ? TextImportWizardData.ColumnDelimiters.FixedWidth
+                                : TextImportWizardData.ColumnDelimiters.Delimited;
+            return TextTransform( lines, maxCols, colDelims, startAtRow, stopAtFirstBlank, useCommentC, useCommentAsterisk, useCommentDollar,
+                                  useCommentForwardSlashes, useCommentCustom, customComment, allowWhitespaceBeforeComment, respDblQuote, respSingleQuote,
+                                  stripQuotes, useSpaceDelim, useTabDelim, useCommaDelim, useSemicolonDelim, useCustomDelim, customDelim, conDelimAsOne,
+                                  tabSize, forms );
+        }
+
+        /// <summary>
         /// Import the text file into an array of arrays of strings based on the given parameters.
         /// </summary>
         internal static string[][] TextTransform( IEnumerable<string> lines, int maxCols, TextImportWizardData.ColumnDelimiters colDelims, int startAtRow, bool stopAtFirstBlank,

@@ -8,7 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using BRANELOR.Cyrarex.Util.Extensions;
-using BRANELOR.Cyrarex.Util.Win32;
+using static BRANELOR.Cyrarex.Util.Win32;
 
 namespace BRANELOR.Cyrarex.Util
 {

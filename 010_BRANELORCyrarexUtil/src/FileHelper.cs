@@ -1,0 +1,25 @@
+using System.IO;
+
+namespace BRANELOR.Cyrarex.Util
+{
+    /// <summary>
+    /// Snapshot of a file's state on disk; Update() reads it again.
+    /// </summary>
+    public class FileHelper : FSHelper
+    {
+        public FileHelper(string fullPath)
+        {
+            FullPath = fullPath;
+            IsDirectory = false;
+            Update();
+        }
+
+        public override void Update()
+        {
+            var info = new FileInfo(FullPath);
+            Exists = info.Exists;
+            CreationTime = Exists ? info.CreationTime : default(System.DateTime);
+            ModificationTime = Exists ? info.LastWriteTime : default(System.DateTime);
+        }
+    }
+}
