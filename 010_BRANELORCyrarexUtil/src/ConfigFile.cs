@@ -17,10 +17,9 @@ namespace BRANELOR.Cyrarex.Util
 
 		private System.Configuration.ExeConfigurationFileMap _configFileMap;
 		/// <summary>
-		/// Static, so every ConfigFile shares one monitor, and creating another instance replaces
-		/// the monitor the earlier one watched.
+		/// Each ConfigFile watches its own file.
 		/// </summary>
-		private static FileMonitor _fileMonitor;
+		private FileMonitor _fileMonitor;
 		private Configuration _configuration;
 		private EventHandler _reloadedHandler;
 		private EventHandler<ConfigSettingChangedEventArgs> _settingChangedHandler;

@@ -336,7 +336,7 @@ namespace BRANELOR.Cyrarex.Util
     {
       m_appConfigFile.SettingsReloaded -= OnSettingsReloaded;
       m_appConfigFile.SettingChanged -= OnAppSettingChanged;
-      s_default?.m_appConfigFile?.Dispose();
+      m_appConfigFile?.Dispose();
 
       InvalidateHelpers();
     }

@@ -75,7 +75,7 @@ namespace BRANELOR.Cyrarex.Util
             if (maxSet){
                 if (d > Max || (!IncludeMax && d == Max))
                 {
-                    errorMsg += (errorMsg.Length == 0 ? UtilResources.MUST_BE_LESS_THAN() : UtilResources.AND()) + UtilResources.MUST_BE_LESS_THAN() +
+                    errorMsg += (errorMsg.Length == 0 ? string.Empty : UtilResources.AND()) + UtilResources.MUST_BE_LESS_THAN() +
                         (IncludeMax?UtilResources.OR_EQUAL_TO():string.Empty) + Max;
                 }
             }

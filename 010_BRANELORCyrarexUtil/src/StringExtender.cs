@@ -296,12 +296,10 @@ namespace BRANELOR.Cyrarex.Util
         /// </summary>
         /// <param name="value">数量。</param>
         /// <returns>复数标志。</returns>
-        public static string GetPluralS(int value)
+        public static string GetPluralS(this int value)
         {
-            // Only the decimal text is checked: 1, 21, 101 and -1 give ""; 0, 2, 11 and 111 give
-            // "s".
-            string s = value.ToString();
-            if (s.EndsWith("1") && (!s.EndsWith("11")))
+            // Only one (and minus one) takes the singular: 0, 2, 11, 21 and 101 give "s".
+            if (value == 1 || value == -1)
             {
                 return string.Empty;
             }
