@@ -5,7 +5,7 @@ namespace BRANELOR.Cyrarex.Units
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
     [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.example/2009/schemas/Units")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.branelor.com/2009/schemas/Units")]
     public enum DimensionType {
         
         Acceleration,

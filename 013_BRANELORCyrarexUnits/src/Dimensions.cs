@@ -880,10 +880,12 @@ namespace BRANELOR.Cyrarex.Units
                 }
             }
 
-            if (breakLoc < 1)
+            // "<unit>" without a number stands for one of that unit.
+            if (breakLoc == 0 && strValue.TrimStart().StartsWith("<"))
+                baseNumber = 1.0;
+            else if (breakLoc < 1)
                 return false;
-
-            if (BRANELORDoubleParser.TryParse(new string(a, 0, breakLoc), out baseNumber) == false)
+            else if (BRANELORDoubleParser.TryParse(new string(a, 0, breakLoc), out baseNumber) == false)
                 return false;
 
             cleanSuffix = CleanSuffix(a, numChars, breakLoc);

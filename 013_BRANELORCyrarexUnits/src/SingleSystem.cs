@@ -5,8 +5,8 @@ namespace BRANELOR.Cyrarex.Units
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
     [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://schemas.example/2009/schemas/Units")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://schemas.example/2009/schemas/Units", IsNullable=false)]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.branelor.com/2009/schemas/Units")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.branelor.com/2009/schemas/Units", IsNullable=false)]
     public class SingleSystem {
         public Common Common {
             get {

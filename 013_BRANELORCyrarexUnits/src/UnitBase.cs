@@ -38,14 +38,13 @@ namespace BRANELOR.Cyrarex.Units {
         /// a unit can be called or will return undefined values.</summary>
         public void Initialize() {
             // The aliases string is used as a regular expression pattern, anchored at the start
-            // and allowing only trailing non-word characters. For example, aliases
-            // "kN|kilonewtons?" would need grouping to anchor both branches, since ^ binds only to
-            // the first alternative.
+            // and allowing only trailing non-word characters. It is grouped so that ^ and $ anchor
+            // every alternative, e.g. "kN|kilonewtons?".
             string r = GetSuffixAliases();
             // Null, empty or whitespace aliases leave the regex null, so alias matching never
             // succeeds for this unit.
             if (!string.IsNullOrWhiteSpace(r)) {
-                this.suffixAliasRegex = new Regex(string.Format(@"^{0}\W*$", r),
+                this.suffixAliasRegex = new Regex(string.Format(@"^(?:{0})\W*$", r),
                     RegexOptions.IgnoreCase | RegexOptions.Compiled);
             }
         }
