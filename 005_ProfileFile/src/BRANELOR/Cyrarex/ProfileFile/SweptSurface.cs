@@ -34,7 +34,7 @@ namespace BRANELOR.Cyrarex.ProfileFile {
     // Fewer than two points leaves the string empty and the array null, which makes the item
     // invalid.
     var pos=PointsFromString (value);
-    if (pos.Count () > 1) {
+    if (pos != null && pos.Count () > 1) {
      _centreLineString=value;
      _centreLine=pos;
      } else {
@@ -51,7 +51,7 @@ namespace BRANELOR.Cyrarex.ProfileFile {
     }
    set {
     var pos = PointsFromString (value);
-    if (pos.Count () > 1) {
+    if (pos != null && pos.Count () > 1) {
      _positions=value;
      _vertices=pos;
      } else {

@@ -24,7 +24,7 @@ namespace BRANELOR.Cyrarex.ProfileFile {
    // item invalid, which leaves an identity transform.
    set {
     var array = PointsFromString (value);
-    if (array.Length != 1) {
+    if (array == null || array.Length != 1) {
      _offset= new BRANELORPos (0.0, 0.0, 0.0);
      Valid=false;
      }
