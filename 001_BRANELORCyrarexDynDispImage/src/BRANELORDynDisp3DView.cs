@@ -1228,10 +1228,9 @@ namespace BRANELOR.Cyrarex.DynDispImage
                     viewOptions.CurrentShown = this.CurrentShown = Settings.Default.CurrentShown;
                     viewOptions.PerspectiveShown = this.PerspectiveShown = Settings.Default.PerspectiveShown;
                     viewOptions.HighlightShown = this.HighlightShown = Settings.Default.HighlightShown;
-                    // AxesShown and AbsoluteForceValues are not read from settings here. The
-                    // struct takes the property's current value, which is its default when first
-                    // created.
-                    viewOptions.AxesShown = this.AxesShown;
+                    // AbsoluteForceValues has no setting; the struct takes the property's current
+                    // value, which is its default when first created.
+                    viewOptions.AxesShown = this.AxesShown = Settings.Default.AxesShown;
                     viewOptions.GuidesShown = this.GuidesShown = Settings.Default.GuidesShown;
                     viewOptions.RotationAngle = this.RotationAngle = Settings.Default.RotationAngle;
                     // Enum values are assigned to the property first and then cast to int, because
@@ -1276,9 +1275,7 @@ namespace BRANELOR.Cyrarex.DynDispImage
             SetModelViewId(m_model.CreateNewModelView(iWidth, iHeight));
             ViewSetWindowSize(defaultView);
 
-            // default(ViewTypes) is sent here, not defaultView; defaultView has already been
-            // passed through ViewSetWindowSize.
-            DynDispInterop.SafeOnViewChange(GetModelViewId(), default(ViewTypes));
+            DynDispInterop.SafeOnViewChange(GetModelViewId(), defaultView);
 
             // Settings are loaded before the surface is fetched. Each property set in LoadSettings
             // also runs its changed callback, which pushes the option to the view and saves

@@ -44,6 +44,11 @@ namespace BRANELOR.Cyrarex.DynDispImage
 		private int ps;
 
 		/// <summary>
+		/// The unit system flag last given to DefineUnitSystem; the distance suffix is asked for it.
+		/// </summary>
+		private int unitSystem;
+
+		/// <summary>
 		/// Leaves the instance without a native model; IsValidModel stays false until ModelId is
 		/// set.
 		/// </summary>
@@ -134,7 +139,11 @@ namespace BRANELOR.Cyrarex.DynDispImage
         public bool SetProfilePositions(int NumVesselProfs, float[] VesselProfCOPs, float[] VesselProfOrients, int NumBodyProfs, float[] BodyProfCOPs, float[] BodyProfOrients) => DynDispInterop.SafeSetProfilePositions(ModelId, NumVesselProfs, VesselProfCOPs, VesselProfOrients, NumBodyProfs, BodyProfCOPs, BodyProfOrients);
         public bool AddGuideSurface (int type, float Height, float Width, float Thickness, float[] GuideOrigin, float[] GuideAxes, float StartAngle, float SubtendedAngle, bool InternalContactSurface) => DynDispInterop.SafeAddGuideSurface(ModelId, type, Height, Width, Thickness, GuideOrigin, GuideAxes, StartAngle, SubtendedAngle, InternalContactSurface);
         public void SetSelectedElement(int ElementNum, bool DrawSelected) => DynDispInterop.SafeSetSelectedElement(ModelId, ElementNum, DrawSelected);
-        public bool DefineUnitSystem(int unitSystemFlag) => DynDispInterop.SafeDefineUnitSystem(ModelId, unitSystemFlag);
+        public bool DefineUnitSystem(int unitSystemFlag)
+        {
+            unitSystem = unitSystemFlag;
+            return DynDispInterop.SafeDefineUnitSystem(ModelId, unitSystemFlag);
+        }
 
         /// <summary>
         /// Packs one or more frames of positional data into flat arrays for the native engine. Only
@@ -355,6 +364,6 @@ namespace BRANELOR.Cyrarex.DynDispImage
         /// The native call returns the distance dimension suffix, even though the method is named
         /// for a model description.
         /// </summary>
-        internal string GetModelDescription() => DynDispInterop.SafeGetDistanceDimensionSuffix(ModelId);
+        internal string GetModelDescription() => DynDispInterop.SafeGetDistanceDimensionSuffix(unitSystem);
     }
 }

@@ -5,8 +5,8 @@ namespace BRANELOR.Cyrarex.DynDispImage
    {
    public class CopyDyndispImage : CommandModel
       {
-      EvleNia img;
-      public CopyDyndispImage(EvleNia control) : base(ApplicationCommands.Copy)
+      BRANELORDynDispImage img;
+      public CopyDyndispImage(BRANELORDynDispImage control) : base(ApplicationCommands.Copy)
          {
          img = control;
          this.Name = "Copy Image";

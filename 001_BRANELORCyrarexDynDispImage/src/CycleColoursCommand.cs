@@ -7,9 +7,9 @@ namespace BRANELOR.Cyrarex.DynDispImage
    {
    public class CycleColoursCommand : CommandModel
       {
-      private EvleNia m_imageControl;
+      private BRANELORDynDispImage m_imageControl;
 
-      public CycleColoursCommand(EvleNia control)
+      public CycleColoursCommand(BRANELORDynDispImage control)
          {
          m_imageControl = control;
          this.Name = "Cycle background colours";

@@ -7,9 +7,9 @@ namespace BRANELOR.Cyrarex.DynDispImage
    {
    public class DrawOptonsCommand : CommandModel
       {
-      private EvleNia m_imageControl;
+      private BRANELORDynDispImage m_imageControl;
 
-      public DrawOptonsCommand(EvleNia control)
+      public DrawOptonsCommand(BRANELORDynDispImage control)
          {
          m_imageControl = control;
          this.Name = "Draw Settings";

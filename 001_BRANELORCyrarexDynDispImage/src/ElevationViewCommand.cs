@@ -5,9 +5,9 @@ namespace BRANELOR.Cyrarex.DynDispImage
    {
    public class ElevationViewCommand : CommandModel
       {
-      private EvleNia m_imageControl;
+      private BRANELORDynDispImage m_imageControl;
 
-      public ElevationViewCommand(EvleNia control)
+      public ElevationViewCommand(BRANELORDynDispImage control)
          {
          m_imageControl = control;
          this.Name = "Elevation";

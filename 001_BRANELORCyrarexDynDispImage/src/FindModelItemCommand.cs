@@ -5,9 +5,9 @@ namespace BRANELOR.Cyrarex.DynDispImage
    {
    public class FindModelItemCommand : CommandModel
       {
-      private EvleNia m_imageControl;
+      private BRANELORDynDispImage m_imageControl;
 
-      public FindModelItemCommand( EvleNia control )
+      public FindModelItemCommand( BRANELORDynDispImage control )
          {
          m_imageControl = control;
          this.Name = "Find Model Item";

@@ -12,7 +12,7 @@ namespace BRANELOR.Cyrarex.DynDispImage
    /// <summary>
    /// Interaction logic for FindNodeElementDialog.xaml
    /// </summary>
-   public class FindNodeElementDialog : Popup, IComponentConnector
+   public partial class FindNodeElementDialog : Popup
       {
       #region Data
       private BRANELORDynDisp3DView m_dynDispCont;
@@ -28,22 +28,6 @@ namespace BRANELOR.Cyrarex.DynDispImage
       private List<string> m_elementLabels;
 
       private string m_selectedElementLabel;
-
-      internal FindNodeElementDialog dialogRoot;
-
-      internal TextBox firstItemTextBox;
-
-      internal TextBox itemCountTextBox;
-
-      internal Button applyButton;
-
-      internal Button nextButton;
-
-      internal Button setOptionsButton;
-
-      internal Button selectNodeButton;
-
-      internal Button selectElementButton;
       #endregion
 
       #region Constructor and properties
@@ -177,65 +161,6 @@ namespace BRANELOR.Cyrarex.DynDispImage
 
          m_dynDispCont.SyncPropsToViewOptions();
          }
-      #endregion
-      #region InitializeComponent
-
-      [System.Diagnostics.DebuggerNonUserCode()]
-      [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-      public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/MsNet.dll;component/dynamicdispimage/findnodeelementdialog.xaml"
-                                                        , System.UriKind.Relative);
-
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-      [System.Diagnostics.DebuggerNonUserCode()]
-      [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-      [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-      void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-            case 1:
-            this.dialogRoot = ((BRANELOR.Cyrarex.DynDispImage.FindNodeElementDialog)(target));
-            return;
-            case 2:
-            this.firstItemTextBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 3:
-            this.itemCountTextBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 4:
-            this.applyButton = ((System.Windows.Controls.Button)(target));
-            this.applyButton.Click += new System.Windows.RoutedEventHandler(this.OnFindElementsWithCurElementLabel);
-            return;
-            case 5:
-            this.nextButton = ((System.Windows.Controls.Button)(target));
-            this.nextButton.Click += new System.Windows.RoutedEventHandler(this.OnNextClicked);
-            return;
-            case 6:
-            this.setOptionsButton = ((System.Windows.Controls.Button)(target));
-            this.setOptionsButton.Click += new System.Windows.RoutedEventHandler(this.OnFindNodesWithCurNodeLabel);
-            return;
-            case 7:
-            this.selectNodeButton = ((System.Windows.Controls.Button)(target));
-            this.selectNodeButton.Click += new System.Windows.RoutedEventHandler(this.OnFindNodesWithSelectedLabel);
-            return;
-            case 8:
-            this.selectElementButton = ((System.Windows.Controls.Button)(target));
-            this.selectElementButton.Click += new System.Windows.RoutedEventHandler(this.OnFindElementsEndingAtSelectedNode);
-            return;
-            }
-            this._contentLoaded = true;
-        }
-
-      bool _contentLoaded;
       #endregion
       }
    }

@@ -5,9 +5,9 @@ namespace BRANELOR.Cyrarex.DynDispImage
    {
    public class IsometricViewCommand : CommandModel
       {
-      private EvleNia m_imageControl;
+      private BRANELORDynDispImage m_imageControl;
 
-      public IsometricViewCommand(EvleNia control)
+      public IsometricViewCommand(BRANELORDynDispImage control)
          {
          m_imageControl = control;
          this.Name = "Isometric";

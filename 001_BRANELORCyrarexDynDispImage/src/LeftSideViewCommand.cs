@@ -5,9 +5,9 @@ namespace BRANELOR.Cyrarex.DynDispImage
    {
    public class LeftSideViewCommand : CommandModel
       {
-      private EvleNia m_imageControl;
+      private BRANELORDynDispImage m_imageControl;
 
-      public LeftSideViewCommand(EvleNia control)
+      public LeftSideViewCommand(BRANELORDynDispImage control)
          {
          m_imageControl = control;
          this.Name = "Left Side";

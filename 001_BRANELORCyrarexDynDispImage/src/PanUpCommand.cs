@@ -11,13 +11,13 @@ namespace BRANELOR.Cyrarex.DynDispImage
         /// <summary>
         /// The control this command works on.
         /// </summary>
-        private EvleNia control;
+        private BRANELORDynDispImage control;
 
         /// <summary>
         /// Constructor.
         /// </summary>
         /// <param name="control">The control this command works on.</param>
-        public PanUpCommand(EvleNia control)
+        public PanUpCommand(BRANELORDynDispImage control)
         {
             // Command name and icon path are set for display. The control must be non-null, since
             // the handlers below use it without a check.

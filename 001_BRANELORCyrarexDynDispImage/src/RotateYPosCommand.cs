@@ -10,13 +10,13 @@ namespace BRANELOR.Cyrarex.DynDispImage
         /// <summary>
         /// The control this command works on.
         /// </summary>
-        private EvleNia control;
+        private BRANELORDynDispImage control;
 
         /// <summary>
         /// Constructor.
         /// </summary>
         /// <param name="control">The control this command works on.</param>
-        public RotateYPosCommand(EvleNia control)
+        public RotateYPosCommand(BRANELORDynDispImage control)
         {
             // Command name and icon path are set for display. Only the enable check below
             // tolerates a null control.

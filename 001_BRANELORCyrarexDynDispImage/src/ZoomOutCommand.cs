@@ -11,11 +11,11 @@ namespace BRANELOR.Cyrarex.DynDispImage
         /// <summary>
         /// The control this command works on.
         /// </summary>
-        private EvleNia control;
+        private BRANELORDynDispImage control;
         /// <summary>
         /// The control must be non-null, since the handlers use it without a check.
         /// </summary>
-        public ZoomOutCommand(EvleNia control)
+        public ZoomOutCommand(BRANELORDynDispImage control)
         {
             this.control = control;
             this.Name = "Zoom Out";
