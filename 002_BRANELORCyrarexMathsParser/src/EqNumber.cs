@@ -83,8 +83,9 @@ namespace BRANELOR.Cyrarex.MathsParser
                     lastFragment = fragment;
                     fragmentsUsed++;
                 }
-                else if (fragment is EqOperatorFragment && ((EqOperatorFragment)fragment).IsSignOperator && lastFragment != null && lastFragment is EqStringFragment)
+                else if (fragment is EqOperatorFragment && ((EqOperatorFragment)fragment).IsSignOperator && lastFragment != null && lastFragment is EqStringFragment && lastFragment.Text.Length == 1)
                 {
+                    // The sign of an exponent follows a bare "e" or "E" only: "1e-3", while "1e3+x" is a sum.
                     numberFragments.Add(fragment);
                     lastFragment = fragment;
                     fragmentsUsed++;
