@@ -548,7 +548,7 @@ namespace BRANELOR.Cyrarex.Util.IO
 			// Extract all non-empty and uniqie wildcards to build a multiple wildcard option expression.
 			IEnumerable<string> wildcards = wildcard.Split('|').Select(x => x.Trim()).Distinct().Where(x => !string.IsNullOrWhiteSpace(x));
 
-			var resultingRe = new StringBuilder(@"^");
+			var resultingRe = new StringBuilder(@"^(?:");
 
 			foreach (var w in wildcards)
 			{
@@ -559,8 +559,8 @@ namespace BRANELOR.Cyrarex.Util.IO
 					nw = @"*" + w + @"*";
 
 				// The '|' separator is added before every term except the first, since the builder
-				// then still holds only "^".
-				if (resultingRe.Length > 1)
+				// then still holds only "^(?:". The group keeps every term anchored at both ends.
+				if (resultingRe.Length > 4)
 					resultingRe.Append('|');
 
 				// Escaping first and then replacing the escaped "\*" and "\?" keeps every other
@@ -571,8 +571,8 @@ namespace BRANELOR.Cyrarex.Util.IO
 				);
 			}
 
-			// With no non-empty terms the pattern is "^$", matching only an empty string.
-			resultingRe.Append('$');
+			// With no non-empty terms the pattern is "^(?:)$", matching only an empty string.
+			resultingRe.Append(")$");
 
 			return new Regex(resultingRe.ToString(), RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		}
