@@ -14,9 +14,9 @@ namespace BRANELOR.Cyrarex.Util
 
         /// <summary>
         /// True when a and b differ by no more than the default tolerance, taken relative to the
-        /// larger magnitude once that exceeds 1.
+        /// larger magnitude once that exceeds 1. Also callable as a.AlmostEquals(b).
         /// </summary>
-        public static bool AlmostEquals(double a, double b)
+        public static bool AlmostEquals(this double a, double b)
         {
             return AlmostEquals(a, b, DefaultTolerance);
         }

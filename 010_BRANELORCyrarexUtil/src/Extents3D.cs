@@ -29,5 +29,18 @@ namespace BRANELOR.Cyrarex.Util
         {
             return new Extents3D(MinX, MaxX, MinY, MaxY, MinZ, MaxZ);
         }
+
+        /// <summary>
+        /// Grows the bounds so that they hold the point (x, y, z).
+        /// </summary>
+        public void Update(double x, double y, double z)
+        {
+            if (x < MinX) MinX = x;
+            if (x > MaxX) MaxX = x;
+            if (y < MinY) MinY = y;
+            if (y > MaxY) MaxY = y;
+            if (z < MinZ) MinZ = z;
+            if (z > MaxZ) MaxZ = z;
+        }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.ComponentModel;
 using BRANELOR.Cyrarex.Util;
-using BRANELOR.Cyrarex.Core.Units;
 
 namespace BRANELOR.Cyrarex.RKSolver
 {

@@ -1,6 +1,5 @@
 using System;
 using BRANELOR.Cyrarex.Util;
-using BRANELOR.Cyrarex.Core.Units;
 
 namespace BRANELOR.Cyrarex.RKSolver
 {

@@ -1,5 +1,4 @@
 using BRANELOR.Cyrarex.Core;
-using BRANELOR.Cyrarex.Core.Units;
 using BRANELOR.Cyrarex.Util;
 
 namespace BRANELOR.Cyrarex.RKSolver

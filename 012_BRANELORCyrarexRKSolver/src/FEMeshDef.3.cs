@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Units;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Util;
 

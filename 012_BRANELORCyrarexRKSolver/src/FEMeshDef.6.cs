@@ -1,4 +1,3 @@
-using BRANELOR.Cyrarex.Common;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Util;
 using System;

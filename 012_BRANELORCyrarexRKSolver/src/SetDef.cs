@@ -486,6 +486,14 @@ namespace BRANELOR.Cyrarex.RKSolver
         }
 
         /// <summary>
+        /// True when this set bears the given name (case insensitive).
+        /// </summary>
+        public bool DoesSetMatch(string setName)
+        {
+            return SameName(setName);
+        }
+
+        /// <summary>
         /// Returns true if setItemName is contained in the definition of
         /// the given setItem.
         /// </summary>

@@ -35,9 +35,9 @@ namespace BRANELOR.Cyrarex.RKSolver
 			SoftClaySoilModel.DetermineScaleFactors(unitSystem, gravity, ref lengthFactor, ref densityFactor, ref stiffnessFactor, ref stressFactor);
 			double scaledDiameter = diameter * lengthFactor;
 			double scaledScourDepth = (!scourDepth.HasValue) ? 0.0 : ((double)scourDepth * lengthFactor);
-			List<Tuple<double, double>> yNCValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, ah.jk(1907000440), y: true);
-			List<Tuple<double, double>> yDensityValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, ah.jk(1907003105), y: true);
-			List<Tuple<double, double>> yInitComputedStrainValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, ah.jk(1907000416), y: true);
+			List<Tuple<double, double>> yNCValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, ah.jk(1907000440), sort: true);
+			List<Tuple<double, double>> yDensityValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, ah.jk(1907003105), sort: true);
+			List<Tuple<double, double>> yInitComputedStrainValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, ah.jk(1907000416), sort: true);
 			TupleDoubleListExtender.Scale(yNCValues, lengthFactor, stressFactor);
 			TupleDoubleListExtender.Scale(yDensityValues, lengthFactor, densityFactor);
 			TupleDoubleListExtender.Scale(yInitComputedStrainValues, lengthFactor, 1.0);
@@ -66,12 +66,12 @@ namespace BRANELOR.Cyrarex.RKSolver
 				return null;
 			}
 			List<Tuple<double, double>> curvePy = new List<Tuple<double, double>>();
-			double strength = Interpolator.Interpolate(yNCValues, sectionDepth, isSorted: true);
-			double density = Interpolator.Interpolate(yDensityValues, sectionDepth, isSorted: true);
+			double strength = Interpolator.Interpolate(yNCValues, sectionDepth, assumeSorted: true);
+			double density = Interpolator.Interpolate(yDensityValues, sectionDepth, assumeSorted: true);
 			double strain = 0.0;
 			if (yInitComputedStrainValues.Count > 0)
 			{
-				strain = Interpolator.Interpolate(yInitComputedStrainValues, sectionDepth, isSorted: true);
+				strain = Interpolator.Interpolate(yInitComputedStrainValues, sectionDepth, assumeSorted: true);
 			}
 			else
 			{
@@ -148,8 +148,8 @@ namespace BRANELOR.Cyrarex.RKSolver
 			bool isFirst = true;
 			for (iteration = 0; iteration < 10000; iteration++)
 			{
-				double strength = Interpolator.Interpolate(yNC, depth, isSorted: true);
-				double density = Interpolator.Interpolate(yDensity, depth, isSorted: true);
+				double strength = Interpolator.Interpolate(yNC, depth, assumeSorted: true);
+				double density = Interpolator.Interpolate(yDensity, depth, assumeSorted: true);
 				double shallowResistance = 3.0 * strength * D + density * depth * D + J * strength * depth;
 				// True when the shallow expression exceeds the deep limit.
 				bool sign = 9.0 * strength * D - shallowResistance < 0.0;

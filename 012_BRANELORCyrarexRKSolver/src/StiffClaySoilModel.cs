@@ -111,8 +111,8 @@ namespace BRANELOR.Cyrarex.RKSolver
             // The area-weighted average strength over the whole profile drives the shallow limit,
             // strain and modulus defaults, not just the local value.
             double averageStrength = TupleDoubleListExtender.GetAreaBasedAverage(yEvaluationDepths);
-            var density = Interpolator.Interpolate(yDensityValues, sectionDepth, isSorted: true);
-            var strength = Interpolator.Interpolate(yEvaluationDepths, sectionDepth, isSorted: true);
+            var density = Interpolator.Interpolate(yDensityValues, sectionDepth, assumeSorted: true);
+            var strength = Interpolator.Interpolate(yEvaluationDepths, sectionDepth, assumeSorted: true);
 
             double shallowResistance = 2.0 * averageStrength * D + density * (sectionDepth - scourDepth) * D + 2.83 * averageStrength * (sectionDepth - scourDepth);
             double deepResistance = 11.0 * strength * D;
@@ -125,7 +125,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             {
                 // When supplied, the same data serve as the static factor and as the cyclic factor
                 // below.
-                factorA = Interpolator.Interpolate(yEsValues, sectionDepth, isSorted: true);
+                factorA = Interpolator.Interpolate(yEsValues, sectionDepth, assumeSorted: true);
             }
             else
             {
@@ -136,7 +136,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             double strain;
             if (yInitComputedStrainValues.Count > 0)
             {
-                strain = Interpolator.Interpolate(yInitComputedStrainValues, sectionDepth, isSorted: true);
+                strain = Interpolator.Interpolate(yInitComputedStrainValues, sectionDepth, assumeSorted: true);
             }
             else
             {
@@ -192,7 +192,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                 double cyclicFactor;
                 if (yEsValues.Count > 0)
                 {
-                    cyclicFactor = Interpolator.Interpolate(yEsValues, sectionDepth, isSorted: true);
+                    cyclicFactor = Interpolator.Interpolate(yEsValues, sectionDepth, assumeSorted: true);
                 }
                 else
                 {

@@ -132,7 +132,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <summary>
         /// Distance in the y-z plane only, e.g. (5,3,4) against the origin gives 5.
         /// </summary>
-        internal double YzDiff(Vector3d a)
+        internal double SpanTo(Vector3d a)
         {
             //Skip x-index.
             var copy = this - a;
@@ -140,7 +140,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             return copy.Magnitude();
         }
 
-        internal double XDiff(Vector3d a) => x - a.x;
+        internal double DropTo(Vector3d a) => x - a.x;
 
         public bool AlmostEquals(Vector3d Other)
         {

@@ -1393,7 +1393,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
             // whose shells are defined by the panels instead of directly - CRASHES otherwise, so always good idea
             // to check arrays are initialised here.
             this._auxElemNumbers = new int[this._numAuxElems, 2];
-            // Aux node references are stored as [end, element] and are one-based. IndexModel
+            // Aux node references are stored as [end, element] and are one-based. GenerateModelStatementsFrom1stFrame
             // subtracts 1 before indexing _auxNodeNums.
             this._auxElemNodeNums = new int[2, this._numAuxElems];
             this._auxElemLen = new float[this._numAuxElems];
@@ -1449,7 +1449,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
             this.SeekToRecord(reader, this.GetDBRecordIndex(BlockDBIndexPosition.SeabedInfoIndex));   // BOUNDPTS
 	        this._seabedSlope = 0.0f;
             // The point array is always allocated. Points are read only for flags 0 to 3, so flags
-            // 4 and above leave it zeroed and IndexModel loads an external seabed file instead.
+            // 4 and above leave it zeroed and GenerateModelStatementsFrom1stFrame loads an external seabed file instead.
             this._seabedPoints = new float[this._numSeabedPoints, 2];
 
 	        if( this._seabedFlag < 4 )
@@ -1602,7 +1602,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
                 this._labelNames[i] = (new string(name)).TrimEnd(new char[] { ' ', '\0' });
                 this.SeekToNextRecordStart(reader, true);
                 this.ReadDB(reader, out this._labelData[i, 0]);
-                // Column 1 holds the label type. IndexModel treats 1 as a node label and any other
+                // Column 1 holds the label type. GenerateModelStatementsFrom1stFrame treats 1 as a node label and any other
                 // value as an element label.
                 this.ReadDB(reader, out this._labelData[i, 1]);
                 this.SeekToNextRecordStart(reader, true);
@@ -1793,7 +1793,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
         private void ReadPanelRecords(BinaryReader reader)
         {
             this.SeekToRecord(reader, this.GetDBRecordIndex(BlockDBIndexPosition.PanelInfoIndex)); // PANEL
-            // Panels are read up to the _maxPanels capacity, not _numPanels. IndexModel likewise
+            // Panels are read up to the _maxPanels capacity, not _numPanels. GenerateModelStatementsFrom1stFrame likewise
             // adds every slot.
             this._panelNodeNums = new int[this._maxPanels, 3];
             this._panelColours = new int[this._maxPanels];
@@ -2072,7 +2072,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
 
         private void ReadRGBRecords(BinaryReader reader)
         {
-            // Before revision 10, _definedColours stays null. IndexModel is safe only because it
+            // Before revision 10, _definedColours stays null. GenerateModelStatementsFrom1stFrame is safe only because it
             // then loops up to _numDefinedColours, which is 0.
             if( this._revision < 10 )
             {
@@ -2193,7 +2193,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
             // Binary dynamic shape data - used for vessel profiles defined in PIP
             this.SeekToRecord(reader, this.GetDBRecordIndex(BlockDBIndexPosition.BinBlockInfo));
 
-            // The arrays are always created, even when the count is zero, so IndexModel and
+            // The arrays are always created, even when the count is zero, so GenerateModelStatementsFrom1stFrame and
             // GetOffsetToFirstBinarySeabedFile can loop over them without null checks.
             this._binBlockType = new Int32[this._numBinaryDataBlocks];
             this._binBlockKey = new Int32[this._numBinaryDataBlocks];
@@ -2795,9 +2795,9 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
         /// Populate an IModelDescription using decoded binary DB file data
         /// </summary>
         /// <param name="description"></param>
-        internal void IndexModel(IModelDescription description)
+        internal void GenerateModelStatementsFrom1stFrame(IModelDescription description)
         {
-            // IndexModel relies on every array from the header read, so it does nothing when the
+            // GenerateModelStatementsFrom1stFrame relies on every array from the header read, so it does nothing when the
             // header failed.
             if( !this._headerRead ) 
             {

@@ -102,6 +102,8 @@ namespace BRANELOR.Cyrarex.RKSolver.RKModel
             {
                 n.ClearForces();
                 n.Acceleration.Zero();
+                // The stages below start again from the state at the start of the step.
+                n.SaveLast();
             }
 
             StepAccel(C);

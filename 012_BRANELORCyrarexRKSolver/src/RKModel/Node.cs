@@ -14,6 +14,10 @@ namespace BRANELOR.Cyrarex.RKSolver.RKModel
         internal Vector3d[] VertebraForce;
         internal Vector3d[] AppliedForce;
 
+        // The four RK4 stage increments of position (KVk1) and velocity (KIk1).
+        internal Vector3d[] KIk1;
+        internal Vector3d[] KVk1;
+
         /// <summary>
         /// Velocity and acceleration start as new default vectors; the mass is stored as given,
         /// with no check for zero.
@@ -65,6 +69,19 @@ namespace BRANELOR.Cyrarex.RKSolver.RKModel
         internal Vector3d GetPlast() { return _plast; }
         private void SetVlast(Vector3d v) { _vlast = v; }
         internal Vector3d GetVlast() { return _vlast; }
+        internal Vector3d PreviousPosition { get { return GetPlast(); } }
+        internal Vector3d PreviousVelocity { get { return GetVlast(); } }
+
+        /// <summary>
+        /// Zeroes the forces gathered on the node during the last step.
+        /// </summary>
+        internal void ClearForces()
+        {
+            foreach (Vector3d[] forces in new[] { VertebraForce, AppliedForce })
+                if (forces != null)
+                    for (int i = 0; i < forces.Length; i++)
+                        forces[i] = new Vector3d();
+        }
           
         /// <summary>
         /// Snapshots position and velocity as new vectors, so later changes to Position or Velocity

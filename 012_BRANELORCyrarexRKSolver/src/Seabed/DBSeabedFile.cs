@@ -50,6 +50,8 @@ namespace BRANELOR.Cyrarex.RKSolver.Seabed
             base.Load(filePath);
         }
 
+        private const string Error_SaveMethodNotSupported = "A seabed held in a motions database cannot be saved.";
+
         /// <inheritdoc />
         public override int Save(string filePath = null)
         {
