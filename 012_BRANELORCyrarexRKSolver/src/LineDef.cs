@@ -1186,5 +1186,151 @@ namespace BRANELOR.Cyrarex.RKSolver
             // This needs the pipeline description built by AgeLine for an over-defined line.
             return this.pipelineDescription.Position(distance);
         }
+
+        #region Members the line parser (LinesDefs) calls
+
+        private readonly List<LineConnection> connections = new List<LineConnection>();
+        private readonly Dictionary<string, string> materialProperties = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        internal string GetLineName()
+        {
+            return this.LineName;
+        }
+
+        internal List<LineSection> GetSections()
+        {
+            return this.sections.Cast<LineSection>().ToList();
+        }
+
+        /// <summary>
+        /// Adds a section of material (a *LINE_DEF PROJECT_ID group): named by its section name,
+        /// else by its project, with its material ids as set names.
+        /// </summary>
+        internal void UpdateMaterialSection(string projectId, double start, double? end, double? outerDiameter, double? innerDiameter,
+                                            double? density, string sectionName, List<string> materialIds)
+        {
+            this.AddSection(sectionName ?? projectId, start, end, null, null, null, null, new List<string>(materialIds ?? new List<string>()));
+            Section added = this.sections.LastOrDefault();
+            if (added != null)
+            {
+                added.ProjectName = projectId;
+                added.NominalDiameter = outerDiameter;
+                added.InnerDiameter = innerDiameter;
+                added.Density = density;
+            }
+        }
+
+        internal void FinalizeLine()
+        {
+            this.CompleteSections();
+        }
+
+        /// <summary>A *MATERIAL_DEF_MANS property of the line, kept by name.</summary>
+        internal void UpdateMaterialProperty(string property, string value)
+        {
+            if (property != null)
+            {
+                this.materialProperties[property] = value;
+            }
+        }
+
+        internal IDictionary<string, string> MaterialProperties
+        {
+            get { return this.materialProperties; }
+        }
+
+        internal void ConnectLine(LineDef otherLine, LineConnection.ConnectionType type, string connectionName)
+        {
+            this.connections.Add(new LineConnection(otherLine, type, connectionName));
+        }
+
+        /// <summary>
+        /// Attaches another line at the named position (a feature of this line), with the spring's
+        /// stiffness and damping as given.
+        /// </summary>
+        internal void AddAttachment(LineDef otherLine, LineAttachment.AttachmentKind kind, string attachmentName, string position, string stiffness, string damping)
+        {
+            this.AddAttachment(otherLine, kind, attachmentName);
+            LineAttachment attachment = this.attachments[this.attachments.Count - 1];
+            attachment.SetOffset(this);
+            attachment.Stiffness = stiffness;
+            attachment.Damping = damping;
+            this.AddFeature(attachmentName, position);
+        }
+
+        /// <summary>A line is generated when its geometry is valid and its sections are laid out.</summary>
+        internal bool GetIsFlaggedForGeneration()
+        {
+            return this.IsGeometricallyValid() && this.sections.Count > 0;
+        }
+
+        /// <summary>First pass: numbers and meshes the line.</summary>
+        internal void LineDefUpdateLine(IModelDescription solverModel, ModelCountTracker modelCounts)
+        {
+            this.AgeLine(solverModel, modelCounts);
+        }
+
+        /// <summary>
+        /// Second pass, once every line has its numbers: ties attached lines and bundles their
+        /// cables, and joins the end of this line to the start of each connected line.
+        /// </summary>
+        internal void LineDefInitModDesc(IModelDescription solverModel, ModelCountTracker modelCounts)
+        {
+            this.AgeLineSections(solverModel, modelCounts);
+            foreach (LineConnection connection in this.connections)
+            {
+                if (this.FirstNodeNumber.HasValue && connection.Line.FirstNodeNumber.HasValue)
+                {
+                    solverModel.AddNodeEquivalent(this.FirstNodeNumber.Value + this.TotalRequiredNodeCount() - 1, connection.Line.FirstNodeNumber.Value);
+                }
+            }
+        }
+
+        internal void PopulateGenerateReport(IModelDescription solverModel, LineGenerationReport report)
+        {
+            this.LogLineDetails(solverModel, report);
+        }
+
+        internal List<string> GetErrors()
+        {
+            return this.ReportProblems();
+        }
+
+        /// <summary>The number of the node nearest to the given distance along the line, or -1.</summary>
+        internal int NodeNumberAt(double distance)
+        {
+            if (!this.FirstNodeNumber.HasValue)
+            {
+                return -1;
+            }
+            int node = this.FirstNodeNumber.Value;
+            bool first = true;
+            foreach (Section section in this.sections.Where(item => item.BelongsTo(this)))
+            {
+                MeshSpacer.MeshInfo info = section.MeshInfo;
+                if (info == null)
+                {
+                    continue;
+                }
+                if (distance <= section.EndPosition.Value + RoundingTolerance)
+                {
+                    double local = distance - section.StartPosition;
+                    int index = 0;
+                    for (int i = 1; i < info.NumNodes; i++)
+                    {
+                        if (Math.Abs(info.NodePositions[i] - local) < Math.Abs(info.NodePositions[index] - local))
+                        {
+                            index = i;
+                        }
+                    }
+                    return first ? node + index : node + index - 1;
+                }
+                node += info.NumNodes - (first ? 0 : 1);
+                first = false;
+            }
+            return -1;
+        }
+
+        #endregion
     }
 }

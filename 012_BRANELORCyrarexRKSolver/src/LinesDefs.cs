@@ -72,8 +72,15 @@ namespace BRANELOR.Cyrarex.RKSolver
             // the line is not added and no error is recorded.
             if (linedef != null && OUTPUT_CH != null && HEAD_END_PROP != null)
             {
-                LineDef l = new LineDef(linedef, linedef_area, CH_ROLL, AREA_UNIFORM, OUTPUT_CH, length, AXIAL_SCALE, BENDING_SCALE,
-                    HEAD_END_PROP, HEADX, HEADY, HEADZ, NRMAG, NRYAW, NRPIT, DLMAX, DLTIE, DAMPA, DAMPN, BROWN, hdepth, meshRatio);
+                // The arguments go by name: the line runs from its head end (HEAD_END at HEADX/Y/Z)
+                // to its other end (END_TYPE at NRMAG/NRYAW/NRPIT); DLMAX and DLTIE give the element
+                // lengths. CH_ROLL, the scales, the damping, BROWN and HDEPTH have no place here.
+                LineDef l = new LineDef(lineName: linedef, anchorName: linedef_area, lineLength: length, isConstantLength: AREA_UNIFORM,
+                    firstAnchorName: HEAD_END_PROP, firstAnchorX: HEADX, firstAnchorY: HEADY, firstAnchorZ: HEADZ,
+                    secondAnchorName: OUTPUT_CH, secondAnchorX: NRMAG, secondAnchorY: NRYAW, secondAnchorZ: NRPIT,
+                    startElementLength: DLMAX ?? length, middleElementLength: DLTIE, endElementLength: null,
+                    topOffsetArea: null, topOffsetZ: null, bottomOffsetArea: null, bottomOffsetZ: null,
+                    topKStiffness: null, topCStiffness: null, meshSpacerMeshRatio: meshRatio);
 
 
                 linesDefs.Add(l);
@@ -295,7 +302,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             }
             if (tuple.ContainsKey("CLAMP"))
             {
-                AttachLines(lineName, connectedLine, LineAttachment.AttachmentType.Clamp, tuple.ItemOrDefault("CLAMP"),
+                AttachLines(lineName, connectedLine, LineAttachment.AttachmentKind.Clamp, tuple.ItemOrDefault("CLAMP"),
                     tuple.ItemOrDefault("CLAMP_POSITION"), tuple.ItemOrDefault("CLAMP_STIFFNESS"), tuple.ItemOrDefault("CLAMP_DAMPING"));
                 tuple.Remove("CLAMP");
                 tuple.Remove("CLAMP_POSITION");
@@ -304,7 +311,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             }
             if (tuple.ContainsKey("HINGE"))
             {
-                AttachLines(lineName, connectedLine, LineAttachment.AttachmentType.Hinge, tuple.ItemOrDefault("HINGE"),
+                AttachLines(lineName, connectedLine, LineAttachment.AttachmentKind.Hinge, tuple.ItemOrDefault("HINGE"),
                     tuple.ItemOrDefault("HINGE_POSITION"), tuple.ItemOrDefault("HINGE_STIFFNESS"), tuple.ItemOrDefault("HINGE_DAMPING"));
                 tuple.Remove("HINGE");
                 tuple.Remove("HINGE_POSITION");
@@ -315,7 +322,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             // no name.
             if (tuple.ContainsKey("SPRING_POSITION"))
             {
-                AttachLines(lineName, connectedLine, LineAttachment.AttachmentType.Spring, null,
+                AttachLines(lineName, connectedLine, LineAttachment.AttachmentKind.Spring, null,
                     tuple.ItemOrDefault("SPRING_POSITION"), tuple.ItemOrDefault("SPRING_STIFFNESS"), tuple.ItemOrDefault("SPRING_DAMPING"));
                 tuple.Remove("SPRING");
                 tuple.Remove("SPRING_POSITION");
@@ -767,7 +774,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                         // When the option gives no inner diameter, the outer diameter chosen on
                         // the line above is reused.
                         double? innerDiameter = option.GetInnerDiameter() ?? od;
-                        double? dens = option.GetDensity() ?? section.GetNominalDiameter();
+                        double? dens = option.GetDensity() ?? section.GetDensity();
 
                         UpdateMaterialDefs(l.GetLineName(), option.GetProjectId(), position, next, od, innerDiameter, dens, null, ids);
 
@@ -836,7 +843,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <param name="position">Position of the attachment.</param>
         /// <param name="stiffness">Stiffness of the attachment.</param>
         /// <param name="damping">Damping of the attachment.</param>
-        private void AttachLines(string lineName, string connectedLine, LineAttachment.AttachmentType kind,
+        private void AttachLines(string lineName, string connectedLine, LineAttachment.AttachmentKind kind,
             string name, string position, string stiffness, string damping)
         {
             LineDef line = FindLineDefByName(lineName);

@@ -59,7 +59,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
                     // Values for the item / values per record, plus one record
                     NumRecs = (_dataValuesPerParam[i - 1] * _valuesPerParameter[i - 1]) / 8 + 1;
                 }
-                if (ForceParameter.LongitudinalStress.Equals(i - 1))
+                if ((int)ForceParameter.LongitudinalStress == i - 1)
                     NumRecs *= 8;
                 CumulativeOffset += NumRecs;
                 _outputRecordNumberOffset[i] = CumulativeOffset;

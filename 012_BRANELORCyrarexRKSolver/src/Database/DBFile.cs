@@ -4121,6 +4121,11 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
 
             Int32 minIndex = GetElemForceColumn(forceTerm, false);
             Int32 maxIndex = GetElemForceColumn(forceTerm, true);
+            // A file may hold 9 ranges (18 columns); the later terms are then not in it.
+            if (maxIndex >= _numElemForceRanges * 2)
+            {
+                return null;
+            }
             Single[,] elemForceRanges = new Single[_numElements, 2];
             for (int i = 0; i < _numElements; i++)
             {
@@ -4133,6 +4138,11 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
 
         public Single[,] GetForceRanges(DBDerivedElementForce forceTerm)
         {
+            // The derived terms are built from the explicit ranges, which need the header.
+            if (this.GetForceRanges(DBExplicitElementForce.axialForce) == null)
+            {
+                return null;
+            }
             // A term this switch does not handle returns an all-zero array.
             Single[,] elemForceRanges = new Single[_numElements, 2];
             switch (forceTerm)
