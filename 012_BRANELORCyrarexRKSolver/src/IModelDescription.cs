@@ -11,7 +11,9 @@ namespace BRANELOR.Cyrarex.RKSolver
     public enum ProfileGenOption
     {
         Panels,
-        BinaryData
+        BinaryData,
+        /// <summary>The profile is handed on in the model's internal form.</summary>
+        PASS_INTERNAL_PROFILE
     }
 
     /// <summary>

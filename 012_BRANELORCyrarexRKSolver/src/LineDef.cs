@@ -1332,5 +1332,45 @@ namespace BRANELOR.Cyrarex.RKSolver
         }
 
         #endregion
+
+        #region Members the segmented-cable modeller (TransModeler, MeshedLine) calls
+
+        internal string GetName()
+        {
+            return this.LineName;
+        }
+
+        internal double GetLineDistance()
+        {
+            return this.DesiredLength;
+        }
+
+        internal Vector3d GetFromPoint()
+        {
+            return this.ReferencePoint1;
+        }
+
+        internal Vector3d GetToPoint()
+        {
+            return this.ReferencePoint2;
+        }
+
+        internal Vector3d ModelPointAt(double distance)
+        {
+            return this.Position(distance);
+        }
+
+        internal int FindNode(double distance)
+        {
+            return this.NodeNumberAt(distance);
+        }
+
+        /// <summary>The cable holding the node, whether the node ends a cable, and its distance along the cable.</summary>
+        internal int FindLine(int node, out bool isKnuckle, double distance, out double distanceOnCable)
+        {
+            return this.MapElementNumberToCurrentElement(node, out isKnuckle, distance, out distanceOnCable);
+        }
+
+        #endregion
     }
 }
