@@ -73,7 +73,7 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
-        public void AccessMonitor_OtherThreadWaitsWhileAccessIsStarted()
+        public void AccessMonitor_AccessFromOtherThreadInside_DoesNotEndAccess()
         {
             var monitor = new AccessMonitor();
             var calls = 0;
