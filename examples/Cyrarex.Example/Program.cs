@@ -16,6 +16,8 @@ namespace Cyrarex.Example
             {
                 case "licence":
                     return LicensingCommands.Licence(args);
+                case "util":
+                    return UtilCommands.Run(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
