@@ -16,6 +16,8 @@ namespace Cyrarex.Example
             {
                 case "licence":
                     return LicensingCommands.Licence(args);
+                case "profile":
+                    return ProfileCommands.Run(args);
                 case "util":
                     return UtilCommands.Run(args);
                 default:
