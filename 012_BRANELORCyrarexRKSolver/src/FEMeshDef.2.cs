@@ -18,7 +18,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             {
                 List<KeywordLineStorage> matchedLineContents;
 
-                kwStorage = rq.FindFirstKeywordStorage(Traslator.TextProjectFile.Cable, Traslator.TextProjectFile.Part);
+                kwStorage = keyStore.FindFirstKeywordStorage(Traslator.TextProjectFile.Cable, Traslator.TextProjectFile.Part);
 
                 if (kwStorage == null)
                 {
@@ -155,7 +155,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             {
                 List<KeywordLineStorage> matchedLineContents;
 
-                kwStorage = rq.FindFirstKeywordStorage(Traslator.TextProjectFile.Node, Traslator.TextProjectFile.Part);
+                kwStorage = keyStore.FindFirstKeywordStorage(Traslator.TextProjectFile.Node, Traslator.TextProjectFile.Part);
 
                 if (kwStorage == null)
                 {
@@ -316,7 +316,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <param name="meshInterface">Interface to mesh definition</param>
         private void ProcessSets(IModelDescription meshInterface)
         {
-            KeywordStorage kwStorage = rq.FindFirstKeywordStorage(Traslator.TextProjectFile.Set, Traslator.TextProjectFile.Part);
+            KeywordStorage kwStorage = keyStore.FindFirstKeywordStorage(Traslator.TextProjectFile.Set, Traslator.TextProjectFile.Part);
 
             // Note that this is optional, so just skip it if this keyword storage container isn't available
             if (kwStorage == null)
@@ -492,7 +492,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <param name="meshInterface">Interface to mesh definition</param>
         private void ProcessGeomSets(IModelDescription meshInterface)
         {
-            KeywordStorage kwStorage = rq.FindFirstKeywordStorage(Traslator.TextProjectFile.Geometric, Traslator.TextProjectFile.Part);
+            KeywordStorage kwStorage = keyStore.FindFirstKeywordStorage(Traslator.TextProjectFile.Geometric, Traslator.TextProjectFile.Part);
 
             // Note that this is optional, so just skip it if this keyword storage container isn't available
             if (kwStorage == null)

@@ -539,7 +539,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// </summary>
         void AddGeometricSets(IModelDescription mdesc)
         {
-            foreach (Tuple<String, GeometricInfo> tuple in GenerateTaperSets(rq.FindFirstKeywordStorage(RKKeywords.RK_FEMCB, RKKeywords.RKSOLVER_REPEAT)))
+            foreach (Tuple<String, GeometricInfo> tuple in GenerateTaperSets(keyStore.FindFirstKeywordStorage(RKKeywords.RK_FEMCB, RKKeywords.RKSOLVER_REPEAT)))
             {
                 mdesc.AddGeometricSet(tuple.Item1, tuple.Item2);
             }

@@ -216,7 +216,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// </summary>
         private void HelpFillElementSetLoadedStress( IModelDescription targetDescription )
         {
-            KeywordStorage aKwStorage = rq.FindFirstKeywordStorage( "LOADED_STRESS", Global.HeadKw_MESH );
+            KeywordStorage aKwStorage = keyStore.FindFirstKeywordStorage( "LOADED_STRESS", Global.HeadKw_MESH );
             if ( null == aKwStorage )
             {
                 return;
@@ -322,7 +322,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// </summary>
         private void HelpFillElementSetCoating( IModelDescription targetDescription )
         {
-            KeywordStorage aKwStorage = rq.FindFirstKeywordStorage( "COATING_PROPERTY", Global.HeadKw_MESH );
+            KeywordStorage aKwStorage = keyStore.FindFirstKeywordStorage( "COATING_PROPERTY", Global.HeadKw_MESH );
             if ( null == aKwStorage )
             {
                 return;
@@ -345,7 +345,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             double tempDensity;
             double tempGravity;
 
-            GenerateOcean( rq.FindFirstKeywordStorage( "HYDRO_GENERAL", Global.HeadKw_MESH ),
+            GenerateOcean( keyStore.FindFirstKeywordStorage( "HYDRO_GENERAL", Global.HeadKw_MESH ),
                             out tempDepth, out tempDensity, out tempGravity );
 
             targetDescription.AddOceanInfo( tempDepth, tempDensity, tempGravity );
@@ -444,7 +444,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// </summary>
         private void HelpFillCurrentSets( IModelDescription targetDescription )
         {
-            KeywordStorage aKwGeneral = rq.FindFirstKeywordStorage( "HYDRO_GENERAL", Global.HeadKw_MESH );
+            KeywordStorage aKwGeneral = keyStore.FindFirstKeywordStorage( "HYDRO_GENERAL", Global.HeadKw_MESH );
             if ( null == aKwGeneral )
             {
                 return;
@@ -486,7 +486,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             // Otherwise the HYDRO_GENERAL entries would be seen as current entries.
             entryDicForGetter.Clear();
 
-            KeywordStorage aKwCurrentLoad = rq.FindFirstKeywordStorage( "CURRENTLOAD", Global.HeadKw_ENVIRONMENT );
+            KeywordStorage aKwCurrentLoad = keyStore.FindFirstKeywordStorage( "CURRENTLOAD", Global.HeadKw_ENVIRONMENT );
             if ( null == aKwCurrentLoad )
             {
                 return;
@@ -719,10 +719,10 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// </summary>
         private void HelpFillSeabed( IModelDescription targetDescription, string baseFolder )
         {
-            KeywordStorage aKwSeabedRelation = rq.FindFirstKeywordStorage( "ELEMENT_RELATION_SEABED", Global.HeadKw_MESH );
-            KeywordStorage aKwProperty = rq.FindFirstKeywordStorage( "PROPERTY_SEABED", Global.HeadKw_MESH );
-            KeywordStorage aLinear2DGeneral = rq.FindFirstKeywordStorage( "SEABED_PROFILE_2D_LINEAR", Global.HeadKw_MESH );
-            KeywordStorage aLinear3DGeneral = rq.FindFirstKeywordStorage( "SEABED_PROFILE_3D_LINEAR", Global.HeadKw_MESH );
+            KeywordStorage aKwSeabedRelation = keyStore.FindFirstKeywordStorage( "ELEMENT_RELATION_SEABED", Global.HeadKw_MESH );
+            KeywordStorage aKwProperty = keyStore.FindFirstKeywordStorage( "PROPERTY_SEABED", Global.HeadKw_MESH );
+            KeywordStorage aLinear2DGeneral = keyStore.FindFirstKeywordStorage( "SEABED_PROFILE_2D_LINEAR", Global.HeadKw_MESH );
+            KeywordStorage aLinear3DGeneral = keyStore.FindFirstKeywordStorage( "SEABED_PROFILE_3D_LINEAR", Global.HeadKw_MESH );
             // PROPERTY_SEABED alone, without any of the three blocks, adds no seabed.
             if ( null == aKwSeabedRelation && null == aLinear2DGeneral && null == aLinear3DGeneral )
             {

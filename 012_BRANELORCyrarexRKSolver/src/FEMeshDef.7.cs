@@ -221,7 +221,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         private void AddAllBoundaryConditions(IModelDescription model)
         {
             // get node keyword
-            KeywordStorage nodeKeyword = rq.FindFirstKeywordStorage("$CDN", "Restraints&Loads");
+            KeywordStorage nodeKeyword = keyStore.FindFirstKeywordStorage("$CDN", "Restraints&Loads");
             // A model without this keyword simply gets no boundary conditions.
             if (nodeKeyword == null) return;
             List<KeywordLineStorage> nodeModule = nodeKeyword.GetMatchedLineList();
@@ -354,7 +354,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         private void AddAllPointMasses(IModelDescription model)
         {
             // get node keyword
-            KeywordStorage nodeKeyword = rq.FindFirstKeywordStorage("$CNL", "Restraints&Loads");
+            KeywordStorage nodeKeyword = keyStore.FindFirstKeywordStorage("$CNL", "Restraints&Loads");
             if (nodeKeyword == null)
             {
                 return;
@@ -411,7 +411,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         private void AddAllPointBuoyancies(IModelDescription model)
         {
             // get node keyword
-            KeywordStorage nodeKeyword = rq.FindFirstKeywordStorage("$CPB", "Restraints&Loads");
+            KeywordStorage nodeKeyword = keyStore.FindFirstKeywordStorage("$CPB", "Restraints&Loads");
             if (nodeKeyword == null)
             {
                 return;
@@ -470,7 +470,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         private void AddAllPointLoads(IModelDescription model)
         {
             // get node keyword
-            KeywordStorage nodeKeyword = rq.FindFirstKeywordStorage("$NFL", "Restraints&Loads");
+            KeywordStorage nodeKeyword = keyStore.FindFirstKeywordStorage("$NFL", "Restraints&Loads");
             if (nodeKeyword == null) return;
             List<KeywordLineStorage> nodeModule = nodeKeyword.GetMatchedLineList();
 
@@ -664,7 +664,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         private void AddAllVessels(IModelDescription model)
         {
             // get vessel keyword
-            KeywordStorage vesselKeyword = rq.FindFirstKeywordStorage("$FVB", "Restraints&Loads");
+            KeywordStorage vesselKeyword = keyStore.FindFirstKeywordStorage("$FVB", "Restraints&Loads");
             if (vesselKeyword == null)
             {
                 return;
@@ -763,7 +763,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         private void AddVesselData(IModelDescription model)
         {
             // get vessel keyword
-            KeywordStorage vesselKeyword = rq.FindFirstKeywordStorage("$FIL", "Restraints&Loads");
+            KeywordStorage vesselKeyword = keyStore.FindFirstKeywordStorage("$FIL", "Restraints&Loads");
             if (vesselKeyword == null)
             {
                 return;

@@ -226,10 +226,10 @@ namespace BRANELOR.Cyrarex.RKSolver
         private void AddColoursRequired(IModelDescription visDef)
         {
             // Find standard colours.
-            var cat = rq.FindFirstKeywordStorage(ah.COLORS, ah.MESH);
+            var cat = keyStore.FindFirstKeywordStorage(ah.COLORS, ah.MESH);
             // The set-colour keyword is looked up before any colour is added, but it is only
             // applied after all colour definitions exist.
-            var sett = rq.FindFirstKeywordStorage(ah.SET_COLOUR, ah.MESH);
+            var sett = keyStore.FindFirstKeywordStorage(ah.SET_COLOUR, ah.MESH);
 
             // Add user defined colours before standard colours so that
             // user defined colours override standard colours.
@@ -437,7 +437,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         {
             // Only the first guide-surfaces keyword under the mesh is read, and without it no
             // guide surface is added.
-            var guideSurf = rq.FindFirstKeywordStorage(ah.GUIDE_SURFACES, ah.MESH);
+            var guideSurf = keyStore.FindFirstKeywordStorage(ah.GUIDE_SURFACES, ah.MESH);
             if (guideSurf == null) return;
 
             var lines = guideSurf.GetMatchedLineList();

@@ -14,7 +14,13 @@ namespace BRANELOR.Cyrarex.RKSolver
             return id.ToString();
         }
     }
+}
 
+namespace BRANELOR.Cyrarex.Util
+{
+    // In this namespace, not the solver's: FEMeshDef_VisualisationObjects.cs names the keyword
+    // table FlexKnownKeywords "ah" by a using alias, which a type ah in the solver's namespace
+    // would hide.
     /// <summary>Hidden strings of the soil models (unit and column names), fetched by number.</summary>
     internal static class ah
     {

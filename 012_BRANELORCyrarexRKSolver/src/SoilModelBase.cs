@@ -1,4 +1,5 @@
 using BRANELOR.Cyrarex.Units;
+using BRANELOR.Cyrarex.Util;
 
 using System;
 
