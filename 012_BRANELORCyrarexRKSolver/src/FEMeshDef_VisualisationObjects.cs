@@ -600,7 +600,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             {
                 // The current counter value is the surface index, and it advances only when a
                 // surface is added, so indices stay consecutive across the shared counter.
-                visDef.AddGuideSurfaceFlat(entryCounter, x_min, x_max, y_min, y_max, z_min, z_max, trsX, trsY, trsZ, gauge, angle, element_size);
+                AddGuideSurfaceBox(visDef, entryCounter, null, x_min, x_max, y_min, y_max, z_min, z_max, trsX, trsY, trsZ, angle, element_size);
                 entryCounter++;
             }
         }
@@ -706,7 +706,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             {
                 // Unlike the wave gauge, this overload also passes the surface name. The counter
                 // is shared with the other non-blade types.
-                visDef.AddGuideSurfaceFlat(entryCounter, surfaceName, x_min, x_max, y_min, y_max, z_min, z_max, trsX, trsY, trsZ, floater, angle, element_size);
+                AddGuideSurfaceBox(visDef, entryCounter, surfaceName, x_min, x_max, y_min, y_max, z_min, z_max, trsX, trsY, trsZ, angle, element_size);
                 entryCounter++;
             }
         }
