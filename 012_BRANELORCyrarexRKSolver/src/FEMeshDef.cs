@@ -685,7 +685,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 
         /// <summary>
         /// Each ENODES line gives up to four node numbers for a panel. Values that are absent or
-        /// not integers are passed on as -1.
+        /// not integers are passed on as -1; a line with none adds no panel.
         /// </summary>
         private void GenerateMergeNodes(IModelDescription a)
         {
@@ -696,9 +696,11 @@ namespace BRANELOR.Cyrarex.RKSolver
             //create entry dictionary for current line list, <KW_NAME, entry>
             Dictionary<string, KeywordEntryStorage> dict_entry = new Dictionary<string, KeywordEntryStorage>();
 
+            // Panels are numbered in the order of their lines, from 1.
+            int panelNumber = 0;
             foreach (KeywordLineStorage kwline in kwlines)
             {
-                bool parse_success = true;
+                bool parse_success = false;
 
                 //build up entry dictionary
                 foreach (KeywordEntryStorage kwentry in kwline.Content)
@@ -759,9 +761,13 @@ namespace BRANELOR.Cyrarex.RKSolver
                 //now add the combo
                 if (parse_success)
                 {
-                    // Missing corners reach AddPanel as -1, so that method has to handle a panel
-                    // with fewer than four nodes.
-                    a.AddPanel(N1, N2, N3, N4);
+                    // A panel has three corners; a fourth node gives a second panel on the
+                    // other half of the quadrilateral. Missing corners reach AddPanel as -1.
+                    a.AddPanel(++panelNumber, N1, N2, N3);
+                    if (N4 != -1)
+                    {
+                        a.AddPanel(++panelNumber, N1, N3, N4);
+                    }
                 }
 
                 //clear for next line
