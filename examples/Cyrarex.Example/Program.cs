@@ -20,6 +20,8 @@ namespace Cyrarex.Example
                     return ProfileCommands.Run(args);
                 case "util":
                     return UtilCommands.Run(args);
+                case "results":
+                    return ResultsCommands.Run(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
