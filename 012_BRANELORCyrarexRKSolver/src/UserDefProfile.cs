@@ -6,7 +6,8 @@ namespace BRANELOR.Cyrarex.RKSolver
 {
     /// <summary>
     /// A body or vessel profile of a keyword file (USERDEF_PROFILE): a profile file, or one of the
-    /// standard profiles by name, placed at a centre with an optional size and rotation.
+    /// standard profiles by name, placed at a centre with an optional size and rotation. The name
+    /// (body name or vessel friction) and the orientation have no part in the placement.
     /// </summary>
     internal sealed class UserDefProfile
     {
@@ -24,11 +25,9 @@ namespace BRANELOR.Cyrarex.RKSolver
         private readonly string fileName;
         private readonly Type type;
         private readonly int number;
-        private readonly string name;
         private readonly Vector3D? size;
         private readonly Vector3D centre;
         private readonly double rotation;
-        private readonly Vector3D? orientation;
 
         public UserDefProfile(string dataSource, string fileName, Type type, int number, string name,
                               Vector3D? size, Vector3D centre, double rotation, Vector3D? orientation)
@@ -37,11 +36,9 @@ namespace BRANELOR.Cyrarex.RKSolver
             this.fileName = fileName;
             this.type = type;
             this.number = number;
-            this.name = name;
             this.size = size;
             this.centre = centre;
             this.rotation = rotation;
-            this.orientation = orientation;
         }
 
         /// <summary>
