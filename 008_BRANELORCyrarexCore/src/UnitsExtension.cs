@@ -19,38 +19,36 @@ namespace BRANELOR.Cyrarex.Core
 		/// <returns></returns>
 		public static DimensionType MapDimensionType(KeywordEntrySyntaxDimension dimension)
 		{
-			// Each case pairs by meaning, not by name: Time maps to AbsoluteTime,
-			// SecondMomentofArea to AreaMomentofInertia and TranslationRotationCouplingStiffness
-			// to TransRotCoupledStiffness. Validate only detects a case that throws, not one that
-			// maps to the wrong target.
+			// Each case maps to the DimensionType of the same name. Validate only detects a case
+			// that throws, not one that maps to the wrong target.
 			switch (dimension)
 			{
 				case KeywordEntrySyntaxDimension.Length: return DimensionType.Length;
-				case KeywordEntrySyntaxDimension.Time: return DimensionType.AbsoluteTime;
-				case KeywordEntrySyntaxDimension.TimeinHours: return DimensionType.DimensionlessHours;
+				case KeywordEntrySyntaxDimension.Time: return DimensionType.Time;
+				case KeywordEntrySyntaxDimension.TimeinHours: return DimensionType.TimeinHours;
 				case KeywordEntrySyntaxDimension.Angle: return DimensionType.Angle;
-				case KeywordEntrySyntaxDimension.TemperatureDifferential: return DimensionType.RelativeTemperature;
-				case KeywordEntrySyntaxDimension.ThermalExpansion: return DimensionType.LinearExpansionCoefficient;
+				case KeywordEntrySyntaxDimension.TemperatureDifferential: return DimensionType.TemperatureDifferential;
+				case KeywordEntrySyntaxDimension.ThermalExpansion: return DimensionType.ThermalExpansion;
 				case KeywordEntrySyntaxDimension.Area: return DimensionType.Area;
 				case KeywordEntrySyntaxDimension.Volume: return DimensionType.Volume;
-				case KeywordEntrySyntaxDimension.SecondMomentofArea: return DimensionType.AreaMomentofInertia;
-				case KeywordEntrySyntaxDimension.DragMomentofArea: return DimensionType.DragArea;
+				case KeywordEntrySyntaxDimension.SecondMomentofArea: return DimensionType.SecondMomentofArea;
+				case KeywordEntrySyntaxDimension.DragMomentofArea: return DimensionType.DragMomentofArea;
 				case KeywordEntrySyntaxDimension.Mass: return DimensionType.Mass;
 				case KeywordEntrySyntaxDimension.Force: return DimensionType.Force;
-				case KeywordEntrySyntaxDimension.StressPressure: return DimensionType.Stress;
+				case KeywordEntrySyntaxDimension.StressPressure: return DimensionType.StressPressure;
 				case KeywordEntrySyntaxDimension.StressRange: return DimensionType.StressRange;
 				case KeywordEntrySyntaxDimension.Moment: return DimensionType.Moment;
-				case KeywordEntrySyntaxDimension.MomentRAO: return DimensionType.MomentDisplacementRatio;
+				case KeywordEntrySyntaxDimension.MomentRAO: return DimensionType.MomentRAO;
 				case KeywordEntrySyntaxDimension.Curvature: return DimensionType.Curvature;
 				case KeywordEntrySyntaxDimension.Inertia: return DimensionType.Inertia;
-				case KeywordEntrySyntaxDimension.InertiaLength: return DimensionType.IneratiaLength;
+				case KeywordEntrySyntaxDimension.InertiaLength: return DimensionType.InertiaLength;
 				case KeywordEntrySyntaxDimension.Stiffness: return DimensionType.Stiffness;
 				case KeywordEntrySyntaxDimension.BendingStiffness: return DimensionType.BendingStiffness;
 				case KeywordEntrySyntaxDimension.TorsionalStiffness: return DimensionType.TorsionalStiffness;
 				case KeywordEntrySyntaxDimension.Twist: return DimensionType.Twist;
 				case KeywordEntrySyntaxDimension.StiffnessLength: return DimensionType.StiffnessLength;
 				case KeywordEntrySyntaxDimension.RollandPitchStiffness: return DimensionType.RollandPitchStiffness;
-				case KeywordEntrySyntaxDimension.TranslationRotationCouplingStiffness: return DimensionType.TransRotCoupledStiffness;
+				case KeywordEntrySyntaxDimension.TranslationRotationCouplingStiffness: return DimensionType.TranslationRotationCouplingStiffness;
 				case KeywordEntrySyntaxDimension.Damping: return DimensionType.Damping;
 				case KeywordEntrySyntaxDimension.QuadraticDamping: return DimensionType.QuadraticDamping;
 				case KeywordEntrySyntaxDimension.PitchDamping: return DimensionType.PitchDamping;
@@ -61,7 +59,7 @@ namespace BRANELOR.Cyrarex.Core
 				case KeywordEntrySyntaxDimension.Viscosity: return DimensionType.Viscosity;
 				case KeywordEntrySyntaxDimension.Frequency: return DimensionType.Frequency;
 				case KeywordEntrySyntaxDimension.Velocity: return DimensionType.Velocity;
-				case KeywordEntrySyntaxDimension.SpectralValue: return DimensionType.Spectral;
+				case KeywordEntrySyntaxDimension.SpectralValue: return DimensionType.SpectralValue;
 				case KeywordEntrySyntaxDimension.RaoRotational: return DimensionType.RaoRotational;
 				case KeywordEntrySyntaxDimension.RaoTranslational: return DimensionType.RaoTranslational;
 				case KeywordEntrySyntaxDimension.Impulse: return DimensionType.Impulse;

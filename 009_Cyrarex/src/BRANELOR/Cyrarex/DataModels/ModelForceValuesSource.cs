@@ -276,15 +276,15 @@ namespace BRANELOR.Cyrarex.DataModels
                 case ElementColourChoice.ForceBendingResultanceA:
                     return Units.Dimensions.Instance[Units.DimensionType.Moment].GetDefaultSuffix(databaseFile.UnitSystem);
                 case ElementColourChoice.ForceAxialBendingYA:
-                    return Units.Dimensions.Instance[Units.DimensionType.Stress].GetDefaultSuffix(databaseFile.UnitSystem);
+                    return Units.Dimensions.Instance[Units.DimensionType.StressPressure].GetDefaultSuffix(databaseFile.UnitSystem);
                 case ElementColourChoice.ForceAxialBendingYB:
-                    return Units.Dimensions.Instance[Units.DimensionType.Stress].GetDefaultSuffix(databaseFile.UnitSystem);
+                    return Units.Dimensions.Instance[Units.DimensionType.StressPressure].GetDefaultSuffix(databaseFile.UnitSystem);
                 case ElementColourChoice.ForceAxialBendingZA:
-                    return Units.Dimensions.Instance[Units.DimensionType.Stress].GetDefaultSuffix(databaseFile.UnitSystem);
+                    return Units.Dimensions.Instance[Units.DimensionType.StressPressure].GetDefaultSuffix(databaseFile.UnitSystem);
                 case ElementColourChoice.ForceAxialBendingZB:
-                    return Units.Dimensions.Instance[Units.DimensionType.Stress].GetDefaultSuffix(databaseFile.UnitSystem);
+                    return Units.Dimensions.Instance[Units.DimensionType.StressPressure].GetDefaultSuffix(databaseFile.UnitSystem);
                 case ElementColourChoice.ForceAxialBendingResultanceA:
-                    return Units.Dimensions.Instance[Units.DimensionType.Stress].GetDefaultSuffix(databaseFile.UnitSystem);
+                    return Units.Dimensions.Instance[Units.DimensionType.StressPressure].GetDefaultSuffix(databaseFile.UnitSystem);
                 case ElementColourChoice.ForceAxialBendingResultanceB:
                     return Units.Dimensions.Instance[Units.DimensionType.Curvature].GetDefaultSuffix(databaseFile.UnitSystem);
                 case ElementColourChoice.ForceEffAxTensionB:
@@ -298,9 +298,9 @@ namespace BRANELOR.Cyrarex.DataModels
                 case ElementColourChoice.ForceBendingYB:
                     return StringResources.LookupString(1233764178);
                 case ElementColourChoice.ForceBendingZB:
-                    return Units.Dimensions.Instance[Units.DimensionType.Stress].GetDefaultSuffix(databaseFile.UnitSystem);
+                    return Units.Dimensions.Instance[Units.DimensionType.StressPressure].GetDefaultSuffix(databaseFile.UnitSystem);
                 case ElementColourChoice.ForceBendingResultanceB:
-                    return Units.Dimensions.Instance[Units.DimensionType.Stress].GetDefaultSuffix(databaseFile.UnitSystem);
+                    return Units.Dimensions.Instance[Units.DimensionType.StressPressure].GetDefaultSuffix(databaseFile.UnitSystem);
                 default:
                     return null;
             }
