@@ -14,6 +14,10 @@ namespace Cyrarex.Example
             }
             switch (args[0])
             {
+                case "units":
+                    return UnitsCommands.Units(args);
+                case "eval":
+                    return UnitsCommands.Eval(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
