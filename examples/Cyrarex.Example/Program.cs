@@ -14,6 +14,8 @@ namespace Cyrarex.Example
             }
             switch (args[0])
             {
+                case "util":
+                    return UtilCommands.Run(args);
                 case "units":
                     return UnitsCommands.Units(args);
                 case "eval":
