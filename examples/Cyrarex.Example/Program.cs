@@ -22,6 +22,10 @@ namespace Cyrarex.Example
                     return UtilCommands.Run(args);
                 case "results":
                     return ResultsCommands.Run(args);
+                case "units":
+                    return UnitsCommands.Units(args);
+                case "eval":
+                    return UnitsCommands.Eval(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
