@@ -29,6 +29,7 @@ namespace BRANELOR.Cyrarex.DynDispImage
         private Point m_mousePosition;
         private Point m_mouseDownPosition;
         private MeasuringTapeAdorner m_tapeAdorner;
+        private int m_selectedElement = -1;
         private readonly CommandCollection m_commands = new CommandCollection();
         #endregion
 
@@ -333,8 +334,9 @@ namespace BRANELOR.Cyrarex.DynDispImage
 
             if (e.ChangedButton == MouseButton.Left && m_content.IsInspectingElements)
             {
-                int element = m_content.GetElementAtPoint((int)m_mousePosition.X, (int)m_mousePosition.Y);
-                ElementSelected?.Invoke(this, new ValueChangedEventArgs<int>(element));
+                int previous = m_selectedElement;
+                m_selectedElement = m_content.GetElementAtPoint((int)m_mousePosition.X, (int)m_mousePosition.Y);
+                ElementSelected?.Invoke(this, new ValueChangedEventArgs<int>(previous, m_selectedElement));
                 return;
             }
 

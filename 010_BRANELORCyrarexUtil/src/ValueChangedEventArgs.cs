@@ -3,14 +3,17 @@ using System;
 namespace BRANELOR.Cyrarex.Util
 {
     /// <summary>
-    /// Event data carrying the new value of something that changed.
+    /// Carries a value before and after a change.
     /// </summary>
     public class ValueChangedEventArgs<T> : EventArgs
     {
-        public ValueChangedEventArgs(T newValue)
+        public ValueChangedEventArgs(T oldValue, T newValue)
         {
+            OldValue = oldValue;
             NewValue = newValue;
         }
+
+        public T OldValue { get; private set; }
 
         public T NewValue { get; private set; }
     }
