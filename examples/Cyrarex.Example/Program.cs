@@ -14,6 +14,8 @@ namespace Cyrarex.Example
             }
             switch (args[0])
             {
+                case "display":
+                    return DisplayCommands.Display(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
