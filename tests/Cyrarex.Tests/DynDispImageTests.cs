@@ -39,6 +39,8 @@ namespace Cyrarex.Tests
             Assert.True(model.AddBoundaryNode(4));
             Assert.True(model.AddVessel("Ship", 0f, 0f, 0f, 10f, 0f, 0f));
             Assert.True(model.AddProfileLine(1, 1, 0f, 0f, 0f, 10f, 0f, 0f, 3));
+            Assert.True(model.AddProfilePoly(1, 1, 0f, 0f, 0f, 10f, 0f, 0f, 0f, 5f, 0f, 3));
+            Assert.True(model.SetProfilePositions(1, new float[3], new float[9], 0, new float[0], new float[0]));
             Assert.True(model.SetElementColourTable(new[] { 0xFF0000, 0x00FF00, 0x0000FF }));
             Assert.True(model.DefineUnitSystem(0));
             Assert.False(model.IsModelDefinitionFinalised);
