@@ -18,6 +18,8 @@ namespace Cyrarex.Example
                     return LicensingCommands.Licence(args);
                 case "profile":
                     return ProfileCommands.Run(args);
+                case "display":
+                    return DisplayCommands.Display(args);
                 case "util":
                     return UtilCommands.Run(args);
                 case "results":
