@@ -236,11 +236,10 @@ namespace Cyrarex.Tests
             Assert.Equal(new[] { -90f, 10f, -95f, 20f, -100f, 30f }, loaded.SeabedPoints.Cast<float>());
             Assert.Equal("trial bed", loaded.UserNotes);
             Assert.Equal(SeabedFile.SeabedType.Type2D, loaded.Type);
-            // The generator (seabed.dll; its stand-in stubs/seabed beside the assembly, which the
-            // test runner's shadow copy may leave behind) records its result in the file: 0 marks
-            // it generated, 67 (not called) leaves it never generated.
-            Assert.Contains(saved, new[] { 0, 67 });
-            Assert.Equal(saved == 0, loaded.IsValid);
+            // The generator (seabed.dll, here its stand-in stubs/seabed) answers 0 and records in
+            // the file that it was generated.
+            Assert.Equal(0, saved);
+            Assert.True(loaded.IsValid);
 
             string export = Path.Combine(_dir, "bed.txt");
             Assert.True(loaded.ExportSeabedPoints(export));
