@@ -59,6 +59,6 @@ namespace BRANELOR.Cyrarex.Core
 	public abstract class ConditionalBase
 	{
 		internal abstract bool Validate(int lineNumber, string mywarningstringheader, Dictionary<byte, MenuDefinition> MenuDefinitions, Dictionary<byte, KeywordSyntax> KeywordSyntaxList, MappingDirection direction, List<string> MenuErrorsList);
-		internal abstract bool Evaluate(EvaluateArgList EvaluateParams);
+		internal abstract bool Evaluate(MenuStorageHelperBase EvaluateParams);
     }
 }

@@ -95,7 +95,7 @@ namespace BRANELOR.Cyrarex.Core
 		}
 
 
-		internal bool DoesSlotMapToSyntaxInContext(MenuItem ThisMenuItem, byte KeywordId, GenerationContext GenContext)
+		internal bool DoesSlotMapToSyntaxInContext(MenuItem ThisMenuItem, byte KeywordId, MenuStorageHelper GenContext)
 		{
 			if (!DoesSlotMapToSyntaxInContext(ThisMenuItem, GenContext))
 				return false;
@@ -113,7 +113,7 @@ namespace BRANELOR.Cyrarex.Core
 			return GetSlotMapToSyntax(ThisMenuItem) != null;
 		}
 
-		internal bool DoesSlotMapToSyntaxInContext(MenuItem ThisMenuItem, GenerationContext GenContext)
+		internal bool DoesSlotMapToSyntaxInContext(MenuItem ThisMenuItem, MenuStorageHelper GenContext)
 		{
 			List<MapItemAndParam> maps = GetSlotMapToSyntax(ThisMenuItem);
 			if (maps == null)
@@ -247,7 +247,7 @@ namespace BRANELOR.Cyrarex.Core
 					return false;
 			}
 
-			ImportContext importContext = new ImportContext(this, keywordUsage, menuUsage, _menuLookupTables, this.MapParam, userParameters);
+			ImportMapper importContext = new ImportMapper(this, keywordUsage, menuUsage, _menuLookupTables, this.MapParam, userParameters);
 			bool Cont = !(importContext.Errors && importAlwaysMaps != null && importAlwaysMaps.Count == 0);
 			while (Cont)
 			{
@@ -282,7 +282,7 @@ namespace BRANELOR.Cyrarex.Core
 			return null;
 		}
 
-		internal List<MapItemAndParam> GetAlwaysRunMaps(ValueFileContext MapContext)
+		internal List<MapItemAndParam> GetAlwaysRunMaps(MenuStorageHelperBase MapContext)
 		{
 			List<MapItemAndParam> mapItems = new List<MapItemAndParam>();
 			foreach (Map map in this.Map)
@@ -367,7 +367,7 @@ namespace BRANELOR.Cyrarex.Core
 			}
 
 			bool BadLoop = false;
-			GenerationContext genContext = new GenerationContext(menuUsage, menuReferenceOnly, _menuLookupTables, this.MapParam, targetKeywordFileSectionSyntax, this, userParameters);
+			MenuStorageHelper genContext = new MenuStorageHelper(menuUsage, menuReferenceOnly, _menuLookupTables, this.MapParam, targetKeywordFileSectionSyntax, this, userParameters);
 			if (genContext.Errors)
 			{
 				keywordRemovalList.AddRange(keywordUsage.Where(kp => !IsReferenceOnlyKeyword(kp.Key)).Select(e => e.Value.Name).Except(keywordRemovalList).Except(targetKeywordFileSection.Content.OfType<KeywordStorage>().Select(e => e.Name)));
@@ -424,7 +424,7 @@ namespace BRANELOR.Cyrarex.Core
 			return true;
 		}
 
-		private void FillInKeywordStorage(KeywordStorage Keyword, byte KeywordId, ref GenerationContext Context, ref bool AddedSomething, UnitSystem unitSystem)
+		private void FillInKeywordStorage(KeywordStorage Keyword, byte KeywordId, ref MenuStorageHelper Context, ref bool AddedSomething, UnitSystem unitSystem)
 		{ 
 			//Find the next possible line the can be added to this keyword
 			HashSet<GenWhatWhere> possibleLines = Keyword.NextPossibleLines();
@@ -441,7 +441,7 @@ namespace BRANELOR.Cyrarex.Core
 			{ 
 				bool allMapToOptionals;
 				List<MapItemAndParam> mapsForThisLine;
-				GenerationContext contextForThisLine;
+				MenuStorageHelper contextForThisLine;
 				List<MapItemBase> mapsForThisLineAndValues;
 				EstablishLineMaps(KeywordId, Context, thisLineAndStorage, out allMapToOptionals, out mapsForThisLine, out contextForThisLine, out mapsForThisLineAndValues);
 
@@ -485,7 +485,7 @@ namespace BRANELOR.Cyrarex.Core
 						return; //We have to exit out all the way.
 
 					addedSomethingInRecursion = false;
-					GenerationContext childContext = Context.Clone();
+					MenuStorageHelper childContext = Context.Clone();
 					FillInKeywordStorage(Keyword, KeywordId, ref childContext, ref addedSomethingInRecursion, unitSystem);
 					if (addedSomethingInRecursion || !childContext.DataMatched(KeywordId))
 					{ 
@@ -502,7 +502,7 @@ namespace BRANELOR.Cyrarex.Core
 			return;
 		}
 
-		private void EstablishLineMaps(byte KeywordId, GenerationContext Context, GenWhatWhere thisLineAndStorage, out bool allMapToOptionals, out List<MapItemAndParam> mapsForThisLine, out GenerationContext mappedContext, out List<MapItemBase> finalMapList)
+		private void EstablishLineMaps(byte KeywordId, MenuStorageHelper Context, GenWhatWhere thisLineAndStorage, out bool allMapToOptionals, out List<MapItemAndParam> mapsForThisLine, out MenuStorageHelper mappedContext, out List<MapItemBase> finalMapList)
 		{
 			mapsForThisLine = GetMapsForLine((KeywordLineSyntax)thisLineAndStorage, KeywordId, out allMapToOptionals);
 			mappedContext = Context.Clone();
@@ -544,7 +544,7 @@ namespace BRANELOR.Cyrarex.Core
 			return sortedLines;
 		}
 
-		private bool HandleEmptyKeyword(KeywordStorage Keyword, byte KeywordId, GenerationContext Context, bool AddedSomething)
+		private bool HandleEmptyKeyword(KeywordStorage Keyword, byte KeywordId, MenuStorageHelper Context, bool AddedSomething)
 		{
 			List<MapItemAndParam> items = GetEmptyKeywordMapList(KeywordId);
 
@@ -607,7 +607,7 @@ namespace BRANELOR.Cyrarex.Core
 			return 1;
 		}
 
-		private void RunMaps(GenerationContext GenContext, List<MapItemBase> Maps, KeywordStorageBase MergePiece, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+		private void RunMaps(MenuStorageHelper GenContext, List<MapItemBase> Maps, KeywordStorageBase MergePiece, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
 		{
 			KeywordLineStorage lineStorage = MergePiece.GetLastStorageTreeLeaf() as KeywordLineStorage;
 			if(lineStorage != null)

@@ -126,7 +126,7 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     // Refreshes the top container reference of the incoming section before it
                     // joins this collection.
-                    newSection.UpdateTopContainerProperty();
+                    newSection.UpdateTopContainer();
                     Content.Add(newSection);
                 }
             }

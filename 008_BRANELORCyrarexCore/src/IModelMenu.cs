@@ -196,7 +196,7 @@ namespace BRANELOR.Cyrarex.Core
 
         protected override void OnTopContainerChanged()
         {
-            Content.ForEach(p => p.ForceUpdateTopContainer());
+            Content.ForEach(p => p.UpdateTopContainer());
 
             if (this.TopContainer != null)
             {
@@ -210,7 +210,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override void ForceUpdateTopContainer()
+        internal override void UpdateTopContainer()
         {
             if (this.Parent == null)
             {
@@ -763,10 +763,10 @@ namespace BRANELOR.Cyrarex.Core
 
         protected override void OnTopContainerChanged()
         {
-            Content.ForEach(p => p.ForceUpdateTopContainer());
+            Content.ForEach(p => p.UpdateTopContainer());
         }
 
-        internal override void ForceUpdateTopContainer()
+        internal override void UpdateTopContainer()
         {
             if (this.Parent == null)
             {

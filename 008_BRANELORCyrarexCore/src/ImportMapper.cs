@@ -7,7 +7,7 @@ namespace BRANELOR.Cyrarex.Core
   /// Moves keyword values into menu storage. Values are consumed one line at a time per keyword
   /// store, so the import may need several passes until HasImportedValues is false.
   /// </summary>
-  internal sealed class ImportMapper : MapperBase
+  internal sealed class ImportMapper : MenuStorageHelperBase
   {
     #region Fields
 
@@ -87,7 +87,7 @@ namespace BRANELOR.Cyrarex.Core
     /// True while values from this pass remain unconsumed or any list still has unread lines; both
     /// are needed because a list stops early on a conflict.
     /// </summary>
-    internal override bool HasImportedValues()
+    internal override bool IsInProgress()
     {
       if (m_importValues.Count > 0)
         return true;

@@ -814,7 +814,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override void UpdateTopContainerProperty()
+        internal override void UpdateTopContainer()
         {
             if (Parent == null)
             {

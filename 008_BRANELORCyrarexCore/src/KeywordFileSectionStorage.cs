@@ -208,7 +208,7 @@ namespace BRANELOR.Cyrarex.Core
 			}
 		}
         
-        internal override bool ImplIsOfSameSyntax(List<Issue> syntaxIssues)
+        internal override bool ValidateLicense(List<Issue> syntaxIssues)
         {
             SyntaxIssues.Clear();
 
@@ -230,7 +230,7 @@ namespace BRANELOR.Cyrarex.Core
 
             foreach (KeywordStorage keyword in this.Content.OfType<KeywordStorage>())
             {
-                if (!keyword.ImplIsOfSameSyntax(syntaxIssues))
+                if (!keyword.ValidateLicense(syntaxIssues))
                 {
                     result = false;
                 }

@@ -100,7 +100,7 @@ namespace BRANELOR.Cyrarex.Core
             IsExternal = LineAndSource.Item2;
             Type = ThisLineType;
         }
-        internal override KeywordStorageBase DeepCopy(bool forNonTemporaryUse)
+        internal override KeywordStorageBase FullContainerClone(bool forNonTemporaryUse)
         {
             // Copies meant to persist get the default unit system. Temporary copies keep this
             // line's unit system.
@@ -123,7 +123,7 @@ namespace BRANELOR.Cyrarex.Core
 
             return newLineStorage;
         }
-        internal override KeywordStorageBase EmptyCopy(int LineNumber, ref int count)
+        internal override KeywordStorageBase StructureContainerClone(int LineNumber, ref int count)
         {
             // The empty copy is a placeholder: it carries the syntax but no lock, no definitions
             // and no content.
@@ -137,7 +137,7 @@ namespace BRANELOR.Cyrarex.Core
 
             return newLineStorage;
         }
-        internal override void FillPlaceholderLines(List<KeywordLineStorage> List, bool ExcludeExternalContent)
+        internal override void NextPossibleLines(List<KeywordLineStorage> List, bool ExcludeExternalContent)
         {
             //Do not add lines with with non-matching syntax or lines that should otherwise be excluded.
             if (ExcludeExternalContent && Type != SyntaxLineType.Matched)
@@ -488,7 +488,7 @@ namespace BRANELOR.Cyrarex.Core
 
             return hashCode;
         }
-        internal override void DeepCopyEvaluatedProperties(KeywordStorageBase line, UnitSystem newUnitSystem)
+        internal override void DoDeserialization(KeywordStorageBase line, UnitSystem newUnitSystem)
         {
             KeywordLineStorage lineCast = line as KeywordLineStorage;
 
@@ -568,7 +568,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <summary>
         /// Returns the first entry with the specified name, or null.
         /// </summary>
-        internal override KeywordEntryStorage GetEntryStorage(string name)
+        internal override KeywordEntryStorage GetEntry(string name)
         {
             return Content.FirstOrDefault(e => e.EntrySyntax.Name == name);
         }

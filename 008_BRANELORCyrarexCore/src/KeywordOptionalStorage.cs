@@ -13,7 +13,7 @@ namespace BRANELOR.Cyrarex.Core
         /// Copies this optional group's storage; DeepCopy is passed straight through to the shared
         /// container duplicate helper.
         /// </summary>
-        internal override KeywordStorageBase StorageDuplicate(bool DeepCopy)
+        internal override KeywordStorageBase FullContainerClone(bool DeepCopy)
         {
             return StorageContainerDuplicate<KeywordOptionalStorage>(this, DeepCopy);
         }
@@ -22,7 +22,7 @@ namespace BRANELOR.Cyrarex.Core
         /// Rebuilds the container structure through the shared helper, which takes the index to
         /// include and updates IndexIsAtOrHigher.
         /// </summary>
-        internal override KeywordStorageBase StorageDuplicateStructure(int IncludingThisIndex, ref int IndexIsAtOrHigher)
+        internal override KeywordStorageBase StructureContainerClone(int IncludingThisIndex, ref int IndexIsAtOrHigher)
         {
             return StorageContainerDuplicateStructure<KeywordOptionalStorage>(this, IncludingThisIndex, ref IndexIsAtOrHigher);
         }

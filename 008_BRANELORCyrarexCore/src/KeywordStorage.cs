@@ -108,7 +108,7 @@ namespace BRANELOR.Cyrarex.Core
 
         protected override void OnTopContainerChanged()
         {
-            Content.ForEach((item) => item.SetTopContainerToNull());
+            Content.ForEach((item) => item.UpdateTopContainer());
 
             if (TopContainer != null)
             {
@@ -120,7 +120,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override bool CheckForErrors(List<Issue> Errors, string Section)
+        internal override bool ValidateSyntax(List<Issue> Errors, string Section)
         {
             SyntaxIssues.Clear();
 
@@ -153,7 +153,7 @@ namespace BRANELOR.Cyrarex.Core
                 //now, deeper data nodes within this item, down to the last parameter level.
                 foreach (KeywordStorageBase iter in Content)
                 {
-                    if (!iter.CheckForErrors(Errors, Section))
+                    if (!iter.ValidateSyntax(Errors, Section))
                         allGood = false;
                 }
 

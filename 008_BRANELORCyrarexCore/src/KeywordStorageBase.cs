@@ -151,9 +151,33 @@ namespace BRANELOR.Cyrarex.Core
         {
             _syntaxIssues = value;
         }
-        internal virtual bool CheckForErrors(List<Issue> Errors, string Section)
+        internal virtual bool ValidateSyntax(List<Issue> Errors, string Section)
         {
             return true; // default to no errors
+        }
+
+        internal virtual bool ValidateLicense(List<Issue> Errors)
+        {
+            return true; // default to no errors
+        }
+
+        internal virtual bool ImplContainingSectionIsOfSameSyntax(List<Issue> Errors, string containingSectionName)
+        {
+            return true; // default to no errors
+        }
+
+        internal virtual bool CheckRequiredUnitsWithoutLock(List<Issue> Errors)
+        {
+            return true; // default to no errors
+        }
+
+        internal virtual void JoinDuplicatedNamedFiles()
+        {
+        }
+
+        internal virtual KeywordStorageBase ImplProduceCopyWithRemovedUnits(bool removeUnits)
+        {
+            return FullContainerClone(true);
         }
         #endregion
 
@@ -191,7 +215,7 @@ namespace BRANELOR.Cyrarex.Core
  	         return value is KeywordStorageContainer || value is KeywordFileStorage;
         }
 
-        internal override void SetTopContainerToNull()
+        internal override void UpdateTopContainer()
         {
             if (Parent == null)
             {

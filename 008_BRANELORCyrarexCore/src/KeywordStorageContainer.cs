@@ -29,7 +29,7 @@ namespace BRANELOR.Cyrarex.Core
         }
 
         #region Duplication
-        internal override KeywordStorageBase DuplicateOrBaseFeature(bool ConvertToBase)
+        internal override KeywordStorageBase FullContainerClone(bool ConvertToBase)
         {
             return StorageContainerDuplicate(this, ConvertToBase);
         }
@@ -54,7 +54,7 @@ namespace BRANELOR.Cyrarex.Core
                 // Iterate through all the KeywordStorage objects in the current KeywordStorageContainer
                 foreach (KeywordStorageBase Child in Original.Content)
                 {
-                    NewContainer.Content.Add(Child.DuplicateOrBaseFeature(ConvertToBase));
+                    NewContainer.Content.Add(Child.FullContainerClone(ConvertToBase));
                 }
             }
             catch (Exception)
@@ -71,7 +71,7 @@ namespace BRANELOR.Cyrarex.Core
         /// Deep copy of the current container and children up to max line - drop keywords and storage containers not
         /// holding keywords within range.
         /// </summary>
-        internal override KeywordStorageBase DuplicateStructure(int lastLine, ref int currentLine)
+        internal override KeywordStorageBase StructureContainerClone(int lastLine, ref int currentLine)
         {
             return StorageContainerDuplicateStructure(this, lastLine, ref currentLine);
         }
@@ -98,7 +98,7 @@ namespace BRANELOR.Cyrarex.Core
                     if (lastLine != -1 & currentLine > lastLine)
                         return NewContainer;
 
-                    NewContainer.Content.Add(Child.DuplicateStructure(lastLine, ref currentLine));
+                    NewContainer.Content.Add(Child.StructureContainerClone(lastLine, ref currentLine));
                 }
             }
             catch (Exception)
@@ -131,7 +131,7 @@ namespace BRANELOR.Cyrarex.Core
 
             using (WaitToReadLock())
             {
-                GetLineListHelpWithoutLock(Result, false);
+                NextPossibleLines(Result, false);
             }
 
             return Result;
@@ -143,7 +143,7 @@ namespace BRANELOR.Cyrarex.Core
 
             using (WaitToReadLock())
             {
-                GetLineListHelpWithoutLock(Result, true);
+                NextPossibleLines(Result, true);
             }
 
             return Result;
@@ -156,11 +156,11 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="CurrentLineCollection">List to fill with all the lines contained by a KeywordStorageContainer</param>
         /// <param name="MatchedOnly"></param>
         /// <remarks>This method operates by calling itself recursively for each subcontainer encountered.</remarks>
-        internal override void GetLineListHelpWithoutLock(List<KeywordLineStorage> CurrentLineCollection, bool MatchedOnly)
+        internal override void NextPossibleLines(List<KeywordLineStorage> CurrentLineCollection, bool MatchedOnly)
         {
             foreach (KeywordStorageBase Line in this.Content)
             {
-                Line.GetLineListHelpWithoutLock(CurrentLineCollection, MatchedOnly);
+                Line.NextPossibleLines(CurrentLineCollection, MatchedOnly);
             }
         }
 
@@ -233,7 +233,7 @@ namespace BRANELOR.Cyrarex.Core
             return child == null || child.IsSimpleChain();
         }
 
-        internal void ValidTemplatesHelpWithoutLock(ref HashSet<GenWhatWhere> templateValues, ref bool AllRequiredPresent)
+        internal void NextPossibleLines(ref HashSet<GenWhatWhere> templateValues, ref bool AllRequiredPresent)
         {
             #region Check Parameters
             KeywordSyntaxBase Syntax = GetSyntax();
@@ -307,7 +307,7 @@ namespace BRANELOR.Cyrarex.Core
 
                         bool localAllRequiredPresent = false;
 
-                        StorageContainer.ValidTemplatesHelpWithoutLock(ref localTemplateValues, ref localAllRequiredPresent);
+                        StorageContainer.NextPossibleLines(ref localTemplateValues, ref localAllRequiredPresent);
                         
                         // A nested section that is required and not yet stored passes its own
                         // completeness result up, because the missing entries are inside that
@@ -441,7 +441,7 @@ namespace BRANELOR.Cyrarex.Core
         /// </summary>
         /// <param name="currentStructureToCopy">KeywordStorageContainer type to copy to current object</param>
         /// <param name="overwriteFeatureUnitSystem"></param>
-        internal override void ReplaceStructure(KeywordStorageBase currentStructureToCopy, UnitSystem overwriteFeatureUnitSystem)
+        internal override void DoDeserialization(KeywordStorageBase currentStructureToCopy, UnitSystem overwriteFeatureUnitSystem)
         {
             // The argument must be a KeywordStorageContainer; any other type leaves container null
             // and the first use of it throws.
@@ -476,13 +476,13 @@ namespace BRANELOR.Cyrarex.Core
                 }
                 else if (localContainer != null && currentContainer != null && localContainer.MatchingContentAndStructure(currentContainer))
                 {// Drill Down...
-                    localContainer.ReplaceStructure(currentContainer, overwriteFeatureUnitSystem);
+                    localContainer.DoDeserialization(currentContainer, overwriteFeatureUnitSystem);
                     ++localThisIndex;
                     ++currentIndex;
                 }
                 else if (localLine != null && currentLine != null && localLine.MatchingContentAndStructure(currentLine))
                 {// Update Values...
-                    localLine.ReplaceStructure(currentLine, overwriteFeatureUnitSystem);
+                    localLine.DoDeserialization(currentLine, overwriteFeatureUnitSystem);
                     ++localThisIndex;
                     ++currentIndex;
                 }
@@ -722,7 +722,7 @@ namespace BRANELOR.Cyrarex.Core
             {
                 // Only matched lines are searched, in flattened tree order, and the first line
                 // that reports the entry decides the result.
-                GetLineListHelpWithoutLock(Result, true);
+                NextPossibleLines(Result, true);
             }
 
             foreach (var line in Result)
@@ -747,7 +747,7 @@ namespace BRANELOR.Cyrarex.Core
 
             using (WaitToReadLock())
             {
-                GetLineListHelpWithoutLock(Result, true);
+                NextPossibleLines(Result, true);
             }
 
             foreach (var line in Result)
@@ -766,19 +766,19 @@ namespace BRANELOR.Cyrarex.Core
         /// </summary>
         /// <param name="Entry">name of the entry ignoring case</param>
         /// <returns>The Entry or if not found null</returns>
-        internal override KeywordEntryStorage GetEntryByName(string Entry)
+        internal override KeywordEntryStorage GetEntry(string Entry)
         {
             List<KeywordLineStorage> KeywordLines = new List<KeywordLineStorage>();
 
             using (WaitToReadLock())
             {
-                GetLineListHelpWithoutLock(KeywordLines, true);
+                NextPossibleLines(KeywordLines, true);
             }
 
             foreach (KeywordLineStorage line in KeywordLines)
             {
                 // The first matching entry in depth-first line order is returned.
-                var retVal = line.GetEntryByName(Entry);
+                var retVal = line.GetEntry(Entry);
                 if (retVal != null)
                 {
                     return retVal;
@@ -852,7 +852,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="AllIssues">List to store result</param>
         /// <param name="InputFileName">Name of inputfile</param>
         /// <returns>False if Keywordstorage is not valid</returns>
-        internal override bool SyntaxCheckWithoutLock(List<Issue> AllIssues, string InputFileName)
+        internal override bool ValidateSyntax(List<Issue> AllIssues, string InputFileName)
         {
             #region Clear all the old issues
             SyntaxIssues.Clear();
@@ -863,7 +863,7 @@ namespace BRANELOR.Cyrarex.Core
             {
                 foreach (KeywordStorageBase child in Content)
                 {
-                    if (!child.SyntaxCheckWithoutLock(AllIssues, InputFileName))
+                    if (!child.ValidateSyntax(AllIssues, InputFileName))
                     {
                         retVal = false;
                     }

@@ -83,7 +83,7 @@ namespace BRANELOR.Cyrarex.Core
             return false;
         }
     	
-        internal override void RunGenerate(GeneratorRuleContext GenContext,
+        internal override void RunGenerate(MenuStorageHelper GenContext,
                                            KeywordLineStorage Line,
                                            KeywordStorage Keyword,
                                            byte KeywordId,
@@ -141,7 +141,7 @@ namespace BRANELOR.Cyrarex.Core
             return string.Format("\"{0}\"", Value);
         }
         
-        internal override void RunImport(ImportRuleContext ImpContext,
+        internal override void RunImport(ImportMapper ImpContext,
                                          GuiFileSectionStorage GuiFilesSection) {
 
             // Put all read values in a list, that we then will pass to the GuiFile in 

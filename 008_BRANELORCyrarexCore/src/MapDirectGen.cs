@@ -85,7 +85,7 @@ namespace BRANELOR.Cyrarex.Core
         }
 
         internal override bool AppropriateForValues(KeywordLineSyntax Line,
-                                                     GeneratorRuleContext GenContext) {
+                                                     MenuStorageHelper GenContext) {
             // Returns true for a good match.  
             string[] values = DataLineParser.UseParserToSplitSimpleList(GenContext.ReadMenu(this.MenuItem), false);
 
@@ -99,7 +99,7 @@ namespace BRANELOR.Cyrarex.Core
             return false;
         }
     	
-        internal override void RunGenerate(GeneratorRuleContext GenContext,
+        internal override void RunGenerate(MenuStorageHelper GenContext,
                                            KeywordLineStorage LineStorage,
                                            KeywordStorage Keyword,
                                            byte KeywordId,
@@ -193,7 +193,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
         
-        internal override void RunImport(ImportRuleContext ImpContext,
+        internal override void RunImport(ImportMapper ImpContext,
                                          GuiFileSectionStorage GuiFileSection){
             if (this.DirectGen == null || this.DirectGen.GetLength(0) < 1) return;
             KeywordItem one = this.DirectGen[0];

@@ -98,7 +98,7 @@ namespace BRANELOR.Cyrarex.Core
                     && this.EmptyKeyword.KeywordId == KeywordId);
         }
 
-        internal override void RunGenerate(GeneratorRuleContext GenContext,
+        internal override void RunGenerate(MenuStorageHelper GenContext,
                                            KeywordLineStorage LineStorage,
                                            KeywordStorage Keyword,
                                            byte KeywordId,
@@ -113,14 +113,14 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
          
-        internal override void RunImport(ImportRuleContext ImpContext,
+        internal override void RunImport(ImportMapper ImpContext,
                                          GuiFileSectionStorage GuiFileSection){
             ImpContext.PassValueToGui(this.MenuItem,
                                       this.EmptyKeyword.RequiredMenuValue,
                                       false);
         }
             
-        internal override bool AlwaysRun(RuleContext MapContext) {
+        internal override bool AlwaysRun(MenuStorageHelperBase MapContext) {
             return MapContext.Direction() == MappingDirection.Generation;
         }
     

@@ -1350,7 +1350,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="Keyword">Should be the top keyword we're geneerating for - not used though.</param>
         /// <param name="KeywordId">the keywordId for syntax that is generated.</param>
         /// <param name="AddedSomething">true if something was added to the LineStorage</param>
-        internal override void RunGenerate(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // end early
             if ((this.KeywordItem == null) || (this.KeywordItem[0].KeywordId != KeywordId) || (this.KeywordItem[1].KeywordId != KeywordId))
@@ -1469,7 +1469,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="KeywordId">the keywordId for syntax that is generated.</param>
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
         /// <param name="StiffnessOption">a bending stiffness option</param>
-        private void RunGenerateFlexibleFirst(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething, BendingStiffnessOption StiffnessOption)
+        private void RunGenerateFlexibleFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething, BendingStiffnessOption StiffnessOption)
         {
             string flexName = GenContext.GetMenuValue(this.MenuFlexSetName);
 
@@ -1556,7 +1556,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="KeywordId">the keywordId for syntax that is generated.</param>
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
         /// <param name="StiffnessOption">a bending stiffness option</param>
-        private void RunGenerateFlexibleSecond(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething, BendingStiffnessOption StiffnessOption)
+        private void RunGenerateFlexibleSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething, BendingStiffnessOption StiffnessOption)
         {
             // menu boolean
             bool flexEIyyBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexEIyy));
@@ -1697,7 +1697,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="Keyword">Should be the top keyword we're geneerating for - not used though.</param>
         /// <param name="KeywordId">the keywordId for syntax that is generated.</param>
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
-        private void RunGenerateRigidElasticFirst(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        private void RunGenerateRigidElasticFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             string rigidName = GenContext.GetMenuValue(this.MenuRigidElasticSetName);
 
@@ -1742,7 +1742,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="Keyword">Should be the top keyword we're geneerating for - not used though.</param>
         /// <param name="KeywordId">the keywordId for syntax that is generated.</param>
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
-        private void RunGenerateRigidElasticSecond(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        private void RunGenerateRigidElasticSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // menu boolean
             bool rigidElasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticE));
@@ -1890,7 +1890,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="Keyword">Should be the top keyword we're geneerating for - not used though.</param>
         /// <param name="KeywordId">the keywordId for syntax that is generated.</param>
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
-        private void RunGenerateRigidPlasticFirst(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        private void RunGenerateRigidPlasticFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             string rigidName = GenContext.GetMenuValue(this.MenuRigidPlasticSetName);
 
@@ -1924,7 +1924,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="Keyword">Should be the top keyword we're geneerating for - not used though.</param>
         /// <param name="KeywordId">the keywordId for syntax that is generated.</param>
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
-        private void RunGenerateRigidPlasticSecond(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        private void RunGenerateRigidPlasticSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // menu boolean
             bool rigidPlasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticE));
@@ -2072,7 +2072,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="Keyword">Should be the top keyword we're geneerating for - not used though.</param>
         /// <param name="KeywordId">the keywordId for syntax that is generated.</param>
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
-        private void RunGenerateMooredFirst(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        private void RunGenerateMooredFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             string rigidName = GenContext.GetMenuValue(this.MenuMooringSetName);
 
@@ -2109,7 +2109,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="Keyword">Should be the top keyword we're geneerating for - not used though.</param>
         /// <param name="KeywordId">the keywordId for syntax that is generated.</param>
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
-        private void RunGenerateMooredSecond(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        private void RunGenerateMooredSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // menu boolean
             bool mooringEABool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuMooringEA));
@@ -2183,7 +2183,7 @@ namespace BRANELOR.Cyrarex.Core
         /// </summary>
         /// <param name="ImpContext">process context</param>
         /// <param name="GuiFileSection">file section</param>
-        internal override void RunImport(ImportContext ImpContext, GuiFileSectionStorage GuiFileSection)
+        internal override void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             bool HasFlexSyntax = !string.IsNullOrEmpty(ImpContext.FindKeywordValue(this.KeywordFlexSetName));
 
@@ -2221,7 +2221,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="ImpContext">A context holding the keyword store and input deck (used in SimMenuPlugins)
         /// (see NestedKeywordMenu.FindKeyword) </param>
         /// <param name="GuiFileSection">The object we're adding our menu items to</param>
-        private void RunImportFlexible(ImportContext ImpContext, GuiFileSectionStorage GuiFileSection)
+        private void RunImportFlexible(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             bool KeywordHit = false;
 
@@ -2375,7 +2375,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="ImpContext">A context holding the keyword store and input deck (used in SimMenuPlugins)
         /// (see NestedKeywordMenu.FindKeyword) </param>
         /// <param name="GuiFileSection">The object we're adding our menu items to</param>
-        private void RunImportRigidElastic(ImportContext ImpContext, GuiFileSectionStorage GuiFileSection)
+        private void RunImportRigidElastic(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             bool KeywordHit = false;
 
@@ -2486,7 +2486,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="ImpContext">A context holding the keyword store and input deck (used in SimMenuPlugins)
         /// (see NestedKeywordMenu.FindKeyword) </param>
         /// <param name="GuiFileSection">The object we're adding our menu items to</param>
-        private void RunImportRigidPlastic(ImportContext ImpContext, GuiFileSectionStorage GuiFileSection)
+        private void RunImportRigidPlastic(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             bool KeywordHit = false;
 
@@ -2597,7 +2597,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="ImpContext">A context holding the keyword store and input deck (used in SimMenuPlugins)
         /// (see NestedKeywordMenu.FindKeyword) </param>
         /// <param name="GuiFileSection">The object we're adding our menu items to</param>
-        private void RunImportMooring(ImportContext ImpContext, GuiFileSectionStorage GuiFileSection)
+        private void RunImportMooring(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             bool KeywordHit = false;
 

@@ -123,7 +123,7 @@ namespace BRANELOR.Cyrarex.Core
             return Result;
         }
 
-        internal override void RunGenerate(MenuTable GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             if ((this.KeywordItem == null) || (this.KeywordItem[0].KeywordId != KeywordId)) { return; }
 
@@ -235,14 +235,14 @@ namespace BRANELOR.Cyrarex.Core
             AddedSomething = true;
         }
 
-        private void GetFileName(MenuTable gc, byte menuId, string menuX, string menuY, out string lookupFileName)
+        private void GetFileName(MenuStorageHelper gc, byte menuId, string menuX, string menuY, out string lookupFileName)
         {
             lookupFileName = String.Empty;
 
-            List<MenuTable.MenuFilter> filterItems = new List<MenuTable.MenuFilter>();
+            List<MenuStorageHelper.ItemAndValueAndType> filterItems = new List<MenuStorageHelper.ItemAndValueAndType>();
             List<string> requestItems = new List<string>();
-            filterItems.Add(new MenuTable.MenuFilter(this.SumWaveScatDataMenu.LookupX, menuX, true));
-            filterItems.Add(new MenuTable.MenuFilter(this.SumWaveScatDataMenu.LookupY, menuY, true));
+            filterItems.Add(new MenuStorageHelper.ItemAndValueAndType(this.SumWaveScatDataMenu.LookupX, menuX, true));
+            filterItems.Add(new MenuStorageHelper.ItemAndValueAndType(this.SumWaveScatDataMenu.LookupY, menuY, true));
             requestItems.Add(this.SumWaveScatDataMenu.LookupFileName);
             List<string> result = gc.SearchGrid(menuId, filterItems, requestItems);
             if ((result != null) && (result.Count == 1))
@@ -251,7 +251,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override void RunImport(ImportContext ImpContext, GuiFileSectionStorage GuiFileSection)
+        internal override void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             if (this.KeywordItem == null) { return; }
             if (this.KeywordItem.Length != 7) { return; }

@@ -54,7 +54,7 @@ namespace BRANELOR.Cyrarex.Core
             return false;
         }
 
-        internal override void RunGenerate(MenuTable GenContext, KeywordLineStorage Line, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage Line, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             if (this.KeywordItem.KeywordId != KeywordId) { return; }
 

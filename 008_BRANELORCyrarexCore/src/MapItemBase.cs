@@ -31,13 +31,13 @@ namespace BRANELOR.Cyrarex.Core
         /// <summary>
         /// Overrides set AddedSomething to true only when they write to the line.
         /// </summary>
-        internal virtual void RunGenerate(MenuTable GenContext, KeywordLineStorage Line, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething) { }
-        internal virtual void RunImport(ImportContext ImpContext, GuiFileSectionStorage GuiFileSection) { }
-        internal virtual bool AlwaysRun(GenerationRuleStorage Rule) { return false; }
+        internal virtual void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage Line, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething) { }
+        internal virtual void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection) { }
+        internal virtual bool AlwaysRun(MenuStorageHelperBase Rule) { return false; }
         /// <summary>
         /// Defaults to true, so values never block a map unless it overrides this.
         /// </summary>
-        internal virtual bool AppropriateForValues(KeywordLineSyntax Syntax, MenuTable GenContext) { return true; }
+        internal virtual bool AppropriateForValues(KeywordLineSyntax Syntax, MenuStorageHelper GenContext) { return true; }
         /// <summary>
         /// Null means this map does not use the given keyword item.
         /// </summary>

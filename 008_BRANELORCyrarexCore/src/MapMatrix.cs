@@ -110,7 +110,7 @@ namespace BRANELOR.Cyrarex.Core
 			return false;
 		}
 
-		internal override void RunGenerate(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword,
+		internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword,
 			Byte KeywordId, ref bool AddedSomething)
 		{
 			if (KeywordItem == null || KeywordItem[0].KeywordId != KeywordId || KeywordItem.Length != 3)
@@ -138,7 +138,7 @@ namespace BRANELOR.Cyrarex.Core
 			}
 		}
 
-		private bool GenerateRowValLine(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordItem ColKeywordItem,
+		private bool GenerateRowValLine(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordItem ColKeywordItem,
 			KeywordItem RowKeywordItem, KeywordItem ValKeywordItem, MenuItem ColMenuItem, MenuItem RowMenuItem, MenuItem ValMenuItem)
 		{
 			if (!GenContext.MergeMenu(ColKeywordItem)) return false;
@@ -168,7 +168,7 @@ namespace BRANELOR.Cyrarex.Core
 			return true;
 		}
 
-		private bool GenerateColLine(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordItem ColKeywordtem,
+		private bool GenerateColLine(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordItem ColKeywordtem,
 			MenuItem ColMenuItem, MenuItem RowMenuItem, MenuItem ValMenuItem)
 		{
 			double TestUsingOperation;
@@ -242,7 +242,7 @@ namespace BRANELOR.Cyrarex.Core
 			return true;
 		}
 
-		internal override void RunImport(ImportContext ImpContext, GuiFileSectionStorage GuiFileSection)
+		internal override void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
 		{
 			if (KeywordItem == null || KeywordItem.Length != 3) return;
 

@@ -40,13 +40,13 @@ namespace BRANELOR.Cyrarex.Core
 			return IsValid;
 		}
 
-		internal bool Evaluate(MapContext MapContext)
+		internal bool Evaluate(MenuStorageHelperBase MapContext)
 		{
 			var retVal = true;
 
 			if (MapContext.GetMappingDirection() == MappingDirection.Generation && Generation != null && Generation.Item != null)
 			{
-				GenerationContext gc = MapContext as GenerationContext;
+				MenuStorageHelper gc = MapContext as MenuStorageHelper;
 				ConditionalBase condition = Generation.Item as ConditionalBase;
 
 				if (gc != null && condition != null)
@@ -56,7 +56,7 @@ namespace BRANELOR.Cyrarex.Core
 			}
 			else if (MapContext.GetMappingDirection() == MappingDirection.Import && Import != null && Import.Item != null)
 			{
-				ImportContext ic = MapContext as ImportContext;
+				ImportMapper ic = MapContext as ImportMapper;
 				ConditionalBase condition = Import.Item as ConditionalBase;
 
 				if (ic != null && condition != null)

@@ -123,7 +123,7 @@ namespace BRANELOR.Cyrarex.Core
             return false;
         }
 
-        internal override void RunGenerate(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref Boolean AddedSomething)
+        internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref Boolean AddedSomething)
         {
             if (KeywordItem == null || KeywordItem[0].KeywordId != KeywordId)
                 return;
@@ -185,7 +185,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override void RunImport(Holder ImpContext, GuiFileSectionStorage GuiFileSection)
+        internal override void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             if (KeywordItem == null)
                 return;
@@ -417,7 +417,7 @@ namespace BRANELOR.Cyrarex.Core
             return Result;
         }
 
-        internal override void RunGenerate(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref Boolean AddedSomething)
+        internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref Boolean AddedSomething)
         {
             if (KeywordItem == null || KeywordItem[0].KeywordId != KeywordId)
                 return;
@@ -535,16 +535,16 @@ namespace BRANELOR.Cyrarex.Core
             AddedSomething = true;
         }
 
-        private void GetDirectionAndFileName(GenerationContext gc, byte menuId, String menuX, String menuY, out string lookupDrn, out string lookupFileName)
+        private void GetDirectionAndFileName(MenuStorageHelper gc, byte menuId, String menuX, String menuY, out string lookupDrn, out string lookupFileName)
         {
             lookupDrn = string.Empty;
             lookupFileName = string.Empty;
 
-            List<GenerationContext.Tuple> Values = new List<GenerationContext.Tuple>();
+            List<MenuStorageHelper.ItemAndValueAndType> Values = new List<MenuStorageHelper.ItemAndValueAndType>();
             List<String> OutputNames = new List<string>();
 
-            Values.Add(new GenerationContext.Tuple(LifeFreqRAOsDataMenu.LookupX, menuX, true));
-            Values.Add(new GenerationContext.Tuple(LifeFreqRAOsDataMenu.LookupY, menuY, true));
+            Values.Add(new MenuStorageHelper.ItemAndValueAndType(LifeFreqRAOsDataMenu.LookupX, menuX, true));
+            Values.Add(new MenuStorageHelper.ItemAndValueAndType(LifeFreqRAOsDataMenu.LookupY, menuY, true));
             OutputNames.Add(LifeFreqRAOsDataMenu.LookupDirection);
             OutputNames.Add(LifeFreqRAOsDataMenu.LookupFileName);
 
@@ -557,7 +557,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override void RunImport(Holder ImpContext, GuiFileSectionStorage GuiFileSection)
+        internal override void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             if (KeywordItem == null)
                 return;

@@ -562,7 +562,7 @@ namespace BRANELOR.Cyrarex.Core
 			ValidateConstraints();
 		}
 
-		internal override void AcquireTopContainer()
+		internal override void UpdateTopContainer()
 		{
 			if (this.Parent == null)
 			{
