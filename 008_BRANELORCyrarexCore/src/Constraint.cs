@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.IO;
 using System.Collections.ObjectModel;
-using BRANELOR.MathsParser;
 using System.Text.RegularExpressions;
 
 namespace BRANELOR.Cyrarex.Core

@@ -1,8 +1,5 @@
-using BRANELOR.Cyrarex.Core.Constraints;
 using BRANELOR.Cyrarex.Core.Converters;
 using BRANELOR.Cyrarex.Units;
-using BRANELOR.Cyrarex.Util.Extensions;
-using BRANELOR.Cyrarex.Util.Other;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

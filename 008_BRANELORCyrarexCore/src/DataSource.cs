@@ -1,6 +1,3 @@
-using BRANELOR.Cyrarex.Core.Constraints;
-using BRANELOR.Cyrarex.Core.Storage;
-using BRANELOR.Cyrarex.Core.Definitions;
 using System;
 using System.Xml.Serialization;
 

@@ -478,7 +478,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             get
             {
-                return (EntrySyntax.Relationship != KeywordEntrySyntaxRelationship.None);
+                return (EntrySyntax.Relationship != RelationshipTypes.None);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using BRANELOR.Cyrarex.Units;
-using BRANELOR.Cyrarex.Language;
 
 namespace BRANELOR.Cyrarex.Core
 {

@@ -13,11 +13,10 @@ namespace BRANELOR.Cyrarex.Core
     {
         /// <summary>
         /// A value followed by one of the listed unit suffixes, with optional whitespace between;
-        /// "12.5 kN" gives value "12.5 " and unit "kN". Because value is greedy, "5 Nmm" can split
-        /// as value "5 N" with unit "mm".
+        /// "12.5 kN" gives value "12.5" and unit "kN", "5 mm" value "5" and unit "mm".
         /// </summary>
         internal static Regex MappableUnitRe = new Regex(
-            @"^(?<value>.+)\s?(?<unit>mm|cm|m|in|N|lbf|kN|Nmm|lbfin|Nm|lbfft|N/m|lbf/in|N/mm|kN/mm|lbf/ft|kg/m|slug/ft|kg|slug)\s*$",
+            @"^(?<value>.+?)\s?(?<unit>mm|cm|m|in|N|lbf|kN|Nmm|lbfin|Nm|lbfft|N/m|lbf/in|N/mm|kN/mm|lbf/ft|kg/m|slug/ft|kg|slug)\s*$",
             RegexOptions.Compiled);
         /// <summary>
         /// Matches a whole entry of the form %n%text%E% where n has one to three digits;

@@ -10,14 +10,14 @@ namespace BRANELOR.Cyrarex.Core
 	/// <summary>
 	/// convenience class for validating the coherence between KeywordEntrySyntaxDimension values and DimensionType values. Used by tests, only
 	/// </summary>
-	public class UnitsExtension
+	public static class UnitsExtension
 	{
 		/// <summary>
 		/// maps a KeywordEntrySyntaxDimension to a BRANELOR.Cyrarex.Units.DimensionType
 		/// </summary>
 		/// <param name="dimension"></param>
 		/// <returns></returns>
-		public static DimensionType MapDimensionType(KeywordEntrySyntaxDimension dimension)
+		public static DimensionType MapDimensionType(this KeywordEntrySyntaxDimension dimension)
 		{
 			// Each case pairs by meaning, not by name: Time maps to AbsoluteTime,
 			// SecondMomentofArea to AreaMomentofInertia and TranslationRotationCouplingStiffness
@@ -76,6 +76,14 @@ namespace BRANELOR.Cyrarex.Core
 				// default, which Validate reports as unmapped. None always lands here too.
 				default: throw new NotSupportedException();
 			}
+		}
+
+		/// <summary>
+		/// the name of an enum value
+		/// </summary>
+		public static string GetEnumEntryAsString(this Enum value)
+		{
+			return value.ToString();
 		}
 
 		/// <summary>

@@ -1,4 +1,3 @@
-using BRANELOR.Cyrarex.Core.Storage;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
