@@ -331,18 +331,18 @@ namespace BRANELOR.Cyrarex.Core
       float v1y = 0;
       float v1z = 0;
 
-      success[0] = storage.GetStorageEntryValue(this.EntryX0, out v0x);
-      success[1] = storage.GetStorageEntryValue(this.EntryY0, out v0y);
-      success[2] = storage.GetStorageEntryValue(this.EntryZ0, out v0z);
+      success[0] = storage.GetFloat(this.EntryX0, out v0x);
+      success[1] = storage.GetFloat(this.EntryY0, out v0y);
+      success[2] = storage.GetFloat(this.EntryZ0, out v0z);
 
       if (!success[0] || !success[1] || !success[2])
         return false;
 
       if (!vectorNotSpecified)
       {
-        success[3] = storage.GetStorageEntryValue(this.EntryX1, out v1x);
-        success[4] = storage.GetStorageEntryValue(this.EntryY1, out v1y);
-        success[5] = storage.GetStorageEntryValue(this.EntryZ1, out v1z);
+        success[3] = storage.GetFloat(this.EntryX1, out v1x);
+        success[4] = storage.GetFloat(this.EntryY1, out v1y);
+        success[5] = storage.GetFloat(this.EntryZ1, out v1z);
 
         vectorNotSpecified = !success[3] || !success[4] || !success[5];
       }
@@ -621,7 +621,7 @@ namespace BRANELOR.Cyrarex.Core
         return false;
 
       float value;
-      if (!storage.GetStorageEntryValue(this.Entry, out value))
+      if (!storage.GetFloat(this.Entry, out value))
         return false;
 
       if (value > ConstValue)

@@ -116,8 +116,8 @@ namespace BRANELOR.Cyrarex.Core
                 return false;
 
             float checkValue, againstValue;
-            if (!keywordStorageBase.GetEntryEvaluatedValue(EntryCheck, out checkValue) ||
-                !keywordStorageAgainst.GetEntryEvaluatedValue(EntryAgainst, out againstValue))
+            if (!keywordStorageBase.GetFloat(EntryCheck, out checkValue) ||
+                !keywordStorageAgainst.GetFloat(EntryAgainst, out againstValue))
                 return false;
 
             if (checkValue > againstValue)
@@ -205,7 +205,7 @@ namespace BRANELOR.Cyrarex.Core
                 return false;
 
             float entryValue;
-            if (!keywordStorageBase.GetEntryEvaluatedValue(Entry, out entryValue))
+            if (!keywordStorageBase.GetFloat(Entry, out entryValue))
                 return false;
 
             if (entryValue < ConstValue)
@@ -327,8 +327,8 @@ namespace BRANELOR.Cyrarex.Core
                 return false;
 
             float checkValue, againstValue;
-            if (!keywordStorageBase.GetEntryEvaluatedValue(EntryCheck, out checkValue) ||
-                !keywordStorageAgainst.GetEntryEvaluatedValue(EntryAgainst, out againstValue))
+            if (!keywordStorageBase.GetFloat(EntryCheck, out checkValue) ||
+                !keywordStorageAgainst.GetFloat(EntryAgainst, out againstValue))
                 return false;
 
             if (checkValue < againstValue)
@@ -545,7 +545,7 @@ namespace BRANELOR.Cyrarex.Core
 
             string valueRef;
             IEnumerable<string> alwaysRefs = keywordStorage.GetAlwaysReferences(Entry);
-            if (!KeywordStorageBase.GetEntryValue(LocalEntry, out valueRef) ||
+            if (!KeywordStorageBase.GetString(LocalEntry, out valueRef) ||
                 alwaysRefs.Count() < 1)
                 return true;
 

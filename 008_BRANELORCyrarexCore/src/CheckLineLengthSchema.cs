@@ -126,22 +126,22 @@ namespace BRANELOR.Cyrarex.Core
                 return false;
 
             float entryLineLength;
-            if (!KeywordStorageBase.GetEntryEvaluatedValue(LineLengthEntry, out entryLineLength))
+            if (!KeywordStorageBase.GetFloat(LineLengthEntry, out entryLineLength))
                 return false;
 
             float startX, startY, startZ, endX, endY, endZ;
-            if (!KeywordStorageBase.GetEntryEvaluatedValue(StartXEntry, out startX) ||
-                !KeywordStorageBase.GetEntryEvaluatedValue(EndXEntry, out endX))
+            if (!KeywordStorageBase.GetFloat(StartXEntry, out startX) ||
+                !KeywordStorageBase.GetFloat(EndXEntry, out endX))
                 return false;
 
             // if any of these coordinates don't exist, we assume them to be 0 for distance calculation
-            if (!KeywordStorageBase.GetEntryEvaluatedValue(StartYEntry, out startY))
+            if (!KeywordStorageBase.GetFloat(StartYEntry, out startY))
                 startY = 0;
-            if (!KeywordStorageBase.GetEntryEvaluatedValue(StartZEntry, out startZ))
+            if (!KeywordStorageBase.GetFloat(StartZEntry, out startZ))
                 startZ = 0;
-            if (!KeywordStorageBase.GetEntryEvaluatedValue(EndYEntry, out endY))
+            if (!KeywordStorageBase.GetFloat(EndYEntry, out endY))
                 endY = 0;
-            if (!KeywordStorageBase.GetEntryEvaluatedValue(EndZEntry, out endZ))
+            if (!KeywordStorageBase.GetFloat(EndZEntry, out endZ))
                 endZ = 0;
 
             // find the 3D euclidean distance based on the line coordinates specified

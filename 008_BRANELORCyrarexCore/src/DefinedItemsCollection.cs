@@ -209,6 +209,20 @@ namespace BRANELOR.Cyrarex.Core
 	
 		
 		/// <summary>
+		/// The left-closed series start, start+increment, ... up to end (excluded), or, with
+		/// isCount, the first endOrCount terms of it.
+		/// </summary>
+		internal static List<string> GeneratedIndexSeries(int start, int endOrCount, int increment, bool isCount = false) {
+			List<string> series = new List<string>();
+			if (isCount ? endOrCount < 1 : (increment == 0 || (increment > 0 ? start >= endOrCount : start <= endOrCount))) {
+				return series;
+			}
+			series.Add(start.ToString());
+			series.AddRange(isCount ? CalculateMultiplierSequenceValues(start, endOrCount, increment, true) : CalculateAdditiveSequenceValues(start, endOrCount, increment));
+			return series;
+		}
+
+		/// <summary>
 		/// Check if item data (a particular type-value pair) matching
 		/// its scope exists in this collection.
 		/// </summary>

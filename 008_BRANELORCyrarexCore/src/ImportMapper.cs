@@ -489,7 +489,7 @@ namespace BRANELOR.Cyrarex.Core
             firstSyntax = m_lines[m_currentLine].GetSyntax();
             if (firstSyntax != null)
             {
-              parentSyntax = firstSyntax.GetParentSyntax();
+              parentSyntax = firstSyntax.SubItemParent();
             }
           }
           else if (m_currentLine < m_lineCount - 1)

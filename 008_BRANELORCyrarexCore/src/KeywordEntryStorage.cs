@@ -169,7 +169,7 @@ namespace BRANELOR.Cyrarex.Core
             if (convertToBase)
             {
                 // Convert value to base unit, if applicable
-                if ((entry.EvaluatedValueAsFloat != null) && (StorageConstraintHelper.UnitOverrideRegex.IsMatch(entry.Value)))
+                if ((entry.EvaluatedValueAsFloat != null) && (StorageConstraintHelper.MappableUnitRe.IsMatch(entry.Value)))
                 {
                     // Only values carrying a unit override are rewritten as their evaluated float,
                     // which is already in base units.
@@ -279,7 +279,7 @@ namespace BRANELOR.Cyrarex.Core
                     if (IsFileReference && (TopContainer != null))
                     {
                         // Remove this, since it's no longer a valid reference
-                        TopContainer.UnregisterFileReference(this);
+                        TopContainer.RemoveExternalHydroDataFile(this);
                     }
 
                     _evaluatedValue = value;
@@ -292,7 +292,7 @@ namespace BRANELOR.Cyrarex.Core
                     if (IsFileReference && (TopContainer != null) && (!String.IsNullOrWhiteSpace(_evaluatedValue)))
                     {
                         // Add this, since it's now a valid reference
-                        TopContainer.RegisterFileReference(this);
+                        TopContainer.AddExternalHydroDataFile(this);
                     }
 
                     SendEvent(EvaluatedValueChanged);
@@ -746,6 +746,30 @@ namespace BRANELOR.Cyrarex.Core
             return EntrySyntax == other.EntrySyntax;
         }
 
+        /// <summary>
+        /// Set by the line when a definition that this entry feeds is defined more than once.
+        /// </summary>
+        internal bool DependentEntryHasIssue { get; set; }
+
+        private const string DependentEntryIssueMessage = "The value this entry defines is already defined.";
+
+        /// <summary>
+        /// Reports the issue of a flagged entry, and clears that issue once the flag is gone.
+        /// </summary>
+        internal void CheckForIssuesWithRequiredEntries()
+        {
+            if (DependentEntryHasIssue)
+            {
+                IsValid = false;
+                Issue = new Issue(DependentEntryIssueMessage, IssueLevels.Error, TopContainer == null ? 0 : TopContainer.FindLineForStorage(this.GetParent<KeywordLineStorage>()));
+            }
+            else if (Issue != null && Issue.Description == DependentEntryIssueMessage)
+            {
+                IsValid = true;
+                Issue = null;
+            }
+        }
+
         internal void MergeDataFrom(KeywordEntryStorage unconditionedEntry)
         {
             // SetValue skips Evaluate and constraint checks; the evaluated value and validity are
@@ -794,13 +818,13 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     // Unregisters from the old container first, so a reference is never counted in
                     // both files.
-                    TopContainer.UnregisterFileReference(this);
+                    TopContainer.RemoveExternalHydroDataFile(this);
                 }
 
                 // Add this reference to new file storage
                 if ((value != null) && (!String.IsNullOrWhiteSpace(EvaluatedValue)))
                 {
-                    value.RegisterFileReference(this);
+                    value.AddExternalHydroDataFile(this);
                 }
             }
         }

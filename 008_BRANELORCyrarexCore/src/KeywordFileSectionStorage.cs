@@ -318,10 +318,10 @@ namespace BRANELOR.Cyrarex.Core
             // ProduceFinalDefinedValues runs before the definition types are read from each line.
             foreach (KeywordLineStorage kls in GetLineList().Where(ls=>ls.IsUserDefinitionContext))
             {
-                kls.ProduceFinalDefinedValues();
+                kls.ParseDefinitions();
                 foreach (string definitionType in kls.DefinitionTypes)
                 {
-                    returnVal.AddDefinedValue(definitionType, kls.GetDefinitionScope(definitionType), kls.GetDefinedValuesForType(definitionType));
+                    returnVal.UpdateTypeValueRange(definitionType, kls.GetDefinitionScopeByType(definitionType), kls.GetDefinedValuesForType(definitionType));
                 }
             }
             return returnVal;

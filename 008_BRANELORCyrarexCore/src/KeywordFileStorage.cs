@@ -201,7 +201,7 @@ namespace BRANELOR.Cyrarex.Core
             KeywordFileStorage newStorage = new KeywordFileStorage(convertToBase ? UnitSystem.Invalid : ConstraintHelper.UnitSystem);
             foreach (KeywordStorageBase contentElement in Content)
             {
-                newStorage.Content.Add(contentElement.CloneContent(convertToBase));
+                newStorage.Content.Add(contentElement.FullContainerClone(convertToBase));
             }
             return newStorage;
         }
@@ -348,7 +348,7 @@ namespace BRANELOR.Cyrarex.Core
                 // Evaluated parameters are pushed outside the read lock, and only when a
                 // PARAMETERS keyword exists in the Input section; otherwise the previous values
                 // stay in place.
-                ConstraintHelper.SetEvaluatedParameters(tempEvaluatedParams);
+                ConstraintHelper.Evaluate(tempEvaluatedParams);
             }
         }
 
@@ -482,7 +482,7 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     foreach (var entryStorage in lineStorage.Content)
                     {
-                        entryStorage.EvaluateValue();
+                        entryStorage.Evaluate();
                     }
                 }
             }
@@ -564,18 +564,18 @@ namespace BRANELOR.Cyrarex.Core
         {
             // Defined items are cleared before and finalized after the write lock; readers between
             // those steps can see a partial set.
-            ConstraintHelper.ClearFileDefinedItems();
+            ConstraintHelper.PauseNotifications();
 
             using (WaitToWriteLock())
             {
                 foreach (KeywordFileSectionStorage section in Content.OfType<KeywordFileSectionStorage>())
                 {
-                    DefinedItemsCollection items = section.GetDefinedItems();
-                    ConstraintHelper.SetFileDefinedItems(section.Name, items);
+                    DefinedItemsCollection items = section.ImplGatherUserDefinedItems();
+                    ConstraintHelper.Add(section.Name, items);
                 }
             }
 
-            ConstraintHelper.FinalizeFileDefinedItems();
+            ConstraintHelper.ResumeNotifications();
         }
 
         public void SetParentDefineItems(DefinedItemsCollection newDefinedParentItems)
@@ -766,7 +766,7 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     foreach (KeywordStorageBase contentElement in Content)
                     {
-                        contentElement.GetLineList(_allLines, false);
+                        contentElement.NextPossibleLines(_allLines, false);
                     }
                 }
 
@@ -821,8 +821,8 @@ namespace BRANELOR.Cyrarex.Core
             if (string.IsNullOrWhiteSpace(folder)) { return; }
             // Quotes are stripped before the path check, so quoted and unquoted forms map to the
             // same entry.
-            folder = folder.StripQuotes(true);
-            if (folder.IsValidPath(false))
+            folder = CommonOperations.StripQuotes(folder, true);
+            if (CommonOperations.IsValidPath(folder, false))
             {
                 ExternalFolders().Add(folder);
             }
@@ -831,7 +831,7 @@ namespace BRANELOR.Cyrarex.Core
         internal void RemoveExternalFolder(string folder)
         {
             if (string.IsNullOrWhiteSpace(folder)) { return; }
-            folder = folder.StripQuotes(true);
+            folder = CommonOperations.StripQuotes(folder, true);
             ExternalFolders().Remove(folder);
         }
 
@@ -928,11 +928,11 @@ namespace BRANELOR.Cyrarex.Core
         {
             if (string.IsNullOrWhiteSpace(filename)) { return; }
 
-            filename = filename.StripQuotes(true);
+            filename = CommonOperations.StripQuotes(filename, true);
 
             // A file already present keeps its first flag value; later additions never overwrite
             // it.
-            if (filename.IsValidPath(false) && !dictionary.ContainsKey(filename))
+            if (CommonOperations.IsValidPath(filename, false) && !dictionary.ContainsKey(filename))
             {
                 // The flag records whether the entry allows a default extension.
                 dictionary[filename] = addCtrAndLog;
@@ -942,7 +942,7 @@ namespace BRANELOR.Cyrarex.Core
         private void RemoveExternalHydroDataFile(Dictionary<string, bool> dictionary, string filename)
         {
             if (string.IsNullOrWhiteSpace(filename)) { return; }
-            filename = filename.StripQuotes(true);
+            filename = CommonOperations.StripQuotes(filename, true);
             dictionary.Remove(filename);
         }
     }

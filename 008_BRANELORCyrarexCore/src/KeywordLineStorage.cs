@@ -503,9 +503,9 @@ namespace BRANELOR.Cyrarex.Core
                 if(i < origCount && i < newCount)
                 {
                     //If the storage items are compatible, push the new content over them; otherwise replace them.
-                    if(Content[i].AreCompatibleForDeepCopy(lineCast.Content[i]))
+                    if(Content[i].MatchesSyntax(lineCast.Content[i]))
                     {
-                        Content[i].Reset(lineCast.Content[i]);
+                        Content[i].MergeDataFrom(lineCast.Content[i]);
                     }
                     else
                     {
@@ -616,7 +616,7 @@ namespace BRANELOR.Cyrarex.Core
                     // changes. After the change the name is recomputed, and the new name is
                     // registered only if the line is still an include.
                     if(IsInclude && TopContainer != null)
-                        TopContainer.RemoveIncludedFileReference(_includedFileName);
+                        TopContainer.RemoveExternalFolder(_includedFileName);
 
                     _originalLine = value;
 
@@ -625,7 +625,7 @@ namespace BRANELOR.Cyrarex.Core
                     OnIncludeStatusChanged();
 
                     if(IsInclude && TopContainer != null)
-                        TopContainer.AddIncludedFileReference(_includedFileName);
+                        TopContainer.AddExternalFolder(_includedFileName);
                 }
             }
         }
@@ -642,11 +642,11 @@ namespace BRANELOR.Cyrarex.Core
         {
             get
             {
-                return _LineSyntax as KeywordLineSyntax;
+                return base._content as KeywordLineSyntax;
             }
             set
             {
-                _LineSyntax = value;
+                base._content = value;
 
                 EstablishDefinitionLock();
             }
@@ -675,13 +675,13 @@ namespace BRANELOR.Cyrarex.Core
                     {
                         if (IsInclude)
                         {
-                            TopContainer.AddIncludedFileReference(_includedFileName);
+                            TopContainer.AddExternalFolder(_includedFileName);
                         }
                         else
                         {
                             // This removal also runs when the line was never an include;
                             // _includedFileName is null in that case.
-                            TopContainer.RemoveIncludedFileReference(_includedFileName);
+                            TopContainer.RemoveExternalFolder(_includedFileName);
                         }
                     }
                 }
@@ -778,12 +778,12 @@ namespace BRANELOR.Cyrarex.Core
             {
                 if (TopContainer != null)
                 {
-                    TopContainer.RemoveIncludedFileReference(_includedFileName);
+                    TopContainer.RemoveExternalFolder(_includedFileName);
                 }
 
                 if(value != null)
                 {
-                    value.AddIncludedFileReference(_includedFileName);
+                    value.AddExternalFolder(_includedFileName);
                 }
             }
         }
@@ -791,7 +791,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             // Relationships are set up again once the line has a top container, because entries
             // resolve references through it.
-            Content.ForEach(e => e.SetupReferenceRelationships());
+            Content.ForEach(e => e.UpdateTopContainer());
 
             //Get the parent section and cache it's name in order to determine some information at higher levels of storage container.
             KeywordFileSectionStorage parent = this.GetAncestor<KeywordFileSectionStorage>(); //Heavy lifting here...
@@ -1133,7 +1133,7 @@ namespace BRANELOR.Cyrarex.Core
                 int hashCode = 0;
                 // The same order-independent XOR rule applies, using a hash that ignores entry
                 // level.
-                Content.ForEach(e => hashCode ^= e.LevelLessHashHelper());
+                Content.ForEach(e => hashCode ^= e.ComputeHashCode());
 
                 return hashCode;
             }
@@ -1412,8 +1412,8 @@ namespace BRANELOR.Cyrarex.Core
                             // && binds tighter than ||. A multi-value list is checked as a list
                             // and a single value is checked as one item; an empty list is never
                             // checked.
-                            if (dupValues.Count > 1 && !TopContainer.ConstraintHelper.CheckConstrainedListItem(_parentSectionName, keyDef.Type, dupValues) ||
-                                dupValues.Count == 1 && !TopContainer.ConstraintHelper.CheckConstrainedItem(_parentSectionName, keyDef.Type, dupValues[0]))
+                            if (dupValues.Count > 1 && !TopContainer.ConstraintHelper.IsDefinedValueOfSection(_parentSectionName, keyDef.Type, dupValues) ||
+                                dupValues.Count == 1 && !TopContainer.ConstraintHelper.IsDefinedValueOfSection(_parentSectionName, keyDef.Type, dupValues[0]))
                             {
                                 // A direct definition flags its source entry. A generated one
                                 // flags every entry that could have fed the range; empty names are

@@ -613,7 +613,7 @@ namespace BRANELOR.Cyrarex.Core
         //Just like MatchAgainstRule but we're checking if we have a partial that matches for purposes of inference
         public System.Collections.Generic.List<string> PartialMatch(string line)
         {
-            KeywordSyntax topLevel = this.FindTopLevelAncestor();
+            KeywordSyntax topLevel = this.RootSyntaxTreeItem();
             string[] lineEntries = BRANELOR.Cyrarex.Core.DataLineParser.UseParserToSplitSimpleList(line, topLevel.TagInfo, false, topLevel.Name == "LIBRARY");
 
             int entryCount = this.KeywordEntrySyntax.Length;
@@ -1078,7 +1078,7 @@ namespace BRANELOR.Cyrarex.Core
                     valid = false;
                 }
             }
-            if(!(this.FindParentSyntaxClass() is KeywordOptionalSyntax) && this.KeywordEntrySyntax.Length == 1 && this.KeywordEntrySyntax[0].Optional)
+            if(!(this.SubItemParent() is KeywordOptionalSyntax) && this.KeywordEntrySyntax.Length == 1 && this.KeywordEntrySyntax[0].Optional)
             {
                 Messages.Add(string.Format("The '{0}', keyword is composed only of a single, optional entry. Possible source of problems.", KeywordName));
                 valid = false;
@@ -1165,7 +1165,7 @@ namespace BRANELOR.Cyrarex.Core
                 return true;
             }
 
-            KeywordSyntaxBase anc = this.FindParentSyntaxClass();
+            KeywordSyntaxBase anc = this.SubItemParent();
             while (anc != null)
             {
                 if (anc.GetMinimumRequired(out min) && min == 0)
@@ -1173,7 +1173,7 @@ namespace BRANELOR.Cyrarex.Core
                     return true;
                 }
 
-                anc = anc.FindParentSyntaxClass();
+                anc = anc.SubItemParent();
             }
 
             return false;

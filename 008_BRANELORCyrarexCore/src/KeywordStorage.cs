@@ -188,7 +188,8 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     foreach (KeywordEntryStorage entry in l.Content)
                     {
-                        entry.ParametersChanged();
+                        entry.Evaluate();
+                        entry.EvaluateConstraints();
                     }
                 }
             }

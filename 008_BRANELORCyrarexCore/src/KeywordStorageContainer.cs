@@ -45,7 +45,7 @@ namespace BRANELOR.Cyrarex.Core
             // Syntax is shared by reference rather than copied; only the storage tree below it is
             // duplicated.
             NewContainer._unitSystem = ConvertToBase ? UnitSystem.Base : Original._unitSystem;
-            NewContainer._Syntax = Original._Syntax;
+            NewContainer._content = Original._content;
 
             // Any exception raised while copying children is swallowed, so a partial copy is
             // returned with the children copied so far.
@@ -85,7 +85,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             // Create the KeywordStorageContainer 
             T NewContainer = new T();
-            NewContainer._Syntax = Original._Syntax;
+            NewContainer._content = Original._content;
 
             try
             {
@@ -263,7 +263,7 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // Assign variable if it's an an exclusive container
-            var typeIsExclusive = isOptional ? ((KeywordOptionalSyntax)this._Syntax).Type == KeywordOptionalSyntaxType.Exclusive : false;
+            var typeIsExclusive = isOptional ? ((KeywordOptionalSyntax)this._content).Type == KeywordOptionalSyntaxType.Exclusive : false;
 
             // Cache whether all required items are present...
             var allRequiredPresentResevoir = isOptional ? this.Content.Count == 0 : false;
@@ -298,7 +298,7 @@ namespace BRANELOR.Cyrarex.Core
                     }
                     else
                     {
-                        var isRequired = nextSyntaxItem.RequiredNow();
+                        var isRequired = nextSyntaxItem.IsRequired();
 
                         KeywordStorageContainer StorageContainer = nextSyntaxItem.CreateAppropriateStorage(_unitSystem
                         ) as KeywordStorageContainer;
@@ -352,6 +352,75 @@ namespace BRANELOR.Cyrarex.Core
         }
         
         /// <summary>
+        /// Counts lines as KeywordFileStorage.FindLineForStorage does (1-based, in document order)
+        /// and returns the keyword holding the line numbered lineNumber, or null.
+        /// </summary>
+        internal KeywordStorage FindKeywordStorageForLine(int lineNumber, ref int currentLine)
+        {
+            foreach (KeywordStorageBase child in Content)
+            {
+                if (child is KeywordLineStorage)
+                {
+                    if (++currentLine == lineNumber)
+                    {
+                        return this as KeywordStorage ?? GetAncestor<KeywordStorage>();
+                    }
+                }
+                else if (child is KeywordStorageContainer)
+                {
+                    KeywordStorage keyword = ((KeywordStorageContainer)child).FindKeywordStorageForLine(lineNumber, ref currentLine);
+                    if (keyword != null)
+                    {
+                        return keyword;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// As FindKeywordStorageForLine, for the $section holding the line.
+        /// </summary>
+        internal KeywordFileSectionStorage FindKeywordSectionStorageForLine(int lineNumber, ref int currentLine)
+        {
+            foreach (KeywordStorageBase child in Content)
+            {
+                if (child is KeywordLineStorage)
+                {
+                    if (++currentLine == lineNumber)
+                    {
+                        return this as KeywordFileSectionStorage ?? GetAncestor<KeywordFileSectionStorage>();
+                    }
+                }
+                else if (child is KeywordStorageContainer)
+                {
+                    KeywordFileSectionStorage section = ((KeywordStorageContainer)child).FindKeywordSectionStorageForLine(lineNumber, ref currentLine);
+                    if (section != null)
+                    {
+                        return section;
+                    }
+                }
+            }
+            return null;
+        }
+
+        private readonly List<Issue> _requiredUnitIssues = new List<Issue>();
+
+        internal List<Issue> GetRequiredUnitIssues()
+        {
+            return _requiredUnitIssues;
+        }
+
+        /// <summary>
+        /// A new empty container of this container's syntax, the root that a generated template
+        /// line is placed in.
+        /// </summary>
+        private KeywordStorageBase GenRoot()
+        {
+            return GetSyntax().CreateAppropriateStorage(_unitSystem);
+        }
+
+        /// <summary>
         /// Calls "AllowedInContext" from Syntax
         /// </summary>
         /// <remarks>Also determines if that is the minimum count, and if
@@ -363,7 +432,7 @@ namespace BRANELOR.Cyrarex.Core
             AlreadyInStorage = false;
             #endregion
 
-            if (!nextSyntaxItem._AllowedInContext(_Syntax))
+            if (_content != null && !nextSyntaxItem.IsParentOf(_content))
                 return false;
 
             int countInStorage = 0;
@@ -389,7 +458,7 @@ namespace BRANELOR.Cyrarex.Core
                 return false;  //already fulfilled
 
             AlreadyInStorage = countInStorage > 0;
-            ItemRequired = nextSyntaxItem.RequiredNow() && !AlreadyInStorage;
+            ItemRequired = nextSyntaxItem.IsRequired() && !AlreadyInStorage;
 
             return true;		
         }
@@ -474,13 +543,13 @@ namespace BRANELOR.Cyrarex.Core
                     ++localThisIndex;
                     ++ignoreMatchedNewLines;
                 }
-                else if (localContainer != null && currentContainer != null && localContainer.MatchingContentAndStructure(currentContainer))
+                else if (localContainer != null && currentContainer != null && localContainer.isSameTypeAs(currentContainer))
                 {// Drill Down...
                     localContainer.DoDeserialization(currentContainer, overwriteFeatureUnitSystem);
                     ++localThisIndex;
                     ++currentIndex;
                 }
-                else if (localLine != null && currentLine != null && localLine.MatchingContentAndStructure(currentLine))
+                else if (localLine != null && currentLine != null && localLine.isSameTypeAs(currentLine))
                 {// Update Values...
                     localLine.DoDeserialization(currentLine, overwriteFeatureUnitSystem);
                     ++localThisIndex;
@@ -545,7 +614,7 @@ namespace BRANELOR.Cyrarex.Core
             // When the syntaxes differ, the search walks up from the last leaf of this tree to the
             // nearest ancestor container that has the same syntax as the incoming container, so
             // new content attaches after the most recent entry.
-            if (_Syntax != storageContainerFeature._Syntax)
+            if (_content != storageContainerFeature._content)
             {
                 var LastLeaf = GetLastStorageTreeLeaf();
                 KeywordStorageContainer LeafContainer = LastLeaf as KeywordStorageContainer;
@@ -576,7 +645,7 @@ namespace BRANELOR.Cyrarex.Core
 
         Tuple<KeywordStorageContainer, KeywordStorageBase> MatchStructureFromHelper(KeywordStorageContainer storageContainerFeature)
         {
-            if (_Syntax != storageContainerFeature._Syntax)
+            if (_content != storageContainerFeature._content)
             {
                 return null;
             }
@@ -675,7 +744,7 @@ namespace BRANELOR.Cyrarex.Core
                 return false;
             }
 
-            if (firstContainer._Syntax != secondContainer._Syntax)
+            if (firstContainer._content != secondContainer._content)
             {
                 return false;
             }
@@ -684,9 +753,9 @@ namespace BRANELOR.Cyrarex.Core
             if (firstSection != null)
             {
                 KeywordSectionStorage secondSection = secondContainer as KeywordSectionStorage;
-                if (secondSection != null && KeywordSectionStorage.AreEqualAndHaveSameComment(firstSection , secondSection))
+                if (secondSection != null && KeywordSectionStorage.IsCombinable(firstSection , secondSection))
                 {
-                    KeywordSectionStorage.MergeLoadPaths(firstSection, secondSection);
+                    KeywordSectionStorage.Combine(firstSection, secondSection);
                     return true;
                 }
             }
@@ -842,7 +911,7 @@ namespace BRANELOR.Cyrarex.Core
         /// </summary>
         protected override void OnTopContainerChanged()
         {
-            Content.ForEach((e) => e.SetTopContainer());
+            Content.ForEach((e) => e.UpdateTopContainer());
         }
 
         #region IStorageContainer Members

@@ -154,12 +154,12 @@ namespace BRANELOR.Cyrarex.Core
         /// </summary>
         internal bool IsDefinedValue(string section, string names, string value)
         {
-            return _allMappedDefinedItems.Contains(names, value);
+            return _allMappedDefinedItems.ContainsTypeValue(names, value);
         }
 
         internal bool IsDefinedValue(string section, string names, IEnumerable<string> value)
         {
-            return _allMappedDefinedItems.Contains(names, value);
+            return _allMappedDefinedItems.ContainsTypeValueRange(names, value);
         }
 
         /// <summary>
@@ -172,10 +172,10 @@ namespace BRANELOR.Cyrarex.Core
                 return false;
             if (_allMappedSectionDefinedItems.ContainsKey(section))
             {
-                if (!_allMappedSectionDefinedItems[section].Contains(names, value) ||
-                    !_allMappedSectionDefinedItems[section].IsUniquelyDefined(names, value))
+                if (!_allMappedSectionDefinedItems[section].ContainsTypeValue(names, value) ||
+                    !_allMappedSectionDefinedItems[section].ContainsTypeValueAndDetermineAssignment(names, value))
                     return false;
-                return _allMappedDefinedItems.IsUniquelyDefined(names, value);
+                return _allMappedDefinedItems.ContainsTypeValueAndDetermineAssignment(names, value);
             }
             return false;
         }
@@ -193,12 +193,12 @@ namespace BRANELOR.Cyrarex.Core
             {
                 return false;
             }
-            if (!sectionDefinedItems.Contains(names, value) ||
-                !sectionDefinedItems.IsUniquelyDefined(names, value))
+            if (!sectionDefinedItems.ContainsTypeValueRange(names, value) ||
+                !sectionDefinedItems.ContainsTypeValueRangeAndDetermineAssignment(names, value))
             {
                 return false;
             }
-            return _allMappedDefinedItems.IsUniquelyDefined(names, value);
+            return _allMappedDefinedItems.ContainsTypeValueRangeAndDetermineAssignment(names, value);
         }
 
         /// <summary>
@@ -267,14 +267,14 @@ namespace BRANELOR.Cyrarex.Core
             FileDefinedItems.Clear();
             foreach (DefinedItemsCollection col in _allMappedSectionDefinedItems.Values)
             {
-                _allMappedDefinedItems.Append(col.GetValuesForScope(DefinitionScopes.SectionOnly));
-                var global = col.GetValuesForScope(DefinitionScopes.Global);
+                _allMappedDefinedItems.Append(col.GetDefinitionsByScope(DefinitionScopes.SectionOnly));
+                var global = col.GetDefinitionsByScope(DefinitionScopes.Global);
                 _allMappedDefinedItems.Append(global);
                 FileDefinedItems.Append(global);
             }
             foreach (DefinedItemsCollection col in _allMappedSectionDefinedItems.Values)
             {
-                var overriding = col.GetValuesForScope(DefinitionScopes.Override);
+                var overriding = col.GetDefinitionsByScope(DefinitionScopes.Override);
                 _allMappedDefinedItems.Merge(overriding);
                 FileDefinedItems.Merge(overriding);
             }
