@@ -544,7 +544,7 @@ namespace BRANELOR.Cyrarex.Core
                 return true;    // the check success if the always ref is never assigned (unnecessary)
 
             string valueRef;
-            IEnumerable<string> alwaysRefs = keywordStorage.GetAlwaysReferences(Entry);
+            IEnumerable<string> alwaysRefs = keywordStorage.GetValueList(Entry);
             if (!KeywordStorageBase.GetString(LocalEntry, out valueRef) ||
                 alwaysRefs.Count() < 1)
                 return true;

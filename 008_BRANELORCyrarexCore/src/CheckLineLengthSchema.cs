@@ -603,7 +603,7 @@ namespace BRANELOR.Cyrarex.Core
             List<KeywordLineStorage> lineList = KeywordFileSection.GetLineList();
             int lineLocationCurrent = lineList.IndexOf(line);
             float lineLength;
-            if (!lineList.FindLengthOfLine(lineLocationCurrent, LineNameEntry, LineLengthEntry, StartXEntry, StartYEntry, StartZEntry, EndXEntry, EndYEntry, EndZEntry, out lineLength))
+            if (!CheckKeywordUtil.GetCalculatedLength(lineList, lineLocationCurrent, LineNameEntry, LineLengthEntry, StartXEntry, StartYEntry, StartZEntry, EndXEntry, EndYEntry, EndZEntry, out lineLength))
                 return false;
 
             // check for negatives
@@ -834,7 +834,7 @@ namespace BRANELOR.Cyrarex.Core
             List<KeywordLineStorage> lineList = KeywordFileSection.GetLineList();
             int lineLocationCurrent = lineList.IndexOf(line);
             float lineLength;
-            if (!lineList.FindLengthOfLine(lineLocationCurrent, LineNameEntry, LineLengthEntry, StartXEntry, StartYEntry, StartZEntry, EndXEntry, EndYEntry, EndZEntry, out lineLength))
+            if (!CheckKeywordUtil.GetCalculatedLength(lineList, lineLocationCurrent, LineNameEntry, LineLengthEntry, StartXEntry, StartYEntry, StartZEntry, EndXEntry, EndYEntry, EndZEntry, out lineLength))
                 return false;
 
             // check for negatives

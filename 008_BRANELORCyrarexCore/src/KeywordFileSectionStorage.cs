@@ -123,6 +123,28 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
+        /// <summary>
+        /// Puts the section's own line ("$NAME") first in its content.
+        /// </summary>
+        internal void MakeDefinitionLine(KeywordLineStorage definitionLine)
+        {
+            Content.Insert(0, definitionLine);
+        }
+
+        /// <summary>
+        /// Names the keywords of this section whose lines the text partly matches, or null.
+        /// </summary>
+        internal string HasSuggestionForOriginalLine(string originalLine)
+        {
+            if (_syntax == null || _syntax.KeywordSyntax == null || string.IsNullOrWhiteSpace(originalLine))
+            {
+                return null;
+            }
+
+            var keywords = _syntax.KeywordSyntax.Where(k => k.AllLinesSyntax.Any(l => l.KeywordEntrySyntax != null && l.PartialMatch(originalLine).Count > 0)).Select(k => "*" + k.Name).ToList();
+            return keywords.Count == 0 ? null : "Line not recognized; it may belong to " + string.Join(", ", keywords) + ".";
+        }
+
         internal bool ImplIsSameSection(KeywordFileSectionStorage section)
         {
             return section.Name == this.Name;
@@ -142,7 +164,7 @@ namespace BRANELOR.Cyrarex.Core
                 KeywordStorage thisItem = this.FindKeyword(item.Name);
                 if (thisItem != null)
                 {
-                    thisItem.ImplCopyFromRestart(item, currentUnits);
+                    thisItem.DoDeserialization(item, currentUnits);
                 }
                 else
                 {
@@ -316,7 +338,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             DefinedItemsCollection returnVal = new DefinedItemsCollection();
             // ProduceFinalDefinedValues runs before the definition types are read from each line.
-            foreach (KeywordLineStorage kls in GetLineList().Where(ls=>ls.IsUserDefinitionContext))
+            foreach (KeywordLineStorage kls in GetLineList().Where(ls=>ls.HasParameterDefinitions))
             {
                 kls.ParseDefinitions();
                 foreach (string definitionType in kls.DefinitionTypes)

@@ -184,13 +184,13 @@ namespace BRANELOR.Cyrarex.Core
             KeywordFileSectionStorage fileSectionStorage = new KeywordFileSectionStorage(Section);
             while (offset < content.Count)
             {
-                if (content[offset].Item1.StartsWith("$*"))
+                if (content[offset].Item1.StartsWith(KeywordTokens.KeywordStart))
                 {
                     fileSectionStorage.Content.Add(ParseKeyword(content, badLines, ref offset, unitSystem));
                     continue;
                 }
 
-                if (content[offset].Item1.StartsWith("$STOP"))
+                if (content[offset].Item1.StartsWith(KeywordTokens.SectionStart))
                 {
                     break;
                 }
@@ -223,7 +223,7 @@ namespace BRANELOR.Cyrarex.Core
                         break;
                     }
                     KeywordLineStorage line = KeywordLineSyntax.HandleOtherLines(content[offset], false, false, unitSystem);
-                    if (line.Type == LineType.LineNumber)
+                    if (line.Type == SyntaxLineType.Unmatched)
                     {
                         if (nonLineNoLines.Count > 0)
                         {

@@ -629,11 +629,11 @@ namespace BRANELOR.Cyrarex.Core
                             List<string> keywordsToRemoveInSection = keywordsToRemove.ItemOrDefault<string, List<string>>(foundSection.Name);
                             if (affectedKeywords == null)
                             {
-                                foundSection.MergeWithOtherFileSection(fileSection, _constraintHelper.UnitSystem, removeMissingParts, keywordsToRemoveInSection);
+                                foundSection.ImplUpdateFromRestart(fileSection, _constraintHelper.UnitSystem, removeMissingParts, keywordsToRemoveInSection, null);
                             }
                             else
                             {
-                                foundSection.MergeWithOtherFileSection(fileSection, _constraintHelper.UnitSystem, removeMissingParts, keywordsToRemoveInSection, affectedKeywords[fileSection.Name]);
+                                foundSection.ImplUpdateFromRestart(fileSection, _constraintHelper.UnitSystem, removeMissingParts, keywordsToRemoveInSection, affectedKeywords[fileSection.Name]);
                             }
                         }
                         else

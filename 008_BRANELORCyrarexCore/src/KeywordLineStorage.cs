@@ -1443,6 +1443,30 @@ namespace BRANELOR.Cyrarex.Core
                 l.CheckForIssuesWithRequiredEntries();
             }
         }
+        /// <summary>
+        /// Checks each entry's constraints and the definitions of this line, after a parse.
+        /// </summary>
+        internal void ValidateContent()
+        {
+            foreach (KeywordEntryStorage entry in Content)
+            {
+                entry.EvaluateConstraints();
+            }
+            if (_definitionsAccessLock != null && _definedValuesByType != null)
+            {
+                CheckAllConstrained();
+            }
+            UpdateRequiredEntriesBlank();
+        }
+
+        /// <summary>
+        /// The values of this line's entries that contain the text, ignoring case.
+        /// </summary>
+        internal IEnumerable<string> FindSimilarEntries(string value)
+        {
+            return Content.Where(e => e.Value != null && value != null && e.Value.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0).Select(e => e.Value).ToList();
+        }
+
         public void UpdateRequiredEntriesBlank()
         {
             RequiredEntriesBlank = ContainsBlankRequiredEntries(Content);

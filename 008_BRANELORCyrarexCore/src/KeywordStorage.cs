@@ -171,9 +171,26 @@ namespace BRANELOR.Cyrarex.Core
                 List<KeywordLineStorage> lines = GetLineList();
                 foreach (KeywordLineStorage l in lines)
                 {
-                    l.DefinedItemsChanged();
+                    l.Content.ForEach(e => e.EvaluateConstraints());
                 }
             }
+        }
+
+        /// <summary>
+        /// The evaluated values of the named entry over all lines of this keyword, in line order.
+        /// </summary>
+        internal IEnumerable<string> GetValueList(string entryName)
+        {
+            return GetLineList().SelectMany(l => l.GetEntryEvaluatedValues(entryName)).ToList();
+        }
+
+        /// <summary>
+        /// The keyword's own line ("*NAME"), kept as the first line of its content.
+        /// </summary>
+        internal KeywordLineStorage FirstLine
+        {
+            get { return Content.FirstOrDefault() as KeywordLineStorage; }
+            set { Content.Insert(0, value); }
         }
 
         void TopContainer_ParametersChanged(object sender, EventArgs e)
@@ -308,8 +325,8 @@ namespace BRANELOR.Cyrarex.Core
                         writer.BaseStream.Seek(0, System.IO.SeekOrigin.Begin); //render text to stream
                         var output = reader.ReadToEnd();
 
-                        string dummyHeader = KeywordParser.SectionHeaderTag + Syntax.GetSection().Section;
-                        KeywordStorage actualStorage = KeywordParser.ParseKeywordContent(dummyHeader + output, unitSystem).FindFirstKeywordStorage(Syntax.Name, dummyHeader);
+                        string dummyHeader = KeywordTokens.SectionStart + Syntax.GetSection().Section;
+                        KeywordStorage actualStorage = KeywordParser.ParseKeywordContent(dummyHeader + "\n" + output, unitSystem).FindFirstKeywordStorage(Syntax.Name, dummyHeader);
 
                         using (Content.BeginBulkOperation())
                         {

@@ -392,13 +392,13 @@ namespace BRANELOR.Cyrarex.Core
             if (dimension != KeywordEntrySyntaxDimension.None)
             {
                 DimensionType dt = dimension.MapDimensionType();
-                if (!Dimensions.Instance.GetConversion(unitSystem, "<" + unitValue, dt, ref conversionFactor))
+                if (!Dimensions.Instance.GetConversion(unitSystem, "<" + unitValue, dt, out conversionFactor))
                 {
                     errorMessage = String.Format("Cannot convert '{0}' to Dimension Type '{1}'", value, dimension.ToString());
                     return false;
                 }
             }
-            else if (!Dimensions.Instance.ConvertToBase(unitSystem, "<" + unitValue, ref conversionFactor))
+            else if (!Dimensions.Instance.ConvertToBase(unitSystem, "<" + unitValue, out conversionFactor))
             {
                 errorMessage = String.Format("Trying to determine conversion factor for: '{0}'. Error encountered. Poperly formatted Units.xml most likely", value);
                 return false;
