@@ -14,6 +14,14 @@ namespace BRANELOR.Cyrarex.Util
             Update();
         }
 
+        /// <summary>
+        /// The lines of a text file.
+        /// </summary>
+        public static string[] ReadAllLines(string path)
+        {
+            return File.ReadAllLines(path);
+        }
+
         public override void Update()
         {
             var info = new FileInfo(FullPath);
