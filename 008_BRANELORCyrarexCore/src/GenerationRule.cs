@@ -121,7 +121,7 @@ namespace BRANELOR.Cyrarex.Core
 			
 			foreach (MapItemAndParam mapItemParam in maps)
 			{
-				if (GenContext.ParamIsValid(mapItemParam))
+				if (GenContext.MapParamIsAffected(mapItemParam))
 				{
 					return true;
 				}
@@ -254,7 +254,7 @@ namespace BRANELOR.Cyrarex.Core
 				importContext.StartPass(targetGuiFileSection);
 				foreach (MapItemAndParam map in importAlwaysMaps)
 				{
-					if (importContext.ParamIsValid(map))
+					if (importContext.MapParamIsAffected(map))
 						map.MapItem.RunImport(importContext, targetGuiFileSection);
 				}
 				importContext.EndPass(targetGuiFileSection); //Link lookups
@@ -506,7 +506,7 @@ namespace BRANELOR.Cyrarex.Core
 		{
 			mapsForThisLine = GetMapsForLine((KeywordLineSyntax)thisLineAndStorage, KeywordId, out allMapToOptionals);
 			mappedContext = Context.Clone();
-			List<MapItemBase> mapsForThisLineAndValues = mappedContext.ApplyMaps(mapsForThisLine); //ApplyMaps applies menu maps against values to find which are applicable
+			List<MapItemBase> mapsForThisLineAndValues = mappedContext.GetMapsRelatedToMenuItemList(mapsForThisLine); //ApplyMaps applies menu maps against values to find which are applicable
 
 			//Compare applicable maps against all line values
 			finalMapList = null;
@@ -526,7 +526,7 @@ namespace BRANELOR.Cyrarex.Core
 			//Call any 'AlwaysRun' maps that aren't from keyword mappings or from line translations
 			foreach (MapItemAndParam map in GetAlwaysRunMaps(Context))
 			{
-				if (Context.ParamIsValid(map))
+				if (Context.MapParamIsAffected(map))
 				{
 					if (finalMapList == null)
 						finalMapList = new List<MapItemBase>();
@@ -550,7 +550,7 @@ namespace BRANELOR.Cyrarex.Core
 
 			if (items != null)
 			{ 
-				List<MapItemBase> filteredList = Context.ApplyMaps(items);
+				List<MapItemBase> filteredList = Context.GetMapsRelatedToMenuItemList(items);
 				RunMaps(Context, filteredList, Keyword, Keyword, KeywordId, ref AddedSomething);
 			}
 			return AddedSomething;

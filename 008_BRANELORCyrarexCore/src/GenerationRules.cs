@@ -521,7 +521,7 @@ namespace BRANELOR.Cyrarex.Core
                         // Parameters will have different syntax dimensions than their menu counterparts.
                     }
 
-                if (optional && menuSlot.Optional == SlotDefinitionOptional.@false)
+                if (optional && menuSlot.Optional == SlotDefinitionOptional.Required)
                     menuSlot.Optional = SlotDefinitionOptional.Optional;
 
                 menuSlot.Description = tableDescription;

@@ -453,7 +453,7 @@ namespace BRANELOR.Cyrarex.Core
             if (itemNumber < 0 || itemNumber >= this.MenuDefinition.SlotCount) return;
             if (rowIndex < 0 || rowIndex >= this.Content.Count) return;
 
-            this.Content[rowIndex].Content[itemNumber].State = MenuItemStates.Mapped;
+            this.Content[rowIndex].Content[itemNumber].SetState(MenuItemStates.Mapped);
         }
 
         internal void ClearAllErrorStateToUnmapped()
@@ -465,11 +465,11 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     if (this.Content[rowIndex].Content[itemIndex].EvaluatedValue != null && this.Content[rowIndex].Content[itemIndex].EvaluatedValue.Length > 0)
                     {
-                        this.Content[rowIndex].Content[itemIndex].State = MenuItemStates.Unmapped;
+                        this.Content[rowIndex].Content[itemIndex].SetState(MenuItemStates.Unmapped);
                     }
                     else
                     {
-                        this.Content[rowIndex].Content[itemIndex].State = MenuItemStates.Indeterminate;
+                        this.Content[rowIndex].Content[itemIndex].SetState(MenuItemStates.Indeterminate);
                     }
                 }
             }
@@ -493,7 +493,7 @@ namespace BRANELOR.Cyrarex.Core
 
         internal void ReplaceDataWith(MenuStorage source)
         {
-            if (this.MenuDefinition.Type == MenuDefinitionType.Indexed)
+            if (this.MenuDefinition.Type == MenuDefinitionType.Item1D)
             {
                 // update in-place or replace all?
                 if (this.Content.Count == 0)
@@ -516,7 +516,7 @@ namespace BRANELOR.Cyrarex.Core
                         {
                             destRow.Content[i].ReplaceDataWith(srcRow.Content[i]);
                         }
-                        else if (destRow.Content[i].State != MenuItemStates.Unmapped)
+                        else if (destRow.Content[i].GetState() != MenuItemStates.Unmapped)
                         {
                             destRow.Content[i].UpdateStateUnmapped();
                         }
@@ -857,7 +857,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             foreach (MenuStorageRowItem cell in this.Content)
             {
-                if (cell.State == MenuItemStates.Unmapped) return true;
+                if (cell.GetState() == MenuItemStates.Unmapped) return true;
             }
 
             return false;
@@ -867,7 +867,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             foreach (MenuStorageRowItem cell in this.Content)
             {
-                if (cell.State != MenuItemStates.Unmapped) cell.Value = string.Empty;
+                if (cell.GetState() != MenuItemStates.Unmapped) cell.Value = string.Empty;
             }
         
         }

@@ -252,7 +252,7 @@ namespace BRANELOR.Cyrarex.Core
       // always add the 'alwaysrun' MapItems
       foreach (MapItemAndParam mip in m_generationRule.GetAlwaysRunMaps(this))
       {
-        if (CheckMapItem(mip))
+        if (MapParamIsAffected(mip))
           mapItems.Add(mip);
       }
 
@@ -286,7 +286,7 @@ namespace BRANELOR.Cyrarex.Core
       foreach (MapItemAndParam mip in mapItems)
       {
         // The always-run maps are checked a second time just before they run.
-        if (CheckMapItem(mip))
+        if (MapParamIsAffected(mip))
           mip.MapItem.RunImport(this, importTarget);
       }
     }

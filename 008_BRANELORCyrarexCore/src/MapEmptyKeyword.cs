@@ -121,7 +121,7 @@ namespace BRANELOR.Cyrarex.Core
         }
             
         internal override bool AlwaysRun(MenuStorageHelperBase MapContext) {
-            return MapContext.Direction() == MappingDirection.Generation;
+            return MapContext.GetMappingDirection() == MappingDirection.Generation;
         }
     
         public MenuItem MenuItem {

@@ -244,7 +244,7 @@ namespace BRANELOR.Cyrarex.Core
             filterItems.Add(new MenuStorageHelper.ItemAndValueAndType(this.SumWaveScatDataMenu.LookupX, menuX, true));
             filterItems.Add(new MenuStorageHelper.ItemAndValueAndType(this.SumWaveScatDataMenu.LookupY, menuY, true));
             requestItems.Add(this.SumWaveScatDataMenu.LookupFileName);
-            List<string> result = gc.SearchGrid(menuId, filterItems, requestItems);
+            List<string> result = gc.FindFirstRowMatchingValuesAndReturnRequested(menuId, filterItems, requestItems);
             if ((result != null) && (result.Count == 1))
             {
                 lookupFileName = result[0];

@@ -5,15 +5,15 @@ namespace BRANELOR.Cyrarex.Core
     /// </summary>
     internal sealed class MapItemAndParam
     {
-        internal MapItemBase Map;
-        internal string ParamValue;
-        internal bool Reversed;
+        internal MapItemBase MapItem;
+        internal string MapParamName;
+        internal bool EvalResExpected;
 
         internal MapItemAndParam(MapItemBase map, string value, bool rev)
         {
-            Map = map;
-            ParamValue = value;
-            Reversed = rev;
+            MapItem = map;
+            MapParamName = value;
+            EvalResExpected = rev;
         }
     }
 }

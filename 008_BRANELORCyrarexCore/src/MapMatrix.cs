@@ -233,7 +233,7 @@ namespace BRANELOR.Cyrarex.Core
 				}
 			}
 
-			GenContext.SetMasterMatrix(ColKeywordtem, DoubleMatrix, StringMatrix);
+			GenContext.AppendMatrix(ColKeywordtem, DoubleMatrix, StringMatrix);
 
 			int RowCount = ColQualDdl.Count;
 			for (int row = 0; row < RowCount; row++)

@@ -548,7 +548,7 @@ namespace BRANELOR.Cyrarex.Core
             OutputNames.Add(LifeFreqRAOsDataMenu.LookupDirection);
             OutputNames.Add(LifeFreqRAOsDataMenu.LookupFileName);
 
-            List<String> Ret = gc.ExactMenuItemInputGetSingleOutputs(menuId, Values, OutputNames);
+            List<String> Ret = gc.FindFirstRowMatchingValuesAndReturnRequested(menuId, Values, OutputNames);
 
             if (Ret != null && Ret.Count == 2) //Data Record Found
             {
