@@ -11,8 +11,8 @@ namespace BRANELOR.Cyrarex.Core
 {
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
 	[System.SerializableAttribute()]
-	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true, Namespace = "http://schemas.example/2009/schemas/MenuKeywordMap")]
-	[System.Xml.Serialization.XmlRootAttribute(Namespace = "http://schemas.example/2009/schemas/MenuKeywordMap", IsNullable = false)]
+	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true, Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap")]
+	[System.Xml.Serialization.XmlRootAttribute(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", IsNullable = false)]
 	public class GenerationRule
 	{
 

@@ -188,7 +188,7 @@ namespace BRANELOR.Cyrarex.Core
 
 		/// <summary>
 		/// True when the text is a number, also with a unit after it ("5 mm"). With allowExpressions an
-		/// expression ("=[...]", "%1%...%E%", "(...)") or a list parameter ("/.../") counts as well.
+		/// expression ("=[...]", "6=[2*3]", "%1%...%E%", "(...)") or a list parameter ("/.../") counts as well.
 		/// </summary>
 		public static bool IsNumber(string value, bool allowExpressions)
 		{
@@ -211,7 +211,8 @@ namespace BRANELOR.Cyrarex.Core
 			}
 
 			return allowExpressions && (text.StartsWith("=") || text.StartsWith("(") || text.StartsWith("%")
-				|| StorageConstraintHelper.MultiPartEntryRe.IsMatch(text) || KeywordFileStorage.IsListParameter(text));
+				|| StorageConstraintHelper.EquationEntryRe.IsMatch(text) || StorageConstraintHelper.MultiPartEntryRe.IsMatch(text)
+				|| KeywordFileStorage.IsListParameter(text));
 		}
 
 		#endregion

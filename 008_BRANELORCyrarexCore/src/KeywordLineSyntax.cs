@@ -7,8 +7,8 @@ namespace BRANELOR.Cyrarex.Core
 	
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
 	[System.SerializableAttribute()]
-	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.keywordschemas.example/2009/schemas/KeywordSyntax")]
-	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.keywordschemas.example/2009/schemas/KeywordSyntax", IsNullable=false)]
+	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.branelor.com/2009/schemas/KeywordSyntax")]
+	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.branelor.com/2009/schemas/KeywordSyntax", IsNullable=false)]
     [System.Diagnostics.DebuggerDisplay("KeywordLineSyntax: {ToString()}")]
 	public class KeywordLineSyntax : KeywordSyntaxSubItem {
 		

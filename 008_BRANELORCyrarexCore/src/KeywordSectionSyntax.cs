@@ -6,8 +6,8 @@ namespace BRANELOR.Cyrarex.Core
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
     [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.keyword-schemas.example/2009/schemas/KeywordSyntax", AnonymousType = true)]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace = "http://www.keyword-schemas.example/2009/schemas/KeywordSyntax", IsNullable = false)]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.branelor.com/2009/schemas/KeywordSyntax", AnonymousType = true)]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace = "http://www.branelor.com/2009/schemas/KeywordSyntax", IsNullable = false)]
     public class KeywordSectionSyntax : KeywordSyntaxSubItem
     {
         private InvalidWhen[] syntaxConstraintField;

@@ -3,8 +3,8 @@ using System.Xml.Serialization;
 
 namespace BRANELOR.Cyrarex.Core
 {
-	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://schemas.keyword-vendor.example/2009/schemas/KeywordTemplateInfo")]
-	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://schemas.keyword-vendor.example/2009/schemas/KeywordTemplateInfo", IsNullable=false)]
+	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.branelor.com/2009/schemas/KeywordTemplateInfo")]
+	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.branelor.com/2009/schemas/KeywordTemplateInfo", IsNullable=false)]
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
 	[System.SerializableAttribute()]
 	public class KeywordTemplateExclusiveSections {

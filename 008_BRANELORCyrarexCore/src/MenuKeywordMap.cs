@@ -11,8 +11,8 @@ namespace BRANELOR.Cyrarex.Core
 
     [GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
     [SerializableAttribute()]
-    [XmlType(Namespace = "http://www.branelor.example/2009/schemas/MenuKeywordMap", AnonymousType = true)]
-    [XmlRoot(Namespace = "http://www.branelor.example/2009/schemas/MenuKeywordMap", IsNullable = false)]
+    [XmlType(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", AnonymousType = true)]
+    [XmlRoot(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", IsNullable = false)]
     public class MapGrid : MapItemBase
     {
         private GridMenu gridMenuField;
@@ -282,8 +282,8 @@ namespace BRANELOR.Cyrarex.Core
 
     [GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
     [SerializableAttribute()]
-    [XmlType(Namespace = "http://www.branelor.example/2009/schemas/MenuKeywordMap", AnonymousType = true)]
-    [XmlRoot(Namespace = "http://www.branelor.example/2009/schemas/MenuKeywordMap", IsNullable = false)]
+    [XmlType(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", AnonymousType = true)]
+    [XmlRoot(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", IsNullable = false)]
     public class MapGridLifeFreqRAOS : MapItemBase
     {
         private GridMenu gridMenuField;

@@ -5,8 +5,8 @@ namespace BRANELOR.Cyrarex.Core
 {
 	/// <remarks/>
 	[Serializable]
-	[XmlType(Namespace = "http://schemas.example/2009/schemas/Menus", AnonymousType = true)]
-	[XmlRoot(Namespace = "http://schemas.example/2009/schemas/Menus", IsNullable = false)]
+	[XmlType(Namespace = "http://www.branelor.com/2009/schemas/Menus", AnonymousType = true)]
+	[XmlRoot(Namespace = "http://www.branelor.com/2009/schemas/Menus", IsNullable = false)]
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
 	public class OptionList
 	{

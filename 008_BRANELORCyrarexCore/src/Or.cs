@@ -4,8 +4,8 @@ using System.Xml.Serialization;
 namespace BRANELOR.Cyrarex.Core
 {
 	[Serializable]
-	[XmlType(Namespace = "http://schemas.example/2009/schemas/KeywordSyntax", AnonymousType = true)]
-	[XmlRoot(Namespace = "http://schemas.example/2009/schemas/KeywordSyntax", IsNullable = false)]
+	[XmlType(Namespace = "http://www.branelor.com/2009/schemas/KeywordSyntax", AnonymousType = true)]
+	[XmlRoot(Namespace = "http://www.branelor.com/2009/schemas/KeywordSyntax", IsNullable = false)]
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
 	public class Or : SyntaxConstraintItemBase
 	{

@@ -9,8 +9,8 @@ using BRANELOR.Cyrarex.Units;
 
 namespace BRANELOR.Cyrarex.Core
 {
-	[Serializable, XmlRoot(Namespace = "http://schemas.example/2009/schemas/Menus" , IsNullable = false)]
-	[XmlType(Namespace = "http://schemas.example/2009/schemas/Menus", AnonymousType = true)]
+	[Serializable, XmlRoot(Namespace = "http://www.branelor.com/2009/schemas/Menus" , IsNullable = false)]
+	[XmlType(Namespace = "http://www.branelor.com/2009/schemas/Menus", AnonymousType = true)]
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
 	[DebuggerDisplay("SlotDefinition: {Name} ({Description}) - {Optional}")]
 	public class SlotDefinition

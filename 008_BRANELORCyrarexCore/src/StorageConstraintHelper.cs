@@ -19,6 +19,13 @@ namespace BRANELOR.Cyrarex.Core
             @"^(?<value>.+?)\s?(?<unit>mm|cm|m|in|N|lbf|kN|Nmm|lbfin|Nm|lbfft|N/m|lbf/in|N/mm|kN/mm|lbf/ft|kg/m|slug/ft|kg|slug)\s*$",
             RegexOptions.Compiled);
         /// <summary>
+        /// An entry holding an expression, "=[expression]", optionally after the value it gave
+        /// ("6=[2*3]"); the expression is the parenthesizedValue group.
+        /// </summary>
+        internal static Regex EquationEntryRe = new Regex(
+            @"^[^\[\]]*=\[(?<parenthesizedValue>.+)\]\s*$",
+            RegexOptions.Compiled);
+        /// <summary>
         /// Matches a whole entry of the form %n%text%E% where n has one to three digits;
         /// surrounding whitespace is allowed.
         /// </summary>
@@ -373,7 +380,12 @@ namespace BRANELOR.Cyrarex.Core
             Match unitMatch = MappableUnitRe.Match(value);
             if (!unitMatch.Success)
             {
-                hadParenthesizedText = StorageConstraintHelper.MultiPartEntryRe.IsMatch(value);
+                Match equationMatch = EquationEntryRe.Match(value);
+                hadParenthesizedText = equationMatch.Success;
+                if (hadParenthesizedText)
+                {
+                    str = equationMatch.Groups["parenthesizedValue"].Value;
+                }
                 return true;
             }
             if (unitSystem == UnitSystem.None)
@@ -383,10 +395,10 @@ namespace BRANELOR.Cyrarex.Core
             }
             string unitValue = unitMatch.Groups["unit"].Value;
             numericValueConversion = true;
-            // The pattern defines no parenthesizedValue group, so this is always false and the
-            // value group is used.
-            hadParenthesizedText = unitMatch.Groups["parenthesizedValue"].Success;
-            str = hadParenthesizedText ? unitMatch.Groups["parenthesizedValue"].Value : unitMatch.Groups["value"].Value;
+            // An expression written "=[...]" before the unit is evaluated first, then scaled.
+            Match valueEquationMatch = EquationEntryRe.Match(unitMatch.Groups["value"].Value);
+            hadParenthesizedText = valueEquationMatch.Success;
+            str = hadParenthesizedText ? valueEquationMatch.Groups["parenthesizedValue"].Value : unitMatch.Groups["value"].Value;
             // With a known dimension the factor is checked against that dimension; otherwise it
             // converts to the base unit of whatever the unit is.
             if (dimension != KeywordEntrySyntaxDimension.None)
