@@ -129,15 +129,15 @@ namespace BRANELOR.Cyrarex.Core
 			return 1;
 		}
 
-		/// <summary>Line items this entry takes of those left: a list takes them all, any other entry one.</summary>
+		/// <summary>Line items one storage of this entry takes of those left: one (each item of a list gets its own).</summary>
 		internal int GetActualLineEntries(int entriesLeft)
 		{
-			return List ? entriesLeft : Math.Min(1, entriesLeft);
+			return Math.Min(1, entriesLeft);
 		}
 
 		/// <summary>
 		/// True when the text fits this entry: a tag-only entry is its tag; a tagged entry starts with
-		/// its tag ("TAG=value"); an empty value fits an optional entry; a numeric entry holds numbers
+		/// its tag (tag "DIA=", text "DIA=0.5"); an empty value fits an optional entry; a numeric entry holds numbers
 		/// (with a unit, or, when allowed, expressions and parameters). The text of a bad line fits
 		/// any entry.
 		/// </summary>
@@ -160,12 +160,7 @@ namespace BRANELOR.Cyrarex.Core
 				{
 					return false;
 				}
-				text = text.Substring(Tag.Length).TrimStart();
-				if (!text.StartsWith("="))
-				{
-					return false;
-				}
-				text = text.Substring(1).Trim();
+				text = text.Substring(Tag.Length).Trim();
 			}
 
 			if (text.Length == 0)

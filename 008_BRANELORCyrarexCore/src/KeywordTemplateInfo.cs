@@ -594,8 +594,8 @@ namespace BRANELOR.Cyrarex.Core
                                 {
 									AppendToValidationReport(
 										"Violation: No Keyword Terms of type=\"{0}\" found in Keyword Syntax for Constraint \"{1}\"",
-										_cl.Name,
-										_test.Value);
+										_test.Value,
+										_cl.Name);
                                 }
                             }
                         }
