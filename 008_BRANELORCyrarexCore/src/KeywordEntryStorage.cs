@@ -667,7 +667,7 @@ namespace BRANELOR.Cyrarex.Core
                 }
 
                 // Messages are joined with single spaces, and the trailing space is trimmed.
-                Issue = new Issue(message.ToString().TrimEnd(), IsValid ? IssueLevels.Error : IssueLevels.Info, TopContainer.FindLineForStorage(this.GetParent<KeywordLineStorage>()));
+                Issue = new Issue(message.ToString().TrimEnd(), IsValid ? IssueLevels.Info : IssueLevels.Error, TopContainer.FindLineForStorage(this.GetParent<KeywordLineStorage>()));
             }
         }
 

@@ -12,11 +12,12 @@ namespace BRANELOR.Cyrarex.Core
     public class StorageConstraintHelper
     {
         /// <summary>
-        /// A value followed by one of the listed unit suffixes, with optional whitespace between;
-        /// "12.5 kN" gives value "12.5" and unit "kN", "5 mm" value "5" and unit "mm".
+        /// A value (ending as a number, an expression or a parameter does) followed by one of the
+        /// listed unit suffixes, with optional whitespace between; "12.5 kN" gives value "12.5" and
+        /// unit "kN", "5 mm" value "5" and unit "mm"; a name such as "run.keyxm" has no unit.
         /// </summary>
         internal static Regex MappableUnitRe = new Regex(
-            @"^(?<value>.+?)\s?(?<unit>mm|cm|m|in|N|lbf|kN|Nmm|lbfin|Nm|lbfft|N/m|lbf/in|N/mm|kN/mm|lbf/ft|kg/m|slug/ft|kg|slug)\s*$",
+            @"^(?<value>.*?[\d.\])%])\s?(?<unit>mm|cm|m|in|N|lbf|kN|Nmm|lbfin|Nm|lbfft|N/m|lbf/in|N/mm|kN/mm|lbf/ft|kg/m|slug/ft|kg|slug)\s*$",
             RegexOptions.Compiled);
         /// <summary>
         /// An entry holding an expression, "=[expression]", optionally after the value it gave
