@@ -18,6 +18,8 @@ namespace Cyrarex.Example
                     return UtilCommands.Run(args);
                 case "licence":
                     return LicensingCommands.Licence(args);
+                case "keywords":
+                    return KeywordCommands.Keywords(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
