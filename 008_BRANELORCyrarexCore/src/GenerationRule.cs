@@ -264,7 +264,7 @@ namespace BRANELOR.Cyrarex.Core
 
 			if (includeEmptyMenus)
 			{
-				foreach (var menudefKeyVal in menuUsage.Where(e => !IsReferenceOnlyMenu(e.Key) && targetGuiFileSection.GetMenu(e.Value) == null))
+				foreach (var menudefKeyVal in menuUsage.Where(e => !IsReferenceOnlyMenu(e.Key) && targetGuiFileSection.GetMenuStorage(e.Value) == null))
 				{
 					importContext.CreateDummyMenuEntry(targetGuiFileSection, menudefKeyVal.Key);
 				}
@@ -338,12 +338,12 @@ namespace BRANELOR.Cyrarex.Core
 			bool menusExist = false;
 			foreach (UsesMenu uses in this.UsesMenu)
 			{
-				MenuStorage ms = sourceGuiFileSection.FindMenu(uses.Name);
+				MenuStorage ms = sourceGuiFileSection.GetMenuStorage(uses.Name);
 				if (ms != null)
 					menusExist = true;
 				else if (sourceAssocGuiFileSection != null)
 				{
-					ms = sourceAssocGuiFileSection.FindMenu(uses.Name);
+					ms = sourceAssocGuiFileSection.GetMenuStorage(uses.Name);
 				}
 				if (ms != null)
 				{
@@ -383,7 +383,7 @@ namespace BRANELOR.Cyrarex.Core
 
 				//Initial keyword contributes a tiny bit (only one slot for the keyword at minimum based on Syntax
 				KeywordStorage newKeywordStorage = (KeywordStorage)targetKeywordFileSectionSyntax.FindKeywordSyntax(uses.Name).CreateAppropriateStorage(unitSystem);
-				newKeywordStorage.Content.Add(new KeywordLineStorage(new Tuple<string, bool>(Tokens.KeywordBeginDataToken + uses.Name, false), SyntaxLineType.Keyword, unitSystem)); //We use the 'Syntax' version of the keyword entry.
+				newKeywordStorage.Content.Add(new KeywordLineStorage(new Tuple<string, bool>(KeywordTokens.KeywordStart + uses.Name, false), SyntaxLineType.Keyword, unitSystem)); //We use the 'Syntax' version of the keyword entry.
 				keywordsMatched[keywordId] = newKeywordStorage;
 				KeywordMatchAnyData[keywordId] = false;
 			}

@@ -120,7 +120,7 @@ namespace BRANELOR.Cyrarex.Core
 
                 if (existingSection != null)
                 {
-                    existingSection.MergeDataFrom(newSection, replaceExisting);
+                    existingSection.MergeContent(newSection, replaceExisting);
                 }
                 else
                 {

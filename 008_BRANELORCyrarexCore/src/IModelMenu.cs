@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -503,7 +504,7 @@ namespace BRANELOR.Cyrarex.Core
                 }
                 else if (source.Content.Count == 0)
                 {
-                    this.Content[0].Content.ForEach(p => p.UpdateStateUnmapped());
+                    this.Content[0].Content.ForEach(p => p.SetState(MenuItemStates.Unmapped));
                     return;
                 }
                 else    // all in place
@@ -514,11 +515,11 @@ namespace BRANELOR.Cyrarex.Core
                     {
                         if (srcRow.Content[i].Value != null && srcRow.Content[i].Value.Length > 0)
                         {
-                            destRow.Content[i].ReplaceDataWith(srcRow.Content[i]);
+                            destRow.Content[i].Map(srcRow.Content[i]);
                         }
                         else if (destRow.Content[i].GetState() != MenuItemStates.Unmapped)
                         {
-                            destRow.Content[i].UpdateStateUnmapped();
+                            destRow.Content[i].SetState(MenuItemStates.Unmapped);
                         }
                     }
                     return;
@@ -636,6 +637,79 @@ namespace BRANELOR.Cyrarex.Core
         protected override bool IsValidParent(IStorageContainer value)
         {
             return value is GuiFileSectionStorage;
+        }
+
+        #endregion
+
+        #region Map support
+
+        /// <summary>
+        /// Loads the related items of a generation step from the row: each slot's value becomes the
+        /// given name of its item (an empty value leaves the item unset). False past the last row.
+        /// </summary>
+        internal bool FillRelatedItemsFromRow(int rowIndex, Dictionary<string, MenuStorageHelper.RelatedItem> relatedItems)
+        {
+            if (rowIndex < 0 || rowIndex >= this.Content.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < this.MenuDefinition.SlotCount; i++)
+            {
+                string value = this.Content[rowIndex].GetValueN(i);
+                relatedItems[this.MenuDefinition.SlotDefinition[i].Name] = string.IsNullOrEmpty(value)
+                    ? new MenuStorageHelper.RelatedItem()
+                    : new MenuStorageHelper.RelatedItem(value, string.Empty);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Marks a menu whose whole content was migrated from keywords: no cell counts as mapped.
+        /// </summary>
+        internal void FlagFaulty()
+        {
+            ClearAllErrorStateToUnmapped();
+        }
+
+        /// <summary>
+        /// True when every row has an empty first (name) cell.
+        /// </summary>
+        internal bool HasEmptyNameCellsOnly()
+        {
+            return this.Content.All(row => string.IsNullOrEmpty(row.GetValueN(0)));
+        }
+
+        /// <summary>
+        /// Removes the rows whose first (name) cell is empty.
+        /// </summary>
+        internal void RemoveEmptyNameCells()
+        {
+            foreach (MenuStorageRow row in this.Content.Where(r => string.IsNullOrEmpty(r.GetValueN(0))).ToList())
+            {
+                this.Content.Remove(row);
+            }
+        }
+
+        /// <summary>
+        /// Fills the empty cells of slots that have an option list with the slot's default.
+        /// </summary>
+        internal void MendMissingAggregators()
+        {
+            for (int i = 0; i < this.MenuDefinition.SlotCount; i++)
+            {
+                SlotDefinition slot = this.MenuDefinition.SlotDefinition[i];
+                if (slot.OptionList == null || slot.Default == null)
+                {
+                    continue;
+                }
+                foreach (MenuStorageRow row in this.Content)
+                {
+                    if (string.IsNullOrEmpty(row.Content[i].Value))
+                    {
+                        row.Content[i].Value = slot.Default;
+                    }
+                }
+            }
         }
 
         #endregion

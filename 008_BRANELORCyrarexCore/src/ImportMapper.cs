@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BRANELOR.Cyrarex.Core
 {
@@ -334,7 +335,7 @@ namespace BRANELOR.Cyrarex.Core
           MenuStorage mstore = importTarget.GetMenuStorage(mdef);
           // Only menus that are not item menus are flagged, and only if they already exist in the
           // target.
-          if (mdef.Type != MenuType.Item && mstore != null)
+          if (mdef.Type != MenuDefinitionType.Item1D && mstore != null)
           {
             //Faulty Storage - whole Menu Defnition Migrated
             mstore.FlagFaulty();
@@ -436,6 +437,202 @@ namespace BRANELOR.Cyrarex.Core
       Boolean append = false;
       mstore.SetItemValue(menuItem.Item, value, out append);
     }
+    #endregion
+
+    #region Operations the maps call
+
+    // Keyword values are read from the values of this pass (a read leaves the value queued, a
+    // get consumes it); menu values go to the menus through AddMenuPropagatedValue and are written
+    // at the end of the pass.
+
+    private readonly Dictionary<KeywordItem, List<String>> m_keywordColumnValues = new Dictionary<KeywordItem, List<String>>();
+    private readonly Dictionary<string, int> m_messageIds = new Dictionary<string, int>();
+
+    /// <summary>True once nothing is left to import.</summary>
+    internal bool Errors
+    {
+      get { return !IsInProgress(); }
+    }
+
+    /// <summary>Runs the maps of the keywords whose values this pass holds.</summary>
+    internal void StartPass(GuiFileSectionStorage importTarget)
+    {
+      EvaluateAllMapParams();
+      List<MapItemAndParam> mapItems = new List<MapItemAndParam>();
+      List<KeywordItem> unmapped = new List<KeywordItem>();
+      foreach (KeywordItem key in m_importValues.Keys)
+      {
+        List<MapItemAndParam> currMapItems = m_generationRule.GetMapsForItem(key);
+        if (currMapItems != null)
+          mapItems.AddRange(currMapItems.Where(m => !mapItems.Contains(m)));
+        else
+          unmapped.Add(key);
+      }
+      Boolean warn = false;
+      foreach (KeywordItem key in unmapped)
+        GetImportValue(key, ref warn);
+      foreach (MapItemAndParam mip in mapItems)
+      {
+        if (MapParamIsAffected(mip))
+          mip.MapItem.RunImport(this, importTarget);
+      }
+    }
+
+    /// <summary>Writes the menu values of the pass and reads the next lines.</summary>
+    internal void EndPass(GuiFileSectionStorage importTarget)
+    {
+      PropagateMigratedItems(importTarget);
+      Initialise();
+    }
+
+    /// <summary>Lookup tables add no rows of their own here.</summary>
+    internal void AddMenuItemsForActivedLookups()
+    {
+    }
+
+    /// <summary>Gives a menu that received nothing its empty storage.</summary>
+    internal void CreateDummyMenuEntry(GuiFileSectionStorage importTarget, byte menuId)
+    {
+      GetMenuStorage(importTarget, menuId);
+    }
+
+    internal void AddMenu(GuiFileSectionStorage importTarget, byte menuId) { GetMenuStorage(importTarget, menuId); }
+    internal void AddMenuStored(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
+    internal void SaveApplicableMenu(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
+    internal void AppendMenus(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
+    internal void NextLineInSection(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
+
+    internal void AddMenuItem(MenuItem item, string value, bool isDoubleMapped) { AddMenuPropagatedValue(item, value, isDoubleMapped); }
+    internal void AddValueForSlot(MenuItem item, string value, bool isDoubleMapped) { AddMenuPropagatedValue(item, value, isDoubleMapped); }
+    internal void PassValueToGui(MenuItem item, string value, bool containsDefaultedValues) { AddMenuPropagatedValue(item, value, false); }
+    internal void SetMenu(MenuItem item, string value, bool isBackwardCompatible) { AddMenuPropagatedValue(item, value, false); }
+
+    /// <summary>Sets the menu value when the keyword gave one.</summary>
+    internal void SetMenuValue(MenuItem item, string value, bool keywordHit)
+    {
+      if (keywordHit && !string.IsNullOrEmpty(value))
+        AddMenuPropagatedValue(item, value, false);
+    }
+
+    internal string FindKeywordValue(KeywordItem keyword) { return GetKeywordValue(keyword); }
+    internal string GetKeywordItemValue(KeywordItem keyword) { return GetEvaluatedKeywordValue(keyword); }
+    internal bool HadKeywordItem(KeywordItem keyword) { return ContainsImportedKeyword(keyword); }
+
+    internal string GetKeywordVal(KeywordItem keyword)
+    {
+      Boolean warn = false;
+      return GetImportValue(keyword, ref warn);
+    }
+
+    /// <summary>Consumes the keyword value; hit tells whether there was one.</summary>
+    internal string ReadKeywordValue(KeywordItem keyword, ref bool hit)
+    {
+      Boolean warn = false;
+      string value = GetImportValue(keyword, ref warn);
+      hit |= value.Length > 0;
+      return value;
+    }
+
+    /// <summary>Consumes the keyword value; isEmpty tells whether there was none.</summary>
+    internal string GetKeywordValWithDefault(KeywordItem keyword, ref bool isEmpty)
+    {
+      Boolean warn = false;
+      string value = GetImportValue(keyword, ref warn);
+      isEmpty = value.Length == 0;
+      return value;
+    }
+
+    internal string ReadKeyword(KeywordItem keyword, ref bool fromIncludedFile) { return GetImportValue(keyword, ref fromIncludedFile); }
+    internal string GetNextParameter(KeywordItem keyword, ref bool fromIncludedFile) { return GetImportValue(keyword, ref fromIncludedFile); }
+    internal string GetValueForKeywordAt(KeywordItem keyword, ref bool fromIncludedFile) { return GetImportValue(keyword, ref fromIncludedFile); }
+
+    /// <summary>The values of the keyword this pass still holds.</summary>
+    internal string[] KeywordListFieldsRemaining(KeywordItem keyword)
+    {
+      return m_importValues.ContainsKey(keyword) ? m_importValues[keyword].Select(v => v.ImportedValue).ToArray() : new string[0];
+    }
+
+    /// <summary>A keyword value read as its menu option's user text.</summary>
+    internal string StringModifierListImport(MenuItem item, string value)
+    {
+      SlotDefinition slot = m_menuDefinitions.ContainsKey(item.MenuId) ? m_menuDefinitions[item.MenuId].FindSlotByName(item.Item) : null;
+      return slot == null ? value : slot.KeywordValueToMenuValue(value);
+    }
+
+    internal void SetValueForKeywordAt(KeywordItem keyword, string value)
+    {
+      if (!m_keywordColumnValues.ContainsKey(keyword))
+        m_keywordColumnValues[keyword] = new List<String>();
+      m_keywordColumnValues[keyword].Add(value);
+    }
+
+    internal int GetMenuCountForKeywordAt(KeywordItem keyword)
+    {
+      return m_keywordColumnValues.ContainsKey(keyword) ? m_keywordColumnValues[keyword].Count : 0;
+    }
+
+    internal string GetMenuItemForKeywordAt(KeywordItem keyword, int index)
+    {
+      return index < GetMenuCountForKeywordAt(keyword) ? m_keywordColumnValues[keyword][index] : String.Empty;
+    }
+
+    /// <summary>Position of the named menu among the menus of the rule, or -1.</summary>
+    internal int GetMenuSelectionByName(string menuName)
+    {
+      int index = 0;
+      foreach (MenuDefinition definition in m_menuDefinitions.Values)
+      {
+        if (definition.Name == menuName)
+          return index;
+        index++;
+      }
+      return -1;
+    }
+
+    internal int FindMenuSelectionByName(string menuName) { return GetMenuSelectionByName(menuName); }
+    internal int GetInternalRuleIdByName(string menuName) { return GetMenuSelectionByName(menuName); }
+    internal int GetInternalLookupRuleIdByName(string menuName) { return GetMenuSelectionByName(menuName); }
+
+    /// <summary>A double-mapped menu item that received no value keeps its menu blank.</summary>
+    private void PopulateImportedValuesConflicts()
+    {
+      foreach (KeywordItem key in m_importValues.Keys.ToList())
+      {
+        if (m_importValues[key].Count == 0)
+          m_importValues.Remove(key);
+      }
+    }
+
+    private bool IsMenuBlank(byte menuId)
+    {
+      return m_lockedMenus.Contains(menuId) && !m_menuMigratedValues.Keys.Any(k => k.MenuId == menuId);
+    }
+
+    private MenuItem GetOriginalMenuItem(byte menuId)
+    {
+      MenuDefinition definition = m_menuDefinitions[menuId];
+      return new MenuItem(menuId, definition.SlotDefinition[0].Name);
+    }
+
+    private MenuItem GetDoubleMappedMenuItem(byte menuId)
+    {
+      MenuDefinition definition = m_menuDefinitions[menuId];
+      return new MenuItem(menuId, definition.SlotDefinition[definition.SlotCount > 1 ? 1 : 0].Name);
+    }
+
+    private string GetMenuName(byte menuId)
+    {
+      return m_menuDefinitions[menuId].Name;
+    }
+
+    /// <summary>The number of a message, the same for the same text.</summary>
+    private int GetFreeMessageId(string message)
+    {
+      if (!m_messageIds.ContainsKey(message))
+        m_messageIds[message] = m_messageIds.Count + 1;
+      return m_messageIds[message];
+    }
+
     #endregion
 
     #region Nested Types

@@ -145,6 +145,19 @@ namespace BRANELOR.Cyrarex.Core
             return keywords.Count == 0 ? null : "Line not recognized; it may belong to " + string.Join(", ", keywords) + ".";
         }
 
+        /// <summary>
+        /// After generation: drops the keywords that hold only their own line although their syntax
+        /// asks for data lines.
+        /// </summary>
+        internal void PurgeSuppressedKeywords()
+        {
+            foreach (KeywordStorage keyword in this.Content.OfType<KeywordStorage>().Where(k => k.Syntax != null && k.GetMatchedLineList().Count == 0
+                && k.Syntax.AllLinesSyntax.Any(l => l.IsRequired())).ToList())
+            {
+                this.Content.Remove(keyword);
+            }
+        }
+
         internal bool ImplIsSameSection(KeywordFileSectionStorage section)
         {
             return section.Name == this.Name;

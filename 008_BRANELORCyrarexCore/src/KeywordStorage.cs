@@ -177,6 +177,28 @@ namespace BRANELOR.Cyrarex.Core
         }
 
         /// <summary>
+        /// Puts a generated container into this keyword: the content of a container of this
+        /// keyword's syntax joins this keyword, any other container is added as it is. Returns
+        /// where the element went and the element, so the caller can take it out again.
+        /// </summary>
+        internal Tuple<KeywordStorageContainer, KeywordStorageBase> Clone(KeywordStorageContainer generated)
+        {
+            if (generated.HasSyntax(this.Syntax))
+            {
+                KeywordStorageBase last = null;
+                foreach (KeywordStorageBase item in generated.Content.ToList())
+                {
+                    Content.Add(item);
+                    last = item;
+                }
+                return new Tuple<KeywordStorageContainer, KeywordStorageBase>(this, last);
+            }
+
+            Content.Add(generated);
+            return new Tuple<KeywordStorageContainer, KeywordStorageBase>(this, generated);
+        }
+
+        /// <summary>
         /// The evaluated values of the named entry over all lines of this keyword, in line order.
         /// </summary>
         internal IEnumerable<string> GetValueList(string entryName)

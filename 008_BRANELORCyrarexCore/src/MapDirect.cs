@@ -107,7 +107,7 @@ namespace BRANELOR.Cyrarex.Core
 
                 for (int i = 0; i < Math.Min(numberInInput, numberWanted); i++) {
                     if (inputValues[i] != string.Empty) {
-                        Line.NormalAddField(this.KeywordItem.Item, inputValues[i].Trim());
+                        Line.SetEntryValue(this.KeywordItem.Item, inputValues[i].Trim());
                     }
                 }
 
@@ -128,9 +128,9 @@ namespace BRANELOR.Cyrarex.Core
                 string menuValue = GenContext.MarkMenuAsUsed(this.MenuItem);
                 if (this.QuoteKeywordItem) {
 					string quotedVersion = MakeQuotedVersion(menuValue);
-                    Line.NormalAddField(this.KeywordItem.Item, quotedVersion);
+                    Line.SetEntryValue(this.KeywordItem.Item, quotedVersion);
                 } else {
-                    Line.NormalAddField(this.KeywordItem.Item, menuValue);
+                    Line.SetEntryValue(this.KeywordItem.Item, menuValue);
                 }
             }
             AddedSomething = true;

@@ -144,13 +144,13 @@ namespace BRANELOR.Cyrarex.Core
                             if (oneGenerated)
                             { // generate single
 
-                                LineStorage.NormalAddField(DirectGen[0].Item, value);
+                                LineStorage.SetEntryValue(DirectGen[0].Item, value);
                                 AddedSomething = true;
                                 if (singleIsList)
                                 {
                                     if (forceSingle)
                                     {
-                                        extra = (LineStorage.ListGetNumFields(DirectGen[0].Item) >= maxInList);
+                                        extra = (LineStorage.CountEntries(DirectGen[0].Item) >= maxInList);
                                     }
                                     else
                                     {
@@ -177,7 +177,7 @@ namespace BRANELOR.Cyrarex.Core
                             {
                                 for (int i = 0; i < 3 && i < splitSize; i++) 
                                 {
-                                    LineStorage.NormalAddField(DirectGen[i+1].Item, splitValue[i]);
+                                    LineStorage.SetEntryValue(DirectGen[i+1].Item, splitValue[i]);
                                 }
                                 AddedSomething = true;
                             }

@@ -1494,53 +1494,53 @@ namespace BRANELOR.Cyrarex.Core
             bool flexEA2D = !Cyrarex.Util.BRANELORDoubleParser.TryParse(flexEA, out dummy);
 
             // main keywords.
-            LineStorage.SetSyntaxValue(this.KeywordFlexSetName.Item, flexName);
+            LineStorage.SetEntryValue(this.KeywordFlexSetName.Item, flexName);
 
             if (!string.IsNullOrEmpty(hasBuoyancy) && hasBuoyancy.Equals("Yes"))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexBuoyOption.Item, hasBuoyancy);
+                LineStorage.SetEntryValue(this.KeywordFlexBuoyOption.Item, hasBuoyancy);
             }
 
             // on depedancy EIyy
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessLinear) && !string.IsNullOrEmpty(flexEIyy))
             {
                 flexEIyy = GenContext.GetMenuValue(this.MenuFlexEIyy);
-                LineStorage.SetSyntaxValue(this.KeywordFlexEIyyCurve.Item, flexEIyy);
+                LineStorage.SetEntryValue(this.KeywordFlexEIyyCurve.Item, flexEIyy);
             }
 
             // on depedancy EIzz
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessLinear) && !string.IsNullOrEmpty(flexEIyy))
             {
                 flexEIzz = GenContext.GetMenuValue(this.MenuFlexEIzz);
-                LineStorage.SetSyntaxValue(this.KeywordFlexEIzzCurve.Item, flexEIzz);
+                LineStorage.SetEntryValue(this.KeywordFlexEIzzCurve.Item, flexEIzz);
             }
 
             // on dependancy GJ
             if (flexGJ2D && !string.IsNullOrEmpty(flexGJ))
             {
                 flexGJ = GenContext.GetMenuValue(this.MenuFlexGJ);
-                LineStorage.SetSyntaxValue(this.KeywordFlexGJCurve.Item, flexGJ);
+                LineStorage.SetEntryValue(this.KeywordFlexGJCurve.Item, flexGJ);
             }
 
             // on dependancy EA
             if (flexEA2D && !string.IsNullOrEmpty(flexEA))
             {
                 flexEA = GenContext.GetMenuValue(this.MenuFlexEA);
-                LineStorage.SetSyntaxValue(this.KeywordFlexEACurve.Item, flexEA);
+                LineStorage.SetEntryValue(this.KeywordFlexEACurve.Item, flexEA);
             }
 
             // on depedancy EIyy, nonlinear bending stiffness
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessNonLinear) && !string.IsNullOrEmpty(flexEIyy))
             {
                 flexEIyy = GenContext.GetMenuValue(this.MenuFlexEIyy);
-                LineStorage.SetSyntaxValue(this.KeywordFlexEICurve.Item, flexEIyy);
+                LineStorage.SetEntryValue(this.KeywordFlexEICurve.Item, flexEIyy);
             }
 
             // on depedancy EIyy, hysteresis bending stiffness 
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessHysteresis) && !string.IsNullOrEmpty(flexEIyy))
             {
                 flexEIyy = GenContext.GetMenuValue(this.MenuFlexEIyy);
-                LineStorage.SetSyntaxValue(this.KeywordFlexEIHystCurve.Item, flexEIyy);
+                LineStorage.SetEntryValue(this.KeywordFlexEIHystCurve.Item, flexEIyy);
             }
 
             // some were added
@@ -1623,67 +1623,67 @@ namespace BRANELOR.Cyrarex.Core
             // on depedancy EIyy
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessNone) && !string.IsNullOrEmpty(flexEIyy))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexEIyy.Item, flexEIyy);
+                LineStorage.SetEntryValue(this.KeywordFlexEIyy.Item, flexEIyy);
             }
 
             // on depedancy EIzz
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessNone) && !string.IsNullOrEmpty(flexEIzz))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexEIzz.Item, flexEIzz);
+                LineStorage.SetEntryValue(this.KeywordFlexEIzz.Item, flexEIzz);
             }
 
             // on dependancy GJ
             if (!string.IsNullOrEmpty(flexGJ))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexGJ.Item, flexGJ);
+                LineStorage.SetEntryValue(this.KeywordFlexGJ.Item, flexGJ);
             }
 
             // on dependancy EA
             if (!string.IsNullOrEmpty(flexEA))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexEA.Item, flexEA);
+                LineStorage.SetEntryValue(this.KeywordFlexEA.Item, flexEA);
             }
 
             // on depedancy m
             if (!string.IsNullOrEmpty(flexm))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexm.Item, flexm);
+                LineStorage.SetEntryValue(this.KeywordFlexm.Item, flexm);
             }
 
             // on depedancy p
             if (!string.IsNullOrEmpty(flexp))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexp.Item, flexp);
+                LineStorage.SetEntryValue(this.KeywordFlexp.Item, flexp);
             }
 
             // on depedancy Di
             if (!string.IsNullOrEmpty(flexDi))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexDi.Item, flexDi);
+                LineStorage.SetEntryValue(this.KeywordFlexDi.Item, flexDi);
             }
 
             // on depedancy Dd
             if (!string.IsNullOrEmpty(flexDd))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexDd.Item, flexDd);
+                LineStorage.SetEntryValue(this.KeywordFlexDd.Item, flexDd);
             }
 
             // on depedancy Db
             if (!string.IsNullOrEmpty(flexDb))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexDb.Item, flexDb);
+                LineStorage.SetEntryValue(this.KeywordFlexDb.Item, flexDb);
             }
 
             // on depedancy Do
             if (!string.IsNullOrEmpty(flexDo))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexDo.Item, flexDo);
+                LineStorage.SetEntryValue(this.KeywordFlexDo.Item, flexDo);
             }
 
             // on depedancy Dc
             if (!string.IsNullOrEmpty(flexDc))
             {
-                LineStorage.SetSyntaxValue(this.KeywordFlexDc.Item, flexDc);
+                LineStorage.SetEntryValue(this.KeywordFlexDc.Item, flexDc);
             }
 
             AddedSomething = true;
@@ -1717,18 +1717,18 @@ namespace BRANELOR.Cyrarex.Core
             // curve2d used or not
             bool rigidElasticE2D = !Cyrarex.Util.BRANELORDoubleParser.TryParse(rigidElasticE, out dummy);
 
-            LineStorage.SetSyntaxValue(this.KeywordRigidElasticSetName.Item, rigidName);
+            LineStorage.SetEntryValue(this.KeywordRigidElasticSetName.Item, rigidName);
 
             if (!string.IsNullOrEmpty(hasBuoyancy) && hasBuoyancy.Equals("Yes"))
             {
                 // only if there is any buoyancy
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticBuoyOption.Item, hasBuoyancy);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticBuoyOption.Item, hasBuoyancy);
             }
 
             if (rigidElasticE2D)
             {
                 rigidElasticE = GenContext.GetMenuValue(this.MenuRigidElasticE);
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticECurve.Item, rigidElasticE);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticECurve.Item, rigidElasticE);
             }
 
             AddedSomething = true;
@@ -1809,73 +1809,73 @@ namespace BRANELOR.Cyrarex.Core
             // on depedancy E
             if (!string.IsNullOrEmpty(rigidElasticE))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticE.Item, rigidElasticE);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticE.Item, rigidElasticE);
             }
 
             // on dependancy G
             if (!string.IsNullOrEmpty(rigidElasticG))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticG.Item, rigidElasticG);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticG.Item, rigidElasticG);
             }
 
             // on depedancy Do 
             if (!string.IsNullOrEmpty(rigidElasticDo))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticDo.Item, rigidElasticDo);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticDo.Item, rigidElasticDo);
             }
 
             // on depedancy Di 
             if (!string.IsNullOrEmpty(rigidElasticDi))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticDi.Item, rigidElasticDi);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticDi.Item, rigidElasticDi);
             }
 
             // on depedancy rho
             if (!string.IsNullOrEmpty(rigidElasticrho))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticrho.Item, rigidElasticrho);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticrho.Item, rigidElasticrho);
             }
 
             // on depedancy A
             if (!string.IsNullOrEmpty(rigidElasticA))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticA.Item, rigidElasticA);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticA.Item, rigidElasticA);
             }
 
             // on depedancy I
             if (!string.IsNullOrEmpty(rigidElasticI))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticI.Item, rigidElasticI);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticI.Item, rigidElasticI);
             }
 
             // on depedancy J
             if (!string.IsNullOrEmpty(rigidElasticJ))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticJ.Item, rigidElasticJ);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticJ.Item, rigidElasticJ);
             }
 
             // on depedancy Dd
             if (!string.IsNullOrEmpty(rigidElasticDd))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticDd.Item, rigidElasticDd);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticDd.Item, rigidElasticDd);
             }
 
             // done above!
             if (!string.IsNullOrEmpty(rigidElasticDd))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticDd.Item, rigidElasticDd);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticDd.Item, rigidElasticDd);
             }
 
             // on depedancy Db
             if (!string.IsNullOrEmpty(rigidElasticDb))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticDb.Item, rigidElasticDb);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticDb.Item, rigidElasticDb);
             }
 
             // on depedancy Dc
             if (!string.IsNullOrEmpty(rigidElasticDc))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidElasticDc.Item, rigidElasticDc);
+                LineStorage.SetEntryValue(this.KeywordRigidElasticDc.Item, rigidElasticDc);
             }
 
             // some were added
@@ -1904,14 +1904,14 @@ namespace BRANELOR.Cyrarex.Core
 
             string rigidPlasticHardening = GenContext.GetMenuValue(this.MenuRigidPlasticHardening);
 
-            LineStorage.SetSyntaxValue(this.KeywordRigidPlasticSetName.Item, rigidName);
+            LineStorage.SetEntryValue(this.KeywordRigidPlasticSetName.Item, rigidName);
 
             if (!string.IsNullOrEmpty(hasBuoyancy) && hasBuoyancy.Equals("Yes"))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticBuoyOption.Item, hasBuoyancy);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticBuoyOption.Item, hasBuoyancy);
             }
 
-            LineStorage.SetSyntaxValue(this.KeywordRigidPlasticHardeningName.Item, rigidPlasticHardening);
+            LineStorage.SetEntryValue(this.KeywordRigidPlasticHardeningName.Item, rigidPlasticHardening);
 
             AddedSomething = true;
         }
@@ -1991,73 +1991,73 @@ namespace BRANELOR.Cyrarex.Core
             // on depedancy E
             if (!string.IsNullOrEmpty(rigidPlasticE))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticE.Item, rigidPlasticE);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticE.Item, rigidPlasticE);
             }
 
             // on depedancy G
             if (!string.IsNullOrEmpty(rigidePlasticG))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticG.Item, rigidePlasticG);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticG.Item, rigidePlasticG);
             }
 
             // on depedancy Do 
             if (!string.IsNullOrEmpty(rigidePlasticDo))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticDo.Item, rigidePlasticDo);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticDo.Item, rigidePlasticDo);
             }
 
             // on depedancy Di 
             if (!string.IsNullOrEmpty(rigidePlasticDi))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticDi.Item, rigidePlasticDi);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticDi.Item, rigidePlasticDi);
             }
 
             // on depedancy rho
             if (!string.IsNullOrEmpty(rigidePlasticrho))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticrho.Item, rigidePlasticrho);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticrho.Item, rigidePlasticrho);
             }
 
             // on depedancy A
             if (!string.IsNullOrEmpty(rigidePlasticA))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticA.Item, rigidePlasticA);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticA.Item, rigidePlasticA);
             }
 
             // on depedancy I
             if (!string.IsNullOrEmpty(rigidePlasticI))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticI.Item, rigidePlasticI);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticI.Item, rigidePlasticI);
             }
 
             // on depedancy J
             if (!string.IsNullOrEmpty(rigidePlasticJ))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticJ.Item, rigidePlasticJ);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticJ.Item, rigidePlasticJ);
             }
 
             // on depedancy Dd
             if (!string.IsNullOrEmpty(rigidePlasticDd))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticDd.Item, rigidePlasticDd);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticDd.Item, rigidePlasticDd);
             }
 
             // done above!
             if (!string.IsNullOrEmpty(rigidePlasticDd))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticDd.Item, rigidePlasticDd);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticDd.Item, rigidePlasticDd);
             }
 
             // on depedancy Db
             if (!string.IsNullOrEmpty(rigidePlasticDb))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticDb.Item, rigidePlasticDb);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticDb.Item, rigidePlasticDb);
             }
 
             // on depedancy Dc
             if (!string.IsNullOrEmpty(rigidePlasticDc))
             {
-                LineStorage.SetSyntaxValue(this.KeywordRigidPlasticDc.Item, rigidePlasticDc);
+                LineStorage.SetEntryValue(this.KeywordRigidPlasticDc.Item, rigidePlasticDc);
             }
 
             // some were added
@@ -2089,13 +2089,13 @@ namespace BRANELOR.Cyrarex.Core
                 return;
             }
 
-            LineStorage.SetSyntaxValue(this.KeywordMooringSetName.Item, rigidName);
+            LineStorage.SetEntryValue(this.KeywordMooringSetName.Item, rigidName);
 
             // add EA if curve2d
             if (mooringEA2D && !string.IsNullOrEmpty(mooringEA))
             {
                 mooringEA = GenContext.GetMenuValue(this.MenuMooringEA);
-                LineStorage.SetSyntaxValue(this.KeywordMooringEACurve.Item, mooringEA);
+                LineStorage.SetEntryValue(this.KeywordMooringEACurve.Item, mooringEA);
             }
 
             AddedSomething = true;
@@ -2146,31 +2146,31 @@ namespace BRANELOR.Cyrarex.Core
             // on depedancy EA
             if (!string.IsNullOrEmpty(mooringEA))
             {
-                LineStorage.SetSyntaxValue(this.KeywordMooringEA.Item, mooringEA);
+                LineStorage.SetEntryValue(this.KeywordMooringEA.Item, mooringEA);
             }
 
             // on dependancy M
             if (!string.IsNullOrEmpty(mooringM))
             {
-                LineStorage.SetSyntaxValue(this.KeywordMooringM.Item, mooringM);
+                LineStorage.SetEntryValue(this.KeywordMooringM.Item, mooringM);
             }
 
             // on depedancy Do 
             if (!string.IsNullOrEmpty(mooringDo))
             {
-                LineStorage.SetSyntaxValue(this.KeywordMooringDo.Item, mooringDo);
+                LineStorage.SetEntryValue(this.KeywordMooringDo.Item, mooringDo);
             }
 
             // on depedancy Dd 
             if (!string.IsNullOrEmpty(mooringDd))
             {
-                LineStorage.SetSyntaxValue(this.KeywordMooringDd.Item, mooringDd);
+                LineStorage.SetEntryValue(this.KeywordMooringDd.Item, mooringDd);
             }
 
             // on depedancy Db
             if (!string.IsNullOrEmpty(mooringDb))
             {
-                LineStorage.SetSyntaxValue(this.KeywordMooringDb.Item, mooringDb);
+                LineStorage.SetEntryValue(this.KeywordMooringDb.Item, mooringDb);
             }
 
             // some were added

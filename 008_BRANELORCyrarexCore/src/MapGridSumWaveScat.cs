@@ -186,27 +186,27 @@ namespace BRANELOR.Cyrarex.Core
 
             if(OriginalLookup)
             {
-                LineStorage.Add(keyGuiRangeColumn.Item, valGridX);
-                LineStorage.Add(keyGuiRangeRow.Item, valGridY);
-                LineStorage.Add(keyGuiRangeValue.Item, valGridValue);
+                LineStorage.SetEntryValue(keyGuiRangeColumn.Item, valGridX);
+                LineStorage.SetEntryValue(keyGuiRangeRow.Item, valGridY);
+                LineStorage.SetEntryValue(keyGuiRangeValue.Item, valGridValue);
             }
             else
             {
                 string lookupFileName;
                 GetFileName(GenContext, this.SumWaveScatDataMenu.MenuId, valGridX, valGridY, out lookupFileName);
  
-                LineStorage.Add(keyFileRangeColumn.Item, valGridX);
-                LineStorage.Add(keyFileRangeRow.Item, valGridY);
-                LineStorage.Add(keyFileRangeValue.Item, valGridValue);
+                LineStorage.SetEntryValue(keyFileRangeColumn.Item, valGridX);
+                LineStorage.SetEntryValue(keyFileRangeRow.Item, valGridY);
+                LineStorage.SetEntryValue(keyFileRangeValue.Item, valGridValue);
                 
                 if (lookupFileName.IndexOf('\"') != -1)
                 {
-                    LineStorage.Add(keyFileName.Item, lookupFileName);
+                    LineStorage.SetEntryValue(keyFileName.Item, lookupFileName);
                 }
                 else //to avoid keyword file name parsing considering comma to break the filename
                 {
                     string file = String.Format("\"{0}\"", lookupFileName);
-                    LineStorage.Add(keyFileName.Item, file);
+                    LineStorage.SetEntryValue(keyFileName.Item, file);
                 }
             }
 

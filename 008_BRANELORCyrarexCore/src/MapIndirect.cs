@@ -59,7 +59,7 @@ namespace BRANELOR.Cyrarex.Core
             if (this.KeywordItem.KeywordId != KeywordId) { return; }
 
             GenContext.Next(this.MenuItem);
-            Line.Add(this.KeywordItem.Item, String.Empty);
+            Line.SetEntryValue(this.KeywordItem.Item, String.Empty);
             AddedSomething = true;
         }
 

@@ -151,14 +151,14 @@ namespace BRANELOR.Cyrarex.Core
 				string[] keywordRow = keywordFullRowVec.Reverse().SkipWhile(e => e == null || e.Length == 0).Reverse().ToArray();
 				if (keywordRow.Length > 0)
 				{
-					LineStorage.Add(RowKeywordItem.Item, keywordRow[0]);
+					LineStorage.SetEntryValue(RowKeywordItem.Item, keywordRow[0]);
 				}
 
 				for (int row = 1; row < keywordFullRowVec.Length; row++)
 				{
 					if (row < keywordRow.Length)
 					{
-						LineStorage.Add(ValKeywordItem.Item, keywordRow[row]);
+						LineStorage.SetEntryValue(ValKeywordItem.Item, keywordRow[row]);
 					}
 					GenContext.ConsumeMenuItem(ColMenuItem);
 					GenContext.ConsumeMenuItem(RowMenuItem);
@@ -237,7 +237,7 @@ namespace BRANELOR.Cyrarex.Core
 
 			int RowCount = ColQualDdl.Count;
 			for (int row = 0; row < RowCount; row++)
-				LineStorage.Add(ColKeywordtem.Item, RowQualifierList[row]);
+				LineStorage.SetEntryValue(ColKeywordtem.Item, RowQualifierList[row]);
 
 			return true;
 		}

@@ -168,15 +168,15 @@ namespace BRANELOR.Cyrarex.Core
 
                         if (SimpleOut && SimpleCondition)
                         {
-                            LineStorage.AddCurrentLine(KeywordItem1.Item, Value1);
-                            LineStorage.AddCurrentLine(KeywordItem2.Item, Value1);
-                            LineStorage.AddCurrentLine(KeywordItem3.Item, Value3);
+                            LineStorage.SetEntryValue(KeywordItem1.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem2.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem3.Item, Value3);
                         }
                         else
                         {
-                            LineStorage.AddCurrentLine(KeywordItem4.Item, Value1);
-                            LineStorage.AddCurrentLine(KeywordItem5.Item, Value1);
-                            LineStorage.AddCurrentLine(KeywordItem6.Item, Value3);
+                            LineStorage.SetEntryValue(KeywordItem4.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem5.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem6.Item, Value3);
                         }
 
                         AddedSomething = true;
@@ -221,9 +221,9 @@ namespace BRANELOR.Cyrarex.Core
                         {
                             Int32 Index = ImpContext.GetMenuSelectionByName(ListMenuName);
 
-                            String Value1 = ImpContext.GetKeywordValue(KeywordItem4, ref ValueAdded);
-                            String Value2 = ImpContext.GetKeywordValue(KeywordItem5, ref ValueAdded);
-                            String Value3 = ImpContext.GetKeywordValue(KeywordItem6, ref ValueAdded);
+                            String Value1 = ImpContext.GetImportValue(KeywordItem4, ref ValueAdded);
+                            String Value2 = ImpContext.GetImportValue(KeywordItem5, ref ValueAdded);
+                            String Value3 = ImpContext.GetImportValue(KeywordItem6, ref ValueAdded);
 
                             ImpContext.AddMenuItem(MenuItem1, Value1, ValueAdded);
                             ImpContext.AddMenuItem(MenuItem2, Value2, ValueAdded);
@@ -237,9 +237,9 @@ namespace BRANELOR.Cyrarex.Core
                         {
                             Int32 Index = ImpContext.FindMenuSelectionByName(ListMenuName);
 
-                            String Value1 = ImpContext.GetKeywordValue(KeywordItem1, ref ValueAdded);
-                            String Value2 = ImpContext.GetKeywordValue(KeywordItem2, ref ValueAdded);
-                            String Value3 = ImpContext.GetKeywordValue(KeywordItem3, ref ValueAdded);
+                            String Value1 = ImpContext.GetImportValue(KeywordItem1, ref ValueAdded);
+                            String Value2 = ImpContext.GetImportValue(KeywordItem2, ref ValueAdded);
+                            String Value3 = ImpContext.GetImportValue(KeywordItem3, ref ValueAdded);
 
                             ImpContext.AddMenuItem(MenuItem1, Value1, ValueAdded);
                             ImpContext.AddMenuItem(MenuItem2, Value2, ValueAdded);
@@ -486,26 +486,26 @@ namespace BRANELOR.Cyrarex.Core
 
             if (SimpleOut)
             {
-                LineStorage.AddCurrentLine(KeywordItem1.Item, Value1);
-                LineStorage.AddCurrentLine(KeywordItem2.Item, Value2);
-                LineStorage.AddCurrentLine(KeywordItem3.Item, Value3);
+                LineStorage.SetEntryValue(KeywordItem1.Item, Value1);
+                LineStorage.SetEntryValue(KeywordItem2.Item, Value2);
+                LineStorage.SetEntryValue(KeywordItem3.Item, Value3);
             }
             else
             {
                 String lookupDrn, lookupFileName;
                 GetDirectionAndFileName(GenContext, LifeFreqRAOsDataMenu.MenuId, Value1, Value2, out lookupDrn, out lookupFileName);
 
-                LineStorage.AddCurrentLine(KeywordItem4.Item, Value1);
-                LineStorage.AddCurrentLine(KeywordItem5.Item, Value2);
-                LineStorage.AddCurrentLine(KeywordItem6.Item, Value3);
-                LineStorage.AddCurrentLine(KeywordItem7.Item, lookupDrn);
+                LineStorage.SetEntryValue(KeywordItem4.Item, Value1);
+                LineStorage.SetEntryValue(KeywordItem5.Item, Value2);
+                LineStorage.SetEntryValue(KeywordItem6.Item, Value3);
+                LineStorage.SetEntryValue(KeywordItem7.Item, lookupDrn);
 
                 if (lookupFileName.IndexOf('"') != -1)
-                    LineStorage.AddCurrentLine(KeywordItem8.Item, lookupFileName);
+                    LineStorage.SetEntryValue(KeywordItem8.Item, lookupFileName);
                 else
                 {
                     String value = String.Format(_Resources.MapRun_LifeFreqRAOsFileName, lookupFileName);
-                    LineStorage.AddCurrentLine(KeywordItem8.Item, value);
+                    LineStorage.SetEntryValue(KeywordItem8.Item, value);
                 }
             }
 
@@ -601,11 +601,11 @@ namespace BRANELOR.Cyrarex.Core
             {
                 Int32 Index = ImpContext.GetMenuSelectionByName(ListMenuName);
 
-                String Value1 = ImpContext.GetKeywordValue(KeywordItem4, ref ValueAdded);
-                String Value2 = ImpContext.GetKeywordValue(KeywordItem5, ref ValueAdded);
-                String Value3 = ImpContext.GetKeywordValue(KeywordItem6, ref ValueAdded);
-                String Value4 = ImpContext.GetKeywordValue(KeywordItem7, ref ValueAdded);
-                String Value5 = ImpContext.GetKeywordValue(KeywordItem8, ref ValueAdded);
+                String Value1 = ImpContext.GetImportValue(KeywordItem4, ref ValueAdded);
+                String Value2 = ImpContext.GetImportValue(KeywordItem5, ref ValueAdded);
+                String Value3 = ImpContext.GetImportValue(KeywordItem6, ref ValueAdded);
+                String Value4 = ImpContext.GetImportValue(KeywordItem7, ref ValueAdded);
+                String Value5 = ImpContext.GetImportValue(KeywordItem8, ref ValueAdded);
 
                 MenuStorageRow mergedRow = MenuStorage.Content.FirstOrDefault(e => e.Content[0].Value == Value1 && e.Content[1].Value == Value2);
 
@@ -636,9 +636,9 @@ namespace BRANELOR.Cyrarex.Core
             {
                 Int32 Index = ImpContext.FindMenuSelectionByName(ListMenuName);
 
-                String Value1 = ImpContext.GetKeywordValue(KeywordItem1, ref ValueAdded);
-                String Value2 = ImpContext.GetKeywordValue(KeywordItem2, ref ValueAdded);
-                String Value3 = ImpContext.GetKeywordValue(KeywordItem3, ref ValueAdded);
+                String Value1 = ImpContext.GetImportValue(KeywordItem1, ref ValueAdded);
+                String Value2 = ImpContext.GetImportValue(KeywordItem2, ref ValueAdded);
+                String Value3 = ImpContext.GetImportValue(KeywordItem3, ref ValueAdded);
 
                 MenuStorageRow mergedRow = MenuStorage.Content.FirstOrDefault(e => e.Content[0].Value == Value1 && e.Content[1].Value == Value2);
 

@@ -588,6 +588,57 @@ namespace BRANELOR.Cyrarex.Core
             return null;
         }
 
+        #region Operations the maps call
+
+        // Reading leaves the item of the menu's current row in place; the operations that use a
+        // value consume it (GetGivenName), so the menu moves on to its next row once every item of
+        // the row is used.
+
+        /// <summary>True when the rule has no menu to generate from.</summary>
+        internal bool Errors
+        {
+            get { return this.m_MenusByMenuId.Count < 1; }
+        }
+
+        internal string ReadMenu(MenuItem item) { return GetUsedName(item); }
+        internal string GetContextValue(MenuItem item) { return GetUsedName(item); }
+        internal string GetPendingMenuValue(MenuItem item) { return GetUsedName(item); }
+        internal string GetMenuText(MenuItem item) { return GetUsedName(item); }
+        internal string GetMenuRawValue(MenuItem item) { return GetUsedName(item); }
+        internal string Query(MenuItem item) { return GetUsedName(item); }
+
+        internal string GetMenuValue(MenuItem item) { return GetGivenName(item); }
+        internal string GetNextContextValue(MenuItem item) { return GetGivenName(item); }
+        internal string Next(MenuItem item) { return GetGivenName(item); }
+        internal string MarkMenuAsUsed(MenuItem item) { return GetGivenName(item); }
+        internal void ConsumeMenuItem(MenuItem item) { GetGivenName(item); }
+        internal void RemoveMenuValue(MenuItem item) { GetGivenName(item); }
+
+        /// <summary>Keeps what a line could not take for the next line.</summary>
+        internal void MarkMenuAsUsedReplacingLeftover(MenuItem item, string leftover) { SetUsedName(item, leftover); }
+
+        /// <summary>True while a menu still has rows to give for the keyword.</summary>
+        internal bool Query(byte keywordId) { return IsInProgress(); }
+        internal bool KeywordExport(byte keywordId) { return IsInProgress(); }
+        internal bool DataMatched(byte keywordId) { return IsInProgress(); }
+
+        internal List<string> GetMenu(MenuItem item) { return GetParamListForMenuItem(item) ?? new List<string>(); }
+        internal List<string> GetQualifiedValues(MenuItem item) { return Cache_GetParamListForMenuItem(item) ?? new List<string>(); }
+
+        /// <summary>True when a matrix for the keyword waits to be written.</summary>
+        internal bool MergeMenu(KeywordItem keyword) { return HasAppendedMatrix(keyword); }
+
+        /// <summary>The next line of the keyword's matrix, or no values.</summary>
+        internal void GenerateRowForKeyword(KeywordItem keyword, out string[] row)
+        {
+            if (GetNextMatrixLine(keyword, out row) == null)
+            {
+                row = new string[0];
+            }
+        }
+
+        #endregion
+
         internal sealed class ItemAndValueAndType
         {
             public string ItemName;

@@ -46,7 +46,7 @@ namespace BRANELOR.Cyrarex.Core
             this.m_TableEndLevel = 0;
             this.m_MenuStorageRowCount = this.m_MenuStorage.MenuDefinition.SlotCount;
             string[] slotOrder = null;
-            this.m_MenuStorage.GetMenuOrderedNames(out slotOrder);
+            this.m_MenuStorage.GetRowSlotNames(out slotOrder);
             this.m_RelatedItems = new Dictionary<string, MenuStorageHelper.RelatedItem>();
             foreach (string str in slotOrder)
             {
@@ -122,7 +122,7 @@ namespace BRANELOR.Cyrarex.Core
             {
                 // Row positions are counted from the first matching row. A result of -1 means
                 // there are no matching rows, and the table yields nothing.
-                this.m_StorageRowFirstCurrentRowIndex = this.m_MenuStorage.GetRowsIndexMatchingIndexAndTableKeys(this.m_Key, this.m_NameToUse);
+                this.m_StorageRowFirstCurrentRowIndex = this.m_MenuStorage.GetRowNoN(this.m_Key, this.m_NameToUse);
                 if (this.m_StorageRowFirstCurrentRowIndex == -1)
                 {
                     this.m_NumberOfStorageRowToCreate = 0;
@@ -130,7 +130,7 @@ namespace BRANELOR.Cyrarex.Core
                 else
                 {
                     this.m_CurrentStorageRowPointer = 0;
-                    this.m_NumberOfStorageRowToCreate = this.m_MenuStorage.GetRowCountForTableKeyValue(this.m_StorageRowFirstCurrentRowIndex, this.m_Key, this.m_NameToUse);
+                    this.m_NumberOfStorageRowToCreate = this.m_MenuStorage.GetRowMatchN(this.m_StorageRowFirstCurrentRowIndex, this.m_Key, this.m_NameToUse);
                 }
             }
             return this.CreateStorageRow();
@@ -242,7 +242,7 @@ namespace BRANELOR.Cyrarex.Core
                 item = this.m_RelatedItems[menuItem].Clone();
                 if (consumeItem)
                 {
-                    this.m_MenuStorage.RemoveMenuItemIfAllowed(this.m_CurrentStorageRowPointer - 1, menuItem);
+                    this.m_MenuStorage.SetItemMapped(this.m_CurrentStorageRowPointer - 1 + this.m_StorageRowFirstCurrentRowIndex, menuItem);
                     this.RemoveItemNoLongerAvailable(menuItem);
                     // Once the last item of the row is consumed, the next row loads. If this was
                     // the last row, the child table it fed is released.
@@ -292,7 +292,7 @@ namespace BRANELOR.Cyrarex.Core
 
         internal List<string> Cache_GetStorageRowMenuItemParams(string menuItem)
         {
-            return this.m_MenuStorage.GetStorageRowMenuItemValues(menuItem);
+            return this.m_MenuStorage.GetColumnData(menuItem);
         }
 
         internal bool StorageRowRetrievalIsInProgress()

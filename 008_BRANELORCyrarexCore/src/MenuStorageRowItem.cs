@@ -410,7 +410,7 @@ namespace BRANELOR.Cyrarex.Core
 						// A row with no parent gives -1, which counts as not first, so an empty
 						// value is allowed only at match index 0. For example, index 0 gives
 						// invalid and index 2 gives valid.
-						int match = row == null ? -1 : row.GetMatchPatternIndex();
+						int match = row == null ? -1 : row.GetRowIndex();
 
 						this.IsValid = match != 0;
 						issue = "Cannot be empty when not the first match pattern in a section with multiple match patterns.";
@@ -541,6 +541,26 @@ namespace BRANELOR.Cyrarex.Core
 
 		#endregion
 
+		#region Display
+
+		/// <summary>
+		/// The tooltip shows the cell's issue: checks the value again.
+		/// </summary>
+		internal void UpdateTooltip()
+		{
+			ValidateConstraints();
+		}
+
+		/// <summary>
+		/// The highlight follows the evaluated value: evaluates the cell again.
+		/// </summary>
+		internal void UpdateHighLight()
+		{
+			Evaluate();
+		}
+
+		#endregion
+
 		#region Container Management
 
 		protected override Boolean IsValidParent(IStorageContainer value)
@@ -552,7 +572,7 @@ namespace BRANELOR.Cyrarex.Core
 		{
 			// The section name is cached for constraint validation. If no section is found, the
 			// previous name is kept.
-			var seg = StorageContentHelper.FindParent<GuiFileSectionStorage>(this);
+			var seg = this.GetParent<MenuStorageRow>()?.GetParent<MenuStorage>()?.GetParent<GuiFileSectionStorage>();
 			if (seg != null)
 			{
 				_parentSectionName = seg.Name;
