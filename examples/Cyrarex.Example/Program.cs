@@ -20,6 +20,10 @@ namespace Cyrarex.Example
                     return LicensingCommands.Licence(args);
                 case "keywords":
                     return KeywordCommands.Keywords(args);
+                case "units":
+                    return UnitsCommands.Units(args);
+                case "eval":
+                    return UnitsCommands.Eval(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
