@@ -137,7 +137,8 @@ namespace BRANELOR.Cyrarex.Core
 
 		/// <summary>
 		/// True when the text fits this entry: a tag-only entry is its tag; a tagged entry starts with
-		/// its tag (tag "DIA=", text "DIA=0.5"); an empty value fits an optional entry; a numeric entry holds numbers
+		/// its tag (tag "DIA=", text "DIA=0.5"); an empty place fits any entry (the line check
+		/// reports blank required entries); a numeric entry holds numbers
 		/// (with a unit, or, when allowed, expressions and parameters). The text of a bad line fits
 		/// any entry.
 		/// </summary>
@@ -165,7 +166,8 @@ namespace BRANELOR.Cyrarex.Core
 
 			if (text.Length == 0)
 			{
-				return Optional || ListAcceptsEmptyEntries;
+				// an empty place keeps the line matched; the line check reports a blank required entry
+				return true;
 			}
 
 			if (NonNumeric)

@@ -161,10 +161,10 @@ namespace Cyrarex.Tests
         {
             string text =
                 "$Input\n*PARAMETERS\n Depth, 120\n" +
-                "$GEOMETRY\n*LINE\n L1, 100\n L5, -3\n L6, =[Nope*2]\n L7, 2000\n L8, abc def ghi\n" +
+                "$GEOMETRY\n*LINE\n L1, 100\n L5, -3\n L6, =[Nope*2]\n L7, 2000\n L8, abc def ghi\n L9, 100N\n L10,\n" +
                 "*NOTAKEYWORD\n";
             List<Issue> issues = Parse(text).ValidateSyntax(_dir);
-            var byLine = issues.ToDictionary(i => i.Line);
+            var byLine = issues.Where(i => i.Line != 12).ToDictionary(i => i.Line);
 
             Assert.Equal(IssueLevels.Error, byLine[7].Level);          // failed constraint
             Assert.Contains("a number greater than 0", byLine[7].Description);
@@ -173,7 +173,12 @@ namespace Cyrarex.Tests
             Assert.Equal("A line longer than 1000 m is unusual.", byLine[9].Description); // InvalidWhen rule
             Assert.Equal(IssueLevels.Warning, byLine[9].Level);
             Assert.Equal("Parse error, line or part of the line is not recognized.", byLine[10].Description); // malformed line
-            Assert.Contains("*LINE", byLine[11].Description);          // unknown keyword
+            Assert.Equal(IssueLevels.Error, byLine[11].Level);         // unit of another dimension
+            Assert.Equal("Cannot convert '100N' to Dimension Type 'Length'", byLine[11].Description);
+            // a blank required entry: the line's check and the entry's constraint
+            Assert.Equal(new[] { "Some required entries on this line are blank.", "Required constraint Length wasn't filled in." },
+                issues.Where(i => i.Line == 12).Select(i => i.Description));
+            Assert.Contains("*LINE", byLine[13].Description);          // unknown keyword
             Assert.False(byLine.ContainsKey(6));
         }
 
