@@ -130,7 +130,7 @@ namespace BRANELOR.Cyrarex.Core
                     {
                         Messages.Add(string.Format(
                             CultureInfo.CurrentCulture,
-                            "Generation Rule# {0}, {1} - MenuId {2} is assigned to two different keywords, one being '{3}'", 
+                            "Generation Rule# {0}, {1} - KeywordId {2} is assigned to two different keywords, one being '{3}'", 
                             ruleNo, sourceKW, use.KeywordId, usedKeywords[use.KeywordId].Name));
                         retVal = false;
                     }
@@ -207,7 +207,7 @@ namespace BRANELOR.Cyrarex.Core
                     {
                         SlotDefinition menuSlot = usedMenu.FindSlotByName(menuItem.Item);
                         if (menuSlot == null) 
-                            return;
+                            continue;
                         if (menuSlot.Constraint == null)
                             menuSlot.Constraint = tableConstraint;
                         else

@@ -745,7 +745,7 @@ namespace BRANELOR.Cyrarex.Core
         internal static bool CheckKeywordFileByTemplate(KeywordFileStorage KeywordFile, List<Issue> Issues)
         {
             bool valid = true;
-            foreach (ExclusiveSection[] _exclusion in _templates.KeywordTemplateExclusivity)
+            foreach (ExclusiveSection[] _exclusion in KeywordTemplates.KeywordTemplateExclusivity)
             {
                 List<KeywordFileSectionStorage> foundSections = new List<KeywordFileSectionStorage>();
                 bool allFound = true;
