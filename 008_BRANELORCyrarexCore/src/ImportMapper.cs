@@ -6,7 +6,7 @@ namespace BRANELOR.Cyrarex.Core
 {
   /// <summary>
   /// Moves keyword values into menu storage. Values are consumed one line at a time per keyword
-  /// store, so the import may need several passes until HasImportedValues is false.
+  /// store, so the import may need several passes until IsInProgress is false.
   /// </summary>
   internal sealed class ImportMapper : MenuStorageHelperBase
   {
