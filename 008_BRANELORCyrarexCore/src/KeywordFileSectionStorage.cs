@@ -274,7 +274,7 @@ namespace BRANELOR.Cyrarex.Core
             return result;
         }
 
-        internal override bool ImplContainingSectionIsOfSameSyntax(List<Issue> issues, string containingSectionName)
+        internal override bool ValidateSyntax(List<Issue> issues, string containingSectionName)
         {
             SyntaxIssues.Clear();
 
@@ -338,7 +338,7 @@ namespace BRANELOR.Cyrarex.Core
             
             foreach (KeywordStorageBase item in this.Content)
             {
-                if (!item.ImplContainingSectionIsOfSameSyntax(issues, containingSectionName))
+                if (!item.ValidateSyntax(issues, containingSectionName))
                 {
                     result = false;
                 }

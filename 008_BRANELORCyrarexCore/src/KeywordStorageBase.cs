@@ -161,11 +161,6 @@ namespace BRANELOR.Cyrarex.Core
             return true; // default to no errors
         }
 
-        internal virtual bool ImplContainingSectionIsOfSameSyntax(List<Issue> Errors, string containingSectionName)
-        {
-            return true; // default to no errors
-        }
-
         internal virtual bool CheckRequiredUnitsWithoutLock(List<Issue> Errors)
         {
             return true; // default to no errors

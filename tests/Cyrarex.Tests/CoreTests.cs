@@ -193,6 +193,15 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void SyntaxCheckReportsMissingRequiredAndRepeatedKeywords()
+        {
+            List<Issue> issues = Parse("$GEOMETRY\n*BUOY\n L1, 10\n$STATIC\n*ITERATIONS\n 50\n*ITERATIONS\n 40").ValidateSyntax(_dir);
+
+            Assert.Contains(issues, i => i.Line == 1 && i.Level == IssueLevels.Error && i.Description == "Missing required keyword $*LINE in $*GEOMETRY.");
+            Assert.Contains(issues, i => i.Line == 7 && i.Level == IssueLevels.Error && i.Description == "Duplicate instances of $*ITERATIONS in $*STATIC");
+        }
+
+        [Fact]
         public void DuplicateDefinitionOfAUniqueValueIsAnError()
         {
             List<Issue> issues = Parse("$GEOMETRY\n*LINE\n L1, 100\n L1, 200").ValidateSyntax(_dir);
