@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -15,8 +16,8 @@ namespace BRANELOR.Cyrarex.Core
     #region MenuItem
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
     [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://schemas.vendor.example/2009/schemas/MenuKeywordMap")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://schemas.vendor.example/2009/schemas/MenuKeywordMap", IsNullable=false)]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.branelor.com/2009/schemas/MenuKeywordMap")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.branelor.com/2009/schemas/MenuKeywordMap", IsNullable=false)]
     public class MenuItem
     {
         private byte menuIdField;
@@ -196,7 +197,7 @@ namespace BRANELOR.Cyrarex.Core
 
         protected override void OnTopContainerChanged()
         {
-            Content.ForEach(p => p.ForceUpdateTopContainer());
+            Content.ForEach(p => p.UpdateTopContainer());
 
             if (this.TopContainer != null)
             {
@@ -210,7 +211,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override void ForceUpdateTopContainer()
+        internal override void UpdateTopContainer()
         {
             if (this.Parent == null)
             {
@@ -453,7 +454,7 @@ namespace BRANELOR.Cyrarex.Core
             if (itemNumber < 0 || itemNumber >= this.MenuDefinition.SlotCount) return;
             if (rowIndex < 0 || rowIndex >= this.Content.Count) return;
 
-            this.Content[rowIndex].Content[itemNumber].State = MenuItemStates.Mapped;
+            this.Content[rowIndex].Content[itemNumber].SetState(MenuItemStates.Mapped);
         }
 
         internal void ClearAllErrorStateToUnmapped()
@@ -465,11 +466,11 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     if (this.Content[rowIndex].Content[itemIndex].EvaluatedValue != null && this.Content[rowIndex].Content[itemIndex].EvaluatedValue.Length > 0)
                     {
-                        this.Content[rowIndex].Content[itemIndex].State = MenuItemStates.Unmapped;
+                        this.Content[rowIndex].Content[itemIndex].SetState(MenuItemStates.Unmapped);
                     }
                     else
                     {
-                        this.Content[rowIndex].Content[itemIndex].State = MenuItemStates.Indeterminate;
+                        this.Content[rowIndex].Content[itemIndex].SetState(MenuItemStates.Indeterminate);
                     }
                 }
             }
@@ -493,7 +494,7 @@ namespace BRANELOR.Cyrarex.Core
 
         internal void ReplaceDataWith(MenuStorage source)
         {
-            if (this.MenuDefinition.Type == MenuDefinitionType.Indexed)
+            if (this.MenuDefinition.Type == MenuDefinitionType.Item1D)
             {
                 // update in-place or replace all?
                 if (this.Content.Count == 0)
@@ -503,7 +504,7 @@ namespace BRANELOR.Cyrarex.Core
                 }
                 else if (source.Content.Count == 0)
                 {
-                    this.Content[0].Content.ForEach(p => p.UpdateStateUnmapped());
+                    this.Content[0].Content.ForEach(p => p.SetState(MenuItemStates.Unmapped));
                     return;
                 }
                 else    // all in place
@@ -514,11 +515,11 @@ namespace BRANELOR.Cyrarex.Core
                     {
                         if (srcRow.Content[i].Value != null && srcRow.Content[i].Value.Length > 0)
                         {
-                            destRow.Content[i].ReplaceDataWith(srcRow.Content[i]);
+                            destRow.Content[i].Map(srcRow.Content[i]);
                         }
-                        else if (destRow.Content[i].State != MenuItemStates.Unmapped)
+                        else if (destRow.Content[i].GetState() != MenuItemStates.Unmapped)
                         {
-                            destRow.Content[i].UpdateStateUnmapped();
+                            destRow.Content[i].SetState(MenuItemStates.Unmapped);
                         }
                     }
                     return;
@@ -636,6 +637,79 @@ namespace BRANELOR.Cyrarex.Core
         protected override bool IsValidParent(IStorageContainer value)
         {
             return value is GuiFileSectionStorage;
+        }
+
+        #endregion
+
+        #region Map support
+
+        /// <summary>
+        /// Loads the related items of a generation step from the row: each slot's value becomes the
+        /// given name of its item (an empty value leaves the item unset). False past the last row.
+        /// </summary>
+        internal bool FillRelatedItemsFromRow(int rowIndex, Dictionary<string, MenuStorageHelper.RelatedItem> relatedItems)
+        {
+            if (rowIndex < 0 || rowIndex >= this.Content.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < this.MenuDefinition.SlotCount; i++)
+            {
+                string value = this.Content[rowIndex].GetValueN(i);
+                relatedItems[this.MenuDefinition.SlotDefinition[i].Name] = string.IsNullOrEmpty(value)
+                    ? new MenuStorageHelper.RelatedItem()
+                    : new MenuStorageHelper.RelatedItem(value, string.Empty);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Marks a menu whose whole content was migrated from keywords: no cell counts as mapped.
+        /// </summary>
+        internal void FlagFaulty()
+        {
+            ClearAllErrorStateToUnmapped();
+        }
+
+        /// <summary>
+        /// True when every row has an empty first (name) cell.
+        /// </summary>
+        internal bool HasEmptyNameCellsOnly()
+        {
+            return this.Content.All(row => string.IsNullOrEmpty(row.GetValueN(0)));
+        }
+
+        /// <summary>
+        /// Removes the rows whose first (name) cell is empty.
+        /// </summary>
+        internal void RemoveEmptyNameCells()
+        {
+            foreach (MenuStorageRow row in this.Content.Where(r => string.IsNullOrEmpty(r.GetValueN(0))).ToList())
+            {
+                this.Content.Remove(row);
+            }
+        }
+
+        /// <summary>
+        /// Fills the empty cells of slots that have an option list with the slot's default.
+        /// </summary>
+        internal void MendMissingAggregators()
+        {
+            for (int i = 0; i < this.MenuDefinition.SlotCount; i++)
+            {
+                SlotDefinition slot = this.MenuDefinition.SlotDefinition[i];
+                if (slot.OptionList == null || slot.Default == null)
+                {
+                    continue;
+                }
+                foreach (MenuStorageRow row in this.Content)
+                {
+                    if (string.IsNullOrEmpty(row.Content[i].Value))
+                    {
+                        row.Content[i].Value = slot.Default;
+                    }
+                }
+            }
         }
 
         #endregion
@@ -763,10 +837,10 @@ namespace BRANELOR.Cyrarex.Core
 
         protected override void OnTopContainerChanged()
         {
-            Content.ForEach(p => p.ForceUpdateTopContainer());
+            Content.ForEach(p => p.UpdateTopContainer());
         }
 
-        internal override void ForceUpdateTopContainer()
+        internal override void UpdateTopContainer()
         {
             if (this.Parent == null)
             {
@@ -857,7 +931,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             foreach (MenuStorageRowItem cell in this.Content)
             {
-                if (cell.State == MenuItemStates.Unmapped) return true;
+                if (cell.GetState() == MenuItemStates.Unmapped) return true;
             }
 
             return false;
@@ -867,7 +941,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             foreach (MenuStorageRowItem cell in this.Content)
             {
-                if (cell.State != MenuItemStates.Unmapped) cell.Value = string.Empty;
+                if (cell.GetState() != MenuItemStates.Unmapped) cell.Value = string.Empty;
             }
         
         }

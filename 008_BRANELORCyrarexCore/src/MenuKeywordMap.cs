@@ -11,8 +11,8 @@ namespace BRANELOR.Cyrarex.Core
 
     [GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
     [SerializableAttribute()]
-    [XmlType(Namespace = "http://www.branelor.example/2009/schemas/MenuKeywordMap", AnonymousType = true)]
-    [XmlRoot(Namespace = "http://www.branelor.example/2009/schemas/MenuKeywordMap", IsNullable = false)]
+    [XmlType(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", AnonymousType = true)]
+    [XmlRoot(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", IsNullable = false)]
     public class MapGrid : MapItemBase
     {
         private GridMenu gridMenuField;
@@ -123,7 +123,7 @@ namespace BRANELOR.Cyrarex.Core
             return false;
         }
 
-        internal override void RunGenerate(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref Boolean AddedSomething)
+        internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref Boolean AddedSomething)
         {
             if (KeywordItem == null || KeywordItem[0].KeywordId != KeywordId)
                 return;
@@ -168,15 +168,15 @@ namespace BRANELOR.Cyrarex.Core
 
                         if (SimpleOut && SimpleCondition)
                         {
-                            LineStorage.AddCurrentLine(KeywordItem1.Item, Value1);
-                            LineStorage.AddCurrentLine(KeywordItem2.Item, Value1);
-                            LineStorage.AddCurrentLine(KeywordItem3.Item, Value3);
+                            LineStorage.SetEntryValue(KeywordItem1.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem2.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem3.Item, Value3);
                         }
                         else
                         {
-                            LineStorage.AddCurrentLine(KeywordItem4.Item, Value1);
-                            LineStorage.AddCurrentLine(KeywordItem5.Item, Value1);
-                            LineStorage.AddCurrentLine(KeywordItem6.Item, Value3);
+                            LineStorage.SetEntryValue(KeywordItem4.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem5.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem6.Item, Value3);
                         }
 
                         AddedSomething = true;
@@ -185,7 +185,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override void RunImport(Holder ImpContext, GuiFileSectionStorage GuiFileSection)
+        internal override void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             if (KeywordItem == null)
                 return;
@@ -221,9 +221,9 @@ namespace BRANELOR.Cyrarex.Core
                         {
                             Int32 Index = ImpContext.GetMenuSelectionByName(ListMenuName);
 
-                            String Value1 = ImpContext.GetKeywordValue(KeywordItem4, ref ValueAdded);
-                            String Value2 = ImpContext.GetKeywordValue(KeywordItem5, ref ValueAdded);
-                            String Value3 = ImpContext.GetKeywordValue(KeywordItem6, ref ValueAdded);
+                            String Value1 = ImpContext.GetImportValue(KeywordItem4, ref ValueAdded);
+                            String Value2 = ImpContext.GetImportValue(KeywordItem5, ref ValueAdded);
+                            String Value3 = ImpContext.GetImportValue(KeywordItem6, ref ValueAdded);
 
                             ImpContext.AddMenuItem(MenuItem1, Value1, ValueAdded);
                             ImpContext.AddMenuItem(MenuItem2, Value2, ValueAdded);
@@ -237,9 +237,9 @@ namespace BRANELOR.Cyrarex.Core
                         {
                             Int32 Index = ImpContext.FindMenuSelectionByName(ListMenuName);
 
-                            String Value1 = ImpContext.GetKeywordValue(KeywordItem1, ref ValueAdded);
-                            String Value2 = ImpContext.GetKeywordValue(KeywordItem2, ref ValueAdded);
-                            String Value3 = ImpContext.GetKeywordValue(KeywordItem3, ref ValueAdded);
+                            String Value1 = ImpContext.GetImportValue(KeywordItem1, ref ValueAdded);
+                            String Value2 = ImpContext.GetImportValue(KeywordItem2, ref ValueAdded);
+                            String Value3 = ImpContext.GetImportValue(KeywordItem3, ref ValueAdded);
 
                             ImpContext.AddMenuItem(MenuItem1, Value1, ValueAdded);
                             ImpContext.AddMenuItem(MenuItem2, Value2, ValueAdded);
@@ -282,8 +282,8 @@ namespace BRANELOR.Cyrarex.Core
 
     [GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
     [SerializableAttribute()]
-    [XmlType(Namespace = "http://www.branelor.example/2009/schemas/MenuKeywordMap", AnonymousType = true)]
-    [XmlRoot(Namespace = "http://www.branelor.example/2009/schemas/MenuKeywordMap", IsNullable = false)]
+    [XmlType(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", AnonymousType = true)]
+    [XmlRoot(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", IsNullable = false)]
     public class MapGridLifeFreqRAOS : MapItemBase
     {
         private GridMenu gridMenuField;
@@ -417,7 +417,7 @@ namespace BRANELOR.Cyrarex.Core
             return Result;
         }
 
-        internal override void RunGenerate(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref Boolean AddedSomething)
+        internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref Boolean AddedSomething)
         {
             if (KeywordItem == null || KeywordItem[0].KeywordId != KeywordId)
                 return;
@@ -486,26 +486,26 @@ namespace BRANELOR.Cyrarex.Core
 
             if (SimpleOut)
             {
-                LineStorage.AddCurrentLine(KeywordItem1.Item, Value1);
-                LineStorage.AddCurrentLine(KeywordItem2.Item, Value2);
-                LineStorage.AddCurrentLine(KeywordItem3.Item, Value3);
+                LineStorage.SetEntryValue(KeywordItem1.Item, Value1);
+                LineStorage.SetEntryValue(KeywordItem2.Item, Value2);
+                LineStorage.SetEntryValue(KeywordItem3.Item, Value3);
             }
             else
             {
                 String lookupDrn, lookupFileName;
                 GetDirectionAndFileName(GenContext, LifeFreqRAOsDataMenu.MenuId, Value1, Value2, out lookupDrn, out lookupFileName);
 
-                LineStorage.AddCurrentLine(KeywordItem4.Item, Value1);
-                LineStorage.AddCurrentLine(KeywordItem5.Item, Value2);
-                LineStorage.AddCurrentLine(KeywordItem6.Item, Value3);
-                LineStorage.AddCurrentLine(KeywordItem7.Item, lookupDrn);
+                LineStorage.SetEntryValue(KeywordItem4.Item, Value1);
+                LineStorage.SetEntryValue(KeywordItem5.Item, Value2);
+                LineStorage.SetEntryValue(KeywordItem6.Item, Value3);
+                LineStorage.SetEntryValue(KeywordItem7.Item, lookupDrn);
 
                 if (lookupFileName.IndexOf('"') != -1)
-                    LineStorage.AddCurrentLine(KeywordItem8.Item, lookupFileName);
+                    LineStorage.SetEntryValue(KeywordItem8.Item, lookupFileName);
                 else
                 {
                     String value = String.Format(_Resources.MapRun_LifeFreqRAOsFileName, lookupFileName);
-                    LineStorage.AddCurrentLine(KeywordItem8.Item, value);
+                    LineStorage.SetEntryValue(KeywordItem8.Item, value);
                 }
             }
 
@@ -535,20 +535,20 @@ namespace BRANELOR.Cyrarex.Core
             AddedSomething = true;
         }
 
-        private void GetDirectionAndFileName(GenerationContext gc, byte menuId, String menuX, String menuY, out string lookupDrn, out string lookupFileName)
+        private void GetDirectionAndFileName(MenuStorageHelper gc, byte menuId, String menuX, String menuY, out string lookupDrn, out string lookupFileName)
         {
             lookupDrn = string.Empty;
             lookupFileName = string.Empty;
 
-            List<GenerationContext.Tuple> Values = new List<GenerationContext.Tuple>();
+            List<MenuStorageHelper.ItemAndValueAndType> Values = new List<MenuStorageHelper.ItemAndValueAndType>();
             List<String> OutputNames = new List<string>();
 
-            Values.Add(new GenerationContext.Tuple(LifeFreqRAOsDataMenu.LookupX, menuX, true));
-            Values.Add(new GenerationContext.Tuple(LifeFreqRAOsDataMenu.LookupY, menuY, true));
+            Values.Add(new MenuStorageHelper.ItemAndValueAndType(LifeFreqRAOsDataMenu.LookupX, menuX, true));
+            Values.Add(new MenuStorageHelper.ItemAndValueAndType(LifeFreqRAOsDataMenu.LookupY, menuY, true));
             OutputNames.Add(LifeFreqRAOsDataMenu.LookupDirection);
             OutputNames.Add(LifeFreqRAOsDataMenu.LookupFileName);
 
-            List<String> Ret = gc.ExactMenuItemInputGetSingleOutputs(menuId, Values, OutputNames);
+            List<String> Ret = gc.FindFirstRowMatchingValuesAndReturnRequested(menuId, Values, OutputNames);
 
             if (Ret != null && Ret.Count == 2) //Data Record Found
             {
@@ -557,7 +557,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override void RunImport(Holder ImpContext, GuiFileSectionStorage GuiFileSection)
+        internal override void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
             if (KeywordItem == null)
                 return;
@@ -601,11 +601,11 @@ namespace BRANELOR.Cyrarex.Core
             {
                 Int32 Index = ImpContext.GetMenuSelectionByName(ListMenuName);
 
-                String Value1 = ImpContext.GetKeywordValue(KeywordItem4, ref ValueAdded);
-                String Value2 = ImpContext.GetKeywordValue(KeywordItem5, ref ValueAdded);
-                String Value3 = ImpContext.GetKeywordValue(KeywordItem6, ref ValueAdded);
-                String Value4 = ImpContext.GetKeywordValue(KeywordItem7, ref ValueAdded);
-                String Value5 = ImpContext.GetKeywordValue(KeywordItem8, ref ValueAdded);
+                String Value1 = ImpContext.GetImportValue(KeywordItem4, ref ValueAdded);
+                String Value2 = ImpContext.GetImportValue(KeywordItem5, ref ValueAdded);
+                String Value3 = ImpContext.GetImportValue(KeywordItem6, ref ValueAdded);
+                String Value4 = ImpContext.GetImportValue(KeywordItem7, ref ValueAdded);
+                String Value5 = ImpContext.GetImportValue(KeywordItem8, ref ValueAdded);
 
                 MenuStorageRow mergedRow = MenuStorage.Content.FirstOrDefault(e => e.Content[0].Value == Value1 && e.Content[1].Value == Value2);
 
@@ -636,9 +636,9 @@ namespace BRANELOR.Cyrarex.Core
             {
                 Int32 Index = ImpContext.FindMenuSelectionByName(ListMenuName);
 
-                String Value1 = ImpContext.GetKeywordValue(KeywordItem1, ref ValueAdded);
-                String Value2 = ImpContext.GetKeywordValue(KeywordItem2, ref ValueAdded);
-                String Value3 = ImpContext.GetKeywordValue(KeywordItem3, ref ValueAdded);
+                String Value1 = ImpContext.GetImportValue(KeywordItem1, ref ValueAdded);
+                String Value2 = ImpContext.GetImportValue(KeywordItem2, ref ValueAdded);
+                String Value3 = ImpContext.GetImportValue(KeywordItem3, ref ValueAdded);
 
                 MenuStorageRow mergedRow = MenuStorage.Content.FirstOrDefault(e => e.Content[0].Value == Value1 && e.Content[1].Value == Value2);
 

@@ -10,14 +10,14 @@ namespace BRANELOR.Cyrarex.Core
 	/// <summary>
 	/// convenience class for validating the coherence between KeywordEntrySyntaxDimension values and DimensionType values. Used by tests, only
 	/// </summary>
-	public class UnitsExtension
+	public static class UnitsExtension
 	{
 		/// <summary>
 		/// maps a KeywordEntrySyntaxDimension to a BRANELOR.Cyrarex.Units.DimensionType
 		/// </summary>
 		/// <param name="dimension"></param>
 		/// <returns></returns>
-		public static DimensionType MapDimensionType(KeywordEntrySyntaxDimension dimension)
+		public static DimensionType MapDimensionType(this KeywordEntrySyntaxDimension dimension)
 		{
 			// Each case maps to the DimensionType of the same name. Validate only detects a case
 			// that throws, not one that maps to the wrong target.
@@ -74,6 +74,14 @@ namespace BRANELOR.Cyrarex.Core
 				// default, which Validate reports as unmapped. None always lands here too.
 				default: throw new NotSupportedException();
 			}
+		}
+
+		/// <summary>
+		/// the name of an enum value
+		/// </summary>
+		public static string GetEnumEntryAsString(this Enum value)
+		{
+			return value.ToString();
 		}
 
 		/// <summary>

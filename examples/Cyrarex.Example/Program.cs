@@ -24,6 +24,8 @@ namespace Cyrarex.Example
                     return UtilCommands.Run(args);
                 case "results":
                     return ResultsCommands.Run(args);
+                case "keywords":
+                    return KeywordCommands.Keywords(args);
                 case "units":
                     return UnitsCommands.Units(args);
                 case "eval":
