@@ -20,6 +20,10 @@ namespace Cyrarex.Example
                     return ProfileCommands.Run(args);
                 case "util":
                     return UtilCommands.Run(args);
+                case "units":
+                    return UnitsCommands.Units(args);
+                case "eval":
+                    return UnitsCommands.Eval(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
