@@ -29,9 +29,14 @@ static class InstallUtilHost
         bool uninstall = given.Contains("u") || given.Contains("uninstall");
         bool rollback = given.Contains("rollback");
 
-        // InstallContext keys are "Key" (Mono's InstallContext would keep a leading '/').
-        string[] parameters = args.Where(a => a != assemblyPath && a.Contains("=")).Select(a => a.TrimStart('/', '-')).ToArray();
-        var context = new InstallContext(null, parameters);
+        // /Key=Value as InstallUtil passes it: the key without its '/', the value as given
+        // (Mono's InstallContext(logFile, commandLine) would keep the '/' and lower-case the value).
+        var context = new InstallContext();
+        foreach (string parameter in args.Where(a => a != assemblyPath && a.Contains("=")))
+        {
+            int equals = parameter.IndexOf('=');
+            context.Parameters[parameter.Substring(0, equals).TrimStart('/', '-')] = parameter.Substring(equals + 1);
+        }
 
         var installers = Assembly.LoadFrom(assemblyPath).GetTypes()
             .Where(t => typeof(Installer).IsAssignableFrom(t) && !t.IsAbstract)
