@@ -11,5 +11,13 @@ namespace BRANELOR.Cyrarex.Util
         {
             yield return Single;
         }
+
+        /// <summary>
+        /// The first item of the sequence, or the default value when the sequence is empty.
+        /// </summary>
+        public static T FirstOrDefaultItem<T>(this IEnumerable<T> items)
+        {
+            return System.Linq.Enumerable.FirstOrDefault(items);
+        }
     }
 }
