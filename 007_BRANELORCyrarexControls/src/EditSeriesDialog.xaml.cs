@@ -89,7 +89,7 @@ namespace BRANELOR.Cyrarex.Controls
                 var colorDlg = new ColorDialog();
 
                 var owner = new Wpf32Window(Application.Current.MainWindow);
-                if (colorDlg.ShowDialog(owner) == DialogResult.OK)
+                if (colorDlg.ShowDialog(owner) == System.Windows.Forms.DialogResult.OK)
                 {
                     // Named colours such as Red give Name as the word, not hex, so they are stored
                     // as an empty string. Others become "#" followed by the ARGB hex, e.g.
