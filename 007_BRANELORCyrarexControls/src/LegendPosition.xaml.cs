@@ -60,13 +60,15 @@ namespace BRANELOR.Cyrarex.Controls
 			// Blocks until one of the close paths runs: a button click, a click outside the
 			// window, or Escape.
 			legendPos.ShowDialog();
-			// Returns whatever GraphLegend holds on close; if nothing changes it, this is the
-			// position passed in.
+			// Returns whatever GraphLegend holds on close: the clicked button's position, or the
+			// position passed in when the popup is dismissed.
 			return legendPos.GraphLegend;
         }
 
         private void DecideLegendClicked(object sender, RoutedEventArgs e)
         {
+            // Each button's Tag names the GraphLegend value it stands for.
+            this.GraphLegend = (GraphLegend)Enum.Parse(typeof(GraphLegend), (string)((FrameworkElement)sender).Tag);
             this.Close();
         }
 

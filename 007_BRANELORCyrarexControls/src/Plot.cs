@@ -18,7 +18,7 @@ namespace BRANELOR.Cyrarex.Controls
     /// The plot.
     /// </summary>
     [Serializable]
-    [XmlRoot(Namespace = "", IsNullable = false)]
+    [XmlRoot("PlotData1", Namespace = "", IsNullable = false)]
     [XmlType(AnonymousType = true)]
     [GeneratedCode("xsd", "2.0.50727.3038")]
     public class Plot
@@ -295,7 +295,7 @@ namespace BRANELOR.Cyrarex.Controls
 
             if (this.Graph.Axes.ZAxis != null && this.Graph.Axes.ZAxis.Any())
             {
-                float FactorZ = this.Graph.Axes.YAxis[0].UnitScale / p.Graph.Axes.YAxis[0].UnitScale / (float)conversionFactorZ;
+                float FactorZ = this.Graph.Axes.ZAxis[0].UnitScale / p.Graph.Axes.ZAxis[0].UnitScale / (float)conversionFactorZ;
                 this.Graph.Axes.ZAxis[0].MergeRanges(p.Graph.Axes.ZAxis[0], FactorZ);
             }
 
@@ -380,6 +380,7 @@ namespace BRANELOR.Cyrarex.Controls
             XElement titles = GetTitleElement(plotElement);
             string projectName = string.Empty;
             string plotName = string.Empty;
+            string description = null;
             if (titles != null && titles.Attribute("OldName") != null)
             {
                 projectName = titles.Attribute("OldName").Value;
@@ -390,7 +391,12 @@ namespace BRANELOR.Cyrarex.Controls
                 plotName = titles.Attribute("OldName1").Value;
             }
 
-            SetTitleElement(plotElement, projectName, plotName);
+            if (titles != null && titles.Attribute("GraphDescription") != null)
+            {
+                description = titles.Attribute("GraphDescription").Value;
+            }
+
+            SetTitleElement(plotElement, projectName, plotName, description);
         }
 
         // Since the xsd in Cyrarex's assembly could signficantly change we can't use Xml(De)Serializer easily.
@@ -407,7 +413,7 @@ namespace BRANELOR.Cyrarex.Controls
             return null;
         }
 
-        private static void SetTitleElement(XElement plotData, string projectName, string plotName)
+        private static void SetTitleElement(XElement plotData, string projectName, string plotName, string description)
         {
             XElement oldTitles = plotData.Element("HeaderInfo");
             if (oldTitles != null)
@@ -416,11 +422,12 @@ namespace BRANELOR.Cyrarex.Controls
             }
 
             plotData.Add(new XElement("HeaderInfo",
-                new XAttribute("Application", "Cyrarex"),
-                new XAttribute("Version", "1.6.2.4132"),
+                new XAttribute("Product", "Cyrarex"),
+                new XAttribute("ProductVersion", "1.6.2.4132"),
                 new XElement("Titles",
                     new XAttribute("OldName", projectName),
-                    new XAttribute("OldName1", plotName))));
+                    new XAttribute("OldName1", plotName),
+                    description == null ? null : new XAttribute("GraphDescription", description))));
         }
 
         #endregion

@@ -114,8 +114,8 @@ namespace BRANELOR.Cyrarex.Controls
             new NoCommand(),
             new ToggleOrthographicViewCommand(this),
             new NoCommand(),
-            new SetCameraPositionCommand(this, PredefinedCamera.FrontTop),
-            new SetCameraPositionCommand(this, PredefinedCamera.RightTop),
+            new SetCameraPositionCommand(this, PredefinedCamera.Front),
+            new SetCameraPositionCommand(this, PredefinedCamera.Right),
             new SetCameraPositionCommand(this, PredefinedCamera.Top),
             new NoCommand(),
             new RotateCommand(this, AxisDimension3D.X, true),
@@ -678,8 +678,8 @@ namespace BRANELOR.Cyrarex.Controls
       {
          var saveFileDialog = new Microsoft.Win32.SaveFileDialog
          {
-            Filter = "Excel Workbooks (*.xslx)|*.xslx",
-            DefaultExt = ".xslx",
+            Filter = "Excel XML Spreadsheets (*.xml)|*.xml",
+            DefaultExt = ".xml",
             FileName = CurrentPlot.HeaderInfo.Titles.GraphName,
             AddExtension = true,
             RestoreDirectory = true,
@@ -2533,7 +2533,7 @@ namespace BRANELOR.Cyrarex.Controls
       /// </summary>
       private void UpdateSurfacePlotterPlotPoints()
       {
-         if (!IsSurfacePlot3DAvailable() && CurrentPlot.Graph.Set != null)
+         if (!IsSurfacePlot3DAvailable() || CurrentPlot.Graph.Set == null)
             return;
 
          using (BeginMutex(false))

@@ -432,9 +432,9 @@ namespace BRANELOR.Cyrarex.Controls
             set => SetValue(ShowReferenceProperty, value);
         }
 
-        public ObservableCollection<BlockDescriptor> Blocks
+        public ObservableCollectionEx<BlockDescriptor> Blocks
         {
-            get => (ObservableCollection<BlockDescriptor>)GetValue(BlocksProperty);
+            get => (ObservableCollectionEx<BlockDescriptor>)GetValue(BlocksProperty);
             set => SetValue(BlocksProperty, value);
         }
 

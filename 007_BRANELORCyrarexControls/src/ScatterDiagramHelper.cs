@@ -28,8 +28,9 @@ namespace BRANELOR.Cyrarex.Controls
                 DataRow dr = dt.NewRow();
                 for (int i = 0; i <= n; i++)
                 {
-                    // Zero cells are left unset, so they stay DBNull rather than 0.
-                    if (data[j, i] != 0d) { dr[i] = data[j, i]; }
+                    // Zero value cells are left unset, so they stay DBNull rather than 0. The row
+                    // key (column 0) is always set.
+                    if (i == 0 || data[j, i] != 0d) { dr[i] = data[j, i]; }
                 }
                 dt.Rows.Add(dr);
             }

@@ -58,7 +58,7 @@ namespace BRANELOR.Cyrarex.Controls
         /// where Set type had a constructor and was using a custom set ID
         /// with some loss of flexibility.
         /// </summary>
-        public Set(Set other, bool makeScalingDirect)
+        public Set(Set other, bool makeScalingDirect) : this()
         {
             this.Hidden = other.Hidden;
             this.LineColour = other.LineColour;
@@ -74,6 +74,11 @@ namespace BRANELOR.Cyrarex.Controls
             this.XScale = makeScalingDirect ? 1.0f : other.XScale;
             this.YAxisID = other.YAxisID;
             this.YScale = makeScalingDirect ? 1.0f : other.YScale;
+            this.ZAxisID = other.ZAxisID;
+            this.ZScale = makeScalingDirect ? 1.0f : other.ZScale;
+            this.Type1 = other.Type1;
+            this.Type2 = other.Type2;
+            this.Type4 = other.Type4;
             if (other.SpecifiedZ == null) { this.SpecifiedZ = null; }
             else
             {

@@ -968,25 +968,25 @@ namespace BRANELOR.Cyrarex.Controls
             {
                 if (this.IsSecondaryViewExpanded)
                 {
-                    uriIcon = "/Controls;component/Icons/Expand_Right.png";
+                    uriIcon = "/BRANELOR.Cyrarex.Controls;component/Icons/Expand_Right.png";
                 }
                 else
                 {
-                    uriIcon = "/Controls;component/Icons/Expand_Left.png";
+                    uriIcon = "/BRANELOR.Cyrarex.Controls;component/Icons/Expand_Left.png";
                 }
             }
             else
             {
                 if (this.IsPrimaryViewExpanded)
                 {
-                    uriIcon = "/Controls;component/Icons/Expand_Bottom.png";
+                    uriIcon = "/BRANELOR.Cyrarex.Controls;component/Icons/Expand_Bottom.png";
                 }
                 else
                 {
-                    uriIcon = "/Controls;component/Icons/Expand_Top.png";
+                    uriIcon = "/BRANELOR.Cyrarex.Controls;component/Icons/Expand_Top.png";
                 }
             }
-            splitter.ExpandIcon = new BitmapImage(new Uri(uriIcon));
+            splitter.ExpandIcon = new BitmapImage(new Uri(uriIcon, UriKind.Relative));
         }
 
         /// <summary>

@@ -24,18 +24,27 @@ namespace BRANELOR.Cyrarex.Controls.KeywordBrackets
 		}
 
 		/// <summary>
-		/// Registered under the name "Caption" with type string, while the wrapper property is
-		/// called EditCaption; XAML sets it through the registered name, as in the example below.
+		/// Registered under the name "Caption" with type string; Caption (used by XAML, as in the
+		/// example below) and EditCaption both wrap it.
 		/// </summary>
 		public static readonly DependencyProperty CaptionTextProperty = DependencyProperty.Register("Caption", typeof(string), typeof(Brackets), new FrameworkPropertyMetadata(new PropertyChangedCallback(CaptionTextProperty_PropertyChanged)));
 		/// <summary>
 		/// This property holds the caption shown in the brackets
 		/// </summary>
-		public bool EditCaption
+		public string EditCaption
 		{
-			get { return (bool)GetValue(CaptionTextProperty); }
+			get { return (string)GetValue(CaptionTextProperty); }
 			set { SetValue(CaptionTextProperty, value); }
 
+		}
+
+		/// <summary>
+		/// The caption shown in the brackets (the property XAML sets).
+		/// </summary>
+		public string Caption
+		{
+			get { return (string)GetValue(CaptionTextProperty); }
+			set { SetValue(CaptionTextProperty, value); }
 		}
 
 		private static void CaptionTextProperty_PropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -72,9 +81,9 @@ namespace BRANELOR.Cyrarex.Controls.KeywordBrackets
 		/// <summary>
 		/// This property defines the colour of the brackets
 		/// </summary>
-		public bool BracketColour
+		public string BracketColour
 		{
-			get { return (bool)GetValue(BracketColourProperty); }
+			get { return (string)GetValue(BracketColourProperty); }
 			set { SetValue(BracketColourProperty, value); }
 
 		}
