@@ -16,6 +16,8 @@ namespace Cyrarex.Example
             {
                 case "util":
                     return UtilCommands.Run(args);
+                case "plot":
+                    return PlotCommands.Run(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
