@@ -21,8 +21,8 @@ namespace BRANELOR.Cyrarex.Controls
         }
 
         /// <summary>
-        /// Does nothing for a null path. The package is opened read-only and closed once its
-        /// document sequence has been handed to the viewer.
+        /// Does nothing for a null path. The package is opened read-only and stays open while the
+        /// viewer shows its pages (they are read as they are displayed); it is closed with the window.
         /// </summary>
         public void LoadDocumentViewer(String FileToPrint)
         {
@@ -32,7 +32,7 @@ namespace BRANELOR.Cyrarex.Controls
             XpsDocument xpsDoc = new XpsDocument(FileToPrint, FileAccess.Read, CompressionOption.NotCompressed);
             
             this.LoadDocumentViewer(xpsDoc);
-            xpsDoc.Close();
+            this.Closed += (sender, e) => xpsDoc.Close();
         }
         /// <summary>
         /// Shows the package's fixed document sequence in the viewer. The caller keeps ownership of
