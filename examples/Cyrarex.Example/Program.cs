@@ -18,6 +18,10 @@ namespace Cyrarex.Example
                     return UtilCommands.Run(args);
                 case "plot":
                     return PlotCommands.Run(args);
+                case "units":
+                    return UnitsCommands.Units(args);
+                case "eval":
+                    return UnitsCommands.Eval(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
