@@ -22,6 +22,8 @@ namespace Cyrarex.Example
                     return DisplayCommands.Display(args);
                 case "util":
                     return UtilCommands.Run(args);
+                case "plot":
+                    return PlotCommands.Run(args);
                 case "units":
                     return UnitsCommands.Units(args);
                 case "eval":
