@@ -11,8 +11,8 @@ namespace BRANELOR.Cyrarex.Core
 {
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
 	[System.SerializableAttribute()]
-	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true, Namespace = "http://schemas.example/2009/schemas/MenuKeywordMap")]
-	[System.Xml.Serialization.XmlRootAttribute(Namespace = "http://schemas.example/2009/schemas/MenuKeywordMap", IsNullable = false)]
+	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true, Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap")]
+	[System.Xml.Serialization.XmlRootAttribute(Namespace = "http://www.branelor.com/2009/schemas/MenuKeywordMap", IsNullable = false)]
 	public class GenerationRule
 	{
 
@@ -95,7 +95,7 @@ namespace BRANELOR.Cyrarex.Core
 		}
 
 
-		internal bool DoesSlotMapToSyntaxInContext(MenuItem ThisMenuItem, byte KeywordId, GenerationContext GenContext)
+		internal bool DoesSlotMapToSyntaxInContext(MenuItem ThisMenuItem, byte KeywordId, MenuStorageHelper GenContext)
 		{
 			if (!DoesSlotMapToSyntaxInContext(ThisMenuItem, GenContext))
 				return false;
@@ -113,7 +113,7 @@ namespace BRANELOR.Cyrarex.Core
 			return GetSlotMapToSyntax(ThisMenuItem) != null;
 		}
 
-		internal bool DoesSlotMapToSyntaxInContext(MenuItem ThisMenuItem, GenerationContext GenContext)
+		internal bool DoesSlotMapToSyntaxInContext(MenuItem ThisMenuItem, MenuStorageHelper GenContext)
 		{
 			List<MapItemAndParam> maps = GetSlotMapToSyntax(ThisMenuItem);
 			if (maps == null)
@@ -121,7 +121,7 @@ namespace BRANELOR.Cyrarex.Core
 			
 			foreach (MapItemAndParam mapItemParam in maps)
 			{
-				if (GenContext.ParamIsValid(mapItemParam))
+				if (GenContext.MapParamIsAffected(mapItemParam))
 				{
 					return true;
 				}
@@ -247,14 +247,14 @@ namespace BRANELOR.Cyrarex.Core
 					return false;
 			}
 
-			ImportContext importContext = new ImportContext(this, keywordUsage, menuUsage, _menuLookupTables, this.MapParam, userParameters);
+			ImportMapper importContext = new ImportMapper(this, keywordUsage, menuUsage, _menuLookupTables, this.MapParam, userParameters);
 			bool Cont = !(importContext.Errors && importAlwaysMaps != null && importAlwaysMaps.Count == 0);
 			while (Cont)
 			{
 				importContext.StartPass(targetGuiFileSection);
 				foreach (MapItemAndParam map in importAlwaysMaps)
 				{
-					if (importContext.ParamIsValid(map))
+					if (importContext.MapParamIsAffected(map))
 						map.MapItem.RunImport(importContext, targetGuiFileSection);
 				}
 				importContext.EndPass(targetGuiFileSection); //Link lookups
@@ -264,7 +264,7 @@ namespace BRANELOR.Cyrarex.Core
 
 			if (includeEmptyMenus)
 			{
-				foreach (var menudefKeyVal in menuUsage.Where(e => !IsReferenceOnlyMenu(e.Key) && targetGuiFileSection.GetMenu(e.Value) == null))
+				foreach (var menudefKeyVal in menuUsage.Where(e => !IsReferenceOnlyMenu(e.Key) && targetGuiFileSection.GetMenuStorage(e.Value) == null))
 				{
 					importContext.CreateDummyMenuEntry(targetGuiFileSection, menudefKeyVal.Key);
 				}
@@ -282,7 +282,7 @@ namespace BRANELOR.Cyrarex.Core
 			return null;
 		}
 
-		internal List<MapItemAndParam> GetAlwaysRunMaps(ValueFileContext MapContext)
+		internal List<MapItemAndParam> GetAlwaysRunMaps(MenuStorageHelperBase MapContext)
 		{
 			List<MapItemAndParam> mapItems = new List<MapItemAndParam>();
 			foreach (Map map in this.Map)
@@ -338,12 +338,12 @@ namespace BRANELOR.Cyrarex.Core
 			bool menusExist = false;
 			foreach (UsesMenu uses in this.UsesMenu)
 			{
-				MenuStorage ms = sourceGuiFileSection.FindMenu(uses.Name);
+				MenuStorage ms = sourceGuiFileSection.GetMenuStorage(uses.Name);
 				if (ms != null)
 					menusExist = true;
 				else if (sourceAssocGuiFileSection != null)
 				{
-					ms = sourceAssocGuiFileSection.FindMenu(uses.Name);
+					ms = sourceAssocGuiFileSection.GetMenuStorage(uses.Name);
 				}
 				if (ms != null)
 				{
@@ -367,7 +367,7 @@ namespace BRANELOR.Cyrarex.Core
 			}
 
 			bool BadLoop = false;
-			GenerationContext genContext = new GenerationContext(menuUsage, menuReferenceOnly, _menuLookupTables, this.MapParam, targetKeywordFileSectionSyntax, this, userParameters);
+			MenuStorageHelper genContext = new MenuStorageHelper(menuUsage, menuReferenceOnly, _menuLookupTables, this.MapParam, targetKeywordFileSectionSyntax, this, userParameters);
 			if (genContext.Errors)
 			{
 				keywordRemovalList.AddRange(keywordUsage.Where(kp => !IsReferenceOnlyKeyword(kp.Key)).Select(e => e.Value.Name).Except(keywordRemovalList).Except(targetKeywordFileSection.Content.OfType<KeywordStorage>().Select(e => e.Name)));
@@ -383,7 +383,7 @@ namespace BRANELOR.Cyrarex.Core
 
 				//Initial keyword contributes a tiny bit (only one slot for the keyword at minimum based on Syntax
 				KeywordStorage newKeywordStorage = (KeywordStorage)targetKeywordFileSectionSyntax.FindKeywordSyntax(uses.Name).CreateAppropriateStorage(unitSystem);
-				newKeywordStorage.Content.Add(new KeywordLineStorage(new Tuple<string, bool>(Tokens.KeywordBeginDataToken + uses.Name, false), SyntaxLineType.Keyword, unitSystem)); //We use the 'Syntax' version of the keyword entry.
+				newKeywordStorage.Content.Add(new KeywordLineStorage(new Tuple<string, bool>(KeywordTokens.KeywordStart + uses.Name, false), SyntaxLineType.Keyword, unitSystem)); //We use the 'Syntax' version of the keyword entry.
 				keywordsMatched[keywordId] = newKeywordStorage;
 				KeywordMatchAnyData[keywordId] = false;
 			}
@@ -424,7 +424,7 @@ namespace BRANELOR.Cyrarex.Core
 			return true;
 		}
 
-		private void FillInKeywordStorage(KeywordStorage Keyword, byte KeywordId, ref GenerationContext Context, ref bool AddedSomething, UnitSystem unitSystem)
+		private void FillInKeywordStorage(KeywordStorage Keyword, byte KeywordId, ref MenuStorageHelper Context, ref bool AddedSomething, UnitSystem unitSystem)
 		{ 
 			//Find the next possible line the can be added to this keyword
 			HashSet<GenWhatWhere> possibleLines = Keyword.NextPossibleLines();
@@ -441,7 +441,7 @@ namespace BRANELOR.Cyrarex.Core
 			{ 
 				bool allMapToOptionals;
 				List<MapItemAndParam> mapsForThisLine;
-				GenerationContext contextForThisLine;
+				MenuStorageHelper contextForThisLine;
 				List<MapItemBase> mapsForThisLineAndValues;
 				EstablishLineMaps(KeywordId, Context, thisLineAndStorage, out allMapToOptionals, out mapsForThisLine, out contextForThisLine, out mapsForThisLineAndValues);
 
@@ -485,7 +485,7 @@ namespace BRANELOR.Cyrarex.Core
 						return; //We have to exit out all the way.
 
 					addedSomethingInRecursion = false;
-					GenerationContext childContext = Context.Clone();
+					MenuStorageHelper childContext = Context.Clone();
 					FillInKeywordStorage(Keyword, KeywordId, ref childContext, ref addedSomethingInRecursion, unitSystem);
 					if (addedSomethingInRecursion || !childContext.DataMatched(KeywordId))
 					{ 
@@ -502,11 +502,11 @@ namespace BRANELOR.Cyrarex.Core
 			return;
 		}
 
-		private void EstablishLineMaps(byte KeywordId, GenerationContext Context, GenWhatWhere thisLineAndStorage, out bool allMapToOptionals, out List<MapItemAndParam> mapsForThisLine, out GenerationContext mappedContext, out List<MapItemBase> finalMapList)
+		private void EstablishLineMaps(byte KeywordId, MenuStorageHelper Context, GenWhatWhere thisLineAndStorage, out bool allMapToOptionals, out List<MapItemAndParam> mapsForThisLine, out MenuStorageHelper mappedContext, out List<MapItemBase> finalMapList)
 		{
 			mapsForThisLine = GetMapsForLine((KeywordLineSyntax)thisLineAndStorage, KeywordId, out allMapToOptionals);
 			mappedContext = Context.Clone();
-			List<MapItemBase> mapsForThisLineAndValues = mappedContext.ApplyMaps(mapsForThisLine); //ApplyMaps applies menu maps against values to find which are applicable
+			List<MapItemBase> mapsForThisLineAndValues = mappedContext.GetMapsRelatedToMenuItemList(mapsForThisLine); //ApplyMaps applies menu maps against values to find which are applicable
 
 			//Compare applicable maps against all line values
 			finalMapList = null;
@@ -526,7 +526,7 @@ namespace BRANELOR.Cyrarex.Core
 			//Call any 'AlwaysRun' maps that aren't from keyword mappings or from line translations
 			foreach (MapItemAndParam map in GetAlwaysRunMaps(Context))
 			{
-				if (Context.ParamIsValid(map))
+				if (Context.MapParamIsAffected(map))
 				{
 					if (finalMapList == null)
 						finalMapList = new List<MapItemBase>();
@@ -544,13 +544,13 @@ namespace BRANELOR.Cyrarex.Core
 			return sortedLines;
 		}
 
-		private bool HandleEmptyKeyword(KeywordStorage Keyword, byte KeywordId, GenerationContext Context, bool AddedSomething)
+		private bool HandleEmptyKeyword(KeywordStorage Keyword, byte KeywordId, MenuStorageHelper Context, bool AddedSomething)
 		{
 			List<MapItemAndParam> items = GetEmptyKeywordMapList(KeywordId);
 
 			if (items != null)
 			{ 
-				List<MapItemBase> filteredList = Context.ApplyMaps(items);
+				List<MapItemBase> filteredList = Context.GetMapsRelatedToMenuItemList(items);
 				RunMaps(Context, filteredList, Keyword, Keyword, KeywordId, ref AddedSomething);
 			}
 			return AddedSomething;
@@ -607,7 +607,7 @@ namespace BRANELOR.Cyrarex.Core
 			return 1;
 		}
 
-		private void RunMaps(GenerationContext GenContext, List<MapItemBase> Maps, KeywordStorageBase MergePiece, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+		private void RunMaps(MenuStorageHelper GenContext, List<MapItemBase> Maps, KeywordStorageBase MergePiece, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
 		{
 			KeywordLineStorage lineStorage = MergePiece.GetLastStorageTreeLeaf() as KeywordLineStorage;
 			if(lineStorage != null)

@@ -120,13 +120,13 @@ namespace BRANELOR.Cyrarex.Core
 
                 if (existingSection != null)
                 {
-                    existingSection.MergeDataFrom(newSection, replaceExisting);
+                    existingSection.MergeContent(newSection, replaceExisting);
                 }
                 else
                 {
                     // Refreshes the top container reference of the incoming section before it
                     // joins this collection.
-                    newSection.UpdateTopContainerProperty();
+                    newSection.UpdateTopContainer();
                     Content.Add(newSection);
                 }
             }

@@ -108,7 +108,7 @@ namespace BRANELOR.Cyrarex.Core
 
         protected override void OnTopContainerChanged()
         {
-            Content.ForEach((item) => item.SetTopContainerToNull());
+            Content.ForEach((item) => item.UpdateTopContainer());
 
             if (TopContainer != null)
             {
@@ -120,7 +120,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override bool CheckForErrors(List<Issue> Errors, string Section)
+        internal override bool ValidateSyntax(List<Issue> Errors, string Section)
         {
             SyntaxIssues.Clear();
 
@@ -153,7 +153,7 @@ namespace BRANELOR.Cyrarex.Core
                 //now, deeper data nodes within this item, down to the last parameter level.
                 foreach (KeywordStorageBase iter in Content)
                 {
-                    if (!iter.CheckForErrors(Errors, Section))
+                    if (!iter.ValidateSyntax(Errors, Section))
                         allGood = false;
                 }
 
@@ -171,9 +171,48 @@ namespace BRANELOR.Cyrarex.Core
                 List<KeywordLineStorage> lines = GetLineList();
                 foreach (KeywordLineStorage l in lines)
                 {
-                    l.DefinedItemsChanged();
+                    l.Content.ForEach(e => e.EvaluateConstraints());
                 }
             }
+        }
+
+        /// <summary>
+        /// Puts a generated container into this keyword: the content of a container of this
+        /// keyword's syntax joins this keyword, any other container is added as it is. Returns
+        /// where the element went and the element, so the caller can take it out again.
+        /// </summary>
+        internal Tuple<KeywordStorageContainer, KeywordStorageBase> Clone(KeywordStorageContainer generated)
+        {
+            if (generated.HasSyntax(this.Syntax))
+            {
+                KeywordStorageBase last = null;
+                foreach (KeywordStorageBase item in generated.Content.ToList())
+                {
+                    Content.Add(item);
+                    last = item;
+                }
+                return new Tuple<KeywordStorageContainer, KeywordStorageBase>(this, last);
+            }
+
+            Content.Add(generated);
+            return new Tuple<KeywordStorageContainer, KeywordStorageBase>(this, generated);
+        }
+
+        /// <summary>
+        /// The evaluated values of the named entry over all lines of this keyword, in line order.
+        /// </summary>
+        internal IEnumerable<string> GetValueList(string entryName)
+        {
+            return GetLineList().SelectMany(l => l.GetEntryEvaluatedValues(entryName)).ToList();
+        }
+
+        /// <summary>
+        /// The keyword's own line ("*NAME"), kept as the first line of its content.
+        /// </summary>
+        internal KeywordLineStorage FirstLine
+        {
+            get { return Content.FirstOrDefault() as KeywordLineStorage; }
+            set { Content.Insert(0, value); }
         }
 
         void TopContainer_ParametersChanged(object sender, EventArgs e)
@@ -188,7 +227,8 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     foreach (KeywordEntryStorage entry in l.Content)
                     {
-                        entry.ParametersChanged();
+                        entry.Evaluate();
+                        entry.EvaluateConstraints();
                     }
                 }
             }
@@ -307,8 +347,8 @@ namespace BRANELOR.Cyrarex.Core
                         writer.BaseStream.Seek(0, System.IO.SeekOrigin.Begin); //render text to stream
                         var output = reader.ReadToEnd();
 
-                        string dummyHeader = KeywordParser.SectionHeaderTag + Syntax.GetSection().Section;
-                        KeywordStorage actualStorage = KeywordParser.ParseKeywordContent(dummyHeader + output, unitSystem).FindFirstKeywordStorage(Syntax.Name, dummyHeader);
+                        string dummyHeader = KeywordTokens.SectionStart + Syntax.GetSection().Section;
+                        KeywordStorage actualStorage = KeywordParser.ParseKeywordContent(dummyHeader + "\n" + output, unitSystem).FindFirstKeywordStorage(Syntax.Name, dummyHeader);
 
                         using (Content.BeginBulkOperation())
                         {

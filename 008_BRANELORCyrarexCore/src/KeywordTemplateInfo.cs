@@ -594,8 +594,8 @@ namespace BRANELOR.Cyrarex.Core
                                 {
 									AppendToValidationReport(
 										"Violation: No Keyword Terms of type=\"{0}\" found in Keyword Syntax for Constraint \"{1}\"",
-										_cl.Name,
-										_test.Value);
+										_test.Value,
+										_cl.Name);
                                 }
                             }
                         }
@@ -745,7 +745,7 @@ namespace BRANELOR.Cyrarex.Core
         internal static bool CheckKeywordFileByTemplate(KeywordFileStorage KeywordFile, List<Issue> Issues)
         {
             bool valid = true;
-            foreach (ExclusiveSection[] _exclusion in _templates.KeywordTemplateExclusivity)
+            foreach (ExclusiveSection[] _exclusion in KeywordTemplates.KeywordTemplateExclusivity)
             {
                 List<KeywordFileSectionStorage> foundSections = new List<KeywordFileSectionStorage>();
                 bool allFound = true;

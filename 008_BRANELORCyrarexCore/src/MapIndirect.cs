@@ -54,12 +54,12 @@ namespace BRANELOR.Cyrarex.Core
             return false;
         }
 
-        internal override void RunGenerate(MenuTable GenContext, KeywordLineStorage Line, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
+        internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage Line, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             if (this.KeywordItem.KeywordId != KeywordId) { return; }
 
             GenContext.Next(this.MenuItem);
-            Line.Add(this.KeywordItem.Item, String.Empty);
+            Line.SetEntryValue(this.KeywordItem.Item, String.Empty);
             AddedSomething = true;
         }
 

@@ -110,7 +110,7 @@ namespace BRANELOR.Cyrarex.Core
 			return false;
 		}
 
-		internal override void RunGenerate(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword,
+		internal override void RunGenerate(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword,
 			Byte KeywordId, ref bool AddedSomething)
 		{
 			if (KeywordItem == null || KeywordItem[0].KeywordId != KeywordId || KeywordItem.Length != 3)
@@ -138,7 +138,7 @@ namespace BRANELOR.Cyrarex.Core
 			}
 		}
 
-		private bool GenerateRowValLine(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordItem ColKeywordItem,
+		private bool GenerateRowValLine(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordItem ColKeywordItem,
 			KeywordItem RowKeywordItem, KeywordItem ValKeywordItem, MenuItem ColMenuItem, MenuItem RowMenuItem, MenuItem ValMenuItem)
 		{
 			if (!GenContext.MergeMenu(ColKeywordItem)) return false;
@@ -151,14 +151,14 @@ namespace BRANELOR.Cyrarex.Core
 				string[] keywordRow = keywordFullRowVec.Reverse().SkipWhile(e => e == null || e.Length == 0).Reverse().ToArray();
 				if (keywordRow.Length > 0)
 				{
-					LineStorage.Add(RowKeywordItem.Item, keywordRow[0]);
+					LineStorage.SetEntryValue(RowKeywordItem.Item, keywordRow[0]);
 				}
 
 				for (int row = 1; row < keywordFullRowVec.Length; row++)
 				{
 					if (row < keywordRow.Length)
 					{
-						LineStorage.Add(ValKeywordItem.Item, keywordRow[row]);
+						LineStorage.SetEntryValue(ValKeywordItem.Item, keywordRow[row]);
 					}
 					GenContext.ConsumeMenuItem(ColMenuItem);
 					GenContext.ConsumeMenuItem(RowMenuItem);
@@ -168,7 +168,7 @@ namespace BRANELOR.Cyrarex.Core
 			return true;
 		}
 
-		private bool GenerateColLine(GenerationContext GenContext, KeywordLineStorage LineStorage, KeywordItem ColKeywordtem,
+		private bool GenerateColLine(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordItem ColKeywordtem,
 			MenuItem ColMenuItem, MenuItem RowMenuItem, MenuItem ValMenuItem)
 		{
 			double TestUsingOperation;
@@ -233,16 +233,16 @@ namespace BRANELOR.Cyrarex.Core
 				}
 			}
 
-			GenContext.SetMasterMatrix(ColKeywordtem, DoubleMatrix, StringMatrix);
+			GenContext.AppendMatrix(ColKeywordtem, DoubleMatrix, StringMatrix);
 
 			int RowCount = ColQualDdl.Count;
 			for (int row = 0; row < RowCount; row++)
-				LineStorage.Add(ColKeywordtem.Item, RowQualifierList[row]);
+				LineStorage.SetEntryValue(ColKeywordtem.Item, RowQualifierList[row]);
 
 			return true;
 		}
 
-		internal override void RunImport(ImportContext ImpContext, GuiFileSectionStorage GuiFileSection)
+		internal override void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
 		{
 			if (KeywordItem == null || KeywordItem.Length != 3) return;
 

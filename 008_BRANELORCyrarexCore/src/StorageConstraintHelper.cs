@@ -12,12 +12,19 @@ namespace BRANELOR.Cyrarex.Core
     public class StorageConstraintHelper
     {
         /// <summary>
-        /// A value followed by one of the listed unit suffixes, with optional whitespace between;
-        /// "12.5 kN" gives value "12.5 " and unit "kN". Because value is greedy, "5 Nmm" can split
-        /// as value "5 N" with unit "mm".
+        /// A value (ending as a number, an expression or a parameter does) followed by one of the
+        /// listed unit suffixes, with optional whitespace between; "12.5 kN" gives value "12.5" and
+        /// unit "kN", "5 mm" value "5" and unit "mm"; a name such as "run.keyxm" has no unit.
         /// </summary>
         internal static Regex MappableUnitRe = new Regex(
-            @"^(?<value>.+)\s?(?<unit>mm|cm|m|in|N|lbf|kN|Nmm|lbfin|Nm|lbfft|N/m|lbf/in|N/mm|kN/mm|lbf/ft|kg/m|slug/ft|kg|slug)\s*$",
+            @"^(?<value>.*?[\d.\])%])\s?(?<unit>mm|cm|m|in|N|lbf|kN|Nmm|lbfin|Nm|lbfft|N/m|lbf/in|N/mm|kN/mm|lbf/ft|kg/m|slug/ft|kg|slug)\s*$",
+            RegexOptions.Compiled);
+        /// <summary>
+        /// An entry holding an expression, "=[expression]", optionally after the value it gave
+        /// ("6=[2*3]"); the expression is the parenthesizedValue group.
+        /// </summary>
+        internal static Regex EquationEntryRe = new Regex(
+            @"^[^\[\]]*=\[(?<parenthesizedValue>.+)\]\s*$",
             RegexOptions.Compiled);
         /// <summary>
         /// Matches a whole entry of the form %n%text%E% where n has one to three digits;
@@ -155,12 +162,12 @@ namespace BRANELOR.Cyrarex.Core
         /// </summary>
         internal bool IsDefinedValue(string section, string names, string value)
         {
-            return _allMappedDefinedItems.Contains(names, value);
+            return _allMappedDefinedItems.ContainsTypeValue(names, value);
         }
 
         internal bool IsDefinedValue(string section, string names, IEnumerable<string> value)
         {
-            return _allMappedDefinedItems.Contains(names, value);
+            return _allMappedDefinedItems.ContainsTypeValueRange(names, value);
         }
 
         /// <summary>
@@ -173,10 +180,10 @@ namespace BRANELOR.Cyrarex.Core
                 return false;
             if (_allMappedSectionDefinedItems.ContainsKey(section))
             {
-                if (!_allMappedSectionDefinedItems[section].Contains(names, value) ||
-                    !_allMappedSectionDefinedItems[section].IsUniquelyDefined(names, value))
+                if (!_allMappedSectionDefinedItems[section].ContainsTypeValue(names, value) ||
+                    !_allMappedSectionDefinedItems[section].ContainsTypeValueAndDetermineAssignment(names, value))
                     return false;
-                return _allMappedDefinedItems.IsUniquelyDefined(names, value);
+                return _allMappedDefinedItems.ContainsTypeValueAndDetermineAssignment(names, value);
             }
             return false;
         }
@@ -194,12 +201,12 @@ namespace BRANELOR.Cyrarex.Core
             {
                 return false;
             }
-            if (!sectionDefinedItems.Contains(names, value) ||
-                !sectionDefinedItems.IsUniquelyDefined(names, value))
+            if (!sectionDefinedItems.ContainsTypeValueRange(names, value) ||
+                !sectionDefinedItems.ContainsTypeValueRangeAndDetermineAssignment(names, value))
             {
                 return false;
             }
-            return _allMappedDefinedItems.IsUniquelyDefined(names, value);
+            return _allMappedDefinedItems.ContainsTypeValueRangeAndDetermineAssignment(names, value);
         }
 
         /// <summary>
@@ -268,14 +275,14 @@ namespace BRANELOR.Cyrarex.Core
             FileDefinedItems.Clear();
             foreach (DefinedItemsCollection col in _allMappedSectionDefinedItems.Values)
             {
-                _allMappedDefinedItems.Append(col.GetValuesForScope(DefinitionScopes.SectionOnly));
-                var global = col.GetValuesForScope(DefinitionScopes.Global);
+                _allMappedDefinedItems.Append(col.GetDefinitionsByScope(DefinitionScopes.SectionOnly));
+                var global = col.GetDefinitionsByScope(DefinitionScopes.Global);
                 _allMappedDefinedItems.Append(global);
                 FileDefinedItems.Append(global);
             }
             foreach (DefinedItemsCollection col in _allMappedSectionDefinedItems.Values)
             {
-                var overriding = col.GetValuesForScope(DefinitionScopes.Override);
+                var overriding = col.GetDefinitionsByScope(DefinitionScopes.Override);
                 _allMappedDefinedItems.Merge(overriding);
                 FileDefinedItems.Merge(overriding);
             }
@@ -374,7 +381,12 @@ namespace BRANELOR.Cyrarex.Core
             Match unitMatch = MappableUnitRe.Match(value);
             if (!unitMatch.Success)
             {
-                hadParenthesizedText = StorageConstraintHelper.MultiPartEntryRe.IsMatch(value);
+                Match equationMatch = EquationEntryRe.Match(value);
+                hadParenthesizedText = equationMatch.Success;
+                if (hadParenthesizedText)
+                {
+                    str = equationMatch.Groups["parenthesizedValue"].Value;
+                }
                 return true;
             }
             if (unitSystem == UnitSystem.None)
@@ -384,10 +396,10 @@ namespace BRANELOR.Cyrarex.Core
             }
             string unitValue = unitMatch.Groups["unit"].Value;
             numericValueConversion = true;
-            // The pattern defines no parenthesizedValue group, so this is always false and the
-            // value group is used.
-            hadParenthesizedText = unitMatch.Groups["parenthesizedValue"].Success;
-            str = hadParenthesizedText ? unitMatch.Groups["parenthesizedValue"].Value : unitMatch.Groups["value"].Value;
+            // An expression written "=[...]" before the unit is evaluated first, then scaled.
+            Match valueEquationMatch = EquationEntryRe.Match(unitMatch.Groups["value"].Value);
+            hadParenthesizedText = valueEquationMatch.Success;
+            str = hadParenthesizedText ? valueEquationMatch.Groups["parenthesizedValue"].Value : unitMatch.Groups["value"].Value;
             // With a known dimension the factor is checked against that dimension; otherwise it
             // converts to the base unit of whatever the unit is.
             if (dimension != KeywordEntrySyntaxDimension.None)
