@@ -1,6 +1,5 @@
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.DataModels;
-using BRANELOR.Cyrarex.Util.Extensions;
 using BRANELOR.MathsParser.Evaluator;
 
 using System.Runtime.InteropServices;
@@ -134,7 +133,7 @@ internal sealed class JonswapGammaWave : WaveBase
 
     #region WaveBase Methods
 
-    public override int SubmitData(int minCycleConstraint)
+    public override int MySendWaveDataToFortran(int minCycleConstraint)
     {
         // Passed by ref, so these locals take any value the native call writes back while the
         // stored fields stay unchanged.

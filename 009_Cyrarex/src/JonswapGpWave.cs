@@ -122,7 +122,7 @@ sealed class JonswapGpWave : WaveBase
     /// Tolerance and flags go by reference into locals, so anything the native code writes back is
     /// not stored on this object.
     /// </summary>
-    public override Int32 __nc01460f9465098915d1abbbe(Int32 pointCount)
+    public override Int32 MySendWaveDataToFortran(Int32 pointCount)
     {
         double tp = this.GetTolerance();
         Int32 seedNum = this.GetFlags();

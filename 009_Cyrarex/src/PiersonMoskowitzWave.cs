@@ -137,7 +137,7 @@ sealed class PiersonMoskowitzWave : WaveBase
     /// Copies tolerance and flags into locals because the native call takes them by reference and
     /// may write back; the written values are discarded and the stored settings stay unchanged.
     /// </summary>
-    public override Int32 __nc01460f9465098915d1abbbe(Int32 numSteps)
+    public override Int32 MySendWaveDataToFortran(Int32 numSteps)
     {
         double tol = this.GetTolerance();
         Int32 cc = this.GetFlags();

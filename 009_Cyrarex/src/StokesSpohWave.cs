@@ -70,7 +70,7 @@ sealed class StokesSpohWave : WaveBase
     /// <summary>
     /// The tolerance is passed by reference through a local, so a native update to it is not kept.
     /// </summary>
-    public override Int32 __nc01460f9465098915d1abbbe(Int32 numSteps)
+    public override Int32 MySendWaveDataToFortran(Int32 numSteps)
     {
         double tol = this.GetTolerance();
         return wave_stokesv_spoh(GetWaveHeight(), GetWavePeriod(), true, ref tol, numSteps);

@@ -8,7 +8,6 @@ using BRANELOR.Cyrarex.Controls;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.DataModels;
 using BRANELOR.Cyrarex.Util;
-using BRANELOR.Cyrarex.Util.Extensions;
 
 using BRANELOR.MathsParser.Evaluator;
 
@@ -249,8 +248,8 @@ internal sealed class VesselDataInfo : KeywordInfoBase
     }
 
     /// <summary>
-    /// Missing values count as 0, and tDW becomes the stored angle. In the non-zero-delta branches,
-    /// element positions are never assigned here, so new entries start from the default 0.
+    /// Missing values count as 0, and tDW becomes the stored angle. The ET/DB/DL values give the
+    /// initial position, to which a non-zero delta is added.
     /// </summary>
     void ComputeVarStrip(VesselEntry element, Double? tEt, Double? tDB, Double? tDL, Double? tDW, Double? tDeltaX, Double? tDeltaY, Double? tDeltaZ)
     {
@@ -259,12 +258,12 @@ internal sealed class VesselDataInfo : KeywordInfoBase
         var deltaVector = new System.Windows.Media.Media3D.Vector3D(tDeltaX ?? 0, tDeltaY ?? 0, tDeltaZ ?? 0);
 
         element.SetAngle(tDW ?? 0);
-        // With a near-zero delta, the ET/DB/DL values become the position directly.
+        element.SetPosX(initialPosVector.X);
+        element.SetPosY(initialPosVector.Y);
+        element.SetPosZ(initialPosVector.Z);
+        // With a near-zero delta, the ET/DB/DL values are the position.
         if (DoubleComparer.AlmostEquals(deltaVector.LengthSquared, 0.0))
         {
-            element.SetPosX(initialPosVector.X);
-            element.SetPosY(initialPosVector.Y);
-            element.SetPosZ(initialPosVector.Z);
             return;
         }
 

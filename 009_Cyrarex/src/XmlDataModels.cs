@@ -74,7 +74,7 @@ internal sealed class RegularWave : WaveBase
     /// Hands height and period to the native regular-wave routine. Returns the unique id the native
     /// side assigns to the computed plot data.
     /// </summary>
-    public override Int32 ComputeDataToPlot(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
     {
         double firstOutput = this.GetFirstOutput();
         double secondOutput = this.GetSecondOutput();
@@ -89,7 +89,7 @@ internal sealed class RegularWave : WaveBase
 }
 
 /// <summary>
-/// Keeps its parameters and data pairs on the managed side. ComputeDataToPlot is not overridden
+/// Keeps its parameters and data pairs on the managed side. MySendWaveDataToFortran is not overridden
 /// here, so the base behaviour applies.
 /// </summary>
 internal sealed class TimeHistoryWave : WaveBase
@@ -325,7 +325,7 @@ internal sealed class TorsethaugenEAWave : WaveBase
         this.extraParameter = value;
     }
 
-    public override Int32 ComputeDataToPlot(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -439,7 +439,7 @@ internal sealed class PiersonMoskowitzGPHsTpWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 ComputeDataToPlot(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -528,7 +528,7 @@ internal sealed class StokesEAWWave : WaveBase
         this.parameterB = value;
     }
 
-    public override Int32 ComputeDataToPlot(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
     {
         double outputA = this.GetOutputA();
 
@@ -656,7 +656,7 @@ internal sealed class JonswapEAHsTzWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 ComputeDataToPlot(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -818,7 +818,7 @@ internal sealed class OchiHubbleGPWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 ComputeDataToPlot(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -947,7 +947,7 @@ internal sealed class JonswapGPHsTpGammaWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 ComputeDataToPlot(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -1074,7 +1074,7 @@ internal sealed class PiersonMoskowitzEAHsTzWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 ComputeDataToPlot(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -1251,7 +1251,7 @@ internal sealed class OchiHubbleEAWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 ComputeDataToPlot(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();

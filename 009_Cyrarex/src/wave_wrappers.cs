@@ -36,7 +36,7 @@ sealed class StokesFOWave : WaveBase
     public void SetDepth(double val) { m_a0 = val; }
 
     // Check Wave Method
-    public override int __wave_check(int ind_wave)
+    public override int MySendWaveDataToFortran(int ind_wave)
     {
         // The depth goes through a local because the native routine takes it by ref. A write-back
         // does not change m_a0.
@@ -143,7 +143,7 @@ sealed class JonswapEaHsTpWave : WaveBase
     public void SetPrecision(int val) { m_randphase = val; }
 
     // Check Wave Method
-    public override int __wave_check(int ind_wave)
+    public override int MySendWaveDataToFortran(int ind_wave)
     {
         // The tolerance and precision are copied into locals because the native routine takes them
         // by ref. Any value it writes back never reaches the stored fields.
@@ -213,7 +213,7 @@ sealed class JonswapEaNormalWave : WaveBase
     public void SetPrecision(int val) { m_randphase = val; }
 
     // Check Wave Method
-    public override int __wave_check(int ind_wave)
+    public override int MySendWaveDataToFortran(int ind_wave)
     {
         // These are copied into locals because the native routine takes them by ref. A write-back
         // only changes the copies.
@@ -221,7 +221,7 @@ sealed class JonswapEaNormalWave : WaveBase
         int iUserRand = GetPrecision();
         // Arguments are matched to the import strictly by position, so the order of these getters
         // decides which native parameter each value fills.
-        return wave_jons_ea_norm(GetHeight(), GetPhillipsCoefficient(), GetPeriod(), GetShapeFactor(), GetSteepness(), GetIterations(),
+        return wave_jons_ea_norm(GetHeight(), GetPeriod(), GetShapeFactor(), GetPhillipsCoefficient(), GetSteepness(), GetIterations(),
                                  GetMethod(), true, ref dDataJonh, true, ref iUserRand, ind_wave);
     }
 }
@@ -259,7 +259,7 @@ sealed class UserSpectrumWave2 : WaveBase
     private List<Tuple<double, double>> m_userdata;
 
     // Constructor
-    public UserSpectrumWave2() : base(WaveTypes.UserEA) 
+    public UserSpectrumWave2() : base(WaveTypes.UserGP) 
     {
         SetThreshold(0.02);
         SetMode(1);
@@ -365,7 +365,7 @@ sealed class DeanStreamEawWave : WaveBase
     public void SetCutoff(double val) { m_surfelev = val; }
 
     // Check Wave Method
-    public override int __wave_check(int ind_wave)
+    public override int MySendWaveDataToFortran(int ind_wave)
     {
         // These locals exist because the native routine takes these arguments by ref. Anything it
         // writes back lands only in the locals, so the stored settings stay as the caller set
@@ -442,7 +442,7 @@ sealed class TorsethaugenGpWave : WaveBase
     public void SetTolerance(double val) { m_fp = val; }
 
     // Check Wave Method
-    public override int __wave_check(int ind_wave)
+    public override int MySendWaveDataToFortran(int ind_wave)
     {
         // The offset and precision go through locals because the native routine takes them by ref.
         // The stored settings stay the same after the call.
@@ -508,7 +508,7 @@ sealed class JonswapGpNormalWave : WaveBase
     public void SetPrecision(int val) { m_randphase = val; }
 
     // Check Wave Method
-    public override int __wave_check(int ind_wave)
+    public override int MySendWaveDataToFortran(int ind_wave)
     {
        // These are copied into locals for the ref arguments, so a write-back from the native
        // routine leaves the stored fields unchanged.
@@ -516,7 +516,7 @@ sealed class JonswapGpNormalWave : WaveBase
        int iUserRand = GetPrecision();
        // Arguments are matched to the import strictly by position, so the order of these getters
        // decides which native parameter each value fills.
-       return wave_jons_gp_norm(GetHeight(), GetPhillipsCoefficient(), GetPeriod(), GetSteepness(), GetThreshold(), GetMode(), 
+       return wave_jons_gp_norm(GetHeight(), GetPeriod(), GetThreshold(), GetPhillipsCoefficient(), GetSteepness(), GetMode(), 
                                 true, ref dDataJonh, true, ref iUserRand, ind_wave);
     }
 }
@@ -570,7 +570,7 @@ sealed class JonswapGpHsTpWave : WaveBase
     public void SetPrecision(int val) { m_randphase = val; }
     
     // Check Wave Method
-    public override int __wave_check(int ind_wave)
+    public override int MySendWaveDataToFortran(int ind_wave)
     {
         // These are copied into locals for the ref arguments, so a write-back from the native
         // routine leaves the stored fields unchanged.
@@ -634,7 +634,7 @@ sealed class PiersonMoskowitzGpHsTzWave : WaveBase
     public void SetPrecision(int val) { m_randphase = val; }
    
     // Check Wave Method
-    public override int __wave_check(int ind_wave)
+    public override int MySendWaveDataToFortran(int ind_wave)
     {
         // These are copied into locals for the ref arguments, so a write-back from the native
         // routine leaves the stored fields unchanged.
@@ -697,7 +697,7 @@ sealed class DeanStreamSpohWave : WaveBase
     public void SetHarmonics(int val) { m_dirinc = val; }
 
     // Check Wave Method
-    public override int __wave_check(int ind_wave) {
+    public override int MySendWaveDataToFortran(int ind_wave) {
         // These locals feed the by-ref arguments, so whatever the native routine writes back is
         // dropped and the stored settings stay unchanged.
         double dDepth, dFacShorestab;
@@ -800,7 +800,7 @@ sealed class DeanStreamMoWave : WaveBase
     public void SetHarmonics(int val) { m_dirinc = val; }
 
     // Check Wave Method
-    public override int __wave_check(int ind_wave)
+    public override int MySendWaveDataToFortran(int ind_wave)
     {
         // These locals feed the by-ref arguments, so whatever the native routine writes back is
         // dropped and the stored settings stay unchanged.

@@ -7,6 +7,14 @@ namespace BRANELOR.Cyrarex.Util
     /// </summary>
     public class ValueChangedEventArgs<T> : EventArgs
     {
+        /// <summary>
+        /// Carries only the new value.
+        /// </summary>
+        public ValueChangedEventArgs(T newValue)
+            : this(default(T), newValue)
+        {
+        }
+
         public ValueChangedEventArgs(T oldValue, T newValue)
         {
             OldValue = oldValue;

@@ -100,15 +100,8 @@ namespace BRANELOR.Cyrarex.DataModels
     TorsethaugenEA = 24,
     TorsethaugenGP = 25,
     UserEA = 26,
-    /// <summary>
-    /// UserGP shares the value 26 with UserEA, so the two cannot be told apart after conversion to
-    /// a number, and ToString may return either name.
-    /// </summary>
-    UserGP = 26,  // Same value as UserEA
-    /// <summary>
-    /// TimeHistory is 27, not 28, because of the shared value above.
-    /// </summary>
-    TimeHistory = 27
+    UserGP = 27,
+    TimeHistory = 28
   };
   
   public enum RAOWaveUnits

@@ -63,6 +63,7 @@ namespace BRANELOR.Cyrarex.DataModels
         private int valueGraphsDataSymbolChecksum;
         private bool visualModelDescriptionNeverSet = true;
         private ReaderWriterResourceLock fsItemSymbolChecksumAccessLock = new ReaderWriterResourceLock();
+        private ReaderWriterResourceLock visualModelDescriptionAccessLock = new ReaderWriterResourceLock();
         private ReaderWriterResourceLock vesselWaveDataAccessLock = new ReaderWriterResourceLock();
         private ReaderWriterResourceLock valueGraphsDataAccessLock = new ReaderWriterResourceLock();
         private Guid delayRunVisualModelUpdateID = Guid.NewGuid();
@@ -1518,12 +1519,11 @@ namespace BRANELOR.Cyrarex.DataModels
         }
 
         /// <summary>
-        /// Exposes the checksum lock under the name readers use: it guards VisualModelDescription
-        /// together with its checksum.
+        /// Guards VisualModelDescription.
         /// </summary>
         public ReaderWriterResourceLock VisualModelDescriptionAccessLock
         {
-            get { return this.fsItemSymbolChecksumAccessLock; }
+            get { return this.visualModelDescriptionAccessLock; }
         }
 
         public ReaderWriterResourceLock VesselWaveDataAccessLock

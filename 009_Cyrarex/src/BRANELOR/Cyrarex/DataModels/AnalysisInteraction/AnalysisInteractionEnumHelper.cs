@@ -1,5 +1,4 @@
 using System;
-using BRANELOR.Cyrarex.Core.Helpers;
 using MonitorStates = BRANELOR.Cyrarex.AnalysisExecutionEngine.MonitorStates;
 using JobTypes = BRANELOR.Cyrarex.AnalysisExecutionEngine.JobTypes;
 using Priorities = BRANELOR.Cyrarex.AnalysisExecutionEngine.Priorities;

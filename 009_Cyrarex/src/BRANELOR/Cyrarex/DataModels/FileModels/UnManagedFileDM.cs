@@ -15,7 +15,7 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
     {
         #region Private Fields
 
-        private static Dispatcher _Dispatcher;
+        private Dispatcher _Dispatcher;
         private        FileSystemWatcher _FSWatcher;
 
         #endregion
@@ -30,8 +30,7 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
                 throw new ArgumentException(@"Ungültiger Dateiname: ", @"Fehler");
             }
 
-            // Static field, so every instance shares the dispatcher of whichever thread built the
-            // latest instance.
+            // Each instance keeps the dispatcher of the thread that built it.
             _Dispatcher = Dispatcher.CurrentDispatcher;
 
             _FSWatcher = new FileSystemWatcher();
