@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using BRANELOR.Cyrarex.DataModels;
+using AnalysisInteraction = BRANELOR.Cyrarex.DataModels.AnalysisInteraction;
 
 /// <summary>
 /// Identifies an analysis job request by its settings.

@@ -42,6 +42,17 @@ namespace BRANELOR.Cyrarex.Util
         }
 
         /// <summary>
+        /// Inserts the items in turn from index on, as Insert does.
+        /// </summary>
+        public void InsertRange(int index, IEnumerable<T> items)
+        {
+            foreach (T item in items.ToList())
+            {
+                Insert(index++, item);
+            }
+        }
+
+        /// <summary>
         /// Removes the items from index to the end.
         /// </summary>
         public void RemoveRange(int index)

@@ -33,15 +33,13 @@ namespace BRANELOR.Cyrarex.DataModels
         }
 
         /// <summary>
-        /// Only model keyword, engine model keyword, Flex command and macro lines count as
-        /// significant. Every other line type does not.
+        /// Only keyword lines count as significant. Every other line type does not.
         /// </summary>
         public override bool IsSignificant
         {
             get
             {
-                return ((GetLineStorage().Type == SyntaxLineType.ModelKeyword) || (GetLineStorage().Type == SyntaxLineType.EngineModelKeyword) ||
-                        (GetLineStorage().Type == SyntaxLineType.CyraRexmand) || (GetLineStorage().Type == SyntaxLineType.CMMacro));
+                return GetLineStorage().Type == SyntaxLineType.Keyword;
             }
         }
 
@@ -67,15 +65,14 @@ namespace BRANELOR.Cyrarex.DataModels
         }
 
         /// <summary>
-        /// Null content leaves the line untouched. Model keyword, engine model keyword, Flex
-        /// command and input data lines are never rewritten here.
+        /// Null content leaves the line untouched. Keyword lines and matched (input data)
+        /// lines are never rewritten here.
         /// </summary>
         public void UpdateContent(string content, UnitSystem unitSystem)
         {
             if (content != null)
             {
-                if ((GetLineStorage().Type != SyntaxLineType.ModelKeyword) && (GetLineStorage().Type != SyntaxLineType.EngineModelKeyword) &&
-                        (GetLineStorage().Type != SyntaxLineType.CyraRexmand) && (GetLineStorage().Type != SyntaxLineType.InputData))
+                if ((GetLineStorage().Type != SyntaxLineType.Keyword) && (GetLineStorage().Type != SyntaxLineType.Matched))
                 {
                     var contentObj = KeywordParser.ParseKeywordContent(content, unitSystem).Content;
                     // Content that parses to zero or several lines is ignored, and the line stays
@@ -86,10 +83,8 @@ namespace BRANELOR.Cyrarex.DataModels
                         // The replacement must also not be one of the protected types, so a plain
                         // line cannot be turned into a keyword or input data line.
                         if (parsedLine != null &&
-                            parsedLine.Type != SyntaxLineType.ModelKeyword &&
-                            parsedLine.Type != SyntaxLineType.EngineModelKeyword &&
-                            parsedLine.Type != SyntaxLineType.CyraRexmand &&
-                            parsedLine.Type != SyntaxLineType.InputData)
+                            parsedLine.Type != SyntaxLineType.Keyword &&
+                            parsedLine.Type != SyntaxLineType.Matched)
                         {
                             GetLineStorage().OriginalLine = parsedLine.OriginalLine;
                             GetLineStorage().Type = parsedLine.Type;

@@ -96,7 +96,7 @@ namespace BRANELOR.Cyrarex.DataModels
 
         public IssueLevels TopIssueLevel
         {
-            get { return HasIssues ? m_syntaxIssues.First().Level : IssueLevels.Pass; }
+            get { return HasIssues ? m_syntaxIssues.First().Level : IssueLevels.None; }
         }
 
         public bool HasIssues
@@ -112,15 +112,15 @@ namespace BRANELOR.Cyrarex.DataModels
                 {
                     case SyntaxLineType.Matched:
                         return KeywordLineTypes.Matched;
-                    case SyntaxLineType.Blank:
+                    case SyntaxLineType.WhiteSpace:
                         return KeywordLineTypes.Empty;
                     case SyntaxLineType.Comment:
                         return KeywordLineTypes.Comment;
-                    case SyntaxLineType.Entry:
+                    case SyntaxLineType.Keyword:
                         return KeywordLineTypes.Keyword;
                     case SyntaxLineType.Section:
                         return KeywordLineTypes.Section;
-                    case SyntaxLineType.Directive:
+                    case SyntaxLineType.PreprocessorDirective:
                         return KeywordLineTypes.Directive;
                     default:
                         return KeywordLineTypes.Unmatched;

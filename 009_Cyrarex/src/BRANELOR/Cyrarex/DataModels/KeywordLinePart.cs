@@ -374,9 +374,8 @@ namespace BRANELOR.Cyrarex.DataModels
                         tupleEndOffset = tagOffset;
                     var currKeyParameterRawContents = rawContent.Substring(prevTupleEndOffset, tupleEndOffset - prevTupleEndOffset);
                     var currKeyParameterValue = rawContent.Substring(tupleStart, tagOffset - tupleStart);
-                    // The same flags carry over between options, so each option sees the values
-                    // the previous evaluation left in them.
-                    var evaluatedValue = StorageConstraintHelper.EvaluateCommon(tag, entryStorage.TopContainer.EvaluatedParameters, entryStorage.UnitSystem, KeywordEntrySyntaxDimension.Scalar, ref isValid, ref isResolved, ref issue, ref isEquation);
+                    // Each option's evaluation sets the flags afresh.
+                    var evaluatedValue = StorageConstraintHelper.EvaluateCommon(tag, entryStorage.TopContainer.EvaluatedParameters, entryStorage.UnitSystem, KeywordEntrySyntaxDimension.None, out isValid, out isResolved, out issue, out isEquation);
                     var listSubParamPart = new KeywordLinePart(entryStorage.TopContainer, partOffset, currKeyParameterRawContents, currKeyParameterValue, key, tag, evaluatedValue, null, string.Format("Value being supplied to the {0} for the '{1}' option", paramName, tag), null, issue, isEquation, true, isListSubParameter, isListParamKeywordLine, false, isValid);
                     toReturn.Add(listSubParamPart);
                     prevTupleEndOffset = tupleEndOffset;

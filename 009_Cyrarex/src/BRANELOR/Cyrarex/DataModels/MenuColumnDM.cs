@@ -116,7 +116,7 @@ namespace BRANELOR.Cyrarex.DataModels
             {
             get
                 {
-                return SlotDefinitionOptional.True == m_Slot.Optional;
+                return SlotDefinitionOptional.Optional == m_Slot.Optional;
                 }
             }
 

@@ -58,7 +58,7 @@ namespace BRANELOR.Cyrarex.DataModels
                     {
                     // Rows added through AddRow or InsertRow get their parent set there. It is set
                     // again here before activation so every row refers to this menu.
-                    row.__InitParentMenuDM(this);
+                    row.Parent = this;
                     row.Activate();
                     }
                 }
@@ -142,7 +142,7 @@ namespace BRANELOR.Cyrarex.DataModels
                 {
                 switch (Storage.MenuDefinition.Type)
                     {
-                    case MenuDefinitionType.Matrix:
+                    case MenuDefinitionType.Grid:
                         {
                         // A matrix-type definition counts as a matrix only with exactly three
                         // slots; any other slot count is shown as a grid.
@@ -151,12 +151,12 @@ namespace BRANELOR.Cyrarex.DataModels
                             MenuTypes.Grid);
                         }
 
-                    case MenuDefinitionType.List:
+                    case MenuDefinitionType.Item1D:
                         {
                         return MenuTypes.List;
                         }
 
-                    case MenuDefinitionType.Default:
+                    case MenuDefinitionType.Item2D:
                     default:
                         {
                         return MenuTypes.Default;
@@ -242,7 +242,7 @@ namespace BRANELOR.Cyrarex.DataModels
                     {
                     Storage.Content.Add(row.GetStorage());
                     Children.Add(row);
-                    row.__InitParentMenuDM(this);
+                    row.Parent = this;
                     IsDirty = true;
                     }
             }
@@ -268,7 +268,7 @@ namespace BRANELOR.Cyrarex.DataModels
                     {
                     Storage.Content.Insert(index, row.GetStorage());
                     Children.Insert(index, row);
-                    row.__InitParentMenuDM(this);
+                    row.Parent = this;
                     IsDirty = true;
                     }
             }

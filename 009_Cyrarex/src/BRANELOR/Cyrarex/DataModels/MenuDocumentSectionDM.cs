@@ -218,7 +218,7 @@ namespace BRANELOR.Cyrarex.DataModels
                 MenuStorage menu = new MenuStorage(def);
                 // A new user menu is seeded with one default row whose shape follows its slot
                 // count (3 or 5); other slot counts start with no rows.
-                if (menu.MenuDefinition.Type == MenuDefinitionType.User)
+                if (menu.MenuDefinition.Type == MenuDefinitionType.Grid)
                 {
                     if (menu.MenuDefinition.SlotCount == 3)
                     {
@@ -252,7 +252,7 @@ namespace BRANELOR.Cyrarex.DataModels
                 }
 
                 MenuStorage menu = new MenuStorage(def);
-                if (menu.MenuDefinition.Type == MenuDefinitionType.User)
+                if (menu.MenuDefinition.Type == MenuDefinitionType.Grid)
                 {
                     if (menu.MenuDefinition.SlotCount == 3)
                     {

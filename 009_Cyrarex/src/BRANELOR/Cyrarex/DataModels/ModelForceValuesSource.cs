@@ -112,70 +112,70 @@ namespace BRANELOR.Cyrarex.DataModels
             switch (choice)
             {
                 case ElementColourChoice.ForceAxialA:
-                    available = IsElementForceValid(DBExplicitElementForce.SideAxialForceA);
+                    available = IsElementForceValid(DBExplicitElementForce.axialForce);
                     break;
                 case ElementColourChoice.ForceAxialB:
-                    available = IsElementForceValid(DBExplicitElementForce.SideAxialForceB);
+                    available = IsElementForceValid(DBExplicitElementForce.axialForce);
                     break;
                 case ElementColourChoice.ForceShearZA:
-                    available = IsElementForceValid(DBExplicitElementForce.SideShearForceA);
+                    available = IsElementForceValid(DBExplicitElementForce.zShearForce);
                     break;
                 case ElementColourChoice.ForceShearYA:
-                    available = IsElementForceValid(DBExplicitElementForce.SideShearForceB);
+                    available = IsElementForceValid(DBExplicitElementForce.yShearForce);
                     break;
                 case ElementColourChoice.ForceEffAxTensionA:
-                    available = IsElementForceValid(DBDerivedElementForce.EffectiveAxialTensionA);
+                    available = IsElementForceValid(DBExplicitElementForce.effectiveTension);
                     break;
                 case ElementColourChoice.ForceTorsionA:
-                    available = IsElementForceValid(DBExplicitElementForce.SideTorsionalForceA);
+                    available = IsElementForceValid(DBExplicitElementForce.torque);
                     break;
                 case ElementColourChoice.ForceBendingYA:
-                    available = IsElementForceValid(DBExplicitElementForce.SideBendingMomentA);
+                    available = IsElementForceValid(DBExplicitElementForce.yBendingMoment);
                     break;
                 case ElementColourChoice.ForceBendingZA:
-                    available = IsElementForceValid(DBExplicitElementForce.SideBendingMomentB);
+                    available = IsElementForceValid(DBExplicitElementForce.zBendingMoment);
                     break;
                 case ElementColourChoice.ForceBendingResultanceA:
-                    available = IsElementForceValid(DBDerivedElementForce.ResultantBendingMomentA);
+                    available = IsElementForceValid(DBDerivedElementForce.resultantBendingMoment);
                     break;
                 case ElementColourChoice.ForceAxialBendingYA:
-                    available = IsElementForceValid(DBDerivedElementForce.AxialBendingMomentAZNA);
+                    available = IsElementForceValid(DBDerivedElementForce.bendingStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingYB:
-                    available = IsElementForceValid(DBDerivedElementForce.AxialBendingMomentAZNB);
+                    available = IsElementForceValid(DBDerivedElementForce.bendingStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingZA:
-                    available = IsElementForceValid(DBDerivedElementForce.AxialBendingMomentAYNA);
+                    available = IsElementForceValid(DBDerivedElementForce.bendingStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingZB:
-                    available = IsElementForceValid(DBDerivedElementForce.AxialBendingMomentAYNB);
+                    available = IsElementForceValid(DBDerivedElementForce.bendingStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingResultanceA:
-                    available = IsElementForceValid(DBDerivedElementForce.ResultantBendingMomentAXN);
+                    available = IsElementForceValid(DBDerivedElementForce.maxVonMisesStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingResultanceB:
-                    available = IsElementForceValid(DBExplicitElementForce.SideShearForceC);
+                    available = IsElementForceValid(DBDerivedElementForce.maxVonMisesStress);
                     break;
                 case ElementColourChoice.ForceEffAxTensionB:
-                    available = IsElementForceValid(DBExplicitElementForce.SideShearForceD);
+                    available = IsElementForceValid(DBExplicitElementForce.effectiveTension);
                     break;
                 case ElementColourChoice.ForceShearZB:
-                    available = IsElementForceValid(DBDerivedElementForce.EffectiveAxialTensionB);
+                    available = IsElementForceValid(DBExplicitElementForce.zShearForce);
                     break;
                 case ElementColourChoice.ForceShearYB:
-                    available = IsElementForceValid(DBDerivedElementForce.ResultantBendingMomentB);
+                    available = IsElementForceValid(DBExplicitElementForce.yShearForce);
                     break;
                 case ElementColourChoice.ForceTorsionB:
-                    available = IsElementForceValid(DBExplicitElementForce.SideTorsionalForceB);
+                    available = IsElementForceValid(DBExplicitElementForce.torque);
                     break;
                 case ElementColourChoice.ForceBendingYB:
-                    available = IsElementForceValid(DBDerivedElementForce.TotalWallMomentMy);
+                    available = IsElementForceValid(DBExplicitElementForce.yBendingMoment);
                     break;
                 case ElementColourChoice.ForceBendingZB:
-                    available = IsElementForceValid(DBExplicitElementForce.SideBendingMomentC);
+                    available = IsElementForceValid(DBExplicitElementForce.zBendingMoment);
                     break;
                 case ElementColourChoice.ForceBendingResultanceB:
-                    available = IsElementForceValid(DBExplicitElementForce.SideBendingMomentD);
+                    available = IsElementForceValid(DBDerivedElementForce.resultantBendingMoment);
                     break;
                 default:
                     break;
@@ -196,49 +196,49 @@ namespace BRANELOR.Cyrarex.DataModels
 		    switch (elementColourChoice)
 		    {
 			case ElementColourChoice.ForceAxialA:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideAxialForceA);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.axialForce);
 			case ElementColourChoice.ForceAxialB:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideAxialForceB);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.axialForce);
 			case ElementColourChoice.ForceShearZA:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideShearForceA);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.zShearForce);
 			case ElementColourChoice.ForceShearYA:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideShearForceB);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.yShearForce);
 			case ElementColourChoice.ForceEffAxTensionA:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.EffectiveAxialTensionA);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.effectiveTension);
 			case ElementColourChoice.ForceTorsionA:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideTorsionalForceA);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.torque);
 			case ElementColourChoice.ForceBendingYA:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideBendingMomentA);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.yBendingMoment);
 			case ElementColourChoice.ForceBendingZA:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideBendingMomentB);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.zBendingMoment);
 			case ElementColourChoice.ForceBendingResultanceA:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.ResultantBendingMomentA);
+                return DBElementForceTitle.GetTitle(DBDerivedElementForce.resultantBendingMoment);
 			case ElementColourChoice.ForceAxialBendingYA:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.AxialBendingMomentAZNA);
+                return DBElementForceTitle.GetTitle(DBDerivedElementForce.bendingStress);
 			case ElementColourChoice.ForceAxialBendingYB:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.AxialBendingMomentAZNB);
+                return DBElementForceTitle.GetTitle(DBDerivedElementForce.bendingStress);
 			case ElementColourChoice.ForceAxialBendingZA:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.AxialBendingMomentAYNA);
+                return DBElementForceTitle.GetTitle(DBDerivedElementForce.bendingStress);
 			case ElementColourChoice.ForceAxialBendingZB:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.AxialBendingMomentAYNB);
+                return DBElementForceTitle.GetTitle(DBDerivedElementForce.bendingStress);
             case ElementColourChoice.ForceAxialBendingResultanceA:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.ResultantBendingMomentAXN);
+                return DBElementForceTitle.GetTitle(DBDerivedElementForce.maxVonMisesStress);
             case ElementColourChoice.ForceAxialBendingResultanceB:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideShearForceC);
+                return DBElementForceTitle.GetTitle(DBDerivedElementForce.maxVonMisesStress);
 			case ElementColourChoice.ForceEffAxTensionB:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideShearForceD);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.effectiveTension);
 			case ElementColourChoice.ForceShearZB:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.EffectiveAxialTensionB);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.zShearForce);
 			case ElementColourChoice.ForceShearYB:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.ResultantBendingMomentB);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.yShearForce);
 			case ElementColourChoice.ForceTorsionB:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideTorsionalForceB);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.torque);
 			case ElementColourChoice.ForceBendingYB:
-                return DBElementForceTitle.GetTitle(DBDerivedElementForce.TotalWallMomentMy);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.yBendingMoment);
 			case ElementColourChoice.ForceBendingZB:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideBendingMomentC);
+                return DBElementForceTitle.GetTitle(DBExplicitElementForce.zBendingMoment);
 			case ElementColourChoice.ForceBendingResultanceB:
-                return DBElementForceTitle.GetTitle(DBExplicitElementForce.SideBendingMomentD);
+                return DBElementForceTitle.GetTitle(DBDerivedElementForce.resultantBendingMoment);
 		    default:
 			    return null;
 		    }
@@ -318,92 +318,92 @@ namespace BRANELOR.Cyrarex.DataModels
             switch (elementColourChoice)
             {
                 case ElementColourChoice.ForceAxialA:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideAxialForceA);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideAxialForceA);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.axialForce);
+                    ranges = GetForceRanges(DBExplicitElementForce.axialForce);
                     break;
                 case ElementColourChoice.ForceAxialB:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideAxialForceB);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideAxialForceB);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.axialForce);
+                    ranges = GetForceRanges(DBExplicitElementForce.axialForce);
                     break;
                 case ElementColourChoice.ForceShearZA:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideShearForceA);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideShearForceA);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.zShearForce);
+                    ranges = GetForceRanges(DBExplicitElementForce.zShearForce);
                     break;
                 case ElementColourChoice.ForceShearYA:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideShearForceB);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideShearForceB);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.yShearForce);
+                    ranges = GetForceRanges(DBExplicitElementForce.yShearForce);
                     break;
                 case ElementColourChoice.ForceEffAxTensionA:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.EffectiveAxialTensionA);
-                    ranges = GetForceRanges(DBDerivedElementForce.EffectiveAxialTensionA);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.effectiveTension);
+                    ranges = GetForceRanges(DBExplicitElementForce.effectiveTension);
                     break;
                 case ElementColourChoice.ForceTorsionA:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideTorsionalForceA);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideTorsionalForceA);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.torque);
+                    ranges = GetForceRanges(DBExplicitElementForce.torque);
                     break;
                 case ElementColourChoice.ForceBendingYA:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideBendingMomentA);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideBendingMomentA);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.yBendingMoment);
+                    ranges = GetForceRanges(DBExplicitElementForce.yBendingMoment);
                     break;
                 case ElementColourChoice.ForceBendingZA:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideBendingMomentB);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideBendingMomentB);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.zBendingMoment);
+                    ranges = GetForceRanges(DBExplicitElementForce.zBendingMoment);
                     break;
                 case ElementColourChoice.ForceBendingResultanceA:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.ResultantBendingMomentA);
-                    ranges = GetForceRanges(DBDerivedElementForce.ResultantBendingMomentA);
+                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.resultantBendingMoment);
+                    ranges = GetForceRanges(DBDerivedElementForce.resultantBendingMoment);
                     break;
                 case ElementColourChoice.ForceAxialBendingYA:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.AxialBendingMomentAZNA);
-                    ranges = GetForceRanges(DBDerivedElementForce.AxialBendingMomentAZNA);
+                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.bendingStress);
+                    ranges = GetForceRanges(DBDerivedElementForce.bendingStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingYB:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.AxialBendingMomentAZNB);
-                    ranges = GetForceRanges(DBDerivedElementForce.AxialBendingMomentAZNB);
+                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.bendingStress);
+                    ranges = GetForceRanges(DBDerivedElementForce.bendingStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingZA:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.AxialBendingMomentAYNA);
-                    ranges = GetForceRanges(DBDerivedElementForce.AxialBendingMomentAYNA);
+                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.bendingStress);
+                    ranges = GetForceRanges(DBDerivedElementForce.bendingStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingZB:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.AxialBendingMomentAYNB);
-                    ranges = GetForceRanges(DBDerivedElementForce.AxialBendingMomentAYNB);
+                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.bendingStress);
+                    ranges = GetForceRanges(DBDerivedElementForce.bendingStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingResultanceA:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.ResultantBendingMomentAXN);
-                    ranges = GetForceRanges(DBDerivedElementForce.ResultantBendingMomentAXN);
+                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.maxVonMisesStress);
+                    ranges = GetForceRanges(DBDerivedElementForce.maxVonMisesStress);
                     break;
                 case ElementColourChoice.ForceAxialBendingResultanceB:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideShearForceC);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideShearForceC);
+                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.maxVonMisesStress);
+                    ranges = GetForceRanges(DBDerivedElementForce.maxVonMisesStress);
                     break;
                 case ElementColourChoice.ForceEffAxTensionB:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideShearForceD);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideShearForceD);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.effectiveTension);
+                    ranges = GetForceRanges(DBExplicitElementForce.effectiveTension);
                     break;
                 case ElementColourChoice.ForceShearZB:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.EffectiveAxialTensionB);
-                    ranges = GetForceRanges(DBDerivedElementForce.EffectiveAxialTensionB);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.zShearForce);
+                    ranges = GetForceRanges(DBExplicitElementForce.zShearForce);
                     break;
                 case ElementColourChoice.ForceShearYB:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.ResultantBendingMomentB);
-                    ranges = GetForceRanges(DBDerivedElementForce.ResultantBendingMomentB);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.yShearForce);
+                    ranges = GetForceRanges(DBExplicitElementForce.yShearForce);
                     break;
                 case ElementColourChoice.ForceTorsionB:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideTorsionalForceB);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideTorsionalForceB);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.torque);
+                    ranges = GetForceRanges(DBExplicitElementForce.torque);
                     break;
                 case ElementColourChoice.ForceBendingYB:
-                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.TotalWallMomentMy);
-                    ranges = GetForceRanges(DBDerivedElementForce.TotalWallMomentMy);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.yBendingMoment);
+                    ranges = GetForceRanges(DBExplicitElementForce.yBendingMoment);
                     break;
                 case ElementColourChoice.ForceBendingZB:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideBendingMomentC);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideBendingMomentC);
+                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.zBendingMoment);
+                    ranges = GetForceRanges(DBExplicitElementForce.zBendingMoment);
                     break;
                 case ElementColourChoice.ForceBendingResultanceB:
-                    title = DBElementForceTitle.GetTitle(DBExplicitElementForce.SideBendingMomentD);
-                    ranges = GetForceRanges(DBExplicitElementForce.SideBendingMomentD);
+                    title = DBElementForceTitle.GetTitle(DBDerivedElementForce.resultantBendingMoment);
+                    ranges = GetForceRanges(DBDerivedElementForce.resultantBendingMoment);
                     break;
                 default:
                     break;
@@ -447,70 +447,70 @@ namespace BRANELOR.Cyrarex.DataModels
             switch (elementColourChoice)
             {
                 case ElementColourChoice.ForceAxialA:
-                    forces = GetForceValues(DBExplicitElementForce.SideAxialForceA, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.axialForce, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceAxialB:
-                    forces = GetForceValues(DBExplicitElementForce.SideAxialForceB, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.axialForce, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceShearZA:
-                    forces = GetForceValues(DBExplicitElementForce.SideShearForceA, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.zShearForce, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceShearYA:
-                    forces = GetForceValues(DBExplicitElementForce.SideShearForceB, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.yShearForce, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceEffAxTensionA:
-                    forces = GetForceValues(DBDerivedElementForce.EffectiveAxialTensionA, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.effectiveTension, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceTorsionA:
-                    forces = GetForceValues(DBExplicitElementForce.SideTorsionalForceA, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.torque, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceBendingYA:
-                    forces = GetForceValues(DBExplicitElementForce.SideBendingMomentA, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.yBendingMoment, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceBendingZA:
-                    forces = GetForceValues(DBExplicitElementForce.SideBendingMomentB, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.zBendingMoment, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceBendingResultanceA:
-                    forces = GetForceValues(DBDerivedElementForce.ResultantBendingMomentA, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBDerivedElementForce.resultantBendingMoment, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceAxialBendingYA:
-                    forces = GetForceValues(DBDerivedElementForce.AxialBendingMomentAZNA, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBDerivedElementForce.bendingStress, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceAxialBendingYB:
-                    forces = GetForceValues(DBDerivedElementForce.AxialBendingMomentAZNB, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBDerivedElementForce.bendingStress, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceAxialBendingZA:
-                    forces = GetForceValues(DBDerivedElementForce.AxialBendingMomentAYNA, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBDerivedElementForce.bendingStress, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceAxialBendingZB:
-                    forces = GetForceValues(DBDerivedElementForce.AxialBendingMomentAYNB, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBDerivedElementForce.bendingStress, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceAxialBendingResultanceA:
-                    forces = GetForceValues(DBDerivedElementForce.ResultantBendingMomentAXN, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBDerivedElementForce.maxVonMisesStress, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceAxialBendingResultanceB:
-                    forces = GetForceValues(DBExplicitElementForce.SideShearForceC, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBDerivedElementForce.maxVonMisesStress, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceEffAxTensionB:
-                    forces = GetForceValues(DBExplicitElementForce.SideShearForceD, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.effectiveTension, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceShearZB:
-                    forces = GetForceValues(DBDerivedElementForce.EffectiveAxialTensionB, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.zShearForce, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceShearYB:
-                    forces = GetForceValues(DBDerivedElementForce.ResultantBendingMomentB, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.yShearForce, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceTorsionB:
-                    forces = GetForceValues(DBExplicitElementForce.SideTorsionalForceB, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.torque, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceBendingYB:
-                    forces = GetForceValues(DBDerivedElementForce.TotalWallMomentMy, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.yBendingMoment, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceBendingZB:
-                    forces = GetForceValues(DBExplicitElementForce.SideBendingMomentC, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBExplicitElementForce.zBendingMoment, databaseFrameNo, databaseNodalPositions);
                     break;
                 case ElementColourChoice.ForceBendingResultanceB:
-                    forces = GetForceValues(DBExplicitElementForce.SideBendingMomentD, databaseFrameNo, databaseNodalPositions);
+                    forces = GetForceValues(DBDerivedElementForce.resultantBendingMoment, databaseFrameNo, databaseNodalPositions);
                     break;
                 default:
                     break;

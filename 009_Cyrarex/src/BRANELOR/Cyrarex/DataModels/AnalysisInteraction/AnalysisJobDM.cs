@@ -262,7 +262,8 @@ namespace BRANELOR.Cyrarex.DataModels.AnalysisInteraction
                 // The notification is posted to the dispatcher instead of being raised inline, so
                 // listeners bound to the UI receive it on the dispatcher's thread, after this call
                 // has returned.
-                this.Dispatcher.DelayRun(
+                ThreadingUtil.DelayRun<string>(
+                    this.Dispatcher,
                     this.SendPropertyChanged,
                     PropIsExternal);
             }
@@ -637,7 +638,7 @@ namespace BRANELOR.Cyrarex.DataModels.AnalysisInteraction
         {
             // Both counters are set together in one dispatcher callback, so listeners see the new
             // counter and the new progress from the same update.
-            this.Dispatcher.DelayRun(() =>
+            ThreadingUtil.DelayRun(this.Dispatcher, () =>
             {
                 this.QueuedCounter = counter;
                 this.QueueProgress = progress;
@@ -655,7 +656,7 @@ namespace BRANELOR.Cyrarex.DataModels.AnalysisInteraction
             this.SetOwnerName(name);
             // The owner fields are written without a lock, and the event is posted to the
             // dispatcher only afterwards, so handlers see both new values.
-            this.Dispatcher.DelayRun(this.SendEvent, this.JobOwnerChanged);
+            ThreadingUtil.DelayRun<EventHandler>(this.Dispatcher, this.SendEvent, this.JobOwnerChanged);
         }
 
         /// <summary>

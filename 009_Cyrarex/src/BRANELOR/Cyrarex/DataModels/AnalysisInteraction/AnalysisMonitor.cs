@@ -275,7 +275,6 @@ namespace BRANELOR.Cyrarex.DataModels.AnalysisInteraction
                         (MonitorStates.Stopped == _state) ||
                         (MonitorStates.FailedToExecute == _state) ||
                         (MonitorStates.NoLicense == _state) ||
-                        (MonitorStates.Aborted == _state) ||
                         (MonitorStates.Terminated == _state) ||
                         (MonitorStates.Analysis_FailedToConnect == _state) ||
                         (MonitorStates.Analysis_Disconnected == _state) ||

@@ -294,7 +294,7 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
 
             if (showUserDialogs)
             {
-                if (MessageBoxResult.OK != MessageBox.Show(Strings.YouAreGoingToDelete + Name + (IsDirectory ? Strings.ItsContent : Strings.YouAreGoingToDelete) + Strings.InAdditionTo + (recycle ? Strings.SendItToRecyclingBin : Strings.DeleteItPermanently),
+                if (MessageBoxResult.OK != MessageBox.Show(Strings.YouAreGoingToDelete + Name + (IsDirectory ? Strings.ItsContent : string.Empty) + Strings.InAdditionTo + (recycle ? Strings.SendItToRecyclingBin : Strings.DeleteItPermanently),
                         Strings.DialogTitleError, MessageBoxButton.OKCancel, MessageBoxImage.Warning))
                 {
                     return false;

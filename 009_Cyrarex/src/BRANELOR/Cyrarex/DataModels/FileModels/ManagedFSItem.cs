@@ -2,6 +2,7 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
 {
     using System;
     using System.IO;
+    using BRANELOR.Cyrarex.Util;
 
     /// <summary>
     /// A base class for any item managed by the analyses explorer
@@ -104,7 +105,7 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
             if (oldFullName != FullName)
             {
                 SendNameChangedEvent(oldFullName, FullName);
-                SendPropertyChanged(PropFileName);
+                SendPropertyChanged(PropFullName);
             } // if (oldFullName != FullName)
         }
         #endregion // Implementation

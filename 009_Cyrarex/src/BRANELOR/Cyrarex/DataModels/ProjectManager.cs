@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+using BRANELOR.Cyrarex.Core;
+using BRANELOR.Cyrarex.DataModels.FileModels;
+
+namespace BRANELOR.Cyrarex.DataModels
+{
+    /// <summary>
+    /// The application's project manager: the open project (its file and root folder, whose
+    /// folder models it keeps up to date), the file-system items handed to the models, and the
+    /// restart, inheritance and reference relations between keyword files, read from the files
+    /// with DependencyParser and kept in MasterSlaveStorage (master: a file; slaves: the files it
+    /// depends on).
+    /// </summary>
+    public static class ProjectManager
+    {
+        private static readonly object _sync = new object();
+        private static readonly Dictionary<string, FSItemBase> _items = new Dictionary<string, FSItemBase>(StringComparer.OrdinalIgnoreCase);
+        private static readonly MasterSlaveStorage _restarts = new MasterSlaveStorage();
+        private static readonly MasterSlaveStorage _inheritances = new MasterSlaveStorage();
+        private static readonly MasterSlaveStorage _references = new MasterSlaveStorage();
+        private static ManagedFolderDM _rootFolderDM;
+        private static int _addRemoveProcessing;
+
+        /// <summary>
+        /// Raised with the files whose inherited content (restart or inheritance ancestors) changed.
+        /// </summary>
+        public static event EventHandler<FilesNotificationEventArgs> InheritanceRelationsChanged;
+
+        /// <summary>
+        /// Raised with the files whose referenced files changed.
+        /// </summary>
+        public static event EventHandler<FilesNotificationEventArgs> ReferenceRelationsChanged;
+
+        /// <summary>
+        /// Raised with the full paths of the items found in a folder when it is first populated or
+        /// found later.
+        /// </summary>
+        public static event EventHandler<FilesNotificationEventArgs> FilesAdded;
+
+        public static string ProjectFileName { get; private set; }
+
+        public static string RootFolder { get; private set; } = string.Empty;
+
+        public static bool IsInitialized
+        {
+            get { return ProjectFileName != null; }
+        }
+
+        /// <summary>
+        /// Opens a project: its folder becomes the root folder, whose model is populated.
+        /// </summary>
+        public static ManagedFolderDM OpenProject(string projectFileName)
+        {
+            lock (_sync)
+            {
+                ProjectFileName = Path.GetFullPath(projectFileName);
+                RootFolder = Path.GetDirectoryName(ProjectFileName);
+                _items.Clear();
+                _rootFolderDM = new ManagedFolderDM(RootFolder);
+            }
+            _rootFolderDM.EnsurePopulation(true);
+            return _rootFolderDM;
+        }
+
+        public static bool ItemExists(string path)
+        {
+            return File.Exists(path) || Directory.Exists(path);
+        }
+
+        public static bool IsProjectFileOrFolder(string path)
+        {
+            return IsInitialized && FindProjectItem(path) != null;
+        }
+
+        /// <summary>
+        /// The model of the given file: the project's own item for a file in the project, else one
+        /// model per file outside it. Null when the file does not exist.
+        /// </summary>
+        public static FSItemBase GetOrCreateFSItem(string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
+                return null;
+            string fullName = Path.GetFullPath(fileName);
+            FSItemBase item = FindProjectItem(fullName);
+            if (item != null)
+                return item;
+            lock (_sync)
+            {
+                if (!_items.TryGetValue(fullName, out item))
+                {
+                    item = new UnManagedFileDM(fullName);
+                    _items.Add(fullName, item);
+                }
+                return item;
+            }
+        }
+
+        /// <summary>
+        /// Reads the files the given file depends on and links it to them.
+        /// </summary>
+        public static void ConnectItemToAncestors(string fileName)
+        {
+            var includes = new HashSet<string>();
+            var restarts = new HashSet<string>();
+            var inheritances = new HashSet<string>();
+            var references = new HashSet<string>();
+            KeywordFileInfo fileInfo;
+            DependencyParser.ScanFile(fileName, false, includes, restarts, inheritances, references, out fileInfo);
+            SetRelations(fileName, restarts, inheritances, references, true);
+        }
+
+        public static void DisconnectItemFromAncestors(string fileName)
+        {
+            lock (_sync)
+            {
+                _restarts.RemoveNode(fileName);
+                _inheritances.RemoveNode(fileName);
+                _references.RemoveNode(fileName);
+            }
+            RaiseRelationsChanged(fileName, true);
+        }
+
+        /// <summary>
+        /// The files the given file restarts from: directly, or with allLevels through them too.
+        /// </summary>
+        public static IEnumerable<string> GetRestartSlaves(string fileName, bool allLevels)
+        {
+            lock (_sync)
+            {
+                return (allLevels ? _restarts.GetAllForward(fileName) : _restarts.GetUnresolvedForward(fileName)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Takes the document's content as the file's current content: its relations are read
+        /// from it and the files that depend on it are told.
+        /// </summary>
+        public static void OverrideContent(KeywordDocumentDM document)
+        {
+            if (document == null || document.Parent == null)
+                return;
+            string fileName = document.Parent.FileName;
+            var includes = new HashSet<string>();
+            var restarts = new HashSet<string>();
+            var inheritances = new HashSet<string>();
+            var references = new HashSet<string>();
+            KeywordFileInfo fileInfo;
+            DependencyParser.ScanDocument(document.GetKeywordStorage(), fileName, includes, restarts, inheritances, references, out fileInfo);
+            SetRelations(fileName, restarts, inheritances, references, false);
+        }
+
+        /// <summary>
+        /// Only one folder scan adds or removes items at a time.
+        /// </summary>
+        public static bool CanStartProcessingAddRemoveFiles()
+        {
+            return Volatile.Read(ref _addRemoveProcessing) == 0;
+        }
+
+        public static bool StartProcessingAddRemoveFiles()
+        {
+            return Interlocked.CompareExchange(ref _addRemoveProcessing, 1, 0) == 0;
+        }
+
+        public static void FinishProcessingAddRemoveFiles()
+        {
+            Volatile.Write(ref _addRemoveProcessing, 0);
+        }
+
+        /// <summary>
+        /// Items gone from a folder: the folder's model drops them.
+        /// </summary>
+        public static void RemoveHandlerToFolderUpdates(string folder, string[] removedNames)
+        {
+            ManagedFolderDM folderDM = FindProjectItem(folder) as ManagedFolderDM;
+            if (folderDM != null && removedNames.Length > 0)
+                folderDM.RemoveItems(removedNames);
+        }
+
+        /// <summary>
+        /// Items found when a folder is first populated: the folder's model takes them.
+        /// </summary>
+        public static void RaiseFolderUpdated(string folder, string[] addedNames)
+        {
+            ManagedFolderDM folderDM = FindProjectItem(folder) as ManagedFolderDM;
+            if (folderDM != null && addedNames.Length > 0)
+                folderDM.AddItems(addedNames);
+        }
+
+        /// <summary>
+        /// Items found in a folder later: the folder's model takes them and FilesAdded tells.
+        /// </summary>
+        public static void RaiseFilesAdded(string folder, string[] addedNames)
+        {
+            RaiseFolderUpdated(folder, addedNames);
+            FilesAdded?.Invoke(null, new FilesNotificationEventArgs(addedNames.Select(n => Path.Combine(folder, n))));
+        }
+
+        private static FSItemBase FindProjectItem(string path)
+        {
+            ManagedFolderDM root = _rootFolderDM;
+            if (root == null || string.IsNullOrEmpty(path))
+                return null;
+            string fullName = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            if (fullName.Equals(root.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
+                return root;
+            if (!fullName.StartsWith(RootFolder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                return null;
+            return root.FindSubItem(fullName.Substring(RootFolder.Length + 1));
+        }
+
+        private static void SetRelations(string fileName, IEnumerable<string> restarts, IEnumerable<string> inheritances, IEnumerable<string> references, bool includeSelf)
+        {
+            lock (_sync)
+            {
+                _restarts.SetLinks(fileName, restarts);
+                _inheritances.SetLinks(fileName, inheritances);
+                _references.SetLinks(fileName, references);
+            }
+            RaiseRelationsChanged(fileName, includeSelf);
+        }
+
+        /// <summary>
+        /// Tells the file itself (with includeSelf) and every file that inherits from (or refers to) it.
+        /// </summary>
+        private static void RaiseRelationsChanged(string fileName, bool includeSelf)
+        {
+            List<string> inheriting;
+            List<string> referring;
+            lock (_sync)
+            {
+                string[] self = includeSelf ? new[] { fileName } : new string[0];
+                inheriting = self.Concat(_restarts.GetAllReverse(fileName)).Concat(_inheritances.GetAllReverse(fileName)).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+                referring = self.Concat(_references.GetAllReverse(fileName)).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+            }
+            InheritanceRelationsChanged?.Invoke(null, new FilesNotificationEventArgs(inheriting));
+            ReferenceRelationsChanged?.Invoke(null, new FilesNotificationEventArgs(referring));
+        }
+    }
+}
