@@ -368,13 +368,13 @@ namespace BRANELOR.Cyrarex.DataModels
             OutputMessages = new ObservableCollection<IssueDM>();
 
             FSItemBase item = ProjectManager.GetOrCreateFSItem(fileName);
-            this.FileDM = item;
-            if (this.FileDM == null)
+            if (item == null)
             {
-                string msg = string.Format(Strings.CannotLoadFileFormat, this.FileName);
+                string msg = string.Format(Strings.CannotLoadFileFormat, fileName);
                 this.OutputMessages.Add(new IssueDM(msg, IssueDM.Levels.Error, 0));
                 return;
             }            
+            this.FileDM = item;
 
             if (!this.Load())
             {

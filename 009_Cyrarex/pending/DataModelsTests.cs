@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using BRANELOR.Cyrarex.DataModels;
+using BRANELOR.Cyrarex.DataModels.FileModels;
+using BRANELOR.Cyrarex.DynDispImage;
+using Xunit;
+
+namespace Cyrarex.Tests
+{
+    /// <summary>
+    /// The data models (009) under Mono: keyword file model, project folder models, element force
+    /// source, wave data sent to the wave library stand-in (stubs/branelor_vw), hashing helpers.
+    /// </summary>
+    public class DataModelsTests
+    {
+        [DllImport("branelor_vw.dll")] private static extern void vw_stub_reset();
+        [DllImport("branelor_vw.dll")] private static extern int vw_stub_call_count();
+        [DllImport("branelor_vw.dll")] private static extern IntPtr vw_stub_call_name(int i);
+        [DllImport("branelor_vw.dll")] private static extern double vw_stub_call_double(int i, int k);
+
+        private static readonly object NativeRecord = new object();
+
+        private static List<string> CallNames()
+        {
+            return Enumerable.Range(0, vw_stub_call_count()).Select(i => Marshal.PtrToStringAnsi(vw_stub_call_name(i))).ToList();
+        }
+
+        private static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "dm_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void KeywordFileModel_MissingFile_GivesOneErrorAndStaysInvalid()
+        {
+            var file = new KeywordFileDM(Path.Combine(TempDir(), "absent.dat"));
+
+            Assert.Single(file.OutputMessages);
+            Assert.Equal(IssueDM.Levels.Error, file.OutputMessages[0].Level);
+            Assert.NotEqual(ModelStates.Valid, file.State);
+        }
+
+        [Fact]
+        public void ProjectFolder_PopulatesFromDisk_AndFindsItems()
+        {
+            string dir = TempDir();
+            File.WriteAllText(Path.Combine(dir, "project.cyr"), "");
+            File.WriteAllText(Path.Combine(dir, "a.dat"), "");
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+
+            ManagedFolderDM root = ProjectManager.OpenProject(Path.Combine(dir, "project.cyr"));
+            for (int i = 0; i < 100 && root.Subitems.Count < 3; i++)
+                Thread.Sleep(50);
+
+            Assert.Equal(new[] { "a.dat", "project.cyr", "sub" }, root.Subitems.Select(s => s.Name).OrderBy(n => n));
+            Assert.IsType<ManagedFolderDM>(root.FindSubItem("sub"));
+            Assert.True(ProjectManager.IsProjectFileOrFolder(Path.Combine(dir, "a.dat")));
+            Assert.Same(root.FindSubItem("a.dat"), ProjectManager.GetOrCreateFSItem(Path.Combine(dir, "a.dat")));
+            Assert.Null(root.FindSubItem("missing.dat"));
+        }
+
+        [Fact]
+        public void ProjectFolder_AddItemsRejectsMissingItem()
+        {
+            string dir = TempDir();
+            var folder = new ManagedFolderDM(dir);
+
+            Assert.Throws<ArgumentException>(() => folder.AddItems(new[] { "nothere.dat" }));
+        }
+
+        [Fact]
+        public void ForceSource_WithoutDatabase_OffersOnlyNoColour()
+        {
+            var source = new ModelForceValuesSource();
+            source.SetDatabase(Path.Combine(TempDir(), "results"));
+
+            Assert.True(source.ElementForceVariableAvailable(ElementColourChoice.NoColour));
+            Assert.False(source.ElementForceVariableAvailable(ElementColourChoice.ForceAxialA));
+            Assert.Null(source.GetElementForceValues(ElementColourChoice.ForceAxialA));
+            Assert.Null(source.GetElementForceDescription(ElementColourChoice.NoColour));
+            // Both ends of an element read the same quantity.
+            Assert.Equal(source.GetElementForceDescription(ElementColourChoice.ForceAxialA), source.GetElementForceDescription(ElementColourChoice.ForceAxialB));
+            Assert.NotEqual(source.GetElementForceDescription(ElementColourChoice.ForceAxialA), source.GetElementForceDescription(ElementColourChoice.ForceTorsionA));
+        }
+
+        [Fact]
+        public void WaveGenerator_SendsEachWaveInOrder_AndAnswersTheWaveCount()
+        {
+            lock (NativeRecord)
+            {
+                vw_stub_reset();
+                var generator = new WaveGenerator();
+                generator.GetWaves().Add(new JonswapEaNormalWave());
+                generator.GetWaves().Add(new RegularManyWave());
+                generator.GetWaves().Add(new JonswapGpNormalWave());
+
+                int result = generator.SubmitData();
+
+                Assert.Equal(new[] { "gen_wave_data", "allocate_wave_arrays", "gen_num_seas", "wave_jons_ea_norm", "wave_jons_gp_norm", "wave_count" }, CallNames());
+                Assert.Equal(2, result);
+            }
+        }
+
+        [Fact]
+        public void JonswapWrappers_SendHeightPeriodDepthAlphaInTheirSlots()
+        {
+            lock (NativeRecord)
+            {
+                vw_stub_reset();
+                var ea = new JonswapEaNormalWave();
+                ea.SetHeight(3);
+                ea.SetPeriod(9);
+                var gp = new JonswapGpNormalWave();
+                gp.SetHeight(4);
+                gp.SetPeriod(11);
+
+                Assert.Equal(0, ea.MySendWaveDataToFortran(1));
+                Assert.Equal(0, gp.MySendWaveDataToFortran(2));
+
+                // (hsig, tp, depth, yjonalpha, g2)
+                Assert.Equal(new[] { 3, 9, 0.05, 0.0081, 0.5 }, Enumerable.Range(0, 5).Select(k => vw_stub_call_double(0, k)));
+                Assert.Equal(new[] { 4, 11, 0.02, 0.0081, 0.5 }, Enumerable.Range(0, 5).Select(k => vw_stub_call_double(1, k)));
+            }
+        }
+
+        [Fact]
+        public void WaveTypes_UserGpIsItsOwnType()
+        {
+            Assert.NotEqual((int)WaveTypes.UserEA, (int)WaveTypes.UserGP);
+            Assert.Equal(WaveTypes.UserGP, new UserSpectrumWave2().WaveType);
+        }
+
+        [Fact]
+        public void StringHasher_IsFnv1aOverCharacters()
+        {
+            Assert.Equal(0u, StringHasher.ComputeHash(null));
+            Assert.Equal(2166136261u, StringHasher.ComputeHash(""));
+            Assert.Equal(0xE40C292Cu, StringHasher.ComputeHash("a"));
+        }
+
+        [Fact]
+        public void AnalysisJobKey_SameRequestSameHash_OtherFileOtherHash()
+        {
+            Func<string, AnalysisJobKey> key = f => new AnalysisJobKey("job", false, new[] { "a.dat", f },
+                BRANELOR.Cyrarex.DataModels.AnalysisInteraction.JobTypes.Single, "root", false, false, null);
+
+            Assert.Equal(key("b.dat").GetHashCode(), key("b.dat").GetHashCode());
+            Assert.NotEqual(key("b.dat").GetHashCode(), key("c.dat").GetHashCode());
+        }
+    }
+}

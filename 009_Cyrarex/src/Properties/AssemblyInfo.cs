@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Cyrarex.Tests")]
+[assembly: InternalsVisibleTo("Cyrarex.Example")]
