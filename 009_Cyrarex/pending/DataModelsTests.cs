@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Threading;
+using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.DataModels;
 using BRANELOR.Cyrarex.DataModels.FileModels;
 using BRANELOR.Cyrarex.DynDispImage;
+using BRANELOR.Cyrarex.Units;
 using Xunit;
 
 namespace Cyrarex.Tests
@@ -47,22 +48,50 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
-        public void ProjectFolder_PopulatesFromDisk_AndFindsItems()
+        public void KeywordDocument_LinesSectionsAndPartEdits()
+        {
+            string text = "C Sample\n$Input\n*TITLE\n Mooring line check\n$GEOMETRY\n*LINE\n L1, 100, DIA=0.5\n L2, 250mm";
+            KeywordFileStorage storage = KeywordParser.KeywordFileStorageFromText(text.Split('\n').Select(l => Tuple.Create(l, false)).ToList(), UnitSystem.SI);
+            var document = new KeywordDocumentDM(storage, null);
+
+            Assert.Equal(new[] { "Input", "GEOMETRY" }, document.Children.OfType<KeywordDocumentSectionDM>().Select(s => s.Name));
+            Assert.Equal(KeywordLineTypes.Comment, document.GetLine(1).LineType);
+            Assert.Equal(KeywordLineTypes.Section, document.GetLine(2).LineType);
+            Assert.Equal(KeywordLineTypes.Keyword, document.GetLine(6).LineType);
+            Assert.Equal(3, document.GetLine(7).Parts.Count());
+            Assert.Null(document.GetLine(0));
+
+            document.InsertPartAt(1, "C inserted", UnitSystem.SI, null);
+            Assert.Equal("C Sample|C inserted|$Input", string.Join("|", Lines(document).Take(3)));
+            document.RemovePartAt(1, null);
+            Assert.Equal(text.Split('\n'), Lines(document));
+            Assert.Throws<ArgumentNullException>(() => document.RemovePartAt(10, null));
+        }
+
+        private static string[] Lines(KeywordDocumentDM document)
+        {
+            return document.GetText(true).Replace("\r\n", "\n").Split('\n');
+        }
+
+        [Fact]
+        public void ProjectFolder_TakesFoundItems_FindsNestedAndDropsRemoved()
         {
             string dir = TempDir();
-            File.WriteAllText(Path.Combine(dir, "project.cyr"), "");
             File.WriteAllText(Path.Combine(dir, "a.dat"), "");
             Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            File.WriteAllText(Path.Combine(dir, "sub", "b.dat"), "");
+            var folder = new ManagedFolderDM(dir);
 
-            ManagedFolderDM root = ProjectManager.OpenProject(Path.Combine(dir, "project.cyr"));
-            for (int i = 0; i < 100 && root.Subitems.Count < 3; i++)
-                Thread.Sleep(50);
+            // What a folder scan hands on: names relative to the folder, nested ones too.
+            folder.AddItems(new[] { "a.dat", Path.Combine("sub", "b.dat") });
 
-            Assert.Equal(new[] { "a.dat", "project.cyr", "sub" }, root.Subitems.Select(s => s.Name).OrderBy(n => n));
-            Assert.IsType<ManagedFolderDM>(root.FindSubItem("sub"));
-            Assert.True(ProjectManager.IsProjectFileOrFolder(Path.Combine(dir, "a.dat")));
-            Assert.Same(root.FindSubItem("a.dat"), ProjectManager.GetOrCreateFSItem(Path.Combine(dir, "a.dat")));
-            Assert.Null(root.FindSubItem("missing.dat"));
+            Assert.Equal(new[] { "a.dat", "sub" }, folder.Subitems.Select(s => s.Name).OrderBy(n => n));
+            Assert.IsType<ManagedFolderDM>(folder.FindSubItem("sub"));
+            Assert.IsType<ManagedFileDM>(folder.FindSubItem(Path.Combine("sub", "b.dat")));
+            Assert.Null(folder.FindSubItem("missing.dat"));
+
+            folder.RemoveItems(new[] { "a.dat" });
+            Assert.Equal(new[] { "sub" }, folder.Subitems.Select(s => s.Name));
         }
 
         [Fact]

@@ -1,13 +1,17 @@
 using System;
+using System.IO;
+using System.Linq;
+using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.DataModels;
 using BRANELOR.Cyrarex.DynDispImage;
 
 namespace Cyrarex.Example
 {
     /// <summary>
-    /// `model &lt;keyword file&gt;`: opens the file as a model (KeywordFileDM) and prints its issues
-    /// (licence and syntax checks), its menu sections and menus, and the element force sources the
-    /// 3D display can colour by.
+    /// `model &lt;keyword file&gt;`: opens the file's keyword document model (KeywordDocumentDM) and
+    /// prints the issues of the licence and syntax checks, its sections, each line's kind with its
+    /// first issue, and the element force sources
+    /// the 3D display can colour by (ModelForceValuesSource).
     /// </summary>
     internal static class ModelCommands
     {
@@ -18,18 +22,24 @@ namespace Cyrarex.Example
                 Console.WriteLine("usage: Cyrarex.Example model <keyword file>");
                 return 1;
             }
-            var file = new KeywordFileDM(args[1]);
-            Console.WriteLine("issues: " + file.OutputMessages.Count);
-            foreach (IssueDM issue in file.OutputMessages)
-                Console.WriteLine("  line " + issue.Line + " " + issue.Level + ": " + issue.Message);
-            if (file.MenuDocumentModel != null)
+            KeywordFileStorage storage = KeywordParser.KeywordFileStorageFromFile(args[1]);
+            if (storage == null)
             {
-                foreach (var section in file.MenuDocumentModel.Children)
-                {
-                    Console.WriteLine("section " + section.Name);
-                    foreach (var menu in section.Children)
-                        Console.WriteLine("  menu " + menu.Name + " (" + menu.MenuType + ", " + menu.Children.Count + " rows)");
-                }
+                Console.WriteLine("cannot read " + args[1]);
+                return 1;
+            }
+            // The checks the file model runs (KeywordFileDM.CheckLicenseAndSyntax), as its issues.
+            foreach (Issue issue in storage.ValidateLicense().Concat(storage.ValidateSyntax(Path.GetDirectoryName(Path.GetFullPath(args[1])))))
+            {
+                var issueDM = new IssueDM(issue);
+                Console.WriteLine("issue line " + issueDM.Line + " " + issueDM.Level + ": " + issueDM.Message);
+            }
+            var document = new KeywordDocumentDM(storage, null);
+            Console.WriteLine("sections: " + string.Join(", ", document.Children.OfType<KeywordDocumentSectionDM>().Select(s => s.Name)));
+            for (int n = 1; document.GetLine(n) != null; n++)
+            {
+                KeywordLineDM line = document.GetLine(n);
+                Console.WriteLine(n + " " + line.LineType + (line.HasIssues ? " " + line.TopIssueLevel + ": " + line.TopIssue : string.Empty));
             }
             var forces = new ModelForceValuesSource();
             foreach (ElementColourChoice choice in Enum.GetValues(typeof(ElementColourChoice)))
@@ -38,7 +48,7 @@ namespace Cyrarex.Example
                 if (description != null)
                     Console.WriteLine("force " + choice + ": " + description);
             }
-            return file.State == ModelStates.Valid ? 0 : 1;
+            return 0;
         }
     }
 }
