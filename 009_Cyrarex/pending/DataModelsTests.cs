@@ -159,6 +159,23 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void TimeStepAndRao_CallTheLibraryOnlyForKnownData()
+        {
+            lock (NativeRecord)
+            {
+                vw_stub_reset();
+                int entries;
+
+                // Without keyword input the time step uses the fixed-time routine.
+                Assert.Equal(0, new TimeStepKeyword().ComputeTime(out entries));
+                // An RAO table that the keyword does not name is refused before the library.
+                Assert.Equal(-1, new RaoKeywordInfo().FormatKeyword("RAO1"));
+
+                Assert.Equal(new[] { "fixed_time" }, CallNames());
+            }
+        }
+
+        [Fact]
         public void WaveTypes_UserGpIsItsOwnType()
         {
             Assert.NotEqual((int)WaveTypes.UserEA, (int)WaveTypes.UserGP);
