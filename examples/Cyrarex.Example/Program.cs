@@ -18,6 +18,10 @@ namespace Cyrarex.Example
                     return LicensingCommands.Licence(args);
                 case "util":
                     return UtilCommands.Run(args);
+                case "units":
+                    return UnitsCommands.Units(args);
+                case "eval":
+                    return UnitsCommands.Eval(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
