@@ -16,6 +16,8 @@ namespace Cyrarex.Example
             {
                 case "licence":
                     return LicensingCommands.Licence(args);
+                case "display":
+                    return DisplayCommands.Display(args);
                 case "util":
                     return UtilCommands.Run(args);
                 case "units":
