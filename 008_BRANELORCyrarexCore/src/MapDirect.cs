@@ -83,7 +83,7 @@ namespace BRANELOR.Cyrarex.Core
             return false;
         }
     	
-        internal override void RunGenerate(GeneratorRuleContext GenContext,
+        internal override void RunGenerate(MenuStorageHelper GenContext,
                                            KeywordLineStorage Line,
                                            KeywordStorage Keyword,
                                            byte KeywordId,
@@ -107,7 +107,7 @@ namespace BRANELOR.Cyrarex.Core
 
                 for (int i = 0; i < Math.Min(numberInInput, numberWanted); i++) {
                     if (inputValues[i] != string.Empty) {
-                        Line.NormalAddField(this.KeywordItem.Item, inputValues[i].Trim());
+                        Line.SetEntryValue(this.KeywordItem.Item, inputValues[i].Trim());
                     }
                 }
 
@@ -128,9 +128,9 @@ namespace BRANELOR.Cyrarex.Core
                 string menuValue = GenContext.MarkMenuAsUsed(this.MenuItem);
                 if (this.QuoteKeywordItem) {
 					string quotedVersion = MakeQuotedVersion(menuValue);
-                    Line.NormalAddField(this.KeywordItem.Item, quotedVersion);
+                    Line.SetEntryValue(this.KeywordItem.Item, quotedVersion);
                 } else {
-                    Line.NormalAddField(this.KeywordItem.Item, menuValue);
+                    Line.SetEntryValue(this.KeywordItem.Item, menuValue);
                 }
             }
             AddedSomething = true;
@@ -141,7 +141,7 @@ namespace BRANELOR.Cyrarex.Core
             return string.Format("\"{0}\"", Value);
         }
         
-        internal override void RunImport(ImportRuleContext ImpContext,
+        internal override void RunImport(ImportMapper ImpContext,
                                          GuiFileSectionStorage GuiFilesSection) {
 
             // Put all read values in a list, that we then will pass to the GuiFile in 

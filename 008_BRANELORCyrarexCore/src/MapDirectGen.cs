@@ -85,7 +85,7 @@ namespace BRANELOR.Cyrarex.Core
         }
 
         internal override bool AppropriateForValues(KeywordLineSyntax Line,
-                                                     GeneratorRuleContext GenContext) {
+                                                     MenuStorageHelper GenContext) {
             // Returns true for a good match.  
             string[] values = DataLineParser.UseParserToSplitSimpleList(GenContext.ReadMenu(this.MenuItem), false);
 
@@ -99,7 +99,7 @@ namespace BRANELOR.Cyrarex.Core
             return false;
         }
     	
-        internal override void RunGenerate(GeneratorRuleContext GenContext,
+        internal override void RunGenerate(MenuStorageHelper GenContext,
                                            KeywordLineStorage LineStorage,
                                            KeywordStorage Keyword,
                                            byte KeywordId,
@@ -144,13 +144,13 @@ namespace BRANELOR.Cyrarex.Core
                             if (oneGenerated)
                             { // generate single
 
-                                LineStorage.NormalAddField(DirectGen[0].Item, value);
+                                LineStorage.SetEntryValue(DirectGen[0].Item, value);
                                 AddedSomething = true;
                                 if (singleIsList)
                                 {
                                     if (forceSingle)
                                     {
-                                        extra = (LineStorage.ListGetNumFields(DirectGen[0].Item) >= maxInList);
+                                        extra = (LineStorage.CountEntries(DirectGen[0].Item) >= maxInList);
                                     }
                                     else
                                     {
@@ -177,7 +177,7 @@ namespace BRANELOR.Cyrarex.Core
                             {
                                 for (int i = 0; i < 3 && i < splitSize; i++) 
                                 {
-                                    LineStorage.NormalAddField(DirectGen[i+1].Item, splitValue[i]);
+                                    LineStorage.SetEntryValue(DirectGen[i+1].Item, splitValue[i]);
                                 }
                                 AddedSomething = true;
                             }
@@ -193,7 +193,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
         
-        internal override void RunImport(ImportRuleContext ImpContext,
+        internal override void RunImport(ImportMapper ImpContext,
                                          GuiFileSectionStorage GuiFileSection){
             if (this.DirectGen == null || this.DirectGen.GetLength(0) < 1) return;
             KeywordItem one = this.DirectGen[0];

@@ -22,6 +22,8 @@ namespace Cyrarex.Example
                     return UtilCommands.Run(args);
                 case "plot":
                     return PlotCommands.Run(args);
+                case "keywords":
+                    return KeywordCommands.Keywords(args);
                 case "units":
                     return UnitsCommands.Units(args);
                 case "eval":
