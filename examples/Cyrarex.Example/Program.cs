@@ -16,6 +16,8 @@ namespace Cyrarex.Example
             {
                 case "licence":
                     return LicensingCommands.Licence(args);
+                case "profile":
+                    return ProfileCommands.Run(args);
                 case "display":
                     return DisplayCommands.Display(args);
                 case "util":
@@ -24,6 +26,8 @@ namespace Cyrarex.Example
                     return PlotCommands.Run(args);
                 case "keywords":
                     return KeywordCommands.Keywords(args);
+                case "results":
+                    return ResultsCommands.Run(args);
                 case "units":
                     return UnitsCommands.Units(args);
                 case "eval":
