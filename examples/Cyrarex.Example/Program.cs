@@ -28,6 +28,8 @@ namespace Cyrarex.Example
                     return KeywordCommands.Keywords(args);
                 case "results":
                     return ResultsCommands.Run(args);
+                case "model":
+                    return ModelCommands.Model(args);
                 case "units":
                     return UnitsCommands.Units(args);
                 case "eval":

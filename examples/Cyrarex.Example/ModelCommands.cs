@@ -10,7 +10,7 @@ namespace Cyrarex.Example
     /// <summary>
     /// `model &lt;keyword file&gt;`: opens the file's keyword document model (KeywordDocumentDM) and
     /// prints the issues of the licence and syntax checks, its sections, each line's kind with its
-    /// first issue, and the element force sources
+    /// first issue, its menu model (MenuDocumentDM: menus, columns, rows), and the element force sources
     /// the 3D display can colour by (ModelForceValuesSource).
     /// </summary>
     internal static class ModelCommands
@@ -40,6 +40,16 @@ namespace Cyrarex.Example
             {
                 KeywordLineDM line = document.GetLine(n);
                 Console.WriteLine(n + " " + line.LineType + (line.HasIssues ? " " + line.TopIssueLevel + ": " + line.TopIssue : string.Empty));
+            }
+            var menus = new MenuDocumentDM(KeywordParser.MenuFileStorageFromKeywordStorage(storage, false), null);
+            foreach (MenuDocumentSectionDM section in menus.Children)
+            {
+                foreach (MenuDM menu in section.Children)
+                {
+                    Console.WriteLine("menu " + section.Name + "/" + menu.Name + " (" + string.Join(", ", menu.Columns.Select(c => c.Name)) + ")");
+                    foreach (MenuRowDM row in menu.Children)
+                        Console.WriteLine("  " + row.ToCSVText(false));
+                }
             }
             var forces = new ModelForceValuesSource();
             foreach (ElementColourChoice choice in Enum.GetValues(typeof(ElementColourChoice)))

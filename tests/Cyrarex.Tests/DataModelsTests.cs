@@ -10,6 +10,11 @@ using BRANELOR.Cyrarex.DynDispImage;
 using BRANELOR.Cyrarex.Units;
 using Xunit;
 
+// The keyword parser loads its template rules once, on first use, without a lock
+// (KeywordTemplateInfo.LoadRules): test classes that parse keyword files at the same time see the
+// rules half loaded. The tests therefore run one class at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Cyrarex.Tests
 {
     /// <summary>
@@ -66,6 +71,26 @@ namespace Cyrarex.Tests
             document.RemovePartAt(1, null);
             Assert.Equal(text.Split('\n'), Lines(document));
             Assert.Throws<ArgumentNullException>(() => document.RemovePartAt(10, null));
+        }
+
+        [Fact]
+        public void MenuDocument_RowsAddMoveRemoveAndCellEdit()
+        {
+            string text = "$GEOMETRY\n*LINE\n L1, 100, DIA=0.5\n L2, 250mm";
+            KeywordFileStorage storage = KeywordParser.KeywordFileStorageFromText(text.Split('\n').Select(l => Tuple.Create(l, false)).ToList(), UnitSystem.SI);
+            var menus = new MenuDocumentDM(KeywordParser.MenuFileStorageFromKeywordStorage(storage, false), null);
+            MenuDM lines = menus.Children.Single().Children.Single();
+            Func<string> rows = () => string.Join("|", lines.Children.Select(r => r.ToCSVText(false)));
+
+            Assert.Equal(new[] { "Name", "Length", "Diameter" }, lines.Columns.Select(c => c.Name));
+            Assert.Equal("L1,100,0.5|L2,250mm", rows());
+
+            lines.AddRow(new[] { "L3", "300", "0.4" });
+            lines.MoveRow(lines.Children[2], 0);
+            lines.RemoveRow(lines.Children[1]);
+            lines.Children[0].Children[1].Value = "310";
+
+            Assert.Equal("L3,310,0.4|L2,250mm", rows());
         }
 
         private static string[] Lines(KeywordDocumentDM document)
