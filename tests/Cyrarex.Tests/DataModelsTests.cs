@@ -144,6 +144,31 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void ForceSource_ReadsBothEndsOfEachElementFromTheResultsFile()
+        {
+            // The results database of RKSolverTests (two elements; axial force and torque), saved
+            // under the stub name with the results extension the source asks for.
+            string stub = Path.Combine(TempDir(), "run");
+            var db = new RKSolverTests.DbImage(0, 3, 1, 12, new[] { 0, 0, 0, 0, 1, 0, 0, 1 });
+            db.PutSlice(3, 0, 0, 1000f, 1500f, 2000f, 3000f, 3500f, 4000f);
+            db.PutSlice(3, 0, 1, 7f, 8f, 9f, 10f, 11f, 12f);
+            db.PutSlice(3, 0, 2, 0.5f, 0f, 0f, 0f, 0f);
+            db.Save(Path.ChangeExtension(stub, StringResources.LookupString(1233764175)), RKSolverTests.DbImage.HeaderRecords + 3);
+            var source = new ModelForceValuesSource();
+            int changed = 0;
+            source.DatabaseChanged += (s, e) => changed++;
+
+            source.SetDatabase(stub);
+
+            Assert.Equal(1, changed);
+            Assert.True(source.ElementForceVariableAvailable(ElementColourChoice.ForceAxialA));
+            Assert.False(source.ElementForceVariableAvailable(ElementColourChoice.ForceShearYA));
+            Assert.Equal(new[] { 1000f, 2000f, 3000f, 4000f }, source.GetElementForceValues(ElementColourChoice.ForceAxialB));
+            Assert.Equal(12f, source.GetElementForceValues(ElementColourChoice.ForceTorsionA)[3]);
+            Assert.NotNull(source.GetElementForceRanges(ElementColourChoice.ForceTorsionB));
+        }
+
+        [Fact]
         public void WaveGenerator_SendsEachWaveInOrder_AndAnswersTheWaveCount()
         {
             lock (NativeRecord)
