@@ -12,7 +12,7 @@ namespace Cyrarex.WpfExample
         {
             InitializeComponent();
 
-            image = new BRANELORDynDispImage(null, ViewTypes.View3D);
+            image = new BRANELORDynDispImage(CreateForceSource(), ViewTypes.View3D);
             ViewHost.Child = image;
             // Buttons send their commands to the image, where the command bindings are.
             DataContext = image;
