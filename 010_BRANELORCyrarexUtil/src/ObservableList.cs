@@ -14,6 +14,7 @@ namespace BRANELOR.Cyrarex.Util
     {
         private int _bulkDepth;
         private bool _changedInBulk;
+        private bool _resetWhenBulkDone = true;
 
         public ObservableList()
         {
@@ -76,6 +77,17 @@ namespace BRANELOR.Cyrarex.Util
         }
 
         /// <summary>
+        /// Removes each of the items in turn, as Remove does.
+        /// </summary>
+        public void RemoveRange(IEnumerable<T> items)
+        {
+            foreach (T item in items.ToList())
+            {
+                Remove(item);
+            }
+        }
+
+        /// <summary>
         /// Runs the action on each item of a copy of the list, so the action may change the list.
         /// </summary>
         public void ForEach(Action<T> action)
@@ -92,6 +104,19 @@ namespace BRANELOR.Cyrarex.Util
         /// </summary>
         public IDisposable BeginBulkOperation()
         {
+            return BeginBulkOperation(true);
+        }
+
+        /// <summary>
+        /// As BeginBulkOperation(); with sendResetWhenDone false the held-back notifications are
+        /// dropped and no Reset is sent at the end.
+        /// </summary>
+        public IDisposable BeginBulkOperation(bool sendResetWhenDone)
+        {
+            if (_bulkDepth == 0)
+            {
+                _resetWhenBulkDone = sendResetWhenDone;
+            }
             _bulkDepth++;
             return new BulkOperation(this);
         }
@@ -119,7 +144,8 @@ namespace BRANELOR.Cyrarex.Util
             if (--_bulkDepth == 0 && _changedInBulk)
             {
                 _changedInBulk = false;
-                ForceChangeNotification();
+                if (_resetWhenBulkDone)
+                    ForceChangeNotification();
             }
         }
 

@@ -28,6 +28,10 @@ namespace Cyrarex.Example
                     return PlotCommands.Run(args);
                 case "keywords":
                     return KeywordCommands.Keywords(args);
+                case "results":
+                    return ResultsCommands.Run(args);
+                case "model":
+                    return ModelCommands.Model(args);
                 case "units":
                     return UnitsCommands.Units(args);
                 case "eval":

@@ -63,6 +63,7 @@ namespace BRANELOR.Cyrarex.DataModels
         private int valueGraphsDataSymbolChecksum;
         private bool visualModelDescriptionNeverSet = true;
         private ReaderWriterResourceLock fsItemSymbolChecksumAccessLock = new ReaderWriterResourceLock();
+        private ReaderWriterResourceLock visualModelDescriptionAccessLock = new ReaderWriterResourceLock();
         private ReaderWriterResourceLock vesselWaveDataAccessLock = new ReaderWriterResourceLock();
         private ReaderWriterResourceLock valueGraphsDataAccessLock = new ReaderWriterResourceLock();
         private Guid delayRunVisualModelUpdateID = Guid.NewGuid();
@@ -367,13 +368,13 @@ namespace BRANELOR.Cyrarex.DataModels
             OutputMessages = new ObservableCollection<IssueDM>();
 
             FSItemBase item = ProjectManager.GetOrCreateFSItem(fileName);
-            this.FileDM = item;
-            if (this.FileDM == null)
+            if (item == null)
             {
-                string msg = string.Format(Strings.CannotLoadFileFormat, this.FileName);
+                string msg = string.Format(Strings.CannotLoadFileFormat, fileName);
                 this.OutputMessages.Add(new IssueDM(msg, IssueDM.Levels.Error, 0));
                 return;
             }            
+            this.FileDM = item;
 
             if (!this.Load())
             {
@@ -1518,12 +1519,11 @@ namespace BRANELOR.Cyrarex.DataModels
         }
 
         /// <summary>
-        /// Exposes the checksum lock under the name readers use: it guards VisualModelDescription
-        /// together with its checksum.
+        /// Guards VisualModelDescription.
         /// </summary>
         public ReaderWriterResourceLock VisualModelDescriptionAccessLock
         {
-            get { return this.fsItemSymbolChecksumAccessLock; }
+            get { return this.visualModelDescriptionAccessLock; }
         }
 
         public ReaderWriterResourceLock VesselWaveDataAccessLock
