@@ -1,5 +1,8 @@
+<<<<<<< HEAD
 using System;
 
+=======
+>>>>>>> dyndisp
 namespace BRANELOR.Cyrarex.Util
 {
     /// <summary>
@@ -21,6 +24,7 @@ namespace BRANELOR.Cyrarex.Util
         public double Y { get; set; }
 
         public double Z { get; set; }
+<<<<<<< HEAD
 
         public double Length
         {
@@ -90,5 +94,7 @@ namespace BRANELOR.Cyrarex.Util
         {
             return X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
         }
+=======
+>>>>>>> dyndisp
     }
 }
