@@ -1,8 +1,5 @@
-<<<<<<< HEAD
 using System;
 
-=======
->>>>>>> dyndisp
 namespace BRANELOR.Cyrarex.Util
 {
     /// <summary>
@@ -24,7 +21,6 @@ namespace BRANELOR.Cyrarex.Util
         public double Y { get; set; }
 
         public double Z { get; set; }
-<<<<<<< HEAD
 
         public double Length
         {
@@ -94,7 +90,5 @@ namespace BRANELOR.Cyrarex.Util
         {
             return X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
         }
-=======
->>>>>>> dyndisp
     }
 }

@@ -14,17 +14,14 @@ namespace Cyrarex.Example
             }
             switch (args[0])
             {
-<<<<<<< HEAD
                 case "licence":
                     return LicensingCommands.Licence(args);
                 case "profile":
                     return ProfileCommands.Run(args);
                 case "util":
                     return UtilCommands.Run(args);
-=======
                 case "display":
                     return DisplayCommands.Display(args);
->>>>>>> dyndisp
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
