@@ -1,0 +1,44 @@
+using BRANELOR.Cyrarex.Util.CommandSystem;
+
+namespace BRANELOR.Cyrarex.Controls
+{
+    #region LastFrameCommand
+    /// <summary>
+    /// Moves the animation to the last frame.
+    /// </summary>
+    public class LastFrameCommand : CommandModel
+    {
+        /// <summary>
+        /// The control this command works on.
+        /// </summary>
+        private ModelViewUC control;
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="control">The control this command works on.</param>
+        public LastFrameCommand(ModelViewUC control)
+        {
+            this.control = control;
+            this.Name = "Last Frame";
+            this.IconSource = "LastFrame";
+        }
+
+        /// <summary>
+        /// Whether the command is enabled.
+        /// </summary>
+        protected override void OnCanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = this.control.DynamicResultsAvailable;
+        }
+
+        /// <summary>
+        /// Executes the command.
+        /// </summary>
+        protected override void OnExecuted(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
+        {
+            this.control.OnLastFrameCommand();
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,16 @@
+namespace BRANELOR.Cyrarex.Controls
+{
+    /// <summary>
+    /// Document properties of a <see cref="ModelViewUC"/>; created by the control when its template
+    /// is applied and exposed as <see cref="ModelViewUC.ModelViewPropertiesHelper"/>.
+    /// </summary>
+    public class ModelViewPropertiesHelper
+    {
+        private readonly ModelViewUC _modelView;
+
+        public ModelViewPropertiesHelper(ModelViewUC modelView)
+        {
+            _modelView = modelView;
+        }
+    }
+}
