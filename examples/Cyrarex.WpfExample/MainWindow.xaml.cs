@@ -1,20 +1,30 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using BRANELOR.Cyrarex.Controls;
+using BRANELOR.Cyrarex.DataModels;
 using BRANELOR.Cyrarex.DynDispImage;
 
 namespace Cyrarex.WpfExample
 {
-    public partial class MainWindow : Window
+    /// <summary>
+    /// One window (Windows only): the keyword file named on the command line, as 009's data models
+    /// give it (KeywordFileDM, ModelVisualDM), shown in a ModelViewUC beside a single 3D view, a
+    /// Plotter whose time cursor follows the model view, and a ScatterDiagram, in a SplitterView.
+    /// </summary>
+    public partial class MainWindow : Window, ISavedCameraProvider
     {
-        private readonly BRANELORDynDispImage image;
+        private readonly BRANELORDynDispImage image = new BRANELORDynDispImage(null, ViewTypes.View3D);
+        private readonly Dictionary<string, BRANELORDynDispViewCameraDetails> savedCameras = new Dictionary<string, BRANELORDynDispViewCameraDetails>();
 
         public MainWindow()
         {
             InitializeComponent();
-
-            image = new BRANELORDynDispImage(null, ViewTypes.View3D);
-            ViewHost.Child = image;
-            // Buttons send their commands to the image, where the command bindings are.
+            // Buttons send the 3D view's commands to the image, where their bindings are.
             DataContext = image;
             CommandBar.ItemsSource = image.Commands.ToolBarCommands;
         }
@@ -22,35 +32,55 @@ namespace Cyrarex.WpfExample
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);
-            // The renderer needs the main window's handle before the first model view is created.
+            // The renderer needs the main window's handle before the first display model is made.
             BRANELORDynDisp3DSystem.OnProgramStart();
-            image.Model = CreateModel();
+
+            string[] args = Environment.GetCommandLineArgs();
+            ModelVisualDM visual = args.Length > 1 ? new ModelVisualDM(new KeywordFileDM(args[1])) : null;
+
+            // The data model is set before the control is shown: its panes take the force source
+            // when their template is applied.
+            ModelViewUC modelView = new ModelViewUC { DataModel = visual, SavedCameraProvider = this };
+            if (visual != null)
+            {
+                image.SetBinding(BRANELORDynDispImage.ModelProperty, new Binding("VisualSystemModel") { Source = visual });
+            }
+
+            Plotter plotter = new Plotter();
+            plotter.SetBinding(Plotter.DynamicCurrentTimeProperty, new Binding("DynamicCurrentTime") { Source = modelView });
+
+            UniformGrid secondary = new UniformGrid { Columns = 1 };
+            secondary.Children.Add(image);
+            secondary.Children.Add(plotter);
+            secondary.Children.Add(new ScatterDiagram { Data = new DataTable() });
+
+            Splitter.PrimarySection = modelView;
+            Splitter.SecondarySection = secondary;
         }
 
-        /// <summary>
-        /// A vertical line of 11 nodes hanging from a vessel, in 100 m of water.
-        /// </summary>
-        private static BRANELORDynDispModel CreateModel()
+        #region ISavedCameraProvider: camera positions kept for the session
+
+        public string SaveCameraPosition(string name, BRANELORDynDispViewCameraDetails cameraDetails)
         {
-            const int nodes = 11;
-            var model = new BRANELORDynDispModel(nodes - 1, nodes, 0, 0, 0, 0, 1, 0, 0, 1, 0, 0, 1, 1, 1, 1, 0, 0, 0, 0, 0);
-            var elements = new int[nodes - 1];
-            model.DefineWaterDepth(100f);
-            for (int n = 1; n <= nodes; n++)
-                model.AddNode(n, 0f, 0f, -10f * (n - 1), 0);
-            for (int e = 1; e < nodes; e++)
-            {
-                model.AddElement(e, e, e + 1, 0.5f, 1);
-                elements[e - 1] = e;
-            }
-            model.AddNodeLabel("Hang-off", 1);
-            model.AddElementLabel("Line", 1);
-            model.AddElementSet("Line", elements.Length, elements);
-            model.AddBoundaryNode(nodes);
-            model.AddVessel("Vessel", 0f, 0f, 0f, 0f, 0f, 0f);
-            model.DefineUnitSystem(0);
-            model.FinalizeModelDefinition();
-            return model;
+            savedCameras[name] = cameraDetails;
+            return name;
         }
+
+        public IEnumerable<string> CameraPositionNames
+        {
+            get { return savedCameras.Keys; }
+        }
+
+        public BRANELORDynDispViewCameraDetails GetCameraPosition(string name)
+        {
+            return savedCameras[name];
+        }
+
+        public void DeleteCameraPosition(string name)
+        {
+            savedCameras.Remove(name);
+        }
+
+        #endregion
     }
 }
