@@ -526,6 +526,9 @@ namespace BRANELOR.Cyrarex.Controls
                         // we grab it from the settings instance.
                         mv.DynamicAnimationSpeed = ModelView.Properties.Settings.Default.ViewModel_DynamicAnimationSpeed;
                     }
+                    // The new model runs at the control's speed, also when the assignment above did
+                    // not change the speed and so did not pass it on.
+                    newValue.DynamicAnimationSpeed = mv.DynamicAnimationSpeed;
 
                     // Make sure we hook up to the data model details...
                     newValue.PropertyChanged += mv.OnDMPropertyChanged;
