@@ -7,7 +7,7 @@ namespace BRANELOR.Cyrarex.Core
   /// Moves keyword values into menu storage. Values are consumed one line at a time per keyword
   /// store, so the import may need several passes until HasImportedValues is false.
   /// </summary>
-  internal sealed class ImportMapper : MapperBase
+  internal sealed class ImportMapper : MenuStorageHelperBase
   {
     #region Fields
 
@@ -87,7 +87,7 @@ namespace BRANELOR.Cyrarex.Core
     /// True while values from this pass remain unconsumed or any list still has unread lines; both
     /// are needed because a list stops early on a conflict.
     /// </summary>
-    internal override bool HasImportedValues()
+    internal override bool IsInProgress()
     {
       if (m_importValues.Count > 0)
         return true;
@@ -252,7 +252,7 @@ namespace BRANELOR.Cyrarex.Core
       // always add the 'alwaysrun' MapItems
       foreach (MapItemAndParam mip in m_generationRule.GetAlwaysRunMaps(this))
       {
-        if (CheckMapItem(mip))
+        if (MapParamIsAffected(mip))
           mapItems.Add(mip);
       }
 
@@ -286,7 +286,7 @@ namespace BRANELOR.Cyrarex.Core
       foreach (MapItemAndParam mip in mapItems)
       {
         // The always-run maps are checked a second time just before they run.
-        if (CheckMapItem(mip))
+        if (MapParamIsAffected(mip))
           mip.MapItem.RunImport(this, importTarget);
       }
     }
@@ -489,7 +489,7 @@ namespace BRANELOR.Cyrarex.Core
             firstSyntax = m_lines[m_currentLine].GetSyntax();
             if (firstSyntax != null)
             {
-              parentSyntax = firstSyntax.GetParentSyntax();
+              parentSyntax = firstSyntax.SubItemParent();
             }
           }
           else if (m_currentLine < m_lineCount - 1)

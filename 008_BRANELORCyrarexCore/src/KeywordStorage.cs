@@ -108,7 +108,7 @@ namespace BRANELOR.Cyrarex.Core
 
         protected override void OnTopContainerChanged()
         {
-            Content.ForEach((item) => item.SetTopContainerToNull());
+            Content.ForEach((item) => item.UpdateTopContainer());
 
             if (TopContainer != null)
             {
@@ -120,7 +120,7 @@ namespace BRANELOR.Cyrarex.Core
             }
         }
 
-        internal override bool CheckForErrors(List<Issue> Errors, string Section)
+        internal override bool ValidateSyntax(List<Issue> Errors, string Section)
         {
             SyntaxIssues.Clear();
 
@@ -153,7 +153,7 @@ namespace BRANELOR.Cyrarex.Core
                 //now, deeper data nodes within this item, down to the last parameter level.
                 foreach (KeywordStorageBase iter in Content)
                 {
-                    if (!iter.CheckForErrors(Errors, Section))
+                    if (!iter.ValidateSyntax(Errors, Section))
                         allGood = false;
                 }
 
@@ -171,9 +171,26 @@ namespace BRANELOR.Cyrarex.Core
                 List<KeywordLineStorage> lines = GetLineList();
                 foreach (KeywordLineStorage l in lines)
                 {
-                    l.DefinedItemsChanged();
+                    l.Content.ForEach(e => e.EvaluateConstraints());
                 }
             }
+        }
+
+        /// <summary>
+        /// The evaluated values of the named entry over all lines of this keyword, in line order.
+        /// </summary>
+        internal IEnumerable<string> GetValueList(string entryName)
+        {
+            return GetLineList().SelectMany(l => l.GetEntryEvaluatedValues(entryName)).ToList();
+        }
+
+        /// <summary>
+        /// The keyword's own line ("*NAME"), kept as the first line of its content.
+        /// </summary>
+        internal KeywordLineStorage FirstLine
+        {
+            get { return Content.FirstOrDefault() as KeywordLineStorage; }
+            set { Content.Insert(0, value); }
         }
 
         void TopContainer_ParametersChanged(object sender, EventArgs e)
@@ -188,7 +205,8 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     foreach (KeywordEntryStorage entry in l.Content)
                     {
-                        entry.ParametersChanged();
+                        entry.Evaluate();
+                        entry.EvaluateConstraints();
                     }
                 }
             }
@@ -307,8 +325,8 @@ namespace BRANELOR.Cyrarex.Core
                         writer.BaseStream.Seek(0, System.IO.SeekOrigin.Begin); //render text to stream
                         var output = reader.ReadToEnd();
 
-                        string dummyHeader = KeywordParser.SectionHeaderTag + Syntax.GetSection().Section;
-                        KeywordStorage actualStorage = KeywordParser.ParseKeywordContent(dummyHeader + output, unitSystem).FindFirstKeywordStorage(Syntax.Name, dummyHeader);
+                        string dummyHeader = KeywordTokens.SectionStart + Syntax.GetSection().Section;
+                        KeywordStorage actualStorage = KeywordParser.ParseKeywordContent(dummyHeader + "\n" + output, unitSystem).FindFirstKeywordStorage(Syntax.Name, dummyHeader);
 
                         using (Content.BeginBulkOperation())
                         {

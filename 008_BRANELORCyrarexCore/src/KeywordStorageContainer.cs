@@ -29,7 +29,7 @@ namespace BRANELOR.Cyrarex.Core
         }
 
         #region Duplication
-        internal override KeywordStorageBase DuplicateOrBaseFeature(bool ConvertToBase)
+        internal override KeywordStorageBase FullContainerClone(bool ConvertToBase)
         {
             return StorageContainerDuplicate(this, ConvertToBase);
         }
@@ -45,7 +45,7 @@ namespace BRANELOR.Cyrarex.Core
             // Syntax is shared by reference rather than copied; only the storage tree below it is
             // duplicated.
             NewContainer._unitSystem = ConvertToBase ? UnitSystem.Base : Original._unitSystem;
-            NewContainer._Syntax = Original._Syntax;
+            NewContainer._content = Original._content;
 
             // Any exception raised while copying children is swallowed, so a partial copy is
             // returned with the children copied so far.
@@ -54,7 +54,7 @@ namespace BRANELOR.Cyrarex.Core
                 // Iterate through all the KeywordStorage objects in the current KeywordStorageContainer
                 foreach (KeywordStorageBase Child in Original.Content)
                 {
-                    NewContainer.Content.Add(Child.DuplicateOrBaseFeature(ConvertToBase));
+                    NewContainer.Content.Add(Child.FullContainerClone(ConvertToBase));
                 }
             }
             catch (Exception)
@@ -71,7 +71,7 @@ namespace BRANELOR.Cyrarex.Core
         /// Deep copy of the current container and children up to max line - drop keywords and storage containers not
         /// holding keywords within range.
         /// </summary>
-        internal override KeywordStorageBase DuplicateStructure(int lastLine, ref int currentLine)
+        internal override KeywordStorageBase StructureContainerClone(int lastLine, ref int currentLine)
         {
             return StorageContainerDuplicateStructure(this, lastLine, ref currentLine);
         }
@@ -85,7 +85,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             // Create the KeywordStorageContainer 
             T NewContainer = new T();
-            NewContainer._Syntax = Original._Syntax;
+            NewContainer._content = Original._content;
 
             try
             {
@@ -98,7 +98,7 @@ namespace BRANELOR.Cyrarex.Core
                     if (lastLine != -1 & currentLine > lastLine)
                         return NewContainer;
 
-                    NewContainer.Content.Add(Child.DuplicateStructure(lastLine, ref currentLine));
+                    NewContainer.Content.Add(Child.StructureContainerClone(lastLine, ref currentLine));
                 }
             }
             catch (Exception)
@@ -131,7 +131,7 @@ namespace BRANELOR.Cyrarex.Core
 
             using (WaitToReadLock())
             {
-                GetLineListHelpWithoutLock(Result, false);
+                NextPossibleLines(Result, false);
             }
 
             return Result;
@@ -143,7 +143,7 @@ namespace BRANELOR.Cyrarex.Core
 
             using (WaitToReadLock())
             {
-                GetLineListHelpWithoutLock(Result, true);
+                NextPossibleLines(Result, true);
             }
 
             return Result;
@@ -156,11 +156,11 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="CurrentLineCollection">List to fill with all the lines contained by a KeywordStorageContainer</param>
         /// <param name="MatchedOnly"></param>
         /// <remarks>This method operates by calling itself recursively for each subcontainer encountered.</remarks>
-        internal override void GetLineListHelpWithoutLock(List<KeywordLineStorage> CurrentLineCollection, bool MatchedOnly)
+        internal override void NextPossibleLines(List<KeywordLineStorage> CurrentLineCollection, bool MatchedOnly)
         {
             foreach (KeywordStorageBase Line in this.Content)
             {
-                Line.GetLineListHelpWithoutLock(CurrentLineCollection, MatchedOnly);
+                Line.NextPossibleLines(CurrentLineCollection, MatchedOnly);
             }
         }
 
@@ -233,7 +233,7 @@ namespace BRANELOR.Cyrarex.Core
             return child == null || child.IsSimpleChain();
         }
 
-        internal void ValidTemplatesHelpWithoutLock(ref HashSet<GenWhatWhere> templateValues, ref bool AllRequiredPresent)
+        internal void NextPossibleLines(ref HashSet<GenWhatWhere> templateValues, ref bool AllRequiredPresent)
         {
             #region Check Parameters
             KeywordSyntaxBase Syntax = GetSyntax();
@@ -263,7 +263,7 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // Assign variable if it's an an exclusive container
-            var typeIsExclusive = isOptional ? ((KeywordOptionalSyntax)this._Syntax).Type == KeywordOptionalSyntaxType.Exclusive : false;
+            var typeIsExclusive = isOptional ? ((KeywordOptionalSyntax)this._content).Type == KeywordOptionalSyntaxType.Exclusive : false;
 
             // Cache whether all required items are present...
             var allRequiredPresentResevoir = isOptional ? this.Content.Count == 0 : false;
@@ -298,7 +298,7 @@ namespace BRANELOR.Cyrarex.Core
                     }
                     else
                     {
-                        var isRequired = nextSyntaxItem.RequiredNow();
+                        var isRequired = nextSyntaxItem.IsRequired();
 
                         KeywordStorageContainer StorageContainer = nextSyntaxItem.CreateAppropriateStorage(_unitSystem
                         ) as KeywordStorageContainer;
@@ -307,7 +307,7 @@ namespace BRANELOR.Cyrarex.Core
 
                         bool localAllRequiredPresent = false;
 
-                        StorageContainer.ValidTemplatesHelpWithoutLock(ref localTemplateValues, ref localAllRequiredPresent);
+                        StorageContainer.NextPossibleLines(ref localTemplateValues, ref localAllRequiredPresent);
                         
                         // A nested section that is required and not yet stored passes its own
                         // completeness result up, because the missing entries are inside that
@@ -352,6 +352,75 @@ namespace BRANELOR.Cyrarex.Core
         }
         
         /// <summary>
+        /// Counts lines as KeywordFileStorage.FindLineForStorage does (1-based, in document order)
+        /// and returns the keyword holding the line numbered lineNumber, or null.
+        /// </summary>
+        internal KeywordStorage FindKeywordStorageForLine(int lineNumber, ref int currentLine)
+        {
+            foreach (KeywordStorageBase child in Content)
+            {
+                if (child is KeywordLineStorage)
+                {
+                    if (++currentLine == lineNumber)
+                    {
+                        return this as KeywordStorage ?? GetAncestor<KeywordStorage>();
+                    }
+                }
+                else if (child is KeywordStorageContainer)
+                {
+                    KeywordStorage keyword = ((KeywordStorageContainer)child).FindKeywordStorageForLine(lineNumber, ref currentLine);
+                    if (keyword != null)
+                    {
+                        return keyword;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// As FindKeywordStorageForLine, for the $section holding the line.
+        /// </summary>
+        internal KeywordFileSectionStorage FindKeywordSectionStorageForLine(int lineNumber, ref int currentLine)
+        {
+            foreach (KeywordStorageBase child in Content)
+            {
+                if (child is KeywordLineStorage)
+                {
+                    if (++currentLine == lineNumber)
+                    {
+                        return this as KeywordFileSectionStorage ?? GetAncestor<KeywordFileSectionStorage>();
+                    }
+                }
+                else if (child is KeywordStorageContainer)
+                {
+                    KeywordFileSectionStorage section = ((KeywordStorageContainer)child).FindKeywordSectionStorageForLine(lineNumber, ref currentLine);
+                    if (section != null)
+                    {
+                        return section;
+                    }
+                }
+            }
+            return null;
+        }
+
+        private readonly List<Issue> _requiredUnitIssues = new List<Issue>();
+
+        internal List<Issue> GetRequiredUnitIssues()
+        {
+            return _requiredUnitIssues;
+        }
+
+        /// <summary>
+        /// A new empty container of this container's syntax, the root that a generated template
+        /// line is placed in.
+        /// </summary>
+        private KeywordStorageBase GenRoot()
+        {
+            return GetSyntax().CreateAppropriateStorage(_unitSystem);
+        }
+
+        /// <summary>
         /// Calls "AllowedInContext" from Syntax
         /// </summary>
         /// <remarks>Also determines if that is the minimum count, and if
@@ -363,7 +432,7 @@ namespace BRANELOR.Cyrarex.Core
             AlreadyInStorage = false;
             #endregion
 
-            if (!nextSyntaxItem._AllowedInContext(_Syntax))
+            if (_content != null && !nextSyntaxItem.IsParentOf(_content))
                 return false;
 
             int countInStorage = 0;
@@ -389,7 +458,7 @@ namespace BRANELOR.Cyrarex.Core
                 return false;  //already fulfilled
 
             AlreadyInStorage = countInStorage > 0;
-            ItemRequired = nextSyntaxItem.RequiredNow() && !AlreadyInStorage;
+            ItemRequired = nextSyntaxItem.IsRequired() && !AlreadyInStorage;
 
             return true;		
         }
@@ -441,7 +510,7 @@ namespace BRANELOR.Cyrarex.Core
         /// </summary>
         /// <param name="currentStructureToCopy">KeywordStorageContainer type to copy to current object</param>
         /// <param name="overwriteFeatureUnitSystem"></param>
-        internal override void ReplaceStructure(KeywordStorageBase currentStructureToCopy, UnitSystem overwriteFeatureUnitSystem)
+        internal override void DoDeserialization(KeywordStorageBase currentStructureToCopy, UnitSystem overwriteFeatureUnitSystem)
         {
             // The argument must be a KeywordStorageContainer; any other type leaves container null
             // and the first use of it throws.
@@ -474,15 +543,15 @@ namespace BRANELOR.Cyrarex.Core
                     ++localThisIndex;
                     ++ignoreMatchedNewLines;
                 }
-                else if (localContainer != null && currentContainer != null && localContainer.MatchingContentAndStructure(currentContainer))
+                else if (localContainer != null && currentContainer != null && localContainer.isSameTypeAs(currentContainer))
                 {// Drill Down...
-                    localContainer.ReplaceStructure(currentContainer, overwriteFeatureUnitSystem);
+                    localContainer.DoDeserialization(currentContainer, overwriteFeatureUnitSystem);
                     ++localThisIndex;
                     ++currentIndex;
                 }
-                else if (localLine != null && currentLine != null && localLine.MatchingContentAndStructure(currentLine))
+                else if (localLine != null && currentLine != null && localLine.isSameTypeAs(currentLine))
                 {// Update Values...
-                    localLine.ReplaceStructure(currentLine, overwriteFeatureUnitSystem);
+                    localLine.DoDeserialization(currentLine, overwriteFeatureUnitSystem);
                     ++localThisIndex;
                     ++currentIndex;
                 }
@@ -545,7 +614,7 @@ namespace BRANELOR.Cyrarex.Core
             // When the syntaxes differ, the search walks up from the last leaf of this tree to the
             // nearest ancestor container that has the same syntax as the incoming container, so
             // new content attaches after the most recent entry.
-            if (_Syntax != storageContainerFeature._Syntax)
+            if (_content != storageContainerFeature._content)
             {
                 var LastLeaf = GetLastStorageTreeLeaf();
                 KeywordStorageContainer LeafContainer = LastLeaf as KeywordStorageContainer;
@@ -576,7 +645,7 @@ namespace BRANELOR.Cyrarex.Core
 
         Tuple<KeywordStorageContainer, KeywordStorageBase> MatchStructureFromHelper(KeywordStorageContainer storageContainerFeature)
         {
-            if (_Syntax != storageContainerFeature._Syntax)
+            if (_content != storageContainerFeature._content)
             {
                 return null;
             }
@@ -675,7 +744,7 @@ namespace BRANELOR.Cyrarex.Core
                 return false;
             }
 
-            if (firstContainer._Syntax != secondContainer._Syntax)
+            if (firstContainer._content != secondContainer._content)
             {
                 return false;
             }
@@ -684,9 +753,9 @@ namespace BRANELOR.Cyrarex.Core
             if (firstSection != null)
             {
                 KeywordSectionStorage secondSection = secondContainer as KeywordSectionStorage;
-                if (secondSection != null && KeywordSectionStorage.AreEqualAndHaveSameComment(firstSection , secondSection))
+                if (secondSection != null && KeywordSectionStorage.IsCombinable(firstSection , secondSection))
                 {
-                    KeywordSectionStorage.MergeLoadPaths(firstSection, secondSection);
+                    KeywordSectionStorage.Combine(firstSection, secondSection);
                     return true;
                 }
             }
@@ -722,7 +791,7 @@ namespace BRANELOR.Cyrarex.Core
             {
                 // Only matched lines are searched, in flattened tree order, and the first line
                 // that reports the entry decides the result.
-                GetLineListHelpWithoutLock(Result, true);
+                NextPossibleLines(Result, true);
             }
 
             foreach (var line in Result)
@@ -747,7 +816,7 @@ namespace BRANELOR.Cyrarex.Core
 
             using (WaitToReadLock())
             {
-                GetLineListHelpWithoutLock(Result, true);
+                NextPossibleLines(Result, true);
             }
 
             foreach (var line in Result)
@@ -766,19 +835,19 @@ namespace BRANELOR.Cyrarex.Core
         /// </summary>
         /// <param name="Entry">name of the entry ignoring case</param>
         /// <returns>The Entry or if not found null</returns>
-        internal override KeywordEntryStorage GetEntryByName(string Entry)
+        internal override KeywordEntryStorage GetEntry(string Entry)
         {
             List<KeywordLineStorage> KeywordLines = new List<KeywordLineStorage>();
 
             using (WaitToReadLock())
             {
-                GetLineListHelpWithoutLock(KeywordLines, true);
+                NextPossibleLines(KeywordLines, true);
             }
 
             foreach (KeywordLineStorage line in KeywordLines)
             {
                 // The first matching entry in depth-first line order is returned.
-                var retVal = line.GetEntryByName(Entry);
+                var retVal = line.GetEntry(Entry);
                 if (retVal != null)
                 {
                     return retVal;
@@ -842,7 +911,7 @@ namespace BRANELOR.Cyrarex.Core
         /// </summary>
         protected override void OnTopContainerChanged()
         {
-            Content.ForEach((e) => e.SetTopContainer());
+            Content.ForEach((e) => e.UpdateTopContainer());
         }
 
         #region IStorageContainer Members
@@ -852,7 +921,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="AllIssues">List to store result</param>
         /// <param name="InputFileName">Name of inputfile</param>
         /// <returns>False if Keywordstorage is not valid</returns>
-        internal override bool SyntaxCheckWithoutLock(List<Issue> AllIssues, string InputFileName)
+        internal override bool ValidateSyntax(List<Issue> AllIssues, string InputFileName)
         {
             #region Clear all the old issues
             SyntaxIssues.Clear();
@@ -863,7 +932,7 @@ namespace BRANELOR.Cyrarex.Core
             {
                 foreach (KeywordStorageBase child in Content)
                 {
-                    if (!child.SyntaxCheckWithoutLock(AllIssues, InputFileName))
+                    if (!child.ValidateSyntax(AllIssues, InputFileName))
                     {
                         retVal = false;
                     }
