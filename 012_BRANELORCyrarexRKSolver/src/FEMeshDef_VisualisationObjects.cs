@@ -226,10 +226,10 @@ namespace BRANELOR.Cyrarex.RKSolver
         private void AddColoursRequired(IModelDescription visDef)
         {
             // Find standard colours.
-            var cat = rq.FindFirstKeywordStorage(ah.COLORS, ah.MESH);
+            var cat = keyStore.FindFirstKeywordStorage(ah.COLORS, ah.MESH);
             // The set-colour keyword is looked up before any colour is added, but it is only
             // applied after all colour definitions exist.
-            var sett = rq.FindFirstKeywordStorage(ah.SET_COLOUR, ah.MESH);
+            var sett = keyStore.FindFirstKeywordStorage(ah.SET_COLOUR, ah.MESH);
 
             // Add user defined colours before standard colours so that
             // user defined colours override standard colours.
@@ -437,7 +437,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         {
             // Only the first guide-surfaces keyword under the mesh is read, and without it no
             // guide surface is added.
-            var guideSurf = rq.FindFirstKeywordStorage(ah.GUIDE_SURFACES, ah.MESH);
+            var guideSurf = keyStore.FindFirstKeywordStorage(ah.GUIDE_SURFACES, ah.MESH);
             if (guideSurf == null) return;
 
             var lines = guideSurf.GetMatchedLineList();
@@ -600,7 +600,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             {
                 // The current counter value is the surface index, and it advances only when a
                 // surface is added, so indices stay consecutive across the shared counter.
-                visDef.AddGuideSurfaceFlat(entryCounter, x_min, x_max, y_min, y_max, z_min, z_max, trsX, trsY, trsZ, gauge, angle, element_size);
+                AddGuideSurfaceBox(visDef, entryCounter, null, x_min, x_max, y_min, y_max, z_min, z_max, trsX, trsY, trsZ, angle, element_size);
                 entryCounter++;
             }
         }
@@ -706,7 +706,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             {
                 // Unlike the wave gauge, this overload also passes the surface name. The counter
                 // is shared with the other non-blade types.
-                visDef.AddGuideSurfaceFlat(entryCounter, surfaceName, x_min, x_max, y_min, y_max, z_min, z_max, trsX, trsY, trsZ, floater, angle, element_size);
+                AddGuideSurfaceBox(visDef, entryCounter, surfaceName, x_min, x_max, y_min, y_max, z_min, z_max, trsX, trsY, trsZ, angle, element_size);
                 entryCounter++;
             }
         }
