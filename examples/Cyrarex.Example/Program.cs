@@ -22,6 +22,8 @@ namespace Cyrarex.Example
                     return UtilCommands.Run(args);
                 case "display":
                     return DisplayCommands.Display(args);
+                case "keywords":
+                    return KeywordCommands.Keywords(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
