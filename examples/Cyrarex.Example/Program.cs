@@ -24,6 +24,8 @@ namespace Cyrarex.Example
                     return DisplayCommands.Display(args);
                 case "keywords":
                     return KeywordCommands.Keywords(args);
+                case "results":
+                    return ResultsCommands.Run(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
