@@ -26,6 +26,12 @@ namespace Cyrarex.Example
                     return KeywordCommands.Keywords(args);
                 case "results":
                     return ResultsCommands.Run(args);
+                case "plot":
+                    return PlotCommands.Run(args);
+                case "units":
+                    return UnitsCommands.Units(args);
+                case "eval":
+                    return UnitsCommands.Eval(args);
                 default:
                     Console.WriteLine("unknown command: " + args[0]);
                     return 1;
