@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using System.Linq;
 using System.Windows.Threading;
 using BRANELOR.Cyrarex.DynDispImage;
 using BRANELOR.Cyrarex.RKSolver;
@@ -349,8 +348,8 @@ namespace BRANELOR.Cyrarex.DataModels
             }
             shownFrame = frame;
 
-            int copies = motionsDatabase.FrameCopies;
-            VisualSystemModel.SetFrameInfo(Enumerable.Repeat(update, copies).ToArray(), copies);
+            // A display model described by a keyword file stores one position per node.
+            VisualSystemModel.SetFrameInfo(new[] { update }, 1);
 
             ModelPositionalUpdate positions = update.DisplacementsScaled ? motionsDatabase.GetPositionalUpdate(frame) : update;
             modelForceValuesSource.SetDatabaseFrameInfo(frame, positions == null ? null : positions.GetNodalPositions());
