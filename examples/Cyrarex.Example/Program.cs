@@ -22,6 +22,8 @@ namespace Cyrarex.Example
                     return DisplayCommands.Display(args);
                 case "util":
                     return UtilCommands.Run(args);
+                case "keywords":
+                    return KeywordCommands.Keywords(args);
                 case "results":
                     return ResultsCommands.Run(args);
                 case "plot":
