@@ -28,10 +28,6 @@ namespace Cyrarex.Example
                     return ResultsCommands.Run(args);
                 case "plot":
                     return PlotCommands.Run(args);
-                case "keywords":
-                    return KeywordCommands.Keywords(args);
-                case "results":
-                    return ResultsCommands.Run(args);
                 case "model":
                     return ModelCommands.Model(args);
                 case "units":
