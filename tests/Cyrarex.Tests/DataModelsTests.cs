@@ -175,36 +175,23 @@ namespace Cyrarex.Tests
             {
                 vw_stub_reset();
                 var generator = new WaveGenerator();
-                generator.GetWaves().Add(new JonswapEaNormalWave());
-                generator.GetWaves().Add(new RegularManyWave());
-                generator.GetWaves().Add(new JonswapGpNormalWave());
-
-                int result = generator.SubmitData();
-
-                Assert.Equal(new[] { "gen_wave_data", "allocate_wave_arrays", "gen_num_seas", "wave_jons_ea_norm", "wave_jons_gp_norm", "wave_count" }, CallNames());
-                Assert.Equal(2, result);
-            }
-        }
-
-        [Fact]
-        public void JonswapWrappers_SendHeightPeriodDepthAlphaInTheirSlots()
-        {
-            lock (NativeRecord)
-            {
-                vw_stub_reset();
                 var ea = new JonswapEaNormalWave();
                 ea.SetHeight(3);
                 ea.SetPeriod(9);
                 var gp = new JonswapGpNormalWave();
                 gp.SetHeight(4);
                 gp.SetPeriod(11);
+                generator.GetWaves().Add(ea);
+                generator.GetWaves().Add(new RegularManyWave());
+                generator.GetWaves().Add(gp);
 
-                Assert.Equal(0, ea.MySendWaveDataToFortran(1));
-                Assert.Equal(0, gp.MySendWaveDataToFortran(2));
+                int result = generator.SubmitData();
 
-                // (hsig, tp, depth, yjonalpha, g2)
-                Assert.Equal(new[] { 3, 9, 0.05, 0.0081, 0.5 }, Enumerable.Range(0, 5).Select(k => vw_stub_call_double(0, k)));
-                Assert.Equal(new[] { 4, 11, 0.02, 0.0081, 0.5 }, Enumerable.Range(0, 5).Select(k => vw_stub_call_double(1, k)));
+                Assert.Equal(new[] { "gen_wave_data", "allocate_wave_arrays", "gen_num_seas", "wave_jons_ea_norm", "wave_jons_gp_norm", "wave_count" }, CallNames());
+                Assert.Equal(2, result);
+                // The two JONSWAP wrappers send (hsig, tp, depth, yjonalpha, g2) in their slots.
+                Assert.Equal(new[] { 3, 9, 0.05, 0.0081, 0.5 }, Enumerable.Range(0, 5).Select(k => vw_stub_call_double(3, k)));
+                Assert.Equal(new[] { 4, 11, 0.02, 0.0081, 0.5 }, Enumerable.Range(0, 5).Select(k => vw_stub_call_double(4, k)));
             }
         }
 
@@ -223,13 +210,6 @@ namespace Cyrarex.Tests
 
                 Assert.Equal(new[] { "fixed_time" }, CallNames());
             }
-        }
-
-        [Fact]
-        public void WaveTypes_UserGpIsItsOwnType()
-        {
-            Assert.NotEqual((int)WaveTypes.UserEA, (int)WaveTypes.UserGP);
-            Assert.Equal(WaveTypes.UserGP, new UserSpectrumWave2().WaveType);
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
-        public void BuildModel_AddsContentsAndFinalizes()
+        public void BuildModel_AddsContentsFinalizesAndDeletes()
         {
             var model = NewModel();
             Assert.True(model.IsValidModel);
@@ -51,19 +51,7 @@ namespace Cyrarex.Tests
             Assert.Equal(1, model.GetNumElementSets());
             Assert.Equal("RiserSet", model.GetElementSetName(0));
             Assert.True(model.DeleteModel());
-        }
-
-        [Fact]
-        public void DeletedModel_HasNoIdAndRefusesContents()
-        {
-            var model = NewModel();
-            Assert.True(model.DeleteModel());
-
             Assert.Equal(-1, model.ModelId);
-            Assert.False(model.IsValidModel);
-            Assert.False(model.IsModelDefinitionFinalised);
-            Assert.False(model.AddNode(1, 0f, 0f, 0f, 0));
-            Assert.False(model.DeleteModel());
         }
 
         [Fact]

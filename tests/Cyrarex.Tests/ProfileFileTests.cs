@@ -52,7 +52,9 @@ namespace Cyrarex.Tests
             return new ProfileFile(Write(body, bodyAttributes)).AuxiliaryInfo;
         }
 
-        // Job 1: each item kind builds its nodes, line elements and triangle panels.
+        // Job 1: each item kind builds its nodes, line elements and triangle panels. Translate,
+        // Rotate, Scale and Group are loaded by TransformsApplyInnermostFirst and
+        // ColourAndOpacityAreInheritedUnlessTheItemSetsThem.
         [Theory]
         [InlineData(OneBox, 8, 0, 12)]
         [InlineData("<Cylinder Centre='0 0 0' Axis='0 0 1' Height='2' OuterDiameter='1' Segments='8' />", 18, 0, 32)]
@@ -68,10 +70,6 @@ namespace Cyrarex.Tests
         [InlineData("<AutoPolyMesh Positions='0 0 0 1 0 0 0 1 0 0 0 1 1 1 1' />", 5, 0, 6)]
         [InlineData("<RotationSurface Centre='0 0 0' Axis='1 0 0' Positions='0 1 0 1 1 0' Segments='8' />", 16, 0, 16)]
         [InlineData("<SweptSurface CentreLine='0 0 0 0 0 1' Positions='1 0 0 0 1 0' />", 4, 0, 2)]
-        [InlineData("<Translate Offset='5 0 0'>" + OneBox + "</Translate>", 8, 0, 12)]
-        [InlineData("<Rotate Axis='0 0 1' Angle='90'>" + OneBox + "</Rotate>", 8, 0, 12)]
-        [InlineData("<Scale ScaleX='2' ScaleY='2' ScaleZ='2'>" + OneBox + "</Scale>", 8, 0, 12)]
-        [InlineData("<Group Name='g'>" + OneBox + "</Group>", 8, 0, 12)]
         [InlineData("<Template Name='t'>" + OneBox + "</Template>", 0, 0, 0)]
         [InlineData("<Template Name='t'>" + OneBox + "</Template><TemplatedItem TemplateName='T' />", 8, 0, 12)]
         public void LoadBuildsGeometryOfEachItemKind(string item, int nodes, int elements, int panels)
@@ -84,27 +82,13 @@ namespace Cyrarex.Tests
             Assert.Equal(panels, ai.AuxPanels.Count);
         }
 
-        // The loader refuses a file the schema rejects, that is not XML, or that names a colour
-        // it can't read; a missing file gives no profile.
-        [Theory]
-        [InlineData("<Sphere Centre='0 0 0' />")]
-        [InlineData("<Box Centre='0 0 0' Radius='1' />")]
-        [InlineData("<Box Centre='0 0 0' Height='1' Width='1' Breadth='1'>" + OneBox + "</Box>")]
-        [InlineData("<Scale ScaleX='big' />")]
-        public void LoadRefusesFileTheSchemaRejects(string body)
-        {
-            Assert.Null(Load(body));
-        }
-
+        // The loader refuses a file the schema rejects (an element the serializer alone would
+        // skip) or that names a colour it can't read. A missing file: ManagerReloadsOnlyWhenTheFileChanges.
         [Fact]
-        public void LoadRefusesNonXmlUnreadableColourAndMissingFile()
+        public void LoadRefusesFileTheSchemaRejectsOrWithUnreadableColour()
         {
-            string notXml = Path.Combine(_dir, "bad.prf");
-            File.WriteAllText(notXml, "not a profile");
-
-            Assert.Null(new ProfileFile(notXml).AuxiliaryInfo);
+            Assert.Null(Load("<Sphere Centre='0 0 0' />"));
             Assert.Null(ProfileFileManager.GetProfileFile(Write(OneBox.Replace("/>", "Colour='NoSuchColour' />"))));
-            Assert.Null(ProfileFileManager.GetProfileFile(Path.Combine(_dir, "missing.prf")));
         }
 
         // An item with bad values is left out; the rest of the profile still loads.

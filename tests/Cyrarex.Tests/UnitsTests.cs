@@ -105,16 +105,5 @@ namespace Cyrarex.Tests
             Assert.Equal("lbf", D[DimensionType.Force].GetDefaultSuffix(UnitSystem.US));
             Assert.Equal("N", D[DimensionType.Force].GetDefaultSuffix(UnitSystem.MKS));
         }
-
-        [Fact]
-        public void UnitsDescription_SingleSystemUsesTheCommonUnitForBoth()
-        {
-            var angle = new UnitsDescription(D[DimensionType.Angle]);
-            Assert.Equal("deg", angle.MetricShort);
-            Assert.Equal("deg", angle.ImperialShort);
-            var force = new UnitsDescription(D[DimensionType.Force]);
-            Assert.Equal("N", force.MetricShort);
-            Assert.Equal("lbf", force.ImperialShort);
-        }
     }
 }

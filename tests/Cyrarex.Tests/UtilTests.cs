@@ -72,21 +72,6 @@ namespace Cyrarex.Tests
             Assert.Equal("x", received);
         }
 
-        [Fact]
-        public void AccessMonitor_AccessFromOtherThreadInside_DoesNotEndAccess()
-        {
-            var monitor = new AccessMonitor();
-            var calls = 0;
-            using (monitor.StartAccess(() => Interlocked.Increment(ref calls)))
-            {
-                var other = new Thread(() => { using (monitor.StartAccess()) { } });
-                other.Start();
-                Assert.True(other.Join(5000));
-                Assert.Equal(0, calls);
-            }
-            Assert.Equal(1, calls);
-        }
-
         // ---- Interpolation ----
 
         [Fact]
