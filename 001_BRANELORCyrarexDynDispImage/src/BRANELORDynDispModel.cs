@@ -43,9 +43,7 @@ namespace BRANELOR.Cyrarex.DynDispImage
 		/// </summary>
 		private int ps;
 
-		/// <summary>
-		/// The unit system flag last given to DefineUnitSystem; the distance suffix is asked for it.
-		/// </summary>
+		/// <summary>The flag last given to DefineUnitSystem, for the distance suffix.</summary>
 		private int unitSystem;
 
 		/// <summary>
@@ -139,11 +137,7 @@ namespace BRANELOR.Cyrarex.DynDispImage
         public bool SetProfilePositions(int NumVesselProfs, float[] VesselProfCOPs, float[] VesselProfOrients, int NumBodyProfs, float[] BodyProfCOPs, float[] BodyProfOrients) => DynDispInterop.SafeSetProfilePositions(ModelId, NumVesselProfs, VesselProfCOPs, VesselProfOrients, NumBodyProfs, BodyProfCOPs, BodyProfOrients);
         public bool AddGuideSurface (int type, float Height, float Width, float Thickness, float[] GuideOrigin, float[] GuideAxes, float StartAngle, float SubtendedAngle, bool InternalContactSurface) => DynDispInterop.SafeAddGuideSurface(ModelId, type, Height, Width, Thickness, GuideOrigin, GuideAxes, StartAngle, SubtendedAngle, InternalContactSurface);
         public void SetSelectedElement(int ElementNum, bool DrawSelected) => DynDispInterop.SafeSetSelectedElement(ModelId, ElementNum, DrawSelected);
-        public bool DefineUnitSystem(int unitSystemFlag)
-        {
-            unitSystem = unitSystemFlag;
-            return DynDispInterop.SafeDefineUnitSystem(ModelId, unitSystemFlag);
-        }
+        public bool DefineUnitSystem(int unitSystemFlag) => DynDispInterop.SafeDefineUnitSystem(ModelId, unitSystem = unitSystemFlag);
 
         /// <summary>
         /// Packs one or more frames of positional data into flat arrays for the native engine. Only
