@@ -2533,7 +2533,7 @@ namespace BRANELOR.Cyrarex.Controls
       /// </summary>
       private void UpdateSurfacePlotterPlotPoints()
       {
-         if (!IsSurfacePlot3DAvailable() || CurrentPlot.Graph.Set == null)
+         if (!IsSurfacePlot3DAvailable() && CurrentPlot.Graph.Set != null)
             return;
 
          using (BeginMutex(false))

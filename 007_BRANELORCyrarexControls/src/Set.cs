@@ -58,7 +58,7 @@ namespace BRANELOR.Cyrarex.Controls
         /// where Set type had a constructor and was using a custom set ID
         /// with some loss of flexibility.
         /// </summary>
-        public Set(Set other, bool makeScalingDirect) : this()
+        public Set(Set other, bool makeScalingDirect)
         {
             this.Hidden = other.Hidden;
             this.LineColour = other.LineColour;

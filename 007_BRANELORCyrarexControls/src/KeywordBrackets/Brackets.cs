@@ -24,27 +24,18 @@ namespace BRANELOR.Cyrarex.Controls.KeywordBrackets
 		}
 
 		/// <summary>
-		/// Registered under the name "Caption" with type string; Caption (used by XAML, as in the
-		/// example below) and EditCaption both wrap it.
+		/// Registered under the name "Caption" with type string, as its wrapper property; XAML
+		/// sets it through that name, as in the example below.
 		/// </summary>
 		public static readonly DependencyProperty CaptionTextProperty = DependencyProperty.Register("Caption", typeof(string), typeof(Brackets), new FrameworkPropertyMetadata(new PropertyChangedCallback(CaptionTextProperty_PropertyChanged)));
 		/// <summary>
 		/// This property holds the caption shown in the brackets
 		/// </summary>
-		public string EditCaption
-		{
-			get { return (string)GetValue(CaptionTextProperty); }
-			set { SetValue(CaptionTextProperty, value); }
-
-		}
-
-		/// <summary>
-		/// The caption shown in the brackets (the property XAML sets).
-		/// </summary>
 		public string Caption
 		{
 			get { return (string)GetValue(CaptionTextProperty); }
 			set { SetValue(CaptionTextProperty, value); }
+
 		}
 
 		private static void CaptionTextProperty_PropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
