@@ -1,5 +1,6 @@
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.DataModels;
+using BRANELOR.Cyrarex.Util.Extensions;
 using BRANELOR.MathsParser.Evaluator;
 
 using System.Runtime.InteropServices;

@@ -3,6 +3,7 @@ using System;
 using BRANELOR.Cyrarex.Controls;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.DataModels;
+using BRANELOR.Cyrarex.Util.Extensions;
 using BRANELOR.MathsParser.Evaluator;
 
 using System.Runtime.InteropServices;

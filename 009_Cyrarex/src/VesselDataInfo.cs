@@ -8,6 +8,7 @@ using BRANELOR.Cyrarex.Controls;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.DataModels;
 using BRANELOR.Cyrarex.Util;
+using BRANELOR.Cyrarex.Util.Extensions;
 
 using BRANELOR.MathsParser.Evaluator;
 

@@ -5,6 +5,8 @@ using System.Collections.Specialized;
 using System.Linq;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Core.Converters;
+using BRANELOR.Cyrarex.Core.DataModels;
+using BRANELOR.Cyrarex.Core.DataModels.Extensions;
 using BRANELOR.Cyrarex.Units;
 using BRANELOR.Cyrarex.Util;
 

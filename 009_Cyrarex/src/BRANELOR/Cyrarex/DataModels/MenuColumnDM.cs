@@ -6,8 +6,12 @@ using System.Linq;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Util;
 using BRANELOR.Cyrarex.Controls;
+using BRANELOR.Cyrarex.Core.DataPacket;
 using BRANELOR.Cyrarex.Resources;
+using BRANELOR.Cyrarex.Util.Diagnostics;
 using BRANELOR.Cyrarex.Units;
+using BRANELORAnalytics;
+using BRANELORAnalytics.Constants;
 
 #endregion
 

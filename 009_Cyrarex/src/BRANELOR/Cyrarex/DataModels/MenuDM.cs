@@ -7,7 +7,10 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Util;
+using BRANELOR.Cyrarex.Util.Diagnostics;
 using BRANELOR.Cyrarex.Resources;
+using BRANELOR.Cyrarex.Core.DataConversion;
+using BRANELOR.Cyrarex.Controls.Wizard;
 using BRANELOR.Cyrarex.Controls;
 using BRANELOR.Cyrarex.Units;
 

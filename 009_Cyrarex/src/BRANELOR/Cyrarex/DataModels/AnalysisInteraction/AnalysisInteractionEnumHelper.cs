@@ -1,4 +1,5 @@
 using System;
+using BRANELOR.Cyrarex.Core.Helpers;
 using MonitorStates = BRANELOR.Cyrarex.AnalysisExecutionEngine.MonitorStates;
 using JobTypes = BRANELOR.Cyrarex.AnalysisExecutionEngine.JobTypes;
 using Priorities = BRANELOR.Cyrarex.AnalysisExecutionEngine.Priorities;
