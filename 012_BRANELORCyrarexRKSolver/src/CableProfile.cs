@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.ComponentModel;
 using BRANELOR.Cyrarex.Util;
+using BRANELOR.Cyrarex.Core.Units;
 
 namespace BRANELOR.Cyrarex.RKSolver
 {

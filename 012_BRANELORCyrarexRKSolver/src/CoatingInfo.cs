@@ -1,5 +1,6 @@
 using System;
 using BRANELOR.Cyrarex.Util;
+using BRANELOR.Cyrarex.Core.Units;
 
 namespace BRANELOR.Cyrarex.RKSolver
 {

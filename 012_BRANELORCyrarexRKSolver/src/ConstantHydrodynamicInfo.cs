@@ -1,4 +1,5 @@
 using BRANELOR.Cyrarex.Core;
+using BRANELOR.Cyrarex.Core.Units;
 using BRANELOR.Cyrarex.Util;
 
 namespace BRANELOR.Cyrarex.RKSolver

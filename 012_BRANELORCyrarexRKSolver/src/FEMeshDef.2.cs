@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using BRANELOR.Cyrarex.Commands;
+using BRANELOR.Cyrarex.Commands.VariableBindings;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Util;
 

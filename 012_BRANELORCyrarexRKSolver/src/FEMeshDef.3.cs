@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Units;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Util;
 

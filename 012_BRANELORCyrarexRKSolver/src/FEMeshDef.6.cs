@@ -1,3 +1,4 @@
+using BRANELOR.Cyrarex.Common;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Util;
 using System;

@@ -685,7 +685,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 
         /// <summary>
         /// Each ENODES line gives up to four node numbers for a panel. Values that are absent or
-        /// not integers are passed on as -1; a line with none adds no panel.
+        /// not integers are passed on as -1.
         /// </summary>
         private void GenerateMergeNodes(IModelDescription a)
         {
@@ -700,7 +700,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             int panelNumber = 0;
             foreach (KeywordLineStorage kwline in kwlines)
             {
-                bool parse_success = false;
+                bool parse_success = true;
 
                 //build up entry dictionary
                 foreach (KeywordEntryStorage kwentry in kwline.Content)

@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BRANELOR.Cyrarex.Util;
+using BRANELOR.Cyrarex.CoreAPI;
+using System.Windows;
 
 namespace BRANELOR.Cyrarex.RKSolver
 {

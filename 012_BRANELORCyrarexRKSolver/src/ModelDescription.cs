@@ -1,10 +1,16 @@
+using Database;
 using BRANELOR.Cyrarex.Core;
+using BRANELOR.Cyrarex.Core.DataSet;
+using BRANELOR.Cyrarex.Database;
 using BRANELOR.Cyrarex.DynDispImage;
 using BRANELOR.Cyrarex.ProfileFile;
 using BRANELOR.Cyrarex.RKSolver.Database;
+using BRANELOR.Cyrarex.RKSolver.Database.BRANELORFileInfo;
 using BRANELOR.Cyrarex.RKSolver.Seabed;
+using BRANELOR.Cyrarex.StressAssessment.FatigueDataFile;
 using BRANELOR.Cyrarex.Units;
 using BRANELOR.Cyrarex.Util;
+using BRANELOR.CyrarexRKS.InputFileInfo;
 using System;
 using System.Collections;
 using System.Collections.Generic;

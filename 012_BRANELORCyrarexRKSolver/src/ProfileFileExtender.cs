@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BRANELOR.Cyrarex.ProfileFile;
 using System.Windows.Media.Media3D;
+using BRANELOR.Cyrarex.ProfileFile.ProfileGeometry;
 
 namespace BRANELOR.Cyrarex.RKSolver
 {
