@@ -26,6 +26,8 @@ namespace Cyrarex.Example
                     return PlotCommands.Run(args);
                 case "keywords":
                     return KeywordCommands.Keywords(args);
+                case "menus":
+                    return MenuCommands.Menus(args);
                 case "units":
                     return UnitsCommands.Units(args);
                 case "eval":
