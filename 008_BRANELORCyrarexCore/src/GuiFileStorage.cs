@@ -35,6 +35,14 @@ namespace BRANELOR.Cyrarex.Core
         }
 
         /// <summary>
+        /// For the XML serializer (Serialize, and reading a saved file back): a file read on its own
+        /// gets a constraint helper of the base unit system.
+        /// </summary>
+        private GuiFileStorage() : this(new StorageConstraintHelper(Units.UnitSystem.Base))
+        {
+        }
+
+        /// <summary>
         /// Cleanup method.
         /// </summary>
         internal void Cleanup()

@@ -22,6 +22,13 @@ namespace BRANELOR.Cyrarex.Core
 		/// without a check. Clear runs with no top container, so no evaluation happens during
 		/// construction.
 		/// </summary>
+		/// <summary>
+		/// For the XML serializer.
+		/// </summary>
+		private MenuStorageRowItem()
+		{
+		}
+
 		public MenuStorageRowItem(SlotDefinition SlotDef)
 		{
 			_slotDef = SlotDef;

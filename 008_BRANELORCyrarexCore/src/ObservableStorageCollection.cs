@@ -15,6 +15,14 @@ namespace BRANELOR.Cyrarex.Core
 	{
 		private IStorageContainer _container;
 
+		/// <summary>
+		/// For the XML serializer; the collection is handed to its container by the container's setter.
+		/// </summary>
+		public ObservableStorageCollection()
+			: this(null)
+		{
+		}
+
 		public ObservableStorageCollection(IStorageContainer container)
 		{
 			_container = container;

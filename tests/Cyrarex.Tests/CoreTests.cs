@@ -11,8 +11,10 @@ namespace Cyrarex.Tests
 {
     /// <summary>
     /// 008 Core, keyword files: the template rules, parsing, checks, writing back, queries and the
-    /// dependency scan, with the template data embedded in BRANELOR.Cyrarex.Core.
+    /// dependency scan, with the template data embedded in BRANELOR.Cyrarex.Core. One collection with
+    /// MenuTests: the templates are static and loaded once, not by two tests at the same time.
     /// </summary>
+    [Collection("Keyword templates")]
     public class CoreTests : IDisposable
     {
         private const string Sample =

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BRANELOR.Cyrarex.Core;
+using BRANELOR.Cyrarex.Core.Converters;
+using BRANELOR.Cyrarex.Units;
+using Xunit;
+
+namespace Cyrarex.Tests
+{
+    /// <summary>
+    /// 008 Core, menu side: keywords imported into menus and keywords generated from menus, through
+    /// the menu definitions and mappings embedded in BRANELOR.Cyrarex.Core.
+    /// </summary>
+    [Collection("Keyword templates")]
+    public class MenuTests
+    {
+        private const string Sample =
+            "C Sample keyword file\n" +
+            "$Input\n" +
+            "*TITLE\n" +
+            " Mooring line check\n" +
+            "$GEOMETRY\n" +
+            "*LINE\n" +
+            "C  name, length, diameter\n" +
+            " L1, 100, DIA=0.5\n" +
+            " L2, 250\n" +
+            "*BUOY\n" +
+            " L1, 10 20 30\n" +
+            "$STATIC\n" +
+            "*ITERATIONS\n" +
+            " 50";
+
+        private static KeywordFileStorage Parse(string text)
+        {
+            KeywordTemplateInfo.LoadRules();
+            var content = text.Split('\n').Select(l => new Tuple<string, bool>(l, false)).ToList();
+            return KeywordParser.KeywordFileStorageFromText(content, UnitSystem.Metric);
+        }
+
+        private static string Text(KeywordFileStorage file)
+        {
+            return KeywordToTextConverter.ConvertToText(file, false).Replace("\r\n", "\n").TrimEnd('\n');
+        }
+
+        private static MenuStorage Menu(GuiFileStorage gui, string section, string menu)
+        {
+            GuiFileSectionStorage s = gui.Content.First(e => e.Name == section);
+            return s.Content.FirstOrDefault(m => m.MenuDefinition.Name == menu);
+        }
+
+        /// <summary>The rows of a menu, each as "slot=value" joined by ", " (empty slots left out).</summary>
+        private static List<string> Rows(GuiFileStorage gui, string section, string menu)
+        {
+            MenuStorage m = Menu(gui, section, menu);
+            var rows = new List<string>();
+            if (m == null)
+                return rows;
+            foreach (MenuStorageRow row in m.Content)
+            {
+                var cells = new List<string>();
+                for (int i = 0; i < row.Content.Count; i++)
+                {
+                    if (!string.IsNullOrEmpty(row.Content[i].Value))
+                        cells.Add(m.MenuDefinition.SlotDefinition[i].Name + "=" + row.Content[i].Value);
+                }
+                rows.Add(string.Join(", ", cells));
+            }
+            return rows;
+        }
+
+        private static MenuStorageRowItem Cell(GuiFileStorage gui, string section, string menu, int row, string slot)
+        {
+            MenuStorage m = Menu(gui, section, menu);
+            int index = Array.FindIndex(m.MenuDefinition.SlotDefinition, s => s.Name == slot);
+            return m.Content[row].Content[index];
+        }
+
+        /// <summary>Generates the keywords of every menu of the section back into the storage.</summary>
+        private static void Generate(GuiFileStorage gui, string section, KeywordFileStorage file)
+        {
+            GuiFileSectionStorage s = gui.Content.First(e => e.Name == section);
+            KeywordParser.UpdateKeywordStorage(s.Content.ToList(), s, gui, file);
+        }
+
+        // Job 1: a parsed file imported into menus: each known section its menus, each keyword line a row.
+        [Fact]
+        public void ImportPutsKeywordValuesIntoMenus()
+        {
+            KeywordFileStorage file = Parse(Sample);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+
+            Assert.Equal(new[] { "Input", "GEOMETRY", "STATIC" }, gui.Content.Select(s => s.Name));
+            Assert.Equal(new[] { "Title=Mooring line check" }, Rows(gui, "Input", "Run"));
+            Assert.Equal(new[] { "Name=L1, Length=100, Diameter=0.5", "Name=L2, Length=250" }, Rows(gui, "GEOMETRY", "Lines"));
+            Assert.Equal(new[] { "Iterations=50" }, Rows(gui, "STATIC", "Static analysis"));
+        }
+
+        // Job 1: the menus of one section follow a keyword changed in the text.
+        [Fact]
+        public void UpdateMenuStorageOfOneSectionFollowsTheKeywords()
+        {
+            KeywordFileStorage file = Parse(Sample);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+
+            KeywordParser.UpdateKeywordStorage(Sample.Replace(" L2, 250", " L2, 300\n L3, 40"), file);
+            KeywordFileSectionStorage geometry = file.FindFirstFileSectionStorage("GEOMETRY");
+            KeywordParser.UpdateMenuStorage(geometry, gui, file.EvaluatedParameters);
+
+            Assert.Equal(new[] { "Name=L1, Length=100, Diameter=0.5", "Name=L2, Length=300", "Name=L3, Length=40" }, Rows(gui, "GEOMETRY", "Lines"));
+            Assert.Equal(new[] { "Iterations=50" }, Rows(gui, "STATIC", "Static analysis"));
+        }
+
+        // Job 1: the menus follow one changed keyword (the overload for a keyword of a section).
+        [Fact]
+        public void UpdateMenuStorageOfOneKeywordFollowsIt()
+        {
+            KeywordFileStorage file = Parse(Sample);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+
+            KeywordParser.UpdateKeywordStorage(Sample.Replace(" 50", " 70"), file);
+            KeywordFileSectionStorage section = file.FindFirstFileSectionStorage("STATIC");
+            KeywordParser.UpdateMenuStorage(file.FindFirstKeywordStorage("ITERATIONS", "STATIC"), section, file, gui);
+
+            Assert.Equal(new[] { "Iterations=70" }, Rows(gui, "STATIC", "Static analysis"));
+        }
+
+        // Jobs 2 and 3: a menu value edited, the keywords generated and merged: the text shows the
+        // edit, comments and the keywords no menu holds stay.
+        [Fact]
+        public void RoundTripShowsTheMenuEditAndNothingElse()
+        {
+            KeywordFileStorage file = Parse(Sample);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+
+            Cell(gui, "GEOMETRY", "Lines", 1, "Length").Value = "275";
+            Generate(gui, "GEOMETRY", file);
+
+            Assert.Equal(Sample.Replace(" L2, 250", " L2, 275"), Text(file));
+        }
+
+        // Job 2: a row added to a menu becomes a keyword line; the whole-file overload.
+        [Fact]
+        public void GenerateFromTheWholeMenuFileAddsARow()
+        {
+            KeywordFileStorage file = Parse(Sample);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+
+            Cell(gui, "STATIC", "Static analysis", 0, "Iterations").Value = "80";
+            KeywordParser.UpdateKeywordStorage(gui.Content.First(s => s.Name == "STATIC"), file);
+
+            Assert.Contains("*ITERATIONS\n 80", Text(file));
+            Assert.Contains("*BUOY\n L1, 10 20 30", Text(file));
+        }
+
+        // Job 4: the storage's content replaced from edited text.
+        [Fact]
+        public void UpdateKeywordStorageFromTextReplacesTheContent()
+        {
+            KeywordFileStorage file = Parse(Sample);
+
+            KeywordParser.UpdateKeywordStorage(Sample.Replace("*ITERATIONS\n 50", "*ITERATIONS\n 60"), file);
+
+            Assert.Equal(Sample.Replace(" 50", " 60"), Text(file));
+            string count;
+            Assert.True(file.FindFirstKeywordStorage("ITERATIONS", "STATIC").GetMatchedLineList()[0].GetEntryValue("Count", out count));
+            Assert.Equal("60", count);
+        }
+
+        // Job 5: the menu file saved as XML holds its sections, menus, rows and values; read back
+        // it holds the same sections, menus and rows.
+        [Fact]
+        public void MenuFileSavesAndLoads()
+        {
+            KeywordFileStorage file = Parse(Sample);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+
+            var stream = new MemoryStream();
+            var writer = new StreamWriter(stream);
+            gui.Serialize(writer);
+            writer.Flush();
+            string xml = System.Text.Encoding.UTF8.GetString(stream.ToArray());
+            stream.Position = 0;
+            GuiFileStorage loaded = (GuiFileStorage)new System.Xml.Serialization.XmlSerializer(typeof(GuiFileStorage)).Deserialize(stream);
+
+            Assert.Contains("Value=\"Mooring line check\"", xml);
+            Assert.Contains("Value=\"250\"", xml);
+            Assert.Equal(new[] { "Input", "GEOMETRY", "STATIC" }, loaded.Content.Select(s => s.Name));
+            Assert.Equal(2, Menu(loaded, "GEOMETRY", "Lines").Content.Count);
+        }
+    }
+}
