@@ -496,14 +496,6 @@ namespace BRANELOR.Cyrarex.Core
       GetMenuStorage(importTarget, menuId);
     }
 
-    internal void AddMenu(GuiFileSectionStorage importTarget, byte menuId) { GetMenuStorage(importTarget, menuId); }
-    internal void AddMenuStored(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
-    internal void SaveApplicableMenu(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
-    internal void AppendMenus(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
-    internal void NextLineInSection(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
-
-    internal void AddMenuItem(MenuItem item, string value, bool isDoubleMapped) { AddMenuPropagatedValue(item, value, isDoubleMapped); }
-    internal void AddValueForSlot(MenuItem item, string value, bool isDoubleMapped) { AddMenuPropagatedValue(item, value, isDoubleMapped); }
     internal void PassValueToGui(MenuItem item, string value, bool containsDefaultedValues) { AddMenuPropagatedValue(item, value, false); }
     internal void SetMenu(MenuItem item, string value, bool isBackwardCompatible) { AddMenuPropagatedValue(item, value, false); }
 
@@ -514,9 +506,6 @@ namespace BRANELOR.Cyrarex.Core
         AddMenuPropagatedValue(item, value, false);
     }
 
-    internal string FindKeywordValue(KeywordItem keyword) { return GetKeywordValue(keyword); }
-    internal string GetKeywordItemValue(KeywordItem keyword) { return GetEvaluatedKeywordValue(keyword); }
-    internal bool HadKeywordItem(KeywordItem keyword) { return ContainsImportedKeyword(keyword); }
 
     internal string GetKeywordVal(KeywordItem keyword)
     {
@@ -542,9 +531,6 @@ namespace BRANELOR.Cyrarex.Core
       return value;
     }
 
-    internal string ReadKeyword(KeywordItem keyword, ref bool fromIncludedFile) { return GetImportValue(keyword, ref fromIncludedFile); }
-    internal string GetNextParameter(KeywordItem keyword, ref bool fromIncludedFile) { return GetImportValue(keyword, ref fromIncludedFile); }
-    internal string GetValueForKeywordAt(KeywordItem keyword, ref bool fromIncludedFile) { return GetImportValue(keyword, ref fromIncludedFile); }
 
     /// <summary>The values of the keyword this pass still holds.</summary>
     internal string[] KeywordListFieldsRemaining(KeywordItem keyword)
@@ -589,7 +575,6 @@ namespace BRANELOR.Cyrarex.Core
       return -1;
     }
 
-    internal int FindMenuSelectionByName(string menuName) { return GetMenuSelectionByName(menuName); }
     internal int GetInternalRuleIdByName(string menuName) { return GetMenuSelectionByName(menuName); }
     internal int GetInternalLookupRuleIdByName(string menuName) { return GetMenuSelectionByName(menuName); }
 

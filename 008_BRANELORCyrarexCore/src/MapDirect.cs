@@ -93,7 +93,7 @@ namespace BRANELOR.Cyrarex.Core
             // Check to see if this should be a Keyword List
             KeywordEntrySyntax entrySyntax = Line.LineSyntax.GetEntrySyntaxByName(this.KeywordItem.Item);
             if (entrySyntax.List) {
-                string[] inputValues = DataLineParser.UseParserToSplitSimpleList(GenContext.ReadMenu(this.MenuItem), entrySyntax.NonNumeric);
+                string[] inputValues = DataLineParser.UseParserToSplitSimpleList(GenContext.GetPendingMenuValue(this.MenuItem), entrySyntax.NonNumeric);
 
                 int numberInInput = inputValues.Count();
 
@@ -152,12 +152,12 @@ namespace BRANELOR.Cyrarex.Core
             
             do {
                 if (menuValue.Length == 0) {
-                		menuValue += ImpContext.ReadKeyword(this.KeywordItem,
+                		menuValue += ImpContext.GetImportValue(this.KeywordItem,
                 				ref containsDefaultedValues);
                 }
                 else {
 					menuValue = menuValue + " " 
-						+ ImpContext.ReadKeyword(this.KeywordItem, 
+						+ ImpContext.GetImportValue(this.KeywordItem, 
 								ref containsDefaultedValues);
                 }
             } while (ImpContext.KeywordListFieldsRemaining(this.KeywordItem).Length > 0);

@@ -87,7 +87,7 @@ namespace BRANELOR.Cyrarex.Core
         internal override bool AppropriateForValues(KeywordLineSyntax Line,
                                                      MenuStorageHelper GenContext) {
             // Returns true for a good match.  
-            string[] values = DataLineParser.UseParserToSplitSimpleList(GenContext.ReadMenu(this.MenuItem), false);
+            string[] values = DataLineParser.UseParserToSplitSimpleList(GenContext.GetPendingMenuValue(this.MenuItem), false);
 
             bool singleValue =  MenuGenSplitter.Split(values[0]).Length < 2;
             
@@ -113,7 +113,7 @@ namespace BRANELOR.Cyrarex.Core
             bool oneGenerated = singleSyntax != null;
             bool singleIsList = oneGenerated ? singleSyntax.List : false;
 
-            string [] values = DataLineParser.UseParserToSplitSimpleList(GenContext.ReadMenu(this.MenuItem), false);
+            string [] values = DataLineParser.UseParserToSplitSimpleList(GenContext.GetPendingMenuValue(this.MenuItem), false);
             StringBuilder leftOver = new StringBuilder();
             bool extra = false;
             bool forceSingle = false;
@@ -206,12 +206,12 @@ namespace BRANELOR.Cyrarex.Core
                 string buildValue = string.Empty;
                 do {
                     if (buildValue.Length == 0) {
-                        buildValue += ImpContext.ReadKeyword(one,
+                        buildValue += ImpContext.GetImportValue(one,
                                                              ref containsDefaulted);
                     } else {
                         buildValue = buildValue 
                             + " " 
-                            + ImpContext.ReadKeyword(one,
+                            + ImpContext.GetImportValue(one,
                                                      ref containsDefaulted);
                     }
                 } while (ImpContext.KeywordListFieldsRemaining(one).Length > 0);
@@ -225,11 +225,11 @@ namespace BRANELOR.Cyrarex.Core
                     string[] parts = new string[3];
 
                     // Get first part of value
-                    parts[0] = ImpContext.ReadKeyword(two, ref containsDefaulted);
+                    parts[0] = ImpContext.GetImportValue(two, ref containsDefaulted);
                     // Second part of value is KeywordItem three, then if four exits, third part...
-                    parts[1] = ImpContext.ReadKeyword(three, ref containsDefaulted);
+                    parts[1] = ImpContext.GetImportValue(three, ref containsDefaulted);
                     if (ImpContext.KeywordListFieldsRemaining(four).Length > 0) {
-                        parts[2] = ImpContext.ReadKeyword(four, ref containsDefaulted);
+                        parts[2] = ImpContext.GetImportValue(four, ref containsDefaulted);
 
                         string defaulted = string.Format("{0} {1} {2}", parts[0], parts[1], parts[2]);
                         ImpContext.PassValueToGui(this.MenuItem, defaulted, containsDefaulted);

@@ -1409,8 +1409,8 @@ namespace BRANELOR.Cyrarex.Core
                 BendingStiffnessOption BndStiffLoc = BendingStiffnessOption.BendingStiffnessNone;
 
                 string StffnsType = GeomSetLoc == GeometricSetsType.FlexibleFirstType ?
-                    GenContext.GetMenuText(this.MenuFlexBendingStiffness) :
-                    GenContext.GetMenuValue(this.MenuFlexBendingStiffness);
+                    GenContext.GetPendingMenuValue(this.MenuFlexBendingStiffness) :
+                    GenContext.MarkMenuAsUsed(this.MenuFlexBendingStiffness);
 
                 if (StffnsType.Equals("Nonlinear"))
                 {
@@ -1471,7 +1471,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="StiffnessOption">a bending stiffness option</param>
         private void RunGenerateFlexibleFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething, BendingStiffnessOption StiffnessOption)
         {
-            string flexName = GenContext.GetMenuValue(this.MenuFlexSetName);
+            string flexName = GenContext.MarkMenuAsUsed(this.MenuFlexSetName);
 
             // return early, nothing fruitful here.
             if (string.IsNullOrEmpty(flexName))
@@ -1480,12 +1480,12 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // read menu entries from previous menus.
-            string flexEIyy = GenContext.GetMenuRawValue(this.MenuFlexEIyy);
-            string flexEIzz = GenContext.GetMenuRawValue(this.MenuFlexEIzz);
-            string flexGJ = GenContext.GetMenuRawValue(this.MenuFlexGJ);
-            string flexEA = GenContext.GetMenuRawValue(this.MenuFlexEA);
+            string flexEIyy = GenContext.GetPendingMenuValue(this.MenuFlexEIyy);
+            string flexEIzz = GenContext.GetPendingMenuValue(this.MenuFlexEIzz);
+            string flexGJ = GenContext.GetPendingMenuValue(this.MenuFlexGJ);
+            string flexEA = GenContext.GetPendingMenuValue(this.MenuFlexEA);
 
-            string hasBuoyancy = GenContext.GetMenuValue(this.MenuFlexBuoyancy);
+            string hasBuoyancy = GenContext.MarkMenuAsUsed(this.MenuFlexBuoyancy);
 
             double dummy;
 
@@ -1504,42 +1504,42 @@ namespace BRANELOR.Cyrarex.Core
             // on depedancy EIyy
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessLinear) && !string.IsNullOrEmpty(flexEIyy))
             {
-                flexEIyy = GenContext.GetMenuValue(this.MenuFlexEIyy);
+                flexEIyy = GenContext.MarkMenuAsUsed(this.MenuFlexEIyy);
                 LineStorage.SetEntryValue(this.KeywordFlexEIyyCurve.Item, flexEIyy);
             }
 
             // on depedancy EIzz
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessLinear) && !string.IsNullOrEmpty(flexEIyy))
             {
-                flexEIzz = GenContext.GetMenuValue(this.MenuFlexEIzz);
+                flexEIzz = GenContext.MarkMenuAsUsed(this.MenuFlexEIzz);
                 LineStorage.SetEntryValue(this.KeywordFlexEIzzCurve.Item, flexEIzz);
             }
 
             // on dependancy GJ
             if (flexGJ2D && !string.IsNullOrEmpty(flexGJ))
             {
-                flexGJ = GenContext.GetMenuValue(this.MenuFlexGJ);
+                flexGJ = GenContext.MarkMenuAsUsed(this.MenuFlexGJ);
                 LineStorage.SetEntryValue(this.KeywordFlexGJCurve.Item, flexGJ);
             }
 
             // on dependancy EA
             if (flexEA2D && !string.IsNullOrEmpty(flexEA))
             {
-                flexEA = GenContext.GetMenuValue(this.MenuFlexEA);
+                flexEA = GenContext.MarkMenuAsUsed(this.MenuFlexEA);
                 LineStorage.SetEntryValue(this.KeywordFlexEACurve.Item, flexEA);
             }
 
             // on depedancy EIyy, nonlinear bending stiffness
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessNonLinear) && !string.IsNullOrEmpty(flexEIyy))
             {
-                flexEIyy = GenContext.GetMenuValue(this.MenuFlexEIyy);
+                flexEIyy = GenContext.MarkMenuAsUsed(this.MenuFlexEIyy);
                 LineStorage.SetEntryValue(this.KeywordFlexEICurve.Item, flexEIyy);
             }
 
             // on depedancy EIyy, hysteresis bending stiffness 
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessHysteresis) && !string.IsNullOrEmpty(flexEIyy))
             {
-                flexEIyy = GenContext.GetMenuValue(this.MenuFlexEIyy);
+                flexEIyy = GenContext.MarkMenuAsUsed(this.MenuFlexEIyy);
                 LineStorage.SetEntryValue(this.KeywordFlexEIHystCurve.Item, flexEIyy);
             }
 
@@ -1559,50 +1559,50 @@ namespace BRANELOR.Cyrarex.Core
         private void RunGenerateFlexibleSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething, BendingStiffnessOption StiffnessOption)
         {
             // menu boolean
-            bool flexEIyyBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexEIyy));
+            bool flexEIyyBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexEIyy));
 
             // menu boolean
-            bool flexEIzzBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexEIzz));
+            bool flexEIzzBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexEIzz));
 
             // menu boolean
-            bool flexGJBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexGJ));
+            bool flexGJBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexGJ));
 
             // menu boolean
-            bool flexEABool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexEA));
+            bool flexEABool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexEA));
 
             // menu boolean
-            bool flexmBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexm));
+            bool flexmBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexm));
 
             // menu boolean
-            bool flexpBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexp));
+            bool flexpBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexp));
 
             // menu boolean
-            bool flexDiBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexDi));
+            bool flexDiBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDi));
 
             // menu boolean
-            bool flexDdBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexDd));
+            bool flexDdBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDd));
 
             // menu boolean
-            bool flexDbBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexDb));
+            bool flexDbBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDb));
 
             // menu boolean
-            bool flexDoBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexDo));
+            bool flexDoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDo));
 
             // menu boolean
-            bool flexDcBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuFlexDc));
+            bool flexDcBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDc));
 
             // menu values
-            string flexEIyy = flexEIyyBool ? GenContext.GetMenuValue(this.MenuFlexEIyy) : null;
-            string flexEIzz = flexEIzzBool ? GenContext.GetMenuValue(this.MenuFlexEIzz) : null;
-            string flexGJ = flexGJBool ? GenContext.GetMenuValue(this.MenuFlexGJ) : null;
-            string flexEA = flexEABool ? GenContext.GetMenuValue(this.MenuFlexEA) : null;
-            string flexm = flexmBool ? GenContext.GetMenuValue(this.MenuFlexm) : null;
-            string flexp = flexpBool ? GenContext.GetMenuValue(this.MenuFlexp) : null;
-            string flexDi = flexDiBool ? GenContext.GetMenuValue(this.MenuFlexDi) : null;
-            string flexDd = flexDdBool ? GenContext.GetMenuValue(this.MenuFlexDd) : null;
-            string flexDb = flexDbBool ? GenContext.GetMenuValue(this.MenuFlexDb) : null;
-            string flexDo = flexDoBool ? GenContext.GetMenuValue(this.MenuFlexDo) : null;
-            string flexDc = flexDcBool ? GenContext.GetMenuValue(this.MenuFlexDc) : null;
+            string flexEIyy = flexEIyyBool ? GenContext.MarkMenuAsUsed(this.MenuFlexEIyy) : null;
+            string flexEIzz = flexEIzzBool ? GenContext.MarkMenuAsUsed(this.MenuFlexEIzz) : null;
+            string flexGJ = flexGJBool ? GenContext.MarkMenuAsUsed(this.MenuFlexGJ) : null;
+            string flexEA = flexEABool ? GenContext.MarkMenuAsUsed(this.MenuFlexEA) : null;
+            string flexm = flexmBool ? GenContext.MarkMenuAsUsed(this.MenuFlexm) : null;
+            string flexp = flexpBool ? GenContext.MarkMenuAsUsed(this.MenuFlexp) : null;
+            string flexDi = flexDiBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDi) : null;
+            string flexDd = flexDdBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDd) : null;
+            string flexDb = flexDbBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDb) : null;
+            string flexDo = flexDoBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDo) : null;
+            string flexDc = flexDcBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDc) : null;
 
             // test something - return early
             if (!flexEIyyBool &&
@@ -1699,7 +1699,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
         private void RunGenerateRigidElasticFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
-            string rigidName = GenContext.GetMenuValue(this.MenuRigidElasticSetName);
+            string rigidName = GenContext.MarkMenuAsUsed(this.MenuRigidElasticSetName);
 
             // return early, nothing fruitful here.
             if (string.IsNullOrEmpty(rigidName))
@@ -1708,9 +1708,9 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // read menu entries
-            string rigidElasticE = GenContext.GetMenuRawValue(this.MenuRigidElasticE);
+            string rigidElasticE = GenContext.GetPendingMenuValue(this.MenuRigidElasticE);
 
-            string hasBuoyancy = GenContext.GetMenuValue(this.MenuRigidElasticBuoyancy);
+            string hasBuoyancy = GenContext.MarkMenuAsUsed(this.MenuRigidElasticBuoyancy);
 
             double dummy;
 
@@ -1727,7 +1727,7 @@ namespace BRANELOR.Cyrarex.Core
 
             if (rigidElasticE2D)
             {
-                rigidElasticE = GenContext.GetMenuValue(this.MenuRigidElasticE);
+                rigidElasticE = GenContext.MarkMenuAsUsed(this.MenuRigidElasticE);
                 LineStorage.SetEntryValue(this.KeywordRigidElasticECurve.Item, rigidElasticE);
             }
 
@@ -1745,50 +1745,50 @@ namespace BRANELOR.Cyrarex.Core
         private void RunGenerateRigidElasticSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // menu boolean
-            bool rigidElasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticE));
+            bool rigidElasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticE));
 
             // menu boolean
-            bool rigidElasticGBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticG));
+            bool rigidElasticGBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticG));
 
             // menu boolean
-            bool rigidElasticDoBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticDo));
+            bool rigidElasticDoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDo));
 
             // menu boolean
-            bool rigidElasticDiBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticDi));
+            bool rigidElasticDiBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDi));
 
             // menu boolean
-            bool rigidElasticrhoBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticrho));
+            bool rigidElasticrhoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticrho));
 
             // menu boolean
-            bool rigidElasticABool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticA));
+            bool rigidElasticABool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticA));
 
             // menu boolean
-            bool rigidElasticIBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticI));
+            bool rigidElasticIBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticI));
 
             // menu boolean
-            bool rigidElasticJBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticJ));
+            bool rigidElasticJBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticJ));
 
             // menu boolean
-            bool rigidElasticDdBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticDd));
+            bool rigidElasticDdBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDd));
 
             // menu boolean
-            bool rigidElasticDbBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticDb));
+            bool rigidElasticDbBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDb));
 
             // menu boolean
-            bool rigidElasticDcBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidElasticDc));
+            bool rigidElasticDcBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDc));
 
             // menu values
-            string rigidElasticE = rigidElasticEBool ? GenContext.GetMenuValue(this.MenuRigidElasticE) : null;
-            string rigidElasticG = rigidElasticGBool ? GenContext.GetMenuValue(this.MenuRigidElasticG) : null;
-            string rigidElasticDo = rigidElasticDoBool ? GenContext.GetMenuValue(this.MenuRigidElasticDo) : null;
-            string rigidElasticDi = rigidElasticDiBool ? GenContext.GetMenuValue(this.MenuRigidElasticDi) : null;
-            string rigidElasticrho = rigidElasticrhoBool ? GenContext.GetMenuValue(this.MenuRigidElasticrho) : null;
-            string rigidElasticA = rigidElasticABool ? GenContext.GetMenuValue(this.MenuRigidElasticA) : null;
-            string rigidElasticI = rigidElasticIBool ? GenContext.GetMenuValue(this.MenuRigidElasticI) : null;
-            string rigidElasticJ = rigidElasticJBool ? GenContext.GetMenuValue(this.MenuRigidElasticJ) : null;
-            string rigidElasticDd = rigidElasticDdBool ? GenContext.GetMenuValue(this.MenuRigidElasticDd) : null;
-            string rigidElasticDb = rigidElasticDbBool ? GenContext.GetMenuValue(this.MenuRigidElasticDb) : null;
-            string rigidElasticDc = rigidElasticDcBool ? GenContext.GetMenuValue(this.MenuRigidElasticDc) : null;
+            string rigidElasticE = rigidElasticEBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticE) : null;
+            string rigidElasticG = rigidElasticGBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticG) : null;
+            string rigidElasticDo = rigidElasticDoBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDo) : null;
+            string rigidElasticDi = rigidElasticDiBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDi) : null;
+            string rigidElasticrho = rigidElasticrhoBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticrho) : null;
+            string rigidElasticA = rigidElasticABool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticA) : null;
+            string rigidElasticI = rigidElasticIBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticI) : null;
+            string rigidElasticJ = rigidElasticJBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticJ) : null;
+            string rigidElasticDd = rigidElasticDdBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDd) : null;
+            string rigidElasticDb = rigidElasticDbBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDb) : null;
+            string rigidElasticDc = rigidElasticDcBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDc) : null;
 
             // test something - return early
             if (!rigidElasticEBool &&
@@ -1892,7 +1892,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
         private void RunGenerateRigidPlasticFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
-            string rigidName = GenContext.GetMenuValue(this.MenuRigidPlasticSetName);
+            string rigidName = GenContext.MarkMenuAsUsed(this.MenuRigidPlasticSetName);
 
             // return early, nothing fruitful here.
             if (string.IsNullOrEmpty(rigidName))
@@ -1900,9 +1900,9 @@ namespace BRANELOR.Cyrarex.Core
                 return;
             }
 
-            string hasBuoyancy = GenContext.GetMenuValue(this.MenuRigidPlasticBuoyancy);
+            string hasBuoyancy = GenContext.MarkMenuAsUsed(this.MenuRigidPlasticBuoyancy);
 
-            string rigidPlasticHardening = GenContext.GetMenuValue(this.MenuRigidPlasticHardening);
+            string rigidPlasticHardening = GenContext.MarkMenuAsUsed(this.MenuRigidPlasticHardening);
 
             LineStorage.SetEntryValue(this.KeywordRigidPlasticSetName.Item, rigidName);
 
@@ -1927,50 +1927,50 @@ namespace BRANELOR.Cyrarex.Core
         private void RunGenerateRigidPlasticSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // menu boolean
-            bool rigidPlasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticE));
+            bool rigidPlasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticE));
 
             // menu boolean
-            bool rigidPlasticGBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticG));
+            bool rigidPlasticGBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticG));
 
             // menu boolean
-            bool rigidPlasticDoBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticDo));
+            bool rigidPlasticDoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDo));
 
             // menu boolean
-            bool rigidPlasticDiBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticDi));
+            bool rigidPlasticDiBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDi));
 
             // menu boolean
-            bool rigidPlasticrhoBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticrho));
+            bool rigidPlasticrhoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticrho));
 
             // menu boolean
-            bool rigidPlasticABool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticA));
+            bool rigidPlasticABool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticA));
 
             // menu boolean
-            bool rigidPlasticIBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticI));
+            bool rigidPlasticIBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticI));
 
             // menu boolean
-            bool rigidPlasticJBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticJ));
+            bool rigidPlasticJBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticJ));
 
             // menu boolean
-            bool rigidPlasticDdBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticDd));
+            bool rigidPlasticDdBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDd));
 
             // menu boolean
-            bool rigidPlasticDbBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticDb));
+            bool rigidPlasticDbBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDb));
 
             // menu boolean
-            bool rigidPlasticDcBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuRigidPlasticDc));
+            bool rigidPlasticDcBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDc));
 
             // menu values
-            string rigidPlasticE = rigidPlasticEBool ? GenContext.GetMenuValue(this.MenuRigidPlasticE) : null;
-            string rigidePlasticG = rigidPlasticGBool ? GenContext.GetMenuValue(this.MenuRigidPlasticG) : null;
-            string rigidePlasticDo = rigidPlasticDoBool ? GenContext.GetMenuValue(this.MenuRigidPlasticDo) : null;
-            string rigidePlasticDi = rigidPlasticDiBool ? GenContext.GetMenuValue(this.MenuRigidPlasticDi) : null;
-            string rigidePlasticrho = rigidPlasticrhoBool ? GenContext.GetMenuValue(this.MenuRigidPlasticrho) : null;
-            string rigidePlasticA = rigidPlasticABool ? GenContext.GetMenuValue(this.MenuRigidPlasticA) : null;
-            string rigidePlasticI = rigidPlasticIBool ? GenContext.GetMenuValue(this.MenuRigidPlasticI) : null;
-            string rigidePlasticJ = rigidPlasticJBool ? GenContext.GetMenuValue(this.MenuRigidPlasticJ) : null;
-            string rigidePlasticDd = rigidPlasticDdBool ? GenContext.GetMenuValue(this.MenuRigidPlasticDd) : null;
-            string rigidePlasticDb = rigidPlasticDbBool ? GenContext.GetMenuValue(this.MenuRigidPlasticDb) : null;
-            string rigidePlasticDc = rigidPlasticDcBool ? GenContext.GetMenuValue(this.MenuRigidPlasticDc) : null;
+            string rigidPlasticE = rigidPlasticEBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticE) : null;
+            string rigidePlasticG = rigidPlasticGBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticG) : null;
+            string rigidePlasticDo = rigidPlasticDoBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDo) : null;
+            string rigidePlasticDi = rigidPlasticDiBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDi) : null;
+            string rigidePlasticrho = rigidPlasticrhoBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticrho) : null;
+            string rigidePlasticA = rigidPlasticABool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticA) : null;
+            string rigidePlasticI = rigidPlasticIBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticI) : null;
+            string rigidePlasticJ = rigidPlasticJBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticJ) : null;
+            string rigidePlasticDd = rigidPlasticDdBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDd) : null;
+            string rigidePlasticDb = rigidPlasticDbBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDb) : null;
+            string rigidePlasticDc = rigidPlasticDcBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDc) : null;
 
             // test something - return early
             if (!rigidPlasticEBool &&
@@ -2074,9 +2074,9 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
         private void RunGenerateMooredFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
-            string rigidName = GenContext.GetMenuValue(this.MenuMooringSetName);
+            string rigidName = GenContext.MarkMenuAsUsed(this.MenuMooringSetName);
 
-            string mooringEA = GenContext.GetMenuRawValue(this.MenuMooringEA);
+            string mooringEA = GenContext.GetPendingMenuValue(this.MenuMooringEA);
 
             double dummy;
 
@@ -2094,7 +2094,7 @@ namespace BRANELOR.Cyrarex.Core
             // add EA if curve2d
             if (mooringEA2D && !string.IsNullOrEmpty(mooringEA))
             {
-                mooringEA = GenContext.GetMenuValue(this.MenuMooringEA);
+                mooringEA = GenContext.MarkMenuAsUsed(this.MenuMooringEA);
                 LineStorage.SetEntryValue(this.KeywordMooringEACurve.Item, mooringEA);
             }
 
@@ -2112,26 +2112,26 @@ namespace BRANELOR.Cyrarex.Core
         private void RunGenerateMooredSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // menu boolean
-            bool mooringEABool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuMooringEA));
+            bool mooringEABool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringEA));
 
             // menu boolean
-            bool mooringMBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuMooringM));
+            bool mooringMBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringM));
 
             // menu boolean
-            bool mooringDoBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuMooringDo));
+            bool mooringDoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringDo));
 
             // menu boolean
-            bool mooringDdBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuMooringDd));
+            bool mooringDdBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringDd));
 
             // menu boolean
-            bool mooringDbBool = !string.IsNullOrWhiteSpace(GenContext.GetMenuText(this.MenuMooringDb));
+            bool mooringDbBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringDb));
 
             // menu values
-            string mooringEA = mooringEABool ? GenContext.GetMenuValue(this.MenuMooringEA) : null;
-            string mooringM = mooringMBool ? GenContext.GetMenuValue(this.MenuMooringM) : null;
-            string mooringDo = mooringDoBool ? GenContext.GetMenuValue(this.MenuMooringDo) : null;
-            string mooringDd = mooringDdBool ? GenContext.GetMenuValue(this.MenuMooringDd) : null;
-            string mooringDb = mooringDbBool ? GenContext.GetMenuValue(this.MenuMooringDb) : null;
+            string mooringEA = mooringEABool ? GenContext.MarkMenuAsUsed(this.MenuMooringEA) : null;
+            string mooringM = mooringMBool ? GenContext.MarkMenuAsUsed(this.MenuMooringM) : null;
+            string mooringDo = mooringDoBool ? GenContext.MarkMenuAsUsed(this.MenuMooringDo) : null;
+            string mooringDd = mooringDdBool ? GenContext.MarkMenuAsUsed(this.MenuMooringDd) : null;
+            string mooringDb = mooringDbBool ? GenContext.MarkMenuAsUsed(this.MenuMooringDb) : null;
 
             // test something - return early
             if (!mooringEABool &&
@@ -2185,13 +2185,13 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="GuiFileSection">file section</param>
         internal override void RunImport(ImportMapper ImpContext, GuiFileSectionStorage GuiFileSection)
         {
-            bool HasFlexSyntax = !string.IsNullOrEmpty(ImpContext.FindKeywordValue(this.KeywordFlexSetName));
+            bool HasFlexSyntax = !string.IsNullOrEmpty(ImpContext.GetKeywordValue(this.KeywordFlexSetName));
 
-            bool HasRigidElasticSyntax = !string.IsNullOrEmpty(ImpContext.FindKeywordValue(this.KeywordRigidElasticSetName));
+            bool HasRigidElasticSyntax = !string.IsNullOrEmpty(ImpContext.GetKeywordValue(this.KeywordRigidElasticSetName));
 
-            bool HasRigidPlasticSyntax = !string.IsNullOrEmpty(ImpContext.FindKeywordValue(this.KeywordRigidPlasticSetName));
+            bool HasRigidPlasticSyntax = !string.IsNullOrEmpty(ImpContext.GetKeywordValue(this.KeywordRigidPlasticSetName));
 
-            bool HasMooringSyntax = !string.IsNullOrEmpty(ImpContext.FindKeywordValue(this.KeywordMooringSetName));
+            bool HasMooringSyntax = !string.IsNullOrEmpty(ImpContext.GetKeywordValue(this.KeywordMooringSetName));
 
             if (HasFlexSyntax)
             {
@@ -2365,7 +2365,7 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // clean up
-            ImpContext.AppendMenus(GuiFileSection);
+            ImpContext.PropagateMigratedItems(GuiFileSection);
         }
 
         /// <summary>
@@ -2476,7 +2476,7 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // clean up
-            ImpContext.AppendMenus(GuiFileSection);
+            ImpContext.PropagateMigratedItems(GuiFileSection);
         }
 
         /// <summary>
@@ -2587,7 +2587,7 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // clean up
-            ImpContext.AppendMenus(GuiFileSection);
+            ImpContext.PropagateMigratedItems(GuiFileSection);
         }
 
         /// <summary>
@@ -2649,7 +2649,7 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // clean up
-            ImpContext.AppendMenus(GuiFileSection);
+            ImpContext.PropagateMigratedItems(GuiFileSection);
         }
 
         #endregion generate/import

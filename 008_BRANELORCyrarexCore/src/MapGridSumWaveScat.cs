@@ -144,27 +144,27 @@ namespace BRANELOR.Cyrarex.Core
             MenuItem GridLookup = new MenuItem(this.GridMenu.MenuId, MenuDefinition.GridSlotNames[4]);
 
             //skip empty grid entries and the entries that follow them with a matching lookup state
-            if (String.IsNullOrEmpty(GenContext.Query(GridCount)))
+            if (String.IsNullOrEmpty(GenContext.GetPendingMenuValue(GridCount)))
             {
-                while (GenContext.Query(KeywordId) && String.IsNullOrEmpty(GenContext.Query(GridCount)))
+                while (GenContext.DataMatched(KeywordId) && String.IsNullOrEmpty(GenContext.GetPendingMenuValue(GridCount)))
                 {
-                    GenContext.Next(GridX);
-                    GenContext.Next(GridY);
-                    GenContext.Next(GridValue);
-                    GenContext.Next(GridCount);
-                    GenContext.Next(GridLookup);
+                    GenContext.MarkMenuAsUsed(GridX);
+                    GenContext.MarkMenuAsUsed(GridY);
+                    GenContext.MarkMenuAsUsed(GridValue);
+                    GenContext.MarkMenuAsUsed(GridCount);
+                    GenContext.MarkMenuAsUsed(GridLookup);
                 }
-                while (GenContext.Query(KeywordId) && (GenContext.Query(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase)))
+                while (GenContext.DataMatched(KeywordId) && (GenContext.GetPendingMenuValue(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase)))
                 {
-                    GenContext.Next(GridX);
-                    GenContext.Next(GridY);
-                    GenContext.Next(GridValue);
-                    GenContext.Next(GridCount);
-                    GenContext.Next(GridLookup);
+                    GenContext.MarkMenuAsUsed(GridX);
+                    GenContext.MarkMenuAsUsed(GridY);
+                    GenContext.MarkMenuAsUsed(GridValue);
+                    GenContext.MarkMenuAsUsed(GridCount);
+                    GenContext.MarkMenuAsUsed(GridLookup);
                 }
             }
 
-            if (GenContext.Query(KeywordId) == false) { return; }
+            if (GenContext.DataMatched(KeywordId) == false) { return; }
             MenuItem LookupX = new MenuItem(this.SumWaveScatDataMenu.MenuId, this.SumWaveScatDataMenu.LookupX);
             MenuItem LookupY = new MenuItem(this.SumWaveScatDataMenu.MenuId, this.SumWaveScatDataMenu.LookupY);
             MenuItem LookupFileName = new MenuItem(this.SumWaveScatDataMenu.MenuId, this.SumWaveScatDataMenu.LookupFileName);
@@ -172,15 +172,15 @@ namespace BRANELOR.Cyrarex.Core
             //determine whether the keyword syntax matches the lookup state of the grid entry
             List<KeywordSyntaxBase> CurrentSyntax = new List<KeywordSyntaxBase>();
             Boolean OriginalLookup = LineStorage.GetSyntax().FindSyntaxEntry(keyGuiRangeColumn.Item, CurrentSyntax);
-            Boolean GridLookup2 = GenContext.Query(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase);
+            Boolean GridLookup2 = GenContext.GetPendingMenuValue(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase);
             if (!OriginalLookup.Equals(GridLookup2)) { return; }
 
             //get grid values
-            string valGridX = GenContext.Next(GridX);
-            string valGridY = GenContext.Next(GridY);
-            string valGridValue = GenContext.Next(GridValue);
-            string valGridCount = GenContext.Next(GridCount);
-            GenContext.Next(GridLookup);
+            string valGridX = GenContext.MarkMenuAsUsed(GridX);
+            string valGridY = GenContext.MarkMenuAsUsed(GridY);
+            string valGridValue = GenContext.MarkMenuAsUsed(GridValue);
+            string valGridCount = GenContext.MarkMenuAsUsed(GridCount);
+            GenContext.MarkMenuAsUsed(GridLookup);
 
             if (String.IsNullOrEmpty(valGridValue)) { return; }
 
@@ -211,24 +211,24 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             //ignore entries with blank values
-            while (GenContext.Query(KeywordId) && String.IsNullOrEmpty(GenContext.Query(GridValue)))
+            while (GenContext.DataMatched(KeywordId) && String.IsNullOrEmpty(GenContext.GetPendingMenuValue(GridValue)))
             {
-                GenContext.Next(GridX);
-                GenContext.Next(GridY);
-                GenContext.Next(GridValue);
-                GenContext.Next(GridCount);
-                GenContext.Next(GridLookup);
+                GenContext.MarkMenuAsUsed(GridX);
+                GenContext.MarkMenuAsUsed(GridY);
+                GenContext.MarkMenuAsUsed(GridValue);
+                GenContext.MarkMenuAsUsed(GridCount);
+                GenContext.MarkMenuAsUsed(GridLookup);
             }
 
-            if (valGridCount != GenContext.Query(GridCount))
+            if (valGridCount != GenContext.GetPendingMenuValue(GridCount))
             {
-                while (GenContext.Query(KeywordId) && GenContext.Query(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase))
+                while (GenContext.DataMatched(KeywordId) && GenContext.GetPendingMenuValue(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase))
                 {
-                    GenContext.Next(GridX);
-                    GenContext.Next(GridY);
-                    GenContext.Next(GridValue);
-                    GenContext.Next(GridCount);
-                    GenContext.Next(GridLookup);
+                    GenContext.MarkMenuAsUsed(GridX);
+                    GenContext.MarkMenuAsUsed(GridY);
+                    GenContext.MarkMenuAsUsed(GridValue);
+                    GenContext.MarkMenuAsUsed(GridCount);
+                    GenContext.MarkMenuAsUsed(GridLookup);
                 }
             }
 
@@ -305,15 +305,15 @@ namespace BRANELOR.Cyrarex.Core
                 }
                 else //add new grid entry
                 {
-                    ImpContext.AddMenuItem(GridX, valColX, nullVal);
-                    ImpContext.AddMenuItem(GridY, valColY, nullVal);
-                    ImpContext.AddMenuItem(GridValue, valColValue, nullVal);
-                    ImpContext.AddMenuItem(GridCount, valColCount, nullVal);
-                    ImpContext.AddMenuItem(GridLookup, Strings.ALGLIB_GRID_LOOKUP, nullVal);
-                    ImpContext.AddMenuItem(LookupX, valColX, nullVal);
-                    ImpContext.AddMenuItem(LookupY, valColY, nullVal);
-                    ImpContext.AddMenuItem(LookupFileName, valColFileName, nullVal);
-                    ImpContext.SaveApplicableMenu(GuiFileSection);
+                    ImpContext.AddMenuPropagatedValue(GridX, valColX, nullVal);
+                    ImpContext.AddMenuPropagatedValue(GridY, valColY, nullVal);
+                    ImpContext.AddMenuPropagatedValue(GridValue, valColValue, nullVal);
+                    ImpContext.AddMenuPropagatedValue(GridCount, valColCount, nullVal);
+                    ImpContext.AddMenuPropagatedValue(GridLookup, Strings.ALGLIB_GRID_LOOKUP, nullVal);
+                    ImpContext.AddMenuPropagatedValue(LookupX, valColX, nullVal);
+                    ImpContext.AddMenuPropagatedValue(LookupY, valColY, nullVal);
+                    ImpContext.AddMenuPropagatedValue(LookupFileName, valColFileName, nullVal);
+                    ImpContext.PropagateMigratedItems(GuiFileSection);
                 }
             }
             else if (keyGuiRangeIndex.Length > 0) //if gui based range
@@ -334,12 +334,12 @@ namespace BRANELOR.Cyrarex.Core
                 }
                 else //add new entry
                 {
-                    ImpContext.AddMenuItem(GridX, valRangeX, nullVal);
-                    ImpContext.AddMenuItem(GridY, valRangeY, nullVal);
-                    ImpContext.AddMenuItem(GridValue, valRangeValue, nullVal);
-                    ImpContext.AddMenuItem(GridCount, valRangeCount, nullVal);
-                    ImpContext.AddMenuItem(GridLookup, new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), nullVal);
-                    ImpContext.SaveApplicableMenu(GuiFileSection);
+                    ImpContext.AddMenuPropagatedValue(GridX, valRangeX, nullVal);
+                    ImpContext.AddMenuPropagatedValue(GridY, valRangeY, nullVal);
+                    ImpContext.AddMenuPropagatedValue(GridValue, valRangeValue, nullVal);
+                    ImpContext.AddMenuPropagatedValue(GridCount, valRangeCount, nullVal);
+                    ImpContext.AddMenuPropagatedValue(GridLookup, new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), nullVal);
+                    ImpContext.PropagateMigratedItems(GuiFileSection);
                 }
             }
 
@@ -360,12 +360,12 @@ namespace BRANELOR.Cyrarex.Core
                             GridCount = new MenuItem(this.GridMenu.MenuId, MenuDefinition.GridSlotNames[3]);
                             GridLookup = new MenuItem(this.GridMenu.MenuId, MenuDefinition.GridSlotNames[4]);
 
-                            ImpContext.AddMenuItem(GridX, xChain.Key, nullVal);
-                            ImpContext.AddMenuItem(GridY, yVal, nullVal);
-                            ImpContext.AddMenuItem(GridValue, String.Empty, nullVal);
-                            ImpContext.AddMenuItem(GridCount, String.Empty, nullVal);
-                            ImpContext.AddMenuItem(GridLookup, new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), nullVal);
-                            ImpContext.SaveApplicableMenu(GuiFileSection);
+                            ImpContext.AddMenuPropagatedValue(GridX, xChain.Key, nullVal);
+                            ImpContext.AddMenuPropagatedValue(GridY, yVal, nullVal);
+                            ImpContext.AddMenuPropagatedValue(GridValue, String.Empty, nullVal);
+                            ImpContext.AddMenuPropagatedValue(GridCount, String.Empty, nullVal);
+                            ImpContext.AddMenuPropagatedValue(GridLookup, new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), nullVal);
+                            ImpContext.PropagateMigratedItems(GuiFileSection);
                         }
                     }
                 }

@@ -160,9 +160,9 @@ namespace BRANELOR.Cyrarex.Core
 					{
 						LineStorage.SetEntryValue(ValKeywordItem.Item, keywordRow[row]);
 					}
-					GenContext.ConsumeMenuItem(ColMenuItem);
-					GenContext.ConsumeMenuItem(RowMenuItem);
-					GenContext.ConsumeMenuItem(ValMenuItem);
+					GenContext.MarkMenuAsUsed(ColMenuItem);
+					GenContext.MarkMenuAsUsed(RowMenuItem);
+					GenContext.MarkMenuAsUsed(ValMenuItem);
 				}
 			}
 			return true;
@@ -252,29 +252,29 @@ namespace BRANELOR.Cyrarex.Core
 			KeywordItem RowKeywordItem = KeywordItem[1];
 			KeywordItem ValKeywordItem = KeywordItem[2];
 
-			ImpContext.AddMenu(GuiFileSection, GridMenu.MenuId);
+			ImpContext.GetMenuStorage(GuiFileSection, GridMenu.MenuId);
 			MenuItem ColMenuItem = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[0]);
 			MenuItem RowMenuItem = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[1]);
 			MenuItem ValMenuItem = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[2]);
 
 			string ColVal;
-			while (String.Empty != (ColVal = ImpContext.GetValueForKeywordAt(ColKeywordtem, ref UpdatedColumn)))
+			while (String.Empty != (ColVal = ImpContext.GetImportValue(ColKeywordtem, ref UpdatedColumn)))
 			{
 				ImpContext.SetValueForKeywordAt(ColKeywordtem, ColVal);
 			}
 
-			var RowVal = ImpContext.GetValueForKeywordAt(RowKeywordItem, ref UpdatedColumn);
+			var RowVal = ImpContext.GetImportValue(RowKeywordItem, ref UpdatedColumn);
 			if (String.Empty != RowVal)
 			{
 				string MatrixValue;
 				for (int row = 0; row < ImpContext.GetMenuCountForKeywordAt(ColKeywordtem); row++)
 				{
-					MatrixValue = ImpContext.GetValueForKeywordAt(ValKeywordItem, ref UpdatedColumn);
+					MatrixValue = ImpContext.GetImportValue(ValKeywordItem, ref UpdatedColumn);
 					ColVal = ImpContext.GetMenuItemForKeywordAt(ColKeywordtem, row);
-					ImpContext.AddValueForSlot(ColMenuItem, ColVal, UpdatedColumn);
-					ImpContext.AddValueForSlot(RowMenuItem, RowVal, UpdatedColumn);
-					ImpContext.AddValueForSlot(ValMenuItem, MatrixValue, UpdatedColumn);
-					ImpContext.NextLineInSection(GuiFileSection);
+					ImpContext.AddMenuPropagatedValue(ColMenuItem, ColVal, UpdatedColumn);
+					ImpContext.AddMenuPropagatedValue(RowMenuItem, RowVal, UpdatedColumn);
+					ImpContext.AddMenuPropagatedValue(ValMenuItem, MatrixValue, UpdatedColumn);
+					ImpContext.PropagateMigratedItems(GuiFileSection);
 				}
 			}
 		}

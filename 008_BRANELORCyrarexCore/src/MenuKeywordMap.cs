@@ -149,22 +149,22 @@ namespace BRANELOR.Cyrarex.Core
                         MenuItem MenuItem4 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[3]);
                         MenuItem MenuItem5 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[4]);
 
-                        Boolean SimpleCondition = IsComplex || GenContext.GetContextValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD);
+                        Boolean SimpleCondition = IsComplex || GenContext.GetPendingMenuValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD);
                         List<KeywordSyntaxBase> Syntax = new List<KeywordSyntaxBase>();
                         Boolean SimpleOut = LineStorage.GetSyntax().FindSyntaxEntry(KeywordItem1.Item, Syntax);
 
                         if (SimpleOut != SimpleCondition)
                             return;
 
-                        String Value1 = GenContext.GetContextValue(MenuItem1);
-                        GenContext.GetNextContextValue(MenuItem2);
-                        String Value3 = GenContext.GetNextContextValue(MenuItem3);
+                        String Value1 = GenContext.GetPendingMenuValue(MenuItem1);
+                        GenContext.MarkMenuAsUsed(MenuItem2);
+                        String Value3 = GenContext.MarkMenuAsUsed(MenuItem3);
 
                         if (!IsComplex)
-                            GenContext.GetNextContextValue(MenuItem4);
+                            GenContext.MarkMenuAsUsed(MenuItem4);
 
                         if (!IsComplex)
-                            GenContext.GetContextValue(MenuItem5);
+                            GenContext.GetPendingMenuValue(MenuItem5);
 
                         if (SimpleOut && SimpleCondition)
                         {
@@ -225,29 +225,29 @@ namespace BRANELOR.Cyrarex.Core
                             String Value2 = ImpContext.GetImportValue(KeywordItem5, ref ValueAdded);
                             String Value3 = ImpContext.GetImportValue(KeywordItem6, ref ValueAdded);
 
-                            ImpContext.AddMenuItem(MenuItem1, Value1, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem2, Value2, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem3, Value3, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem4, Index.ToString(), ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem5, _Resources.MenuName_List_MULTFREQ_LIFEFREQ, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem1, Value1, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem2, Value2, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem3, Value3, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem4, Index.ToString(), ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem5, _Resources.MenuName_List_MULTFREQ_LIFEFREQ, ValueAdded);
 
-                            ImpContext.AddMenuStored(GuiFileSection);
+                            ImpContext.PropagateMigratedItems(GuiFileSection);
                         }
                         else if (ImpContext.GetKeywordValue(KeywordItem1).Length > 0)
                         {
-                            Int32 Index = ImpContext.FindMenuSelectionByName(ListMenuName);
+                            Int32 Index = ImpContext.GetMenuSelectionByName(ListMenuName);
 
                             String Value1 = ImpContext.GetImportValue(KeywordItem1, ref ValueAdded);
                             String Value2 = ImpContext.GetImportValue(KeywordItem2, ref ValueAdded);
                             String Value3 = ImpContext.GetImportValue(KeywordItem3, ref ValueAdded);
 
-                            ImpContext.AddMenuItem(MenuItem1, Value1, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem2, Value2, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem3, Value3, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem4, Index == -1 ? String.Empty : Index.ToString(), ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem5, _Resources.MenuName_List_FXY_CALC_COORD, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem1, Value1, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem2, Value2, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem3, Value3, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem4, Index == -1 ? String.Empty : Index.ToString(), ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem5, _Resources.MenuName_List_FXY_CALC_COORD, ValueAdded);
 
-                            ImpContext.AddMenuStored(GuiFileSection);
+                            ImpContext.PropagateMigratedItems(GuiFileSection);
                         }
                     }
                     break;
@@ -437,29 +437,29 @@ namespace BRANELOR.Cyrarex.Core
             MenuItem MenuItem4 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[3]); //Distinguisher
             MenuItem MenuItem5 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[4]); //Selector
 
-            if (String.IsNullOrEmpty(GenContext.GetContextValue(MenuItem4)))
+            if (String.IsNullOrEmpty(GenContext.GetPendingMenuValue(MenuItem4)))
             {
-                while (GenContext.KeywordExport(KeywordId) && 
-                    String.IsNullOrEmpty(GenContext.GetContextValue(MenuItem4)))
+                while (GenContext.DataMatched(KeywordId) && 
+                    String.IsNullOrEmpty(GenContext.GetPendingMenuValue(MenuItem4)))
                 {
-                    GenContext.GetNextContextValue(MenuItem1);
-                    GenContext.GetNextContextValue(MenuItem2);
-                    GenContext.GetNextContextValue(MenuItem3);
-                    GenContext.GetNextContextValue(MenuItem4);
-                    GenContext.GetNextContextValue(MenuItem5);
+                    GenContext.MarkMenuAsUsed(MenuItem1);
+                    GenContext.MarkMenuAsUsed(MenuItem2);
+                    GenContext.MarkMenuAsUsed(MenuItem3);
+                    GenContext.MarkMenuAsUsed(MenuItem4);
+                    GenContext.MarkMenuAsUsed(MenuItem5);
                 }
 
-                while (GenContext.KeywordExport(KeywordId) && GenContext.GetContextValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase))
+                while (GenContext.DataMatched(KeywordId) && GenContext.GetPendingMenuValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase))
                 {
-                    GenContext.GetNextContextValue(MenuItem1);
-                    GenContext.GetNextContextValue(MenuItem2);
-                    GenContext.GetNextContextValue(MenuItem3);
-                    GenContext.GetNextContextValue(MenuItem4);
-                    GenContext.GetNextContextValue(MenuItem5);
+                    GenContext.MarkMenuAsUsed(MenuItem1);
+                    GenContext.MarkMenuAsUsed(MenuItem2);
+                    GenContext.MarkMenuAsUsed(MenuItem3);
+                    GenContext.MarkMenuAsUsed(MenuItem4);
+                    GenContext.MarkMenuAsUsed(MenuItem5);
                 }
             }
 
-            if (!GenContext.KeywordExport(KeywordId))
+            if (!GenContext.DataMatched(KeywordId))
                 return;
 
             var LifeFreqX = new MenuItem(LifeFreqRAOsDataMenu.MenuId, LifeFreqRAOsDataMenu.LookupX);
@@ -470,16 +470,16 @@ namespace BRANELOR.Cyrarex.Core
             List<KeywordSyntaxBase> Syntax = new List<KeywordSyntaxBase>();
 
             Boolean SimpleOut = LineStorage.GetSyntax().FindSyntaxEntry(KeywordItem1.Item, Syntax);
-            Boolean SimpleCondition = GenContext.GetContextValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase);
+            Boolean SimpleCondition = GenContext.GetPendingMenuValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase);
 
             if (SimpleOut != SimpleCondition)
                 return;
 
-            String Value1 = GenContext.GetNextContextValue(MenuItem1);
-            String Value2 = GenContext.GetNextContextValue(MenuItem2);
-            String Value3 = GenContext.GetNextContextValue(MenuItem3);
-            String Value4 = GenContext.GetNextContextValue(MenuItem4);
-            GenContext.GetNextContextValue(MenuItem5);
+            String Value1 = GenContext.MarkMenuAsUsed(MenuItem1);
+            String Value2 = GenContext.MarkMenuAsUsed(MenuItem2);
+            String Value3 = GenContext.MarkMenuAsUsed(MenuItem3);
+            String Value4 = GenContext.MarkMenuAsUsed(MenuItem4);
+            GenContext.MarkMenuAsUsed(MenuItem5);
 
             if (String.IsNullOrEmpty(Value3))
                 return;
@@ -509,26 +509,26 @@ namespace BRANELOR.Cyrarex.Core
                 }
             }
 
-            while (GenContext.KeywordExport(KeywordId) &&
-                String.IsNullOrEmpty(GenContext.GetContextValue(MenuItem3)))
+            while (GenContext.DataMatched(KeywordId) &&
+                String.IsNullOrEmpty(GenContext.GetPendingMenuValue(MenuItem3)))
             {
-                GenContext.GetNextContextValue(MenuItem1);
-                GenContext.GetNextContextValue(MenuItem2);
-                GenContext.GetNextContextValue(MenuItem3);
-                GenContext.GetNextContextValue(MenuItem4);
-                GenContext.GetNextContextValue(MenuItem5);
+                GenContext.MarkMenuAsUsed(MenuItem1);
+                GenContext.MarkMenuAsUsed(MenuItem2);
+                GenContext.MarkMenuAsUsed(MenuItem3);
+                GenContext.MarkMenuAsUsed(MenuItem4);
+                GenContext.MarkMenuAsUsed(MenuItem5);
             }
 
-            if (Value4 != GenContext.GetContextValue(MenuItem4))
+            if (Value4 != GenContext.GetPendingMenuValue(MenuItem4))
             {
-                while (GenContext.KeywordExport(KeywordId) &&
-                    GenContext.GetContextValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase))
+                while (GenContext.DataMatched(KeywordId) &&
+                    GenContext.GetPendingMenuValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase))
                 {
-                    GenContext.GetNextContextValue(MenuItem1);
-                    GenContext.GetNextContextValue(MenuItem2);
-                    GenContext.GetNextContextValue(MenuItem3);
-                    GenContext.GetNextContextValue(MenuItem4);
-                    GenContext.GetNextContextValue(MenuItem5);
+                    GenContext.MarkMenuAsUsed(MenuItem1);
+                    GenContext.MarkMenuAsUsed(MenuItem2);
+                    GenContext.MarkMenuAsUsed(MenuItem3);
+                    GenContext.MarkMenuAsUsed(MenuItem4);
+                    GenContext.MarkMenuAsUsed(MenuItem5);
                 }
             }
 
@@ -617,24 +617,24 @@ namespace BRANELOR.Cyrarex.Core
                 }
                 else
                 {
-                    ImpContext.AddMenuItem(MenuItem1, Value1, ValueAdded);
-                    ImpContext.AddMenuItem(MenuItem2, Value2, ValueAdded);
-                    ImpContext.AddMenuItem(MenuItem3, Value3, ValueAdded);
-                    ImpContext.AddMenuItem(MenuItem4, Index.ToString(), ValueAdded);
-                    ImpContext.AddMenuItem(MenuItem5, _Resources.MenuName_List_MULTFREQ_LIFEFREQ, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem1, Value1, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem2, Value2, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem3, Value3, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem4, Index.ToString(), ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem5, _Resources.MenuName_List_MULTFREQ_LIFEFREQ, ValueAdded);
 
-                    ImpContext.AddMenuItem(LifeFreqX, Value1, ValueAdded);
-                    ImpContext.AddMenuItem(LifeFreqY, Value2, ValueAdded);
-                    ImpContext.AddMenuItem(LifeFreqDrn, Value4, ValueAdded);
-                    ImpContext.AddMenuItem(LifeFreqFileName, Value5, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(LifeFreqX, Value1, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(LifeFreqY, Value2, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(LifeFreqDrn, Value4, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(LifeFreqFileName, Value5, ValueAdded);
 
                     //Add All
-                    ImpContext.AddMenuStored(GuiFileSection);
+                    ImpContext.PropagateMigratedItems(GuiFileSection);
                 }
             }
             else if (ImpContext.GetKeywordValue(KeywordItem1).Length > 0)
             {
-                Int32 Index = ImpContext.FindMenuSelectionByName(ListMenuName);
+                Int32 Index = ImpContext.GetMenuSelectionByName(ListMenuName);
 
                 String Value1 = ImpContext.GetImportValue(KeywordItem1, ref ValueAdded);
                 String Value2 = ImpContext.GetImportValue(KeywordItem2, ref ValueAdded);
@@ -650,14 +650,14 @@ namespace BRANELOR.Cyrarex.Core
                 }
                 else
                 {
-                    ImpContext.AddMenuItem(MenuItem1, Value1, ValueAdded);
-                    ImpContext.AddMenuItem(MenuItem2, Value2, ValueAdded);
-                    ImpContext.AddMenuItem(MenuItem3, Value3, ValueAdded);
-                    ImpContext.AddMenuItem(MenuItem4, Index == -1 ? String.Empty : Index.ToString(), ValueAdded);
-                    ImpContext.AddMenuItem(MenuItem5, _Resources.MenuName_List_FXY_CALC_COORD, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem1, Value1, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem2, Value2, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem3, Value3, ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem4, Index == -1 ? String.Empty : Index.ToString(), ValueAdded);
+                    ImpContext.AddMenuPropagatedValue(MenuItem5, _Resources.MenuName_List_FXY_CALC_COORD, ValueAdded);
 
                     //Add All
-                    ImpContext.AddMenuStored(GuiFileSection);
+                    ImpContext.PropagateMigratedItems(GuiFileSection);
                 }
             }
 
@@ -680,14 +680,14 @@ namespace BRANELOR.Cyrarex.Core
                             MenuItem4 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[3]);
                             MenuItem5 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[4]);
 
-                            ImpContext.AddMenuItem(MenuItem1, item.Key, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem2, item2, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem3, String.Empty, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem4, String.Empty, ValueAdded);
-                            ImpContext.AddMenuItem(MenuItem5, _Resources.MenuName_List_FXY_CALC_COORD, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem1, item.Key, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem2, item2, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem3, String.Empty, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem4, String.Empty, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem5, _Resources.MenuName_List_FXY_CALC_COORD, ValueAdded);
                             
                             //Add All
-                            ImpContext.AddMenuStored(GuiFileSection);
+                            ImpContext.PropagateMigratedItems(GuiFileSection);
                         }
                     }
                 }

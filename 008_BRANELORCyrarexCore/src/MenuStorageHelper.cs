@@ -590,9 +590,8 @@ namespace BRANELOR.Cyrarex.Core
 
         #region Operations the maps call
 
-        // Reading leaves the item of the menu's current row in place; the operations that use a
-        // value consume it (GetGivenName), so the menu moves on to its next row once every item of
-        // the row is used.
+        // Reading leaves the item of the menu's current row in place; using a value consumes it
+        // (GetGivenName), so the menu moves on to its next row once every item of the row is used.
 
         /// <summary>True when the rule has no menu to generate from.</summary>
         internal bool Errors
@@ -600,26 +599,16 @@ namespace BRANELOR.Cyrarex.Core
             get { return this.m_MenusByMenuId.Count < 1; }
         }
 
-        internal string ReadMenu(MenuItem item) { return GetUsedName(item); }
-        internal string GetContextValue(MenuItem item) { return GetUsedName(item); }
+        /// <summary>The value of the item in the menu's current row, left in place.</summary>
         internal string GetPendingMenuValue(MenuItem item) { return GetUsedName(item); }
-        internal string GetMenuText(MenuItem item) { return GetUsedName(item); }
-        internal string GetMenuRawValue(MenuItem item) { return GetUsedName(item); }
-        internal string Query(MenuItem item) { return GetUsedName(item); }
 
-        internal string GetMenuValue(MenuItem item) { return GetGivenName(item); }
-        internal string GetNextContextValue(MenuItem item) { return GetGivenName(item); }
-        internal string Next(MenuItem item) { return GetGivenName(item); }
+        /// <summary>The value of the item in the menu's current row, consumed.</summary>
         internal string MarkMenuAsUsed(MenuItem item) { return GetGivenName(item); }
-        internal void ConsumeMenuItem(MenuItem item) { GetGivenName(item); }
-        internal void RemoveMenuValue(MenuItem item) { GetGivenName(item); }
 
         /// <summary>Keeps what a line could not take for the next line.</summary>
         internal void MarkMenuAsUsedReplacingLeftover(MenuItem item, string leftover) { SetUsedName(item, leftover); }
 
         /// <summary>True while a menu still has rows to give for the keyword.</summary>
-        internal bool Query(byte keywordId) { return IsInProgress(); }
-        internal bool KeywordExport(byte keywordId) { return IsInProgress(); }
         internal bool DataMatched(byte keywordId) { return IsInProgress(); }
 
         internal List<string> GetMenu(MenuItem item) { return GetParamListForMenuItem(item) ?? new List<string>(); }
