@@ -505,7 +505,7 @@ namespace BRANELOR.Cyrarex.Core
 		private void EstablishLineMaps(byte KeywordId, MenuStorageHelper Context, GenWhatWhere thisLineAndStorage, out bool allMapToOptionals, out List<MapItemAndParam> mapsForThisLine, out MenuStorageHelper mappedContext, out List<MapItemBase> finalMapList)
 		{
 			mapsForThisLine = GetMapsForLine((KeywordLineSyntax)thisLineAndStorage, KeywordId, out allMapToOptionals);
-			mappedContext = Context.Clone();
+			mappedContext = Context.CloneAndEmptyInactiveTables();
 			List<MapItemBase> mapsForThisLineAndValues = mappedContext.GetMapsRelatedToMenuItemList(mapsForThisLine); //ApplyMaps applies menu maps against values to find which are applicable
 
 			//Compare applicable maps against all line values

@@ -454,28 +454,12 @@ namespace BRANELOR.Cyrarex.Core
       get { return !IsInProgress(); }
     }
 
-    /// <summary>Runs the maps of the keywords whose values this pass holds.</summary>
+    /// <summary>Evaluates the map params on the values of this pass, then runs the always-run maps
+    /// and the maps of the keywords whose values the pass holds.</summary>
     internal void StartPass(GuiFileSectionStorage importTarget)
     {
       EvaluateAllMapParams();
-      List<MapItemAndParam> mapItems = new List<MapItemAndParam>();
-      List<KeywordItem> unmapped = new List<KeywordItem>();
-      foreach (KeywordItem key in m_importValues.Keys)
-      {
-        List<MapItemAndParam> currMapItems = m_generationRule.GetMapsForItem(key);
-        if (currMapItems != null)
-          mapItems.AddRange(currMapItems.Where(m => !mapItems.Contains(m)));
-        else
-          unmapped.Add(key);
-      }
-      Boolean warn = false;
-      foreach (KeywordItem key in unmapped)
-        GetImportValue(key, ref warn);
-      foreach (MapItemAndParam mip in mapItems)
-      {
-        if (MapParamIsAffected(mip))
-          mip.MapItem.RunImport(this, importTarget);
-      }
+      PropagateMapsForAlwaysRun(importTarget);
     }
 
     /// <summary>Writes the menu values of the pass and reads the next lines.</summary>

@@ -189,5 +189,77 @@ namespace Cyrarex.Tests
             Assert.Equal(new[] { "Input", "GEOMETRY", "STATIC" }, loaded.Content.Select(s => s.Name));
             Assert.Equal(2, Menu(loaded, "GEOMETRY", "Lines").Content.Count);
         }
+
+        // Map kinds. MapDirect carries the jobs above (Run, Lines, Static analysis).
+
+        private const string Static =
+            "$STATIC\n" +
+            "*ITERATIONS\n" +
+            " 50\n" +
+            "*TOLERANCE\n" +
+            " 0.001, SUM\n" +
+            "*LOAD\n" +
+            " F=10\n" +
+            " M=5";
+
+        // MapEmptyKeyword: a keyword without data is a menu answer: imported as the required value,
+        // generated while the menu holds it.
+        [Fact]
+        public void EmptyKeywordFollowsItsMenuValue()
+        {
+            KeywordFileStorage file = Parse(Static.Replace("*TOLERANCE", "*SYMMETRIC\n*TOLERANCE"));
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            Assert.Equal("YES", Cell(gui, "STATIC", "Static analysis", 0, "Symmetric").Value);
+
+            KeywordFileStorage without = Parse(Static);
+            GuiFileStorage menus = KeywordParser.MenuFileStorageFromKeywordStorage(without);
+            Assert.Equal("", Cell(menus, "STATIC", "Static analysis", 0, "Symmetric").Value ?? "");
+            Cell(menus, "STATIC", "Static analysis", 0, "Symmetric").Value = "YES";
+            Generate(menus, "STATIC", without);
+            Assert.Contains("*SYMMETRIC", Text(without));
+        }
+
+        // MapAssign: the import sets the menu to the assigned value whatever the keyword held, the
+        // generation the keyword entry.
+        [Fact]
+        public void AssignSetsAValueEachWay()
+        {
+            KeywordFileStorage file = Parse(Static);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            Assert.Equal(new[] { "Value=0.001, Norm=MAX" }, Rows(gui, "STATIC", "Tolerance"));
+
+            Cell(gui, "STATIC", "Tolerance", 0, "Value").Value = "0.002";
+            Generate(gui, "STATIC", file);
+            Assert.Contains("*TOLERANCE\n 0.002, MAX", Text(file));
+        }
+
+        // MapIndirect: a menu answer that writes a tag-only entry.
+        [Fact]
+        public void IndirectWritesTheTagOfItsMenu()
+        {
+            KeywordFileStorage file = Parse(Static);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+
+            Cell(gui, "STATIC", "Tolerance", 0, "Verbose").Value = "YES";
+            Generate(gui, "STATIC", file);
+            Assert.Contains("*TOLERANCE\n 0.001, MAX, VERBOSE", Text(file));
+        }
+
+        // Conditions (MapParam): on import the entry present chooses the menu's kind, on generation
+        // the kind chooses the entry.
+        [Fact]
+        public void ConditionsChooseTheMapsEachWay()
+        {
+            KeywordFileStorage file = Parse(Static);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            Assert.Equal(new[] { "Kind=FORCE, Value=10", "Kind=MOMENT, Value=5" }, Rows(gui, "STATIC", "Loads"));
+
+            Cell(gui, "STATIC", "Loads", 0, "Kind").Value = "MOMENT";
+            Generate(gui, "STATIC", file);
+            string text = Text(file);
+            Assert.DoesNotContain("F=10", text);
+            Assert.Contains("M=10", text);
+            Assert.Contains("M=5", text);
+        }
     }
 }
