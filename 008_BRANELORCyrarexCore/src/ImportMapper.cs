@@ -522,11 +522,13 @@ namespace BRANELOR.Cyrarex.Core
       return m_importValues.ContainsKey(keyword) ? m_importValues[keyword].Select(v => v.ImportedValue).ToArray() : new string[0];
     }
 
-    /// <summary>A keyword value read as its menu option's user text.</summary>
+    /// <summary>A keyword value read into an option slot takes the option's own spelling; a value
+    /// that fits no option stays as it is (the menu item reports it).</summary>
     internal string StringModifierListImport(MenuItem item, string value)
     {
       SlotDefinition slot = m_menuDefinitions.ContainsKey(item.MenuId) ? m_menuDefinitions[item.MenuId].FindSlotByName(item.Item) : null;
-      return slot == null ? value : slot.KeywordValueToMenuValue(value);
+      OptionItem option = slot == null || slot.OptionList == null ? null : slot.OptionList.FirstOrDefault(o => o.Keyword.Equals(value.Trim(), StringComparison.OrdinalIgnoreCase));
+      return option == null ? value : option.Keyword;
     }
 
     internal void SetValueForKeywordAt(KeywordItem keyword, string value)

@@ -231,10 +231,10 @@ namespace BRANELOR.Cyrarex.Core
                     if (ImpContext.KeywordListFieldsRemaining(four).Length > 0) {
                         parts[2] = ImpContext.GetImportValue(four, ref containsDefaulted);
 
-                        string defaulted = string.Format("{0} {1} {2}", parts[0], parts[1], parts[2]);
+                        string defaulted = string.Format("{0}:{1}:{2}", parts[0], parts[1], parts[2]);
                         ImpContext.PassValueToGui(this.MenuItem, defaulted, containsDefaulted);
                     } else {
-                        string defaulted = string.Format("{0} {1}", parts[0], parts[1]);
+                        string defaulted = string.Format("{0}:{1}", parts[0], parts[1]);
                         
                         ImpContext.PassValueToGui(this.MenuItem, defaulted, containsDefaulted);
                     }	

@@ -6,11 +6,10 @@ namespace BRANELOR.Cyrarex.Core
     {
         private static string TrimWhiteSpace = "\\s*";
         /// <summary>
-        /// The first group is greedy, so it runs to the last colon. For "a:b:c" it captures "a:b"
-        /// and the second group captures "c". Trailing spaces stay inside the captured text.
+        /// "first:last" or "first:last:every": groups 1, 2 and 4, spaces around the colons left out.
         /// </summary>
-        private static Regex _NormalMenuRegex = new Regex("^" + TrimWhiteSpace + "(.*)\\s*:" + TrimWhiteSpace
-                                                      + "(.*)\\s*(:\\s*(.*))?" + TrimWhiteSpace
+        private static Regex _NormalMenuRegex = new Regex("^" + TrimWhiteSpace + "(.*?)\\s*:" + TrimWhiteSpace
+                                                      + "(.*?)\\s*(:\\s*(.*?))?" + TrimWhiteSpace
                                                       + "$", RegexOptions.Compiled);
 
         public static bool IsGenPattern(string input)
@@ -27,18 +26,18 @@ namespace BRANELOR.Cyrarex.Core
                 return new string[0];
             }
 
-            if (result.Groups[6].Success)
+            if (result.Groups[4].Success)
             {
                 return new string[3] {
                     result.Groups[1].Value,
-                    result.Groups[3].Value,
-                    result.Groups[6].Value
+                    result.Groups[2].Value,
+                    result.Groups[4].Value
                 };
             }
 
             return new string[2] {
                 result.Groups[1].Value,
-                result.Groups[3].Value
+                result.Groups[2].Value
             };
         }
     }

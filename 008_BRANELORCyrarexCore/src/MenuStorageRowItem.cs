@@ -559,11 +559,13 @@ namespace BRANELOR.Cyrarex.Core
 		}
 
 		/// <summary>
-		/// The highlight follows the evaluated value: evaluates the cell again.
+		/// The highlight follows the evaluated value: evaluates the cell again and checks it (a cell
+		/// is checked only once evaluated).
 		/// </summary>
 		internal void UpdateHighLight()
 		{
 			Evaluate();
+			ValidateConstraints();
 		}
 
 		#endregion

@@ -261,5 +261,65 @@ namespace Cyrarex.Tests
             Assert.Contains("M=10", text);
             Assert.Contains("M=5", text);
         }
+
+        private const string Dynamic =
+            "$DYNAMIC\n" +
+            "*TIME\n" +
+            " 100, 0.1\n" +
+            "*INTEGRATION\n" +
+            " EULER\n" +
+            "*DATABASE\n" +
+            " 2\n" +
+            " 1\n" +
+            "*OUTPUT\n" +
+            " 5";
+
+        // MapDirectGen: one value is the single entry, "first:last:every" the three entries of the
+        // other line, each way.
+        [Fact]
+        public void DirectGenSplitsAGenerationPattern()
+        {
+            KeywordFileStorage file = Parse(Dynamic.Replace(" 5", " FROM=1, 10, 2"));
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            Assert.Equal("1:10:2", Cell(gui, "DYNAMIC", "Dynamic analysis", 0, "Output").Value);
+
+            KeywordFileStorage single = Parse(Dynamic);
+            GuiFileStorage menus = KeywordParser.MenuFileStorageFromKeywordStorage(single);
+            Assert.Equal("5", Cell(menus, "DYNAMIC", "Dynamic analysis", 0, "Output").Value);
+            Cell(menus, "DYNAMIC", "Dynamic analysis", 0, "Output").Value = "20:40";
+            Generate(menus, "DYNAMIC", single);
+            Assert.Contains("FROM=20, 40", Text(single));
+            Assert.DoesNotContain(" 5", Text(single));
+        }
+
+        // MapDBParams: the numbered items of the off and on lists are the menu's switches.
+        [Fact]
+        public void DatabaseParamsSwitchMenuItems()
+        {
+            KeywordFileStorage file = Parse(Dynamic);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            Assert.Equal(new[] { "Tensions=Enabled, Positions=Disabled" }, Rows(gui, "DYNAMIC", "Database"));
+
+            Cell(gui, "DYNAMIC", "Database", 0, "Curvatures").Value = "Disabled";
+            Generate(gui, "DYNAMIC", file);
+            Assert.Contains("*DATABASE\n 2, 3\n 1", Text(file));
+        }
+
+        // Job 6: a keyword value that fits none of the slot's options reaches the menu as it is and
+        // the menu item reports it; one that fits takes the option's spelling.
+        [Fact]
+        public void ValueFittingNoOptionIsReported()
+        {
+            KeywordFileStorage file = Parse(Dynamic.Replace(" EULER", " RK4"));
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            MenuStorageRowItem scheme = Cell(gui, "DYNAMIC", "Dynamic analysis", 0, "Integration");
+            Assert.Equal("RK4", scheme.Value);
+            Assert.False(scheme.IsValid);
+            Assert.Equal("Invalid option.", scheme.Issue);
+
+            GuiFileStorage fits = KeywordParser.MenuFileStorageFromKeywordStorage(Parse(Dynamic.Replace(" EULER", " euler")));
+            Assert.Equal("EULER", Cell(fits, "DYNAMIC", "Dynamic analysis", 0, "Integration").Value);
+            Assert.True(Cell(fits, "DYNAMIC", "Dynamic analysis", 0, "Integration").IsValid);
+        }
     }
 }
