@@ -321,5 +321,23 @@ namespace Cyrarex.Tests
             Assert.Equal("EULER", Cell(fits, "DYNAMIC", "Dynamic analysis", 0, "Integration").Value);
             Assert.True(Cell(fits, "DYNAMIC", "Dynamic analysis", 0, "Integration").IsValid);
         }
+
+        // Job 6: a required menu item left blank is reported by the item; a menu that is missing
+        // when the keywords are generated takes its keywords out of the file.
+        [Fact]
+        public void MissingRequiredMenuIsReported()
+        {
+            KeywordFileStorage file = Parse(Static);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            MenuStorageRowItem value = Cell(gui, "STATIC", "Tolerance", 0, "Value");
+            value.Value = "";
+            Assert.False(value.IsValid);
+
+            GuiFileSectionStorage section = gui.Content.First(s => s.Name == "STATIC");
+            section.Content.Remove(Menu(gui, "STATIC", "Tolerance"));
+            KeywordParser.UpdateKeywordStorage(section, file);
+            Assert.DoesNotContain("*TOLERANCE", Text(file));
+            Assert.Contains("*LOAD\n F=10", Text(file));
+        }
     }
 }
