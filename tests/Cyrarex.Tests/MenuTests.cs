@@ -339,5 +339,21 @@ namespace Cyrarex.Tests
             Assert.DoesNotContain("*TOLERANCE", Text(file));
             Assert.Contains("*LOAD\n F=10", Text(file));
         }
+
+        // MapNamedTable: a line's type names a row of the Line types table, whose mass the line takes.
+        [Fact]
+        public void NamedTableRowIsLookedUpByItsName()
+        {
+            KeywordFileStorage file = Parse(Sample);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileSectionStorage geometry = gui.Content.First(s => s.Name == "GEOMETRY");
+            var types = new MenuStorage(geometry.GuiFileSectDefs.FindMenu("Line types"));
+            geometry.Content.Add(types);
+            types.InsertNewRow(0, "Chain", "5");
+            Cell(gui, "GEOMETRY", "Lines", 0, "Type").Value = "Chain";
+
+            Generate(gui, "GEOMETRY", file);
+            Assert.Contains(" L1, 100, DIA=0.5, MASS=5\n L2, 250\n", Text(file));
+        }
     }
 }
