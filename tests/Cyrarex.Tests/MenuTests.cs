@@ -355,5 +355,19 @@ namespace Cyrarex.Tests
             Generate(gui, "GEOMETRY", file);
             Assert.Contains(" L1, 100, DIA=0.5, MASS=5\n L2, 250\n", Text(file));
         }
+
+        // MapMatrix: a line of headings and a line per speed are the cells of a grid menu, each way.
+        [Fact]
+        public void MatrixLinesAreGridCells()
+        {
+            KeywordFileStorage file = Parse("$DYNAMIC\n*DRAG\n 0 90\n 1, 1.2 0.8\n 2, 1.1 0.7");
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            Assert.Equal(new[] { "Col=0, Row=1, Value=1.2", "Col=90, Row=1, Value=0.8", "Col=0, Row=2, Value=1.1", "Col=90, Row=2, Value=0.7" },
+                Rows(gui, "DYNAMIC", "Drag"));
+
+            Cell(gui, "DYNAMIC", "Drag", 2, "Value").Value = "1.5";
+            Generate(gui, "DYNAMIC", file);
+            Assert.Equal("$DYNAMIC\n*DRAG\n 0 90\n 1, 1.2 0.8\n 2, 1.5 0.7", Text(file));
+        }
     }
 }
