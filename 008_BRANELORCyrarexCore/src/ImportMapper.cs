@@ -491,12 +491,6 @@ namespace BRANELOR.Cyrarex.Core
     }
 
 
-    internal string GetKeywordVal(KeywordItem keyword)
-    {
-      Boolean warn = false;
-      return GetImportValue(keyword, ref warn);
-    }
-
     /// <summary>Consumes the keyword value; hit tells whether there was one.</summary>
     internal string ReadKeywordValue(KeywordItem keyword, ref bool hit)
     {

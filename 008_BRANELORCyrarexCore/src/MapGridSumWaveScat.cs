@@ -256,8 +256,8 @@ namespace BRANELOR.Cyrarex.Core
             if (this.KeywordItem == null) { return; }
             if (this.KeywordItem.Length != 7) { return; }
 
-            string keywordValRangeVal = ImpContext.GetKeywordVal(this.KeywordItem[0]);
-            string keywordFileRangeVal = ImpContext.GetKeywordVal(this.KeywordItem[3]);
+            string keywordValRangeVal = ImpContext.GetKeywordValue(this.KeywordItem[0]);
+            string keywordFileRangeVal = ImpContext.GetKeywordValue(this.KeywordItem[3]);
             if (keywordValRangeVal.Length == 0 && keywordFileRangeVal.Length == 0) { return; }
 
             KeywordItem keyGuiRangeColumn = this.KeywordItem[0];
@@ -283,8 +283,8 @@ namespace BRANELOR.Cyrarex.Core
             //read grid
             var dataGridMenuName = dataGridMenu.MenuDefinition.Name;
 
-            string keyFileRangeIndex = ImpContext.GetKeywordVal(keyFileRangeColumn);
-            string keyGuiRangeIndex = ImpContext.GetKeywordVal(keyGuiRangeColumn);
+            string keyFileRangeIndex = ImpContext.GetKeywordValue(keyFileRangeColumn);
+            string keyGuiRangeIndex = ImpContext.GetKeywordValue(keyGuiRangeColumn);
 
             if (keyFileRangeIndex.Length > 0) //if file based range
             {

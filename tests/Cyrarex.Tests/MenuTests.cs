@@ -369,5 +369,23 @@ namespace Cyrarex.Tests
             Generate(gui, "DYNAMIC", file);
             Assert.Equal("$DYNAMIC\n*DRAG\n 0 90\n 1, 1.2 0.8\n 2, 1.5 0.7", Text(file));
         }
+
+        // MapGridSumWaveScat: each scatter line is a cell of the grid menu; a line naming a file of
+        // spectra is a look-up cell, its file kept in the look-up menu, each way.
+        [Fact]
+        public void SumWaveScatterLinesAreGridCells()
+        {
+            const string text = "$DYNAMIC\n*SCATTER\n 1, 5, 0.2\n 1, 7, 0.3\n 2, 5, 0.4\n FILE=3, 9, 0.1, \"sea.txt\"";
+            KeywordFileStorage file = Parse(text);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            Assert.Equal(new[] { "Col=1, Row=5, Value=0.2, X=0, Y=Disabled", "Col=1, Row=7, Value=0.3, X=0, Y=Disabled",
+                "Col=2, Row=5, Value=0.4, X=0, Y=Disabled" }, Rows(gui, "DYNAMIC", "Scatter").Take(3));
+            Assert.Contains("Col=3, Row=9, Value=0.1, X=0, Y=ALGLIB_GRID_LOOKUP", Rows(gui, "DYNAMIC", "Scatter"));
+            Assert.Equal(new[] { "Height=3, Period=9, File=\"sea.txt\"" }, Rows(gui, "DYNAMIC", "Scatter files"));
+
+            Cell(gui, "DYNAMIC", "Scatter", 1, "Value").Value = "0.25";
+            Generate(gui, "DYNAMIC", file);
+            Assert.Equal(text.Replace("0.3", "0.25"), Text(file));
+        }
     }
 }
