@@ -93,7 +93,7 @@ namespace Cyrarex.Tests
             Assert.NotNull(KeywordTemplateInfo.KeywordTemplates.FindKeywordFileSectionSyntax("$GEOMETRY"));
             Assert.NotNull(KeywordTemplateInfo.KeywordTemplates.FindGenerationRules("GEOMETRY"));
             Assert.Null(KeywordTemplateInfo.KeywordTemplates.FindKeywordFileSectionSyntax("$NOSUCHSECTION"));
-            Assert.Equal(new[] { "BUOY", "LINE" }, KeywordTemplate_Keywords("GEOMETRY"));
+            Assert.Equal(new[] { "BUOY", "LINE", "SETS" }, KeywordTemplate_Keywords("GEOMETRY"));
         }
 
         private static IEnumerable<string> KeywordTemplate_Keywords(string section)

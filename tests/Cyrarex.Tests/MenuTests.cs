@@ -387,5 +387,19 @@ namespace Cyrarex.Tests
             Generate(gui, "DYNAMIC", file);
             Assert.Equal(text.Replace("0.3", "0.25"), Text(file));
         }
+
+        // MapGeomSets (mooring kind): the set's two lines are one row of the Mooring sets menu; an
+        // axial stiffness that is a number goes to the second line, a curve name to the first.
+        [Fact]
+        public void GeometricSetLinesAreOneMenuRow()
+        {
+            KeywordFileStorage file = Parse("$GEOMETRY\n*LINE\n L1, 100\n*SETS\n Chain76, CURVE=chaincurve\n , 110, 0.076, 0.14, 0.076");
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            Assert.Equal(new[] { "Name=Chain76, EA=chaincurve, Mass=110, Do=0.076, Dd=0.14, Db=0.076" }, Rows(gui, "GEOMETRY", "Mooring sets"));
+
+            Cell(gui, "GEOMETRY", "Mooring sets", 0, "EA").Value = "500000";
+            Generate(gui, "GEOMETRY", file);
+            Assert.Contains("*SETS\n Chain76\n 500000, 110, 0.076, 0.14, 0.076", Text(file));
+        }
     }
 }
