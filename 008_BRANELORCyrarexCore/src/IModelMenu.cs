@@ -771,17 +771,27 @@ namespace BRANELOR.Cyrarex.Core
         public MenuStorageRow()
         {
             // setup hierrachy
+            // the cells come with the row's menu (SetupRow), or with the row read from a saved file
             this._сontent = new ObservableStorageCollection<MenuStorageRowItem>(this);
-            // need to add cells
-            _сontent.Lock();     
         }
 
         private void SetupRow(MenuDefinition md)
         {
             _сontent.UnLock();
-            for (int i = 0; i < _slotCount; i++)
+            if (this.Content.Count == _slotCount)
             {
-                this.Content.Add(new MenuStorageRowItem(md.SlotDefinition[i]));
+                // read from a saved file: the cells take their slots
+                for (int i = 0; i < _slotCount; i++)
+                {
+                    this.Content[i].SetSlotDefinition(md.SlotDefinition[i]);
+                }
+            }
+            else
+            {
+                for (int i = 0; i < _slotCount; i++)
+                {
+                    this.Content.Add(new MenuStorageRowItem(md.SlotDefinition[i]));
+                }
             }
             _сontent.Lock();
         }

@@ -29,6 +29,14 @@ namespace BRANELOR.Cyrarex.Core
 		{
 		}
 
+		/// <summary>
+		/// A cell read from a saved file gets its slot when its row joins its menu.
+		/// </summary>
+		internal void SetSlotDefinition(SlotDefinition SlotDef)
+		{
+			_slotDef = SlotDef;
+		}
+
 		public MenuStorageRowItem(SlotDefinition SlotDef)
 		{
 			_slotDef = SlotDef;

@@ -168,8 +168,8 @@ namespace Cyrarex.Tests
             Assert.Equal("60", count);
         }
 
-        // Job 5: the menu file saved as XML holds its sections, menus, rows and values; read back
-        // it holds the same sections, menus and rows.
+        // Job 5: the menu file saved as XML and read back holds the same sections, menus, rows and
+        // values, and generates the keywords as the menus it was saved from.
         [Fact]
         public void MenuFileSavesAndLoads()
         {
@@ -187,7 +187,12 @@ namespace Cyrarex.Tests
             Assert.Contains("Value=\"Mooring line check\"", xml);
             Assert.Contains("Value=\"250\"", xml);
             Assert.Equal(new[] { "Input", "GEOMETRY", "STATIC" }, loaded.Content.Select(s => s.Name));
-            Assert.Equal(2, Menu(loaded, "GEOMETRY", "Lines").Content.Count);
+            Assert.Equal(Rows(gui, "GEOMETRY", "Lines"), Rows(loaded, "GEOMETRY", "Lines"));
+            Assert.Equal(Rows(gui, "Input", "Run"), Rows(loaded, "Input", "Run"));
+
+            Cell(loaded, "GEOMETRY", "Lines", 0, "Length").Value = "120";
+            Generate(loaded, "GEOMETRY", file);
+            Assert.Equal(Sample.Replace(" L1, 100,", " L1, 120,"), Text(file));
         }
 
         // Map kinds. MapDirect carries the jobs above (Run, Lines, Static analysis).
