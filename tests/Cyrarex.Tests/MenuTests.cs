@@ -219,6 +219,8 @@ namespace Cyrarex.Tests
             KeywordFileStorage without = Parse(Static);
             GuiFileStorage menus = KeywordParser.MenuFileStorageFromKeywordStorage(without);
             Assert.Equal("", Cell(menus, "STATIC", "Static analysis", 0, "Symmetric").Value ?? "");
+            Generate(menus, "STATIC", without);
+            Assert.DoesNotContain("*SYMMETRIC", Text(without));
             Cell(menus, "STATIC", "Static analysis", 0, "Symmetric").Value = "YES";
             Generate(menus, "STATIC", without);
             Assert.Contains("*SYMMETRIC", Text(without));
@@ -245,9 +247,12 @@ namespace Cyrarex.Tests
             KeywordFileStorage file = Parse(Static);
             GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
 
+            Generate(gui, "STATIC", file);
+            Assert.Contains("*TOLERANCE\n 0.001, MAX\n", Text(file));
+
             Cell(gui, "STATIC", "Tolerance", 0, "Verbose").Value = "YES";
             Generate(gui, "STATIC", file);
-            Assert.Contains("*TOLERANCE\n 0.001, MAX, VERBOSE", Text(file));
+            Assert.Contains("*TOLERANCE\n 0.001, MAX, VERBOSE\n", Text(file));
         }
 
         // Conditions (MapParam): on import the entry present chooses the menu's kind, on generation
