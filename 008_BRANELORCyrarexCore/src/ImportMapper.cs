@@ -447,6 +447,8 @@ namespace BRANELOR.Cyrarex.Core
 
     private readonly Dictionary<KeywordItem, List<String>> m_keywordColumnValues = new Dictionary<KeywordItem, List<String>>();
     private readonly Dictionary<string, int> m_messageIds = new Dictionary<string, int>();
+    private GuiFileSectionStorage m_importTarget;
+    private List<byte> m_activatedLookups = new List<byte>();
 
     /// <summary>True once nothing is left to import.</summary>
     internal bool Errors
@@ -460,6 +462,8 @@ namespace BRANELOR.Cyrarex.Core
     {
       EvaluateAllMapParams();
       PropagateMapsForAlwaysRun(importTarget);
+      m_importTarget = importTarget;
+      m_activatedLookups = m_menuMigratedValues.Keys.Select(k => k.MenuId).Where(IsMenuTable).Distinct().ToList();
     }
 
     /// <summary>Writes the menu values of the pass and reads the next lines.</summary>
@@ -469,9 +473,31 @@ namespace BRANELOR.Cyrarex.Core
       Initialise();
     }
 
-    /// <summary>Lookup tables add no rows of their own here.</summary>
+    /// <summary>
+    /// A look-up table that received values in the pass gets a key in its rows that have none (the
+    /// table's default key, or the number after the keys it holds), and the last row of the menu
+    /// that refers to the table names that key.
+    /// </summary>
     internal void AddMenuItemsForActivedLookups()
     {
+      foreach (byte tableId in m_activatedLookups)
+      {
+        MenuItem tableItem = GetTableItemForMenuId(tableId);
+        MenuItem referingItem = GetReferingItemForMenuId(tableId);
+        MenuStorage table = GetMenuStorage(m_importTarget, tableId);
+        MenuStorage refering = GetMenuStorage(m_importTarget, referingItem.MenuId);
+        int slot = table.MenuDefinition.FindSlotNumber(tableItem.Item);
+        List<string> keys = table.Content.Select(r => r.Content[slot].Value).Where(v => !string.IsNullOrEmpty(v)).ToList();
+        string key = GetDefaultKeyForMenuId(tableId) ?? "1";
+        int number;
+        if (keys.Contains(key))
+          key = (keys.Select(k => int.TryParse(k, out number) ? number : 0).Max() + 1).ToString();
+        foreach (MenuStorageRow row in table.Content.Where(r => string.IsNullOrEmpty(r.Content[slot].Value)))
+          row.Content[slot].Value = key;
+        if (refering.Content.Count > 0)
+          refering.Content[refering.Content.Count - 1].Content[refering.MenuDefinition.FindSlotNumber(referingItem.Item)].Value = key;
+      }
+      m_activatedLookups.Clear();
     }
 
     /// <summary>Gives a menu that received nothing its empty storage.</summary>

@@ -266,10 +266,7 @@ namespace Cyrarex.Tests
 
             Cell(gui, "STATIC", "Loads", 0, "Kind").Value = "MOMENT";
             Generate(gui, "STATIC", file);
-            string text = Text(file);
-            Assert.DoesNotContain("F=10", text);
-            Assert.Contains("M=10", text);
-            Assert.Contains("M=5", text);
+            Assert.Contains("*LOAD\n M=10\n M=5", Text(file));
         }
 
         private const string Dynamic =
@@ -350,7 +347,8 @@ namespace Cyrarex.Tests
             Assert.Contains("*LOAD\n F=10", Text(file));
         }
 
-        // MapNamedTable: a line's type names a row of the Line types table, whose mass the line takes.
+        // MapNamedTable: a line's type names a row of the Line types table, whose mass is the line's;
+        // on import a line's mass becomes a table row under a new key that the line names.
         [Fact]
         public void NamedTableRowIsLookedUpByItsName()
         {
@@ -359,14 +357,18 @@ namespace Cyrarex.Tests
             GuiFileSectionStorage geometry = gui.Content.First(s => s.Name == "GEOMETRY");
             var types = new MenuStorage(geometry.GuiFileSectDefs.FindMenu("Line types"));
             geometry.Content.Add(types);
-            types.InsertNewRow(0, "Chain", "5");
-            Cell(gui, "GEOMETRY", "Lines", 0, "Type").Value = "Chain";
+            types.InsertNewRow(0, "1", "5");
+            Cell(gui, "GEOMETRY", "Lines", 1, "Type").Value = "1";
 
             Generate(gui, "GEOMETRY", file);
-            Assert.Contains(" L1, 100, DIA=0.5, MASS=5\n L2, 250\n", Text(file));
+            Assert.Contains(" L1, 100, DIA=0.5\n L2, 250, MASS=5\n", Text(file));
+
+            KeywordFileStorage masses = Parse(Sample.Replace(" L1, 100, DIA=0.5", " L1, 100, DIA=0.5, MASS=7").Replace(" L2, 250", " L2, 250, MASS=9"));
+            GuiFileStorage menus = KeywordParser.MenuFileStorageFromKeywordStorage(masses);
+            Assert.Equal(new[] { "Name=L1, Length=100, Diameter=0.5, Type=1", "Name=L2, Length=250, Type=2" }, Rows(menus, "GEOMETRY", "Lines"));
+            Assert.Equal(new[] { "Type=1, Mass=7", "Type=2, Mass=9" }, Rows(menus, "GEOMETRY", "Line types"));
         }
 
-        // MapMatrix: a line of headings and a line per speed are the cells of a grid menu, each way.
         [Fact]
         public void MatrixLinesAreGridCells()
         {
