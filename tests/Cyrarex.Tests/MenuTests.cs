@@ -204,8 +204,8 @@ namespace Cyrarex.Tests
             "*TOLERANCE\n" +
             " 0.001, SUM\n" +
             "*LOAD\n" +
-            " F=10\n" +
-            " M=5";
+            " N1, F=10\n" +
+            " N2, M=5";
 
         // MapEmptyKeyword: a keyword without data is a menu answer: imported as the required value,
         // generated while the menu holds it.
@@ -262,11 +262,11 @@ namespace Cyrarex.Tests
         {
             KeywordFileStorage file = Parse(Static);
             GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
-            Assert.Equal(new[] { "Kind=FORCE, Value=10", "Kind=MOMENT, Value=5" }, Rows(gui, "STATIC", "Loads"));
+            Assert.Equal(new[] { "Node=N1, Kind=FORCE, Value=10", "Node=N2, Kind=MOMENT, Value=5" }, Rows(gui, "STATIC", "Loads"));
 
             Cell(gui, "STATIC", "Loads", 0, "Kind").Value = "MOMENT";
             Generate(gui, "STATIC", file);
-            Assert.Contains("*LOAD\n M=10\n M=5", Text(file));
+            Assert.Contains("*LOAD\n N1, M=10\n N2, M=5", Text(file));
         }
 
         private const string Dynamic =
@@ -344,7 +344,7 @@ namespace Cyrarex.Tests
             section.Content.Remove(Menu(gui, "STATIC", "Tolerance"));
             KeywordParser.UpdateKeywordStorage(section, file);
             Assert.DoesNotContain("*TOLERANCE", Text(file));
-            Assert.Contains("*LOAD\n F=10", Text(file));
+            Assert.Contains("*LOAD\n N1, F=10", Text(file));
         }
 
         // MapNamedTable: a line's type names a row of the Line types table, whose mass is the line's;
