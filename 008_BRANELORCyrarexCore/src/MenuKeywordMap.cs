@@ -156,26 +156,26 @@ namespace BRANELOR.Cyrarex.Core
                         if (SimpleOut != SimpleCondition)
                             return;
 
-                        String Value1 = GenContext.GetPendingMenuValue(MenuItem1);
-                        GenContext.MarkMenuAsUsed(MenuItem2);
+                        String Value1 = GenContext.MarkMenuAsUsed(MenuItem1);
+                        String Value2 = GenContext.MarkMenuAsUsed(MenuItem2);
                         String Value3 = GenContext.MarkMenuAsUsed(MenuItem3);
 
                         if (!IsComplex)
                             GenContext.MarkMenuAsUsed(MenuItem4);
 
                         if (!IsComplex)
-                            GenContext.GetPendingMenuValue(MenuItem5);
+                            GenContext.MarkMenuAsUsed(MenuItem5);
 
                         if (SimpleOut && SimpleCondition)
                         {
                             LineStorage.SetEntryValue(KeywordItem1.Item, Value1);
-                            LineStorage.SetEntryValue(KeywordItem2.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem2.Item, Value2);
                             LineStorage.SetEntryValue(KeywordItem3.Item, Value3);
                         }
                         else
                         {
                             LineStorage.SetEntryValue(KeywordItem4.Item, Value1);
-                            LineStorage.SetEntryValue(KeywordItem5.Item, Value1);
+                            LineStorage.SetEntryValue(KeywordItem5.Item, Value2);
                             LineStorage.SetEntryValue(KeywordItem6.Item, Value3);
                         }
 

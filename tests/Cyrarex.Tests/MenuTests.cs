@@ -413,5 +413,19 @@ namespace Cyrarex.Tests
             Generate(gui, "GEOMETRY", file);
             Assert.Contains("*SETS\n Chain76\n 500000, 110, 0.076, 0.14, 0.076", Text(file));
         }
+
+        // MapGrid: each line (depth, heading, speed) is a row of the Current grid menu, each way.
+        [Fact]
+        public void GridLinesAreGridRows()
+        {
+            const string text = "$DYNAMIC\n*CURRENT\n 0, 90, 1.5\n 50, 90, 1.0";
+            KeywordFileStorage file = Parse(text);
+            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            Assert.Equal(new[] { "Col=0, Row=90, Value=1.5", "Col=50, Row=90, Value=1.0" }, Rows(gui, "DYNAMIC", "Current"));
+
+            Cell(gui, "DYNAMIC", "Current", 1, "Row").Value = "180";
+            Generate(gui, "DYNAMIC", file);
+            Assert.Equal(text.Replace("50, 90", "50, 180"), Text(file));
+        }
     }
 }
