@@ -140,9 +140,10 @@ namespace Cyrarex.Tests
             Assert.Equal(Sample.Replace(" L2, 250", " L2, 275"), Text(file));
         }
 
-        // Job 2: a row added to a menu becomes a keyword line; the whole-file overload.
+        // Job 2: the overload for one menu section: the edited value reaches its keyword, the other
+        // keywords stay.
         [Fact]
-        public void GenerateFromTheWholeMenuFileAddsARow()
+        public void GenerateFromOneMenuSection()
         {
             KeywordFileStorage file = Parse(Sample);
             GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
