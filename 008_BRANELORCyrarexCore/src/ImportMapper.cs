@@ -447,6 +447,8 @@ namespace BRANELOR.Cyrarex.Core
 
     private readonly Dictionary<KeywordItem, List<String>> m_keywordColumnValues = new Dictionary<KeywordItem, List<String>>();
     private readonly Dictionary<string, int> m_messageIds = new Dictionary<string, int>();
+    private GuiFileSectionStorage m_importTarget;
+    private List<byte> m_activatedLookups = new List<byte>();
 
     /// <summary>True once nothing is left to import.</summary>
     internal bool Errors
@@ -454,28 +456,14 @@ namespace BRANELOR.Cyrarex.Core
       get { return !IsInProgress(); }
     }
 
-    /// <summary>Runs the maps of the keywords whose values this pass holds.</summary>
+    /// <summary>Evaluates the map params on the values of this pass, then runs the always-run maps
+    /// and the maps of the keywords whose values the pass holds.</summary>
     internal void StartPass(GuiFileSectionStorage importTarget)
     {
       EvaluateAllMapParams();
-      List<MapItemAndParam> mapItems = new List<MapItemAndParam>();
-      List<KeywordItem> unmapped = new List<KeywordItem>();
-      foreach (KeywordItem key in m_importValues.Keys)
-      {
-        List<MapItemAndParam> currMapItems = m_generationRule.GetMapsForItem(key);
-        if (currMapItems != null)
-          mapItems.AddRange(currMapItems.Where(m => !mapItems.Contains(m)));
-        else
-          unmapped.Add(key);
-      }
-      Boolean warn = false;
-      foreach (KeywordItem key in unmapped)
-        GetImportValue(key, ref warn);
-      foreach (MapItemAndParam mip in mapItems)
-      {
-        if (MapParamIsAffected(mip))
-          mip.MapItem.RunImport(this, importTarget);
-      }
+      PropagateMapsForAlwaysRun(importTarget);
+      m_importTarget = importTarget;
+      m_activatedLookups = m_menuMigratedValues.Keys.Select(k => k.MenuId).Where(IsMenuTable).Distinct().ToList();
     }
 
     /// <summary>Writes the menu values of the pass and reads the next lines.</summary>
@@ -485,9 +473,31 @@ namespace BRANELOR.Cyrarex.Core
       Initialise();
     }
 
-    /// <summary>Lookup tables add no rows of their own here.</summary>
+    /// <summary>
+    /// A look-up table that received values in the pass gets a key in its rows that have none (the
+    /// table's default key, or the number after the keys it holds), and the last row of the menu
+    /// that refers to the table names that key.
+    /// </summary>
     internal void AddMenuItemsForActivedLookups()
     {
+      foreach (byte tableId in m_activatedLookups)
+      {
+        MenuItem tableItem = GetTableItemForMenuId(tableId);
+        MenuItem referingItem = GetReferingItemForMenuId(tableId);
+        MenuStorage table = GetMenuStorage(m_importTarget, tableId);
+        MenuStorage refering = GetMenuStorage(m_importTarget, referingItem.MenuId);
+        int slot = table.MenuDefinition.FindSlotNumber(tableItem.Item);
+        List<string> keys = table.Content.Select(r => r.Content[slot].Value).Where(v => !string.IsNullOrEmpty(v)).ToList();
+        string key = GetDefaultKeyForMenuId(tableId) ?? "1";
+        int number;
+        if (keys.Contains(key))
+          key = (keys.Select(k => int.TryParse(k, out number) ? number : 0).Max() + 1).ToString();
+        foreach (MenuStorageRow row in table.Content.Where(r => string.IsNullOrEmpty(r.Content[slot].Value)))
+          row.Content[slot].Value = key;
+        if (refering.Content.Count > 0)
+          refering.Content[refering.Content.Count - 1].Content[refering.MenuDefinition.FindSlotNumber(referingItem.Item)].Value = key;
+      }
+      m_activatedLookups.Clear();
     }
 
     /// <summary>Gives a menu that received nothing its empty storage.</summary>
@@ -496,14 +506,6 @@ namespace BRANELOR.Cyrarex.Core
       GetMenuStorage(importTarget, menuId);
     }
 
-    internal void AddMenu(GuiFileSectionStorage importTarget, byte menuId) { GetMenuStorage(importTarget, menuId); }
-    internal void AddMenuStored(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
-    internal void SaveApplicableMenu(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
-    internal void AppendMenus(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
-    internal void NextLineInSection(GuiFileSectionStorage importTarget) { PropagateMigratedItems(importTarget); }
-
-    internal void AddMenuItem(MenuItem item, string value, bool isDoubleMapped) { AddMenuPropagatedValue(item, value, isDoubleMapped); }
-    internal void AddValueForSlot(MenuItem item, string value, bool isDoubleMapped) { AddMenuPropagatedValue(item, value, isDoubleMapped); }
     internal void PassValueToGui(MenuItem item, string value, bool containsDefaultedValues) { AddMenuPropagatedValue(item, value, false); }
     internal void SetMenu(MenuItem item, string value, bool isBackwardCompatible) { AddMenuPropagatedValue(item, value, false); }
 
@@ -514,15 +516,6 @@ namespace BRANELOR.Cyrarex.Core
         AddMenuPropagatedValue(item, value, false);
     }
 
-    internal string FindKeywordValue(KeywordItem keyword) { return GetKeywordValue(keyword); }
-    internal string GetKeywordItemValue(KeywordItem keyword) { return GetEvaluatedKeywordValue(keyword); }
-    internal bool HadKeywordItem(KeywordItem keyword) { return ContainsImportedKeyword(keyword); }
-
-    internal string GetKeywordVal(KeywordItem keyword)
-    {
-      Boolean warn = false;
-      return GetImportValue(keyword, ref warn);
-    }
 
     /// <summary>Consumes the keyword value; hit tells whether there was one.</summary>
     internal string ReadKeywordValue(KeywordItem keyword, ref bool hit)
@@ -542,9 +535,6 @@ namespace BRANELOR.Cyrarex.Core
       return value;
     }
 
-    internal string ReadKeyword(KeywordItem keyword, ref bool fromIncludedFile) { return GetImportValue(keyword, ref fromIncludedFile); }
-    internal string GetNextParameter(KeywordItem keyword, ref bool fromIncludedFile) { return GetImportValue(keyword, ref fromIncludedFile); }
-    internal string GetValueForKeywordAt(KeywordItem keyword, ref bool fromIncludedFile) { return GetImportValue(keyword, ref fromIncludedFile); }
 
     /// <summary>The values of the keyword this pass still holds.</summary>
     internal string[] KeywordListFieldsRemaining(KeywordItem keyword)
@@ -552,11 +542,13 @@ namespace BRANELOR.Cyrarex.Core
       return m_importValues.ContainsKey(keyword) ? m_importValues[keyword].Select(v => v.ImportedValue).ToArray() : new string[0];
     }
 
-    /// <summary>A keyword value read as its menu option's user text.</summary>
+    /// <summary>A keyword value read into an option slot takes the option's own spelling; a value
+    /// that fits no option stays as it is (the menu item reports it).</summary>
     internal string StringModifierListImport(MenuItem item, string value)
     {
       SlotDefinition slot = m_menuDefinitions.ContainsKey(item.MenuId) ? m_menuDefinitions[item.MenuId].FindSlotByName(item.Item) : null;
-      return slot == null ? value : slot.KeywordValueToMenuValue(value);
+      OptionItem option = slot == null || slot.OptionList == null ? null : slot.OptionList.FirstOrDefault(o => o.Keyword.Equals(value.Trim(), StringComparison.OrdinalIgnoreCase));
+      return option == null ? value : option.Keyword;
     }
 
     internal void SetValueForKeywordAt(KeywordItem keyword, string value)
@@ -589,7 +581,6 @@ namespace BRANELOR.Cyrarex.Core
       return -1;
     }
 
-    internal int FindMenuSelectionByName(string menuName) { return GetMenuSelectionByName(menuName); }
     internal int GetInternalRuleIdByName(string menuName) { return GetMenuSelectionByName(menuName); }
     internal int GetInternalLookupRuleIdByName(string menuName) { return GetMenuSelectionByName(menuName); }
 

@@ -22,6 +22,21 @@ namespace BRANELOR.Cyrarex.Core
 		/// without a check. Clear runs with no top container, so no evaluation happens during
 		/// construction.
 		/// </summary>
+		/// <summary>
+		/// For the XML serializer.
+		/// </summary>
+		private MenuStorageRowItem()
+		{
+		}
+
+		/// <summary>
+		/// A cell read from a saved file gets its slot when its row joins its menu.
+		/// </summary>
+		internal void SetSlotDefinition(SlotDefinition SlotDef)
+		{
+			_slotDef = SlotDef;
+		}
+
 		public MenuStorageRowItem(SlotDefinition SlotDef)
 		{
 			_slotDef = SlotDef;
@@ -552,11 +567,13 @@ namespace BRANELOR.Cyrarex.Core
 		}
 
 		/// <summary>
-		/// The highlight follows the evaluated value: evaluates the cell again.
+		/// The highlight follows the evaluated value: evaluates the cell again and checks it (a cell
+		/// is checked only once evaluated).
 		/// </summary>
 		internal void UpdateHighLight()
 		{
 			Evaluate();
+			ValidateConstraints();
 		}
 
 		#endregion

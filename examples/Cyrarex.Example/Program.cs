@@ -30,6 +30,8 @@ namespace Cyrarex.Example
                     return PlotCommands.Run(args);
                 case "model":
                     return ModelCommands.Model(args);
+                case "menus":
+                    return MenuCommands.Menus(args);
                 case "units":
                     return UnitsCommands.Units(args);
                 case "eval":

@@ -11,8 +11,10 @@ namespace Cyrarex.Tests
 {
     /// <summary>
     /// 008 Core, keyword files: the template rules, parsing, checks, writing back, queries and the
-    /// dependency scan, with the template data embedded in BRANELOR.Cyrarex.Core.
+    /// dependency scan, with the template data embedded in BRANELOR.Cyrarex.Core. One collection with
+    /// MenuTests: the templates are static and loaded once, not by two tests at the same time.
     /// </summary>
+    [Collection("Keyword templates")]
     public class CoreTests : IDisposable
     {
         private const string Sample =
@@ -91,7 +93,7 @@ namespace Cyrarex.Tests
             Assert.NotNull(KeywordTemplateInfo.KeywordTemplates.FindKeywordFileSectionSyntax("$GEOMETRY"));
             Assert.NotNull(KeywordTemplateInfo.KeywordTemplates.FindGenerationRules("GEOMETRY"));
             Assert.Null(KeywordTemplateInfo.KeywordTemplates.FindKeywordFileSectionSyntax("$NOSUCHSECTION"));
-            Assert.Equal(new[] { "BUOY", "LINE" }, KeywordTemplate_Keywords("GEOMETRY"));
+            Assert.Equal(new[] { "BUOY", "LINE", "SETS" }, KeywordTemplate_Keywords("GEOMETRY"));
         }
 
         private static IEnumerable<string> KeywordTemplate_Keywords(string section)

@@ -82,7 +82,7 @@ namespace Cyrarex.Tests
             MenuDM lines = menus.Children.Single().Children.Single();
             Func<string> rows = () => string.Join("|", lines.Children.Select(r => r.ToCSVText(false)));
 
-            Assert.Equal(new[] { "Name", "Length", "Diameter" }, lines.Columns.Select(c => c.Name));
+            Assert.Equal(new[] { "Name", "Length", "Diameter", "Type" }, lines.Columns.Select(c => c.Name));
             Assert.Equal("L1,100,0.5|L2,250mm", rows());
 
             lines.AddRow(new[] { "L3", "300", "0.4" });
