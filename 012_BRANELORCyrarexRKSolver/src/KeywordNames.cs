@@ -1,8 +1,9 @@
 namespace BRANELOR.Cyrarex.RKSolver
 {
     // The names of the keyword-file sections and entries that the mesh definition (FEMeshDef.*.cs)
-    // reads. Each name is its own value (upper case where the code spells it otherwise; a yes is YES); the keyword
-    // templates of 008 (BRANELOR.Cyrarex.Core) must use the same names for these entries to be found.
+    // reads. A name the code spells out (FEMeshDef.3's notes: LENGTH_1, WIDTH_1, LENGTH_T, THICKNESS,
+    // HEIGHT_2; a yes is YES) is that name; every other name is its own value. The keyword templates
+    // of 008 (BRANELOR.Cyrarex.Core, data/*.KeywordSyntax.xml) hold the same names.
 
     /// <summary>Entries of the rigid-body and taper mesh keywords (FEMeshDef.3.cs).</summary>
     internal static class RKKeywords
@@ -26,7 +27,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         internal const string RKSOLVER_FEMESH_NODE_EXPAND_FACTOR_M = "RKSOLVER_FEMESH_NODE_EXPAND_FACTOR_M";
         internal const string RKSOLVER_FEMESH_NODE_FLAT = "RKSOLVER_FEMESH_NODE_FLAT";
         internal const string RKSOLVER_FEMESH_NODE_GEOMSET_NAME = "RKSOLVER_FEMESH_NODE_GEOMSET_NAME";
-        internal const string RKSOLVER_FEMESH_NODE_HEIGHT_2 = "RKSOLVER_FEMESH_NODE_HEIGHT_2";
+        internal const string RKSOLVER_FEMESH_NODE_HEIGHT_2 = "HEIGHT_2";
         internal const string RKSOLVER_FEMESH_NODE_INNERRADIUS = "RKSOLVER_FEMESH_NODE_INNERRADIUS";
         internal const string RKSOLVER_FEMESH_NODE_LENGTH = "RKSOLVER_FEMESH_NODE_LENGTH";
         internal const string RKSOLVER_FEMESH_NODE_RADIUS = "RKSOLVER_FEMESH_NODE_RADIUS";
@@ -45,11 +46,11 @@ namespace BRANELOR.Cyrarex.RKSolver
         internal const string RKSOLVER_FEMESH_RECT_CSRIGID = "RKSOLVER_FEMESH_RECT_CSRIGID";
         internal const string RKSOLVER_FEMESH_RECT_GEOMSET_NAME = "RKSOLVER_FEMESH_RECT_GEOMSET_NAME";
         internal const string RKSOLVER_FEMESH_RECT_HEIGHT_1 = "RKSOLVER_FEMESH_RECT_HEIGHT_1";
-        internal const string RKSOLVER_FEMESH_RECT_LENGTH_1 = "RKSOLVER_FEMESH_RECT_LENGTH_1";
+        internal const string RKSOLVER_FEMESH_RECT_LENGTH_1 = "LENGTH_1";
         internal const string RKSOLVER_FEMESH_RECT_LENGTH_2 = "RKSOLVER_FEMESH_RECT_LENGTH_2";
-        internal const string RKSOLVER_FEMESH_RECT_LENGTH_T = "RKSOLVER_FEMESH_RECT_LENGTH_T";
-        internal const string RKSOLVER_FEMESH_RECT_THICKNESS = "RKSOLVER_FEMESH_RECT_THICKNESS";
-        internal const string RKSOLVER_FEMESH_RECT_WIDTH_1 = "RKSOLVER_FEMESH_RECT_WIDTH_1";
+        internal const string RKSOLVER_FEMESH_RECT_LENGTH_T = "LENGTH_T";
+        internal const string RKSOLVER_FEMESH_RECT_THICKNESS = "THICKNESS";
+        internal const string RKSOLVER_FEMESH_RECT_WIDTH_1 = "WIDTH_1";
         internal const string RKSOLVER_FEMESH_TWO_HEIGHTS = "RKSOLVER_FEMESH_TWO_HEIGHTS";
         internal const string RKSOLVER_FEMESH_TWO_HIN = "RKSOLVER_FEMESH_TWO_HIN";
         internal const string RKSOLVER_FEMESH_TWO_HO = "RKSOLVER_FEMESH_TWO_HO";
