@@ -83,7 +83,8 @@ namespace Cyrarex.Tests
         public void TemplatesLoadAndValidate()
         {
             Assert.True(KeywordTemplateInfo.LoadRules());
-            Assert.Equal(new[] { "DYNAMIC", "GEOMETRY", "Input", "STATIC" }, KeywordTemplateInfo.KnownSectionNames.OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal(new[] { "*ENDLINE_DEF", "DYNAMIC", "ENVIRONMENT", "GEOMETRY", "HYDRO_PROPERTY", "INTERNAL_FLUID_PROPERTY", "Input", "MESH", "NODE", "PART", "Restraints&Loads", "STATIC", "USERDEF_PROFILE" },
+                KeywordTemplateInfo.KnownSectionNames.OrderBy(n => n, StringComparer.Ordinal));
 
             var messages = new List<string>();
             Assert.True(KeywordTemplateInfo.ValidateRules(messages), string.Join("\n", messages));
@@ -284,6 +285,43 @@ namespace Cyrarex.Tests
             StorageConstraintHelper.EvaluateCommon("=[2*]", parameters, UnitSystem.Metric, KeywordEntrySyntaxDimension.None, out valid, out evaluated, out error, out equation);
             Assert.False(valid);
             Assert.NotEmpty(error);
+        }
+
+        // The sections, keywords and entries the model description of 012 (FEMeshDef, LinesDefs,
+        // ProfilesDef) reads: a file written with them checks clean, each keyword is found as
+        // 012 asks for it (keyword, section) and each entry stands under the name 012 looks up.
+        [Fact]
+        public void SectionsTheModelDescriptionReadsCheckCleanAndGiveTheirEntriesByName()
+        {
+            var read = new[]
+            {
+                new[] { "NODE", "NODE", " NODE=1, STEELX_Z=0, STEELY_X=10, STEELZ_YZERO=0" },
+                new[] { "ELEM", "NODE", " E_START=1, E_END=4, ISKIP=1" },
+                new[] { "AUXB", "NODE", " ORIGINAL=B1, ORIGINAL_NEW=B2\n 1 2\n ORIGINAL=B3, ORIGINAL_NEW=B4\n 3" },
+                new[] { "GEOMETRIC", "PART", " RKSOLVER_FEMESH_RECT_GEOMSET_NAME=G1, LENGTH_1=5, WIDTH_1=2, THICKNESS=0.1" },
+                new[] { "HYDRO_GENERAL", "MESH", " DEPTH=100, DENSITY=1025, GRAVITY=9.81" },
+                new[] { "GUIDE_SURFACES", "MESH", " GAUGE_WAVE=1, X_MIN=0, X_MAX=1, ANGLE=30" },
+                new[] { "CURRENTLOAD", "ENVIRONMENT", " MAX_CURRENT=2, WATER_DEPTH=100" },
+                new[] { "HYDRO_SET", "HYDRO_PROPERTY", " DIACOEFFICIENT=0.5, LOADCOEF=1" },
+                new[] { "INTERNAL_FLUID_SET", "INTERNAL_FLUID_PROPERTY", " SETNAME=S1, ID=0.2, DENSITY=800" },
+                new[] { "$NFL", "Restraints&Loads", " NODL=2, ITDI=1, EF=100" },
+                new[] { "BODY", "USERDEF_PROFILE", " BODY=1, FILESOURCE=FILENAME, FILENAME=body.prf" },
+                new[] { "*LINE_DEF", "*ENDLINE_DEF", " DEFINE=L1, END_TYPE=FIXED, LEN=100, HEAD_END=PINNED, HEADX=0" },
+            };
+            string text = string.Join("\n", read.GroupBy(r => r[1]).Select(section =>
+                "$" + section.Key + "\n" + string.Join("\n", section.Select(r => "*" + r[0].TrimStart('*') + "\n" + r[2]))));
+            KeywordFileStorage file = Parse(text);
+
+            Assert.Empty(file.ValidateSyntax(_dir));
+            foreach (string[] r in read)
+            {
+                // NAME=value stands under NAME; a list (AUXB's ELEMENT) gives an entry per item
+                var expected = r[2].Split('\n').Select(l => l.Contains("=") ? l.Split(',').Select(e => e.Trim().Split('=')[0]).ToList()
+                                                                          : l.Trim().Split(' ').Select(e => "ELEMENT").ToList());
+                var lines = file.FindFirstKeywordStorage(r[0], r[1]).GetMatchedLineList();
+                Assert.Equal(expected, lines.Select(line => line.Content.Select(e => e.EntrySyntax.Name).ToList()));
+            }
+            Assert.Equal(new[] { "5" }, Values(file, "GEOMETRIC", "PART", "LENGTH_1"));
         }
 
         // Job 6: the dependency scan of a file and of a parsed document.
