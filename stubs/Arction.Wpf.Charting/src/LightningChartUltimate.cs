@@ -78,12 +78,8 @@ namespace Arction.Wpf.Charting
     {
         public WpfFont(string family, double size)
         {
-            Family = family;
-            Size = size;
         }
 
-        public string Family { get; }
-        public double Size { get; }
         public bool Bold { get; set; }
     }
 
