@@ -142,12 +142,7 @@ namespace Arction.Wpf.Charting
     {
         public PaletteStep(ValueRangePalette palette, Color color, double maxValue)
         {
-            Color = color;
-            MaxValue = maxValue;
         }
-
-        public Color Color { get; }
-        public double MaxValue { get; }
     }
 
     /// <summary>The chart control.</summary>

@@ -157,15 +157,8 @@ namespace Arction.Wpf.Charting.Series3D
 
     public class Size3D
     {
-        public double Width { get; private set; }
-        public double Height { get; private set; }
-        public double Depth { get; private set; }
-
         public void SetValues(double width, double height, double depth)
         {
-            Width = width;
-            Height = height;
-            Depth = depth;
         }
     }
 
