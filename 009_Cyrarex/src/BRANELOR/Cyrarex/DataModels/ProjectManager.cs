@@ -10,11 +10,11 @@ using BRANELOR.Cyrarex.DataModels.FileModels;
 namespace BRANELOR.Cyrarex.DataModels
 {
     /// <summary>
-    /// The application's project manager: the open project (its file and root folder, whose
-    /// folder models it keeps up to date), the file-system items handed to the models, and the
-    /// restart, inheritance and reference relations between keyword files, read from the files
-    /// with DependencyParser and kept in MasterSlaveStorage (master: a file; slaves: the files it
-    /// depends on).
+    /// Stands in for the main application's project manager: the file-system items handed to the
+    /// models, and the restart, inheritance and reference relations between keyword files, read
+    /// from the files with DependencyParser and kept in MasterSlaveStorage (master: a file; slaves:
+    /// the files it depends on). Opening a project is the main application's job, so no project
+    /// is open here: every file is outside one and no project folder model is kept.
     /// </summary>
     public static class ProjectManager
     {
@@ -23,7 +23,6 @@ namespace BRANELOR.Cyrarex.DataModels
         private static readonly MasterSlaveStorage _restarts = new MasterSlaveStorage();
         private static readonly MasterSlaveStorage _inheritances = new MasterSlaveStorage();
         private static readonly MasterSlaveStorage _references = new MasterSlaveStorage();
-        private static ManagedFolderDM _rootFolderDM;
         private static int _addRemoveProcessing;
 
         /// <summary>
@@ -36,35 +35,13 @@ namespace BRANELOR.Cyrarex.DataModels
         /// </summary>
         public static event EventHandler<FilesNotificationEventArgs> ReferenceRelationsChanged;
 
-        /// <summary>
-        /// Raised with the full paths of the items found in a folder when it is first populated or
-        /// found later.
-        /// </summary>
-        public static event EventHandler<FilesNotificationEventArgs> FilesAdded;
+        public static string ProjectFileName { get; }
 
-        public static string ProjectFileName { get; private set; }
-
-        public static string RootFolder { get; private set; } = string.Empty;
+        public static string RootFolder { get; } = string.Empty;
 
         public static bool IsInitialized
         {
             get { return ProjectFileName != null; }
-        }
-
-        /// <summary>
-        /// Opens a project: its folder becomes the root folder, whose model is populated.
-        /// </summary>
-        public static ManagedFolderDM OpenProject(string projectFileName)
-        {
-            lock (_sync)
-            {
-                ProjectFileName = Path.GetFullPath(projectFileName);
-                RootFolder = Path.GetDirectoryName(ProjectFileName);
-                _items.Clear();
-                _rootFolderDM = new ManagedFolderDM(RootFolder);
-            }
-            _rootFolderDM.EnsurePopulation(true);
-            return _rootFolderDM;
         }
 
         public static bool ItemExists(string path)
@@ -74,23 +51,20 @@ namespace BRANELOR.Cyrarex.DataModels
 
         public static bool IsProjectFileOrFolder(string path)
         {
-            return IsInitialized && FindProjectItem(path) != null;
+            return false;
         }
 
         /// <summary>
-        /// The model of the given file: the project's own item for a file in the project, else one
-        /// model per file outside it. Null when the file does not exist.
+        /// The model of the given file: one per file outside a project. Null when the file does not exist.
         /// </summary>
         public static FSItemBase GetOrCreateFSItem(string fileName)
         {
             if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
                 return null;
             string fullName = Path.GetFullPath(fileName);
-            FSItemBase item = FindProjectItem(fullName);
-            if (item != null)
-                return item;
             lock (_sync)
             {
+                FSItemBase item;
                 if (!_items.TryGetValue(fullName, out item))
                 {
                     item = new UnManagedFileDM(fullName);
@@ -173,45 +147,20 @@ namespace BRANELOR.Cyrarex.DataModels
         }
 
         /// <summary>
-        /// Items gone from a folder: the folder's model drops them.
+        /// A folder's scan found items gone (RemoveHandlerToFolderUpdates), found on first population
+        /// (RaiseFolderUpdated) or later (RaiseFilesAdded): the project's folder models would take
+        /// them; with no project open there are none.
         /// </summary>
         public static void RemoveHandlerToFolderUpdates(string folder, string[] removedNames)
         {
-            ManagedFolderDM folderDM = FindProjectItem(folder) as ManagedFolderDM;
-            if (folderDM != null && removedNames.Length > 0)
-                folderDM.RemoveItems(removedNames);
         }
 
-        /// <summary>
-        /// Items found when a folder is first populated: the folder's model takes them.
-        /// </summary>
         public static void RaiseFolderUpdated(string folder, string[] addedNames)
         {
-            ManagedFolderDM folderDM = FindProjectItem(folder) as ManagedFolderDM;
-            if (folderDM != null && addedNames.Length > 0)
-                folderDM.AddItems(addedNames);
         }
 
-        /// <summary>
-        /// Items found in a folder later: the folder's model takes them and FilesAdded tells.
-        /// </summary>
         public static void RaiseFilesAdded(string folder, string[] addedNames)
         {
-            RaiseFolderUpdated(folder, addedNames);
-            FilesAdded?.Invoke(null, new FilesNotificationEventArgs(addedNames.Select(n => Path.Combine(folder, n))));
-        }
-
-        private static FSItemBase FindProjectItem(string path)
-        {
-            ManagedFolderDM root = _rootFolderDM;
-            if (root == null || string.IsNullOrEmpty(path))
-                return null;
-            string fullName = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-            if (fullName.Equals(root.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
-                return root;
-            if (!fullName.StartsWith(RootFolder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
-                return null;
-            return root.FindSubItem(fullName.Substring(RootFolder.Length + 1));
         }
 
         private static void SetRelations(string fileName, IEnumerable<string> restarts, IEnumerable<string> inheritances, IEnumerable<string> references, bool includeSelf)
