@@ -70,8 +70,8 @@ namespace BRANELOR.Cyrarex.RKSolver
             double distance;
             if (Name == null || !owner.FeaturesMap.TryGetValue(Name, out distance))
                 return;
-            int ownerNode = owner.NodeNumberAt(distance);
-            int otherNode = Line.NodeNumberAt(distance - Offset);
+            int ownerNode = owner.FindNode(distance);
+            int otherNode = Line.FindNode(distance - Offset);
             if (ownerNode >= 0 && otherNode >= 0)
                 model.AddNodeEquivalent(ownerNode, otherNode);
         }

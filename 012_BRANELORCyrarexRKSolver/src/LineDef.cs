@@ -1190,7 +1190,6 @@ namespace BRANELOR.Cyrarex.RKSolver
         #region Members the line parser (LinesDefs) calls
 
         private readonly List<LineConnection> connections = new List<LineConnection>();
-        private readonly Dictionary<string, string> materialProperties = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         internal string GetLineName()
         {
@@ -1225,18 +1224,9 @@ namespace BRANELOR.Cyrarex.RKSolver
             this.CompleteSections();
         }
 
-        /// <summary>A *MATERIAL_DEF_MANS property of the line, kept by name.</summary>
+        /// <summary>A *MATERIAL_DEF_MANS property of the line: nothing in the model description reads it.</summary>
         internal void UpdateMaterialProperty(string property, string value)
         {
-            if (property != null)
-            {
-                this.materialProperties[property] = value;
-            }
-        }
-
-        internal IDictionary<string, string> MaterialProperties
-        {
-            get { return this.materialProperties; }
         }
 
         internal void ConnectLine(LineDef otherLine, LineConnection.ConnectionType type, string connectionName)
@@ -1297,7 +1287,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         }
 
         /// <summary>The number of the node nearest to the given distance along the line, or -1.</summary>
-        internal int NodeNumberAt(double distance)
+        internal int FindNode(double distance)
         {
             if (!this.FirstNodeNumber.HasValue)
             {
@@ -1358,11 +1348,6 @@ namespace BRANELOR.Cyrarex.RKSolver
         internal Vector3d ModelPointAt(double distance)
         {
             return this.Position(distance);
-        }
-
-        internal int FindNode(double distance)
-        {
-            return this.NodeNumberAt(distance);
         }
 
         /// <summary>The cable holding the node, whether the node ends a cable, and its distance along the cable.</summary>
