@@ -34,11 +34,6 @@ namespace BRANELOR.Cyrarex.DynDispImage
         #endregion
 
         #region Constructors
-        public BRANELORDynDispImage()
-            : this(null, ViewTypes.View3D)
-        {
-        }
-
         /// <param name="elementValueSource">The force values for element colouring; may be null.</param>
         /// <param name="defaultView">The view each new model is first shown in.</param>
         public BRANELORDynDispImage(IElementValueSource elementValueSource, ViewTypes defaultView)

@@ -6,11 +6,8 @@ namespace BRANELOR.Cyrarex.Controls
     /// </summary>
     public class ModelViewPropertiesHelper
     {
-        private readonly ModelViewUC _modelView;
-
         public ModelViewPropertiesHelper(ModelViewUC modelView)
         {
-            _modelView = modelView;
         }
     }
 }
