@@ -6,19 +6,9 @@ using BRANELOR.Cyrarex.DataModels;
 /// </summary>
 abstract class WaveBase
 {
-    private readonly WaveTypes m_waveType;
-
+    /// <param name="waveType">The type of wave this object describes.</param>
     protected WaveBase(WaveTypes waveType)
     {
-        m_waveType = waveType;
-    }
-
-    /// <summary>
-    /// The type of wave this object describes.
-    /// </summary>
-    public WaveTypes WaveType
-    {
-        get { return m_waveType; }
     }
 
     /// <summary>

@@ -195,7 +195,6 @@ namespace BRANELOR.Cyrarex.RKSolver
         private readonly Vector3d start;
         private readonly Vector3d end;
         private readonly List<PipeDescription> passes;
-        private readonly List<double> nodePositions;
 
         public PipelineDescription(Vector3d start, Vector3d end, List<PipeDescription> passes, List<double> nodePositions,
                                    bool hasSeabed, double seabedSlope, double seabedDirection)
@@ -203,16 +202,9 @@ namespace BRANELOR.Cyrarex.RKSolver
             this.start = start;
             this.end = end;
             this.passes = passes ?? new List<PipeDescription>();
-            this.nodePositions = nodePositions ?? new List<double>();
-            HasSeabed = hasSeabed;
-            SeabedSlope = seabedSlope;
-            SeabedDirection = seabedDirection;
             Problem = this.passes.Count == 0 ? PipelineProblem.NoSections : PipelineProblem.None;
         }
 
-        public bool HasSeabed { get; private set; }
-        public double SeabedSlope { get; private set; }
-        public double SeabedDirection { get; private set; }
         public PipelineProblem Problem { get; private set; }
 
         public int NumCables

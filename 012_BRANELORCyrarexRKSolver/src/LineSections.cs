@@ -30,14 +30,9 @@ namespace BRANELOR.Cyrarex.RKSolver
         private double? middleElementLength;
         private LineDef owner;
 
+        /// <param name="entityGuid">The section's entity id: nothing reads it.</param>
         public Section(string name, double startPosition, double? endPosition, double startElementLength,
-                       double? middleElementLength, double? endElementLength, MeshSpacer.MeshRatio meshRatio)
-            : this(name, startPosition, endPosition, startElementLength, middleElementLength, endElementLength, meshRatio, null)
-        {
-        }
-
-        public Section(string name, double startPosition, double? endPosition, double startElementLength,
-                       double? middleElementLength, double? endElementLength, MeshSpacer.MeshRatio meshRatio, string entityGuid)
+                       double? middleElementLength, double? endElementLength, MeshSpacer.MeshRatio meshRatio, string entityGuid = null)
         {
             CableDefinitionName = name;
             StartPosition = startPosition;
@@ -46,11 +41,9 @@ namespace BRANELOR.Cyrarex.RKSolver
             this.middleElementLength = middleElementLength;
             EndElementLength = endElementLength;
             this.meshRatio = meshRatio;
-            EntityGuid = entityGuid;
         }
 
         public string CableDefinitionName { get; private set; }
-        public string EntityGuid { get; private set; }
         public double StartPosition { get; set; }
         public double? EndPosition { get; set; }
         public double StartElementLength { get; private set; }
