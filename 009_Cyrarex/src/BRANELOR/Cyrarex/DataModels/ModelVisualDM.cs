@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using BRANELOR.Cyrarex.DynDispImage;
 using BRANELOR.Cyrarex.RKSolver;
 using BRANELOR.Cyrarex.RKSolver.Database;
+using BRANELOR.Cyrarex.Util;
 
 namespace BRANELOR.Cyrarex.DataModels
 {
@@ -14,7 +15,7 @@ namespace BRANELOR.Cyrarex.DataModels
     /// the file's model description, the element force source of its results, the frames and times
     /// of its motions database (the .dbm beside it), and the state of the animation through them.
     /// </summary>
-    public class ModelVisualDM : INotifyPropertyChanged
+    public class ModelVisualDM : PropertyChangeNotifier
     {
         private readonly KeywordFileDM keywordFile;
         private readonly ModelForceValuesSource modelForceValuesSource = new ModelForceValuesSource();
@@ -48,8 +49,6 @@ namespace BRANELOR.Cyrarex.DataModels
             ((INotifyPropertyChanged)keywordFile).PropertyChanged += OnKeywordFilePropertyChanged;
             UpdateVisualModel();
         }
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         #region Model and results
 
@@ -423,11 +422,6 @@ namespace BRANELOR.Cyrarex.DataModels
             field = value;
             SendPropertyChanged(propertyName);
             return true;
-        }
-
-        private void SendPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }
