@@ -102,35 +102,6 @@ namespace BRANELOR.Cyrarex.MathsParser
             }
         }
 
-        /// <summary>
-        /// Two values are equal when they have the same type and the same value.
-        /// </summary>
-        public override bool Equals(object obj)
-        {
-            EqValue other = obj as EqValue;
-            if (other == null || other.Type != Type)
-            {
-                return false;
-            }
-
-            switch (Type)
-            {
-                case ElementType.numerical:
-                    return _doubleValue.Equals(other._doubleValue);
-                case ElementType.logical:
-                    return _booleanValue == other._booleanValue;
-                case ElementType.stringconst:
-                    return string.Equals(_stringValue, other._stringValue);
-                default:
-                    return true;
-            }
-        }
-
-        public override int GetHashCode()
-        {
-            return Type.GetHashCode() ^ (StringValue ?? string.Empty).GetHashCode();
-        }
-
         public override string ToString()
         {
             return StringValue;

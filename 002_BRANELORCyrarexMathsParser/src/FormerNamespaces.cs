@@ -1,6 +1,6 @@
 // <summary>The former namespaces of the maths parser</summary>
-// Keyword and data-model files (008 Constraint.cs, 009 KeywordModelEn.cs, JonswapGammaWave.cs,
-// TimeStepKeyword.cs, VesselDataInfo.cs) still import these namespaces, though they use no type
+// Data-model files (009 KeywordModelEn.cs, JonswapGammaWave.cs, TimeStepKeyword.cs,
+// VesselDataInfo.cs) still import these namespaces, though they use no type
 // from them; the types now live in BRANELOR.Cyrarex.MathsParser. A namespace is known to a
 // referencing assembly only through a type in it, hence one documentation class in each.
 

@@ -13,7 +13,6 @@ namespace BRANELOR.Cyrarex.Util
         {
             _reporter = reporter;
             MachineLabel = machineLabel;
-            ServiceDescriptors = serviceDescriptors;
         }
 
         public event EventHandler<ServiceDiscoveryEventArgs> ServiceOnline;
@@ -22,20 +21,14 @@ namespace BRANELOR.Cyrarex.Util
 
         public string MachineLabel { get; private set; }
 
-        public ServiceDescriptor[] ServiceDescriptors { get; private set; }
-
-        public bool IsRunning { get; private set; }
-
         public void Start()
         {
-            IsRunning = true;
             if (_reporter != null)
                 _reporter.DebugReport("[DirectDiscovery] started for {0} (stand-in: no direct discovery server)", MachineLabel);
         }
 
         public void Stop()
         {
-            IsRunning = false;
         }
     }
 }

@@ -8,18 +8,12 @@ namespace BRANELOR.Cyrarex.Util
 {
     public class DiscoveryManagementServiceClient
     {
+        private readonly string _target;
+
         public DiscoveryManagementServiceClient(string version, string service, int attempt)
         {
-            Version = version;
-            Service = service;
-            Attempt = attempt;
+            _target = service + " " + version;
         }
-
-        public string Version { get; private set; }
-
-        public string Service { get; private set; }
-
-        public int Attempt { get; private set; }
 
         public void RegisterService(string address)
         {
@@ -47,7 +41,7 @@ namespace BRANELOR.Cyrarex.Util
 
         private EndpointNotFoundException Unreachable()
         {
-            return new EndpointNotFoundException("No discovery management service for " + Service + " " + Version + ".");
+            return new EndpointNotFoundException("No discovery management service for " + _target + ".");
         }
     }
 }

@@ -8,17 +8,12 @@ namespace BRANELOR.Cyrarex.Util
     public static class DoubleComparer
     {
         /// <summary>
-        /// The tolerance used when the caller gives none.
-        /// </summary>
-        public const double DefaultTolerance = 1e-6;
-
-        /// <summary>
-        /// True when a and b differ by no more than the default tolerance, taken relative to the
-        /// larger magnitude once that exceeds 1. Also callable as a.AlmostEquals(b).
+        /// True when a and b differ by no more than 1e-6, taken relative to the larger magnitude
+        /// once that exceeds 1. Also callable as a.AlmostEquals(b).
         /// </summary>
         public static bool AlmostEquals(this double a, double b)
         {
-            return AlmostEquals(a, b, DefaultTolerance);
+            return AlmostEquals(a, b, 1e-6);
         }
 
         /// <summary>

@@ -3,18 +3,9 @@ using System;
 namespace BRANELOR.Cyrarex.Util
 {
     /// <summary>
-    /// What FileMonitor saw: the watched file and whether it exists now.
+    /// The arguments of FileMonitor's events; ConfigFile's handler reads none.
     /// </summary>
     public class FileMonitorEventArgs : EventArgs
     {
-        public FileMonitorEventArgs(string filePath, bool exists)
-        {
-            FilePath = filePath;
-            Exists = exists;
-        }
-
-        public string FilePath { get; private set; }
-
-        public bool Exists { get; private set; }
     }
 }

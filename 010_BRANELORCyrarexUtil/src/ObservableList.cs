@@ -53,21 +53,13 @@ namespace BRANELOR.Cyrarex.Util
         }
 
         /// <summary>
-        /// Removes the items from index to the end.
+        /// Removes the items from index to the end, without passing each through RemoveItem, and
+        /// notifies once.
         /// </summary>
         public void RemoveRange(int index)
         {
-            RemoveRange(index, Count - index);
-        }
-
-        /// <summary>
-        /// Removes count items from index, without passing each through RemoveItem, and
-        /// notifies once.
-        /// </summary>
-        public void RemoveRange(int index, int count)
-        {
             CheckReentrancy();
-            for (int i = 0; i < count; i++)
+            while (Count > index)
             {
                 Items.RemoveAt(index);
             }

@@ -5,10 +5,6 @@ namespace BRANELOR.Cyrarex.Util
     /// </summary>
     public enum RegistryRootKeys : uint
     {
-        HKCR = 0x80000000,
-        HKCU = 0x80000001,
-        HKLM = 0x80000002,
-        HKU = 0x80000003,
-        HKCC = 0x80000005
+        HKLM = 0x80000002
     }
 }

@@ -8,15 +8,13 @@ using System.Threading;
 
 namespace Wintellect.Threading.ResourceLocks
 {
-    /// <summary>A lock that hands out read and write access, each released by disposing the returned object.</summary>
+    /// <summary>A lock interface; AnalysisMonitor only names it (a using alias), so it holds no member.</summary>
     public interface IConcurrentLock
     {
-        IDisposable WaitToRead();
-        IDisposable WaitToWrite();
     }
 
     /// <summary>Base of the locks: many readers or one (re-entrant) writer; with exclusive reads, one holder at a time.</summary>
-    public abstract class ResourceLock : IConcurrentLock, IDisposable
+    public abstract class ResourceLock : IDisposable
     {
         private readonly object _gate = new object();
         private readonly bool _exclusiveReads;
@@ -65,7 +63,7 @@ namespace Wintellect.Threading.ResourceLocks
                 return _writerThread == 0 && _readers.Count == 0;
         }
 
-        public virtual void Dispose()
+        public void Dispose()
         {
         }
 
