@@ -137,7 +137,6 @@ namespace BRANELOR.Cyrarex.MathsParser
         /// <returns>The root element, or null with the error set.</returns>
         internal static EqElement Parse(string expression, out string error)
         {
-            error = string.Empty;
             List<EqFragment> fragments = Tokenise(expression ?? string.Empty, out error);
             if (fragments == null)
             {
