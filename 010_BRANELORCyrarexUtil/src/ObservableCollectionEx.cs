@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 
@@ -11,17 +10,6 @@ namespace BRANELOR.Cyrarex.Util
     /// </summary>
     public class ObservableCollectionEx<T> : ObservableCollection<T> where T : IObservedObject
     {
-        public ObservableCollectionEx()
-        {
-        }
-
-        public ObservableCollectionEx(IEnumerable<T> items)
-            : base(items)
-        {
-            foreach (T item in this)
-                Observe(item);
-        }
-
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
