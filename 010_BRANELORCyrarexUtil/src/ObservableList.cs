@@ -25,11 +25,6 @@ namespace BRANELOR.Cyrarex.Util
         {
         }
 
-        public ObservableList(List<T> list)
-            : base(list)
-        {
-        }
-
         /// <summary>
         /// Adds each item in turn, as Add does.
         /// </summary>
