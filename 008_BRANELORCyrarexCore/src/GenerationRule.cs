@@ -248,7 +248,7 @@ namespace BRANELOR.Cyrarex.Core
 			}
 
 			ImportMapper importContext = new ImportMapper(this, keywordUsage, menuUsage, _menuLookupTables, this.MapParam, userParameters);
-			bool Cont = !(importContext.Errors && importAlwaysMaps != null && importAlwaysMaps.Count == 0);
+			bool Cont = !(!importContext.IsInProgress() && importAlwaysMaps != null && importAlwaysMaps.Count == 0);
 			while (Cont)
 			{
 				importContext.StartPass(targetGuiFileSection);
@@ -259,14 +259,14 @@ namespace BRANELOR.Cyrarex.Core
 				}
 				importContext.EndPass(targetGuiFileSection); //Link lookups
 				importContext.AddMenuItemsForActivedLookups();
-				Cont = !importContext.Errors;
+				Cont = importContext.IsInProgress();
 			}
 
 			if (includeEmptyMenus)
 			{
 				foreach (var menudefKeyVal in menuUsage.Where(e => !IsReferenceOnlyMenu(e.Key) && targetGuiFileSection.GetMenuStorage(e.Value) == null))
 				{
-					importContext.CreateDummyMenuEntry(targetGuiFileSection, menudefKeyVal.Key);
+					importContext.GetMenuStorage(targetGuiFileSection, menudefKeyVal.Key);
 				}
 			}
 
@@ -453,7 +453,7 @@ namespace BRANELOR.Cyrarex.Core
 				{
 					bool addedSomethingInRecursion = false;
 
-					KeywordStorageContainer clonedSyntaxLine = (KeywordStorageContainer)(((KeywordStorageContainer)thisLineAndStorage).Clone());
+					KeywordStorageContainer clonedSyntaxLine = (KeywordStorageContainer)(((KeywordStorageContainer)thisLineAndStorage).FullContainerClone(false));
 
 					KeywordStorageBase leafNode = clonedSyntaxLine.GetLastStorageTreeLeaf();
 					if (!(leafNode is KeywordStorageContainer))
@@ -481,13 +481,13 @@ namespace BRANELOR.Cyrarex.Core
 					Tuple<KeywordStorageContainer, KeywordStorageBase> re_clone = Keyword.Clone(clonedSyntaxLine);
 
 					//This change stops a possible crash when no data is run for a line
-					if (requiresMaps && !contextForThisLine.DataMatched(KeywordId))
+					if (requiresMaps && !contextForThisLine.IsInProgress())
 						return; //We have to exit out all the way.
 
 					addedSomethingInRecursion = false;
 					MenuStorageHelper childContext = Context.Clone();
 					FillInKeywordStorage(Keyword, KeywordId, ref childContext, ref addedSomethingInRecursion, unitSystem);
-					if (addedSomethingInRecursion || !childContext.DataMatched(KeywordId))
+					if (addedSomethingInRecursion || !childContext.IsInProgress())
 					{ 
 						Context = childContext;
 						AddedSomething = true;

@@ -664,14 +664,6 @@ namespace BRANELOR.Cyrarex.Core
         }
 
         /// <summary>
-        /// Marks a menu whose whole content was migrated from keywords: no cell counts as mapped.
-        /// </summary>
-        internal void FlagFaulty()
-        {
-            ClearAllErrorStateToUnmapped();
-        }
-
-        /// <summary>
         /// True when every row has an empty first (name) cell.
         /// </summary>
         internal bool HasEmptyNameCellsOnly()

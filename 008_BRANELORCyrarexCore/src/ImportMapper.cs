@@ -338,7 +338,7 @@ namespace BRANELOR.Cyrarex.Core
           if (mdef.Type != MenuDefinitionType.Item1D && mstore != null)
           {
             //Faulty Storage - whole Menu Defnition Migrated
-            mstore.FlagFaulty();
+            mstore.ClearAllErrorStateToUnmapped();
           }
 
           toBeWrittenMenus.Add(menuId);
@@ -450,12 +450,6 @@ namespace BRANELOR.Cyrarex.Core
     private GuiFileSectionStorage m_importTarget;
     private List<byte> m_activatedLookups = new List<byte>();
 
-    /// <summary>True once nothing is left to import.</summary>
-    internal bool Errors
-    {
-      get { return !IsInProgress(); }
-    }
-
     /// <summary>Evaluates the map params on the values of this pass, then runs the always-run maps
     /// and the maps of the keywords whose values the pass holds.</summary>
     internal void StartPass(GuiFileSectionStorage importTarget)
@@ -500,12 +494,6 @@ namespace BRANELOR.Cyrarex.Core
       m_activatedLookups.Clear();
     }
 
-    /// <summary>Gives a menu that received nothing its empty storage.</summary>
-    internal void CreateDummyMenuEntry(GuiFileSectionStorage importTarget, byte menuId)
-    {
-      GetMenuStorage(importTarget, menuId);
-    }
-
     internal void PassValueToGui(MenuItem item, string value, bool containsDefaultedValues) { AddMenuPropagatedValue(item, value, false); }
     internal void SetMenu(MenuItem item, string value, bool isBackwardCompatible) { AddMenuPropagatedValue(item, value, false); }
 
@@ -515,7 +503,6 @@ namespace BRANELOR.Cyrarex.Core
       if (keywordHit && !string.IsNullOrEmpty(value))
         AddMenuPropagatedValue(item, value, false);
     }
-
 
     /// <summary>Consumes the keyword value; hit tells whether there was one.</summary>
     internal string ReadKeywordValue(KeywordItem keyword, ref bool hit)
@@ -580,9 +567,6 @@ namespace BRANELOR.Cyrarex.Core
       }
       return -1;
     }
-
-    internal int GetInternalRuleIdByName(string menuName) { return GetMenuSelectionByName(menuName); }
-    internal int GetInternalLookupRuleIdByName(string menuName) { return GetMenuSelectionByName(menuName); }
 
     /// <summary>A double-mapped menu item that received no value keeps its menu blank.</summary>
     private void PopulateImportedValuesConflicts()

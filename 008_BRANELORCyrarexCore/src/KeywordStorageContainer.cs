@@ -412,14 +412,6 @@ namespace BRANELOR.Cyrarex.Core
         }
 
         /// <summary>
-        /// A full copy of this container and its content.
-        /// </summary>
-        internal KeywordStorageBase Clone()
-        {
-            return FullContainerClone(false);
-        }
-
-        /// <summary>
         /// A new empty container of this container's syntax, the root that a generated template
         /// line is placed in.
         /// </summary>

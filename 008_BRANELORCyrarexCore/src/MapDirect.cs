@@ -93,7 +93,7 @@ namespace BRANELOR.Cyrarex.Core
             // Check to see if this should be a Keyword List
             KeywordEntrySyntax entrySyntax = Line.LineSyntax.GetEntrySyntaxByName(this.KeywordItem.Item);
             if (entrySyntax.List) {
-                string[] inputValues = DataLineParser.UseParserToSplitSimpleList(GenContext.GetPendingMenuValue(this.MenuItem), entrySyntax.NonNumeric);
+                string[] inputValues = DataLineParser.UseParserToSplitSimpleList(GenContext.GetUsedName(this.MenuItem), entrySyntax.NonNumeric);
 
                 int numberInInput = inputValues.Count();
 
@@ -119,13 +119,13 @@ namespace BRANELOR.Cyrarex.Core
                         }
                         leftover.Append(inputValues[i]);
                     }
-                    GenContext.MarkMenuAsUsedReplacingLeftover(this.MenuItem, leftover.ToString());
+                    GenContext.SetUsedName(this.MenuItem, leftover.ToString());
                 } else {
-                    GenContext.MarkMenuAsUsed(this.MenuItem);
+                    GenContext.GetGivenName(this.MenuItem);
                 }
             } else {
                 // Normal (not list) -- proceed as before
-                string menuValue = GenContext.MarkMenuAsUsed(this.MenuItem);
+                string menuValue = GenContext.GetGivenName(this.MenuItem);
                 if (this.QuoteKeywordItem) {
 					string quotedVersion = MakeQuotedVersion(menuValue);
                     Line.SetEntryValue(this.KeywordItem.Item, quotedVersion);

@@ -87,7 +87,7 @@ namespace BRANELOR.Cyrarex.Core
         internal override bool AppropriateForValues(KeywordLineSyntax Line,
                                                      MenuStorageHelper GenContext) {
             // Returns true for a good match.  
-            string[] values = DataLineParser.UseParserToSplitSimpleList(GenContext.GetPendingMenuValue(this.MenuItem), false);
+            string[] values = DataLineParser.UseParserToSplitSimpleList(GenContext.GetUsedName(this.MenuItem), false);
 
             bool singleValue =  MenuGenSplitter.Split(values[0]).Length < 2;
             
@@ -113,7 +113,7 @@ namespace BRANELOR.Cyrarex.Core
             bool oneGenerated = singleSyntax != null;
             bool singleIsList = oneGenerated ? singleSyntax.List : false;
 
-            string [] values = DataLineParser.UseParserToSplitSimpleList(GenContext.GetPendingMenuValue(this.MenuItem), false);
+            string [] values = DataLineParser.UseParserToSplitSimpleList(GenContext.GetUsedName(this.MenuItem), false);
             StringBuilder leftOver = new StringBuilder();
             bool extra = false;
             bool forceSingle = false;
@@ -187,9 +187,9 @@ namespace BRANELOR.Cyrarex.Core
                 }
             }
             if (leftOver.Length > 0) {
-                GenContext.MarkMenuAsUsedReplacingLeftover(this.MenuItem, leftOver.ToString());
+                GenContext.SetUsedName(this.MenuItem, leftOver.ToString());
             } else {
-                GenContext.MarkMenuAsUsed(this.MenuItem);
+                GenContext.GetGivenName(this.MenuItem);
             }
         }
         

@@ -107,7 +107,7 @@ namespace BRANELOR.Cyrarex.Core
             
             // If the menu has been answered with the required value,
             // then the keyword is "used up"
-            if (GenContext.MarkMenuAsUsed(this.MenuItem) 
+            if (GenContext.GetGivenName(this.MenuItem) 
                 == this.EmptyKeyword.RequiredMenuValue) {
                 AddedSomething = true;
             }

@@ -1409,8 +1409,8 @@ namespace BRANELOR.Cyrarex.Core
                 BendingStiffnessOption BndStiffLoc = BendingStiffnessOption.BendingStiffnessNone;
 
                 string StffnsType = GeomSetLoc == GeometricSetsType.FlexibleFirstType ?
-                    GenContext.GetPendingMenuValue(this.MenuFlexBendingStiffness) :
-                    GenContext.MarkMenuAsUsed(this.MenuFlexBendingStiffness);
+                    GenContext.GetUsedName(this.MenuFlexBendingStiffness) :
+                    GenContext.GetGivenName(this.MenuFlexBendingStiffness);
 
                 if (StffnsType.Equals("Nonlinear"))
                 {
@@ -1471,7 +1471,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="StiffnessOption">a bending stiffness option</param>
         private void RunGenerateFlexibleFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething, BendingStiffnessOption StiffnessOption)
         {
-            string flexName = GenContext.MarkMenuAsUsed(this.MenuFlexSetName);
+            string flexName = GenContext.GetGivenName(this.MenuFlexSetName);
 
             // return early, nothing fruitful here.
             if (string.IsNullOrEmpty(flexName))
@@ -1480,12 +1480,12 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // read menu entries from previous menus.
-            string flexEIyy = GenContext.GetPendingMenuValue(this.MenuFlexEIyy);
-            string flexEIzz = GenContext.GetPendingMenuValue(this.MenuFlexEIzz);
-            string flexGJ = GenContext.GetPendingMenuValue(this.MenuFlexGJ);
-            string flexEA = GenContext.GetPendingMenuValue(this.MenuFlexEA);
+            string flexEIyy = GenContext.GetUsedName(this.MenuFlexEIyy);
+            string flexEIzz = GenContext.GetUsedName(this.MenuFlexEIzz);
+            string flexGJ = GenContext.GetUsedName(this.MenuFlexGJ);
+            string flexEA = GenContext.GetUsedName(this.MenuFlexEA);
 
-            string hasBuoyancy = GenContext.MarkMenuAsUsed(this.MenuFlexBuoyancy);
+            string hasBuoyancy = GenContext.GetGivenName(this.MenuFlexBuoyancy);
 
             double dummy;
 
@@ -1504,42 +1504,42 @@ namespace BRANELOR.Cyrarex.Core
             // on depedancy EIyy
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessLinear) && !string.IsNullOrEmpty(flexEIyy))
             {
-                flexEIyy = GenContext.MarkMenuAsUsed(this.MenuFlexEIyy);
+                flexEIyy = GenContext.GetGivenName(this.MenuFlexEIyy);
                 LineStorage.SetEntryValue(this.KeywordFlexEIyyCurve.Item, flexEIyy);
             }
 
             // on depedancy EIzz
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessLinear) && !string.IsNullOrEmpty(flexEIyy))
             {
-                flexEIzz = GenContext.MarkMenuAsUsed(this.MenuFlexEIzz);
+                flexEIzz = GenContext.GetGivenName(this.MenuFlexEIzz);
                 LineStorage.SetEntryValue(this.KeywordFlexEIzzCurve.Item, flexEIzz);
             }
 
             // on dependancy GJ
             if (flexGJ2D && !string.IsNullOrEmpty(flexGJ))
             {
-                flexGJ = GenContext.MarkMenuAsUsed(this.MenuFlexGJ);
+                flexGJ = GenContext.GetGivenName(this.MenuFlexGJ);
                 LineStorage.SetEntryValue(this.KeywordFlexGJCurve.Item, flexGJ);
             }
 
             // on dependancy EA
             if (flexEA2D && !string.IsNullOrEmpty(flexEA))
             {
-                flexEA = GenContext.MarkMenuAsUsed(this.MenuFlexEA);
+                flexEA = GenContext.GetGivenName(this.MenuFlexEA);
                 LineStorage.SetEntryValue(this.KeywordFlexEACurve.Item, flexEA);
             }
 
             // on depedancy EIyy, nonlinear bending stiffness
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessNonLinear) && !string.IsNullOrEmpty(flexEIyy))
             {
-                flexEIyy = GenContext.MarkMenuAsUsed(this.MenuFlexEIyy);
+                flexEIyy = GenContext.GetGivenName(this.MenuFlexEIyy);
                 LineStorage.SetEntryValue(this.KeywordFlexEICurve.Item, flexEIyy);
             }
 
             // on depedancy EIyy, hysteresis bending stiffness 
             if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessHysteresis) && !string.IsNullOrEmpty(flexEIyy))
             {
-                flexEIyy = GenContext.MarkMenuAsUsed(this.MenuFlexEIyy);
+                flexEIyy = GenContext.GetGivenName(this.MenuFlexEIyy);
                 LineStorage.SetEntryValue(this.KeywordFlexEIHystCurve.Item, flexEIyy);
             }
 
@@ -1559,50 +1559,50 @@ namespace BRANELOR.Cyrarex.Core
         private void RunGenerateFlexibleSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething, BendingStiffnessOption StiffnessOption)
         {
             // menu boolean
-            bool flexEIyyBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexEIyy));
+            bool flexEIyyBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexEIyy));
 
             // menu boolean
-            bool flexEIzzBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexEIzz));
+            bool flexEIzzBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexEIzz));
 
             // menu boolean
-            bool flexGJBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexGJ));
+            bool flexGJBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexGJ));
 
             // menu boolean
-            bool flexEABool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexEA));
+            bool flexEABool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexEA));
 
             // menu boolean
-            bool flexmBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexm));
+            bool flexmBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexm));
 
             // menu boolean
-            bool flexpBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexp));
+            bool flexpBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexp));
 
             // menu boolean
-            bool flexDiBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDi));
+            bool flexDiBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexDi));
 
             // menu boolean
-            bool flexDdBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDd));
+            bool flexDdBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexDd));
 
             // menu boolean
-            bool flexDbBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDb));
+            bool flexDbBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexDb));
 
             // menu boolean
-            bool flexDoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDo));
+            bool flexDoBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexDo));
 
             // menu boolean
-            bool flexDcBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuFlexDc));
+            bool flexDcBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuFlexDc));
 
             // menu values
-            string flexEIyy = flexEIyyBool ? GenContext.MarkMenuAsUsed(this.MenuFlexEIyy) : null;
-            string flexEIzz = flexEIzzBool ? GenContext.MarkMenuAsUsed(this.MenuFlexEIzz) : null;
-            string flexGJ = flexGJBool ? GenContext.MarkMenuAsUsed(this.MenuFlexGJ) : null;
-            string flexEA = flexEABool ? GenContext.MarkMenuAsUsed(this.MenuFlexEA) : null;
-            string flexm = flexmBool ? GenContext.MarkMenuAsUsed(this.MenuFlexm) : null;
-            string flexp = flexpBool ? GenContext.MarkMenuAsUsed(this.MenuFlexp) : null;
-            string flexDi = flexDiBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDi) : null;
-            string flexDd = flexDdBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDd) : null;
-            string flexDb = flexDbBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDb) : null;
-            string flexDo = flexDoBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDo) : null;
-            string flexDc = flexDcBool ? GenContext.MarkMenuAsUsed(this.MenuFlexDc) : null;
+            string flexEIyy = flexEIyyBool ? GenContext.GetGivenName(this.MenuFlexEIyy) : null;
+            string flexEIzz = flexEIzzBool ? GenContext.GetGivenName(this.MenuFlexEIzz) : null;
+            string flexGJ = flexGJBool ? GenContext.GetGivenName(this.MenuFlexGJ) : null;
+            string flexEA = flexEABool ? GenContext.GetGivenName(this.MenuFlexEA) : null;
+            string flexm = flexmBool ? GenContext.GetGivenName(this.MenuFlexm) : null;
+            string flexp = flexpBool ? GenContext.GetGivenName(this.MenuFlexp) : null;
+            string flexDi = flexDiBool ? GenContext.GetGivenName(this.MenuFlexDi) : null;
+            string flexDd = flexDdBool ? GenContext.GetGivenName(this.MenuFlexDd) : null;
+            string flexDb = flexDbBool ? GenContext.GetGivenName(this.MenuFlexDb) : null;
+            string flexDo = flexDoBool ? GenContext.GetGivenName(this.MenuFlexDo) : null;
+            string flexDc = flexDcBool ? GenContext.GetGivenName(this.MenuFlexDc) : null;
 
             // test something - return early
             if (!flexEIyyBool &&
@@ -1699,7 +1699,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
         private void RunGenerateRigidElasticFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
-            string rigidName = GenContext.MarkMenuAsUsed(this.MenuRigidElasticSetName);
+            string rigidName = GenContext.GetGivenName(this.MenuRigidElasticSetName);
 
             // return early, nothing fruitful here.
             if (string.IsNullOrEmpty(rigidName))
@@ -1708,9 +1708,9 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // read menu entries
-            string rigidElasticE = GenContext.GetPendingMenuValue(this.MenuRigidElasticE);
+            string rigidElasticE = GenContext.GetUsedName(this.MenuRigidElasticE);
 
-            string hasBuoyancy = GenContext.MarkMenuAsUsed(this.MenuRigidElasticBuoyancy);
+            string hasBuoyancy = GenContext.GetGivenName(this.MenuRigidElasticBuoyancy);
 
             double dummy;
 
@@ -1727,7 +1727,7 @@ namespace BRANELOR.Cyrarex.Core
 
             if (rigidElasticE2D)
             {
-                rigidElasticE = GenContext.MarkMenuAsUsed(this.MenuRigidElasticE);
+                rigidElasticE = GenContext.GetGivenName(this.MenuRigidElasticE);
                 LineStorage.SetEntryValue(this.KeywordRigidElasticECurve.Item, rigidElasticE);
             }
 
@@ -1745,50 +1745,50 @@ namespace BRANELOR.Cyrarex.Core
         private void RunGenerateRigidElasticSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // menu boolean
-            bool rigidElasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticE));
+            bool rigidElasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticE));
 
             // menu boolean
-            bool rigidElasticGBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticG));
+            bool rigidElasticGBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticG));
 
             // menu boolean
-            bool rigidElasticDoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDo));
+            bool rigidElasticDoBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticDo));
 
             // menu boolean
-            bool rigidElasticDiBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDi));
+            bool rigidElasticDiBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticDi));
 
             // menu boolean
-            bool rigidElasticrhoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticrho));
+            bool rigidElasticrhoBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticrho));
 
             // menu boolean
-            bool rigidElasticABool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticA));
+            bool rigidElasticABool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticA));
 
             // menu boolean
-            bool rigidElasticIBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticI));
+            bool rigidElasticIBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticI));
 
             // menu boolean
-            bool rigidElasticJBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticJ));
+            bool rigidElasticJBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticJ));
 
             // menu boolean
-            bool rigidElasticDdBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDd));
+            bool rigidElasticDdBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticDd));
 
             // menu boolean
-            bool rigidElasticDbBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDb));
+            bool rigidElasticDbBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticDb));
 
             // menu boolean
-            bool rigidElasticDcBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidElasticDc));
+            bool rigidElasticDcBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidElasticDc));
 
             // menu values
-            string rigidElasticE = rigidElasticEBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticE) : null;
-            string rigidElasticG = rigidElasticGBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticG) : null;
-            string rigidElasticDo = rigidElasticDoBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDo) : null;
-            string rigidElasticDi = rigidElasticDiBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDi) : null;
-            string rigidElasticrho = rigidElasticrhoBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticrho) : null;
-            string rigidElasticA = rigidElasticABool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticA) : null;
-            string rigidElasticI = rigidElasticIBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticI) : null;
-            string rigidElasticJ = rigidElasticJBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticJ) : null;
-            string rigidElasticDd = rigidElasticDdBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDd) : null;
-            string rigidElasticDb = rigidElasticDbBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDb) : null;
-            string rigidElasticDc = rigidElasticDcBool ? GenContext.MarkMenuAsUsed(this.MenuRigidElasticDc) : null;
+            string rigidElasticE = rigidElasticEBool ? GenContext.GetGivenName(this.MenuRigidElasticE) : null;
+            string rigidElasticG = rigidElasticGBool ? GenContext.GetGivenName(this.MenuRigidElasticG) : null;
+            string rigidElasticDo = rigidElasticDoBool ? GenContext.GetGivenName(this.MenuRigidElasticDo) : null;
+            string rigidElasticDi = rigidElasticDiBool ? GenContext.GetGivenName(this.MenuRigidElasticDi) : null;
+            string rigidElasticrho = rigidElasticrhoBool ? GenContext.GetGivenName(this.MenuRigidElasticrho) : null;
+            string rigidElasticA = rigidElasticABool ? GenContext.GetGivenName(this.MenuRigidElasticA) : null;
+            string rigidElasticI = rigidElasticIBool ? GenContext.GetGivenName(this.MenuRigidElasticI) : null;
+            string rigidElasticJ = rigidElasticJBool ? GenContext.GetGivenName(this.MenuRigidElasticJ) : null;
+            string rigidElasticDd = rigidElasticDdBool ? GenContext.GetGivenName(this.MenuRigidElasticDd) : null;
+            string rigidElasticDb = rigidElasticDbBool ? GenContext.GetGivenName(this.MenuRigidElasticDb) : null;
+            string rigidElasticDc = rigidElasticDcBool ? GenContext.GetGivenName(this.MenuRigidElasticDc) : null;
 
             // test something - return early
             if (!rigidElasticEBool &&
@@ -1892,7 +1892,7 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
         private void RunGenerateRigidPlasticFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
-            string rigidName = GenContext.MarkMenuAsUsed(this.MenuRigidPlasticSetName);
+            string rigidName = GenContext.GetGivenName(this.MenuRigidPlasticSetName);
 
             // return early, nothing fruitful here.
             if (string.IsNullOrEmpty(rigidName))
@@ -1900,9 +1900,9 @@ namespace BRANELOR.Cyrarex.Core
                 return;
             }
 
-            string hasBuoyancy = GenContext.MarkMenuAsUsed(this.MenuRigidPlasticBuoyancy);
+            string hasBuoyancy = GenContext.GetGivenName(this.MenuRigidPlasticBuoyancy);
 
-            string rigidPlasticHardening = GenContext.MarkMenuAsUsed(this.MenuRigidPlasticHardening);
+            string rigidPlasticHardening = GenContext.GetGivenName(this.MenuRigidPlasticHardening);
 
             LineStorage.SetEntryValue(this.KeywordRigidPlasticSetName.Item, rigidName);
 
@@ -1927,50 +1927,50 @@ namespace BRANELOR.Cyrarex.Core
         private void RunGenerateRigidPlasticSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // menu boolean
-            bool rigidPlasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticE));
+            bool rigidPlasticEBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticE));
 
             // menu boolean
-            bool rigidPlasticGBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticG));
+            bool rigidPlasticGBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticG));
 
             // menu boolean
-            bool rigidPlasticDoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDo));
+            bool rigidPlasticDoBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticDo));
 
             // menu boolean
-            bool rigidPlasticDiBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDi));
+            bool rigidPlasticDiBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticDi));
 
             // menu boolean
-            bool rigidPlasticrhoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticrho));
+            bool rigidPlasticrhoBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticrho));
 
             // menu boolean
-            bool rigidPlasticABool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticA));
+            bool rigidPlasticABool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticA));
 
             // menu boolean
-            bool rigidPlasticIBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticI));
+            bool rigidPlasticIBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticI));
 
             // menu boolean
-            bool rigidPlasticJBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticJ));
+            bool rigidPlasticJBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticJ));
 
             // menu boolean
-            bool rigidPlasticDdBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDd));
+            bool rigidPlasticDdBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticDd));
 
             // menu boolean
-            bool rigidPlasticDbBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDb));
+            bool rigidPlasticDbBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticDb));
 
             // menu boolean
-            bool rigidPlasticDcBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuRigidPlasticDc));
+            bool rigidPlasticDcBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuRigidPlasticDc));
 
             // menu values
-            string rigidPlasticE = rigidPlasticEBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticE) : null;
-            string rigidePlasticG = rigidPlasticGBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticG) : null;
-            string rigidePlasticDo = rigidPlasticDoBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDo) : null;
-            string rigidePlasticDi = rigidPlasticDiBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDi) : null;
-            string rigidePlasticrho = rigidPlasticrhoBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticrho) : null;
-            string rigidePlasticA = rigidPlasticABool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticA) : null;
-            string rigidePlasticI = rigidPlasticIBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticI) : null;
-            string rigidePlasticJ = rigidPlasticJBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticJ) : null;
-            string rigidePlasticDd = rigidPlasticDdBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDd) : null;
-            string rigidePlasticDb = rigidPlasticDbBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDb) : null;
-            string rigidePlasticDc = rigidPlasticDcBool ? GenContext.MarkMenuAsUsed(this.MenuRigidPlasticDc) : null;
+            string rigidPlasticE = rigidPlasticEBool ? GenContext.GetGivenName(this.MenuRigidPlasticE) : null;
+            string rigidePlasticG = rigidPlasticGBool ? GenContext.GetGivenName(this.MenuRigidPlasticG) : null;
+            string rigidePlasticDo = rigidPlasticDoBool ? GenContext.GetGivenName(this.MenuRigidPlasticDo) : null;
+            string rigidePlasticDi = rigidPlasticDiBool ? GenContext.GetGivenName(this.MenuRigidPlasticDi) : null;
+            string rigidePlasticrho = rigidPlasticrhoBool ? GenContext.GetGivenName(this.MenuRigidPlasticrho) : null;
+            string rigidePlasticA = rigidPlasticABool ? GenContext.GetGivenName(this.MenuRigidPlasticA) : null;
+            string rigidePlasticI = rigidPlasticIBool ? GenContext.GetGivenName(this.MenuRigidPlasticI) : null;
+            string rigidePlasticJ = rigidPlasticJBool ? GenContext.GetGivenName(this.MenuRigidPlasticJ) : null;
+            string rigidePlasticDd = rigidPlasticDdBool ? GenContext.GetGivenName(this.MenuRigidPlasticDd) : null;
+            string rigidePlasticDb = rigidPlasticDbBool ? GenContext.GetGivenName(this.MenuRigidPlasticDb) : null;
+            string rigidePlasticDc = rigidPlasticDcBool ? GenContext.GetGivenName(this.MenuRigidPlasticDc) : null;
 
             // test something - return early
             if (!rigidPlasticEBool &&
@@ -2074,9 +2074,9 @@ namespace BRANELOR.Cyrarex.Core
         /// <param name="AddedSomething">true if something was added/modified in the LineStorage</param>
         private void RunGenerateMooredFirst(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
-            string rigidName = GenContext.MarkMenuAsUsed(this.MenuMooringSetName);
+            string rigidName = GenContext.GetGivenName(this.MenuMooringSetName);
 
-            string mooringEA = GenContext.GetPendingMenuValue(this.MenuMooringEA);
+            string mooringEA = GenContext.GetUsedName(this.MenuMooringEA);
 
             double dummy;
 
@@ -2094,7 +2094,7 @@ namespace BRANELOR.Cyrarex.Core
             // add EA if curve2d
             if (mooringEA2D && !string.IsNullOrEmpty(mooringEA))
             {
-                mooringEA = GenContext.MarkMenuAsUsed(this.MenuMooringEA);
+                mooringEA = GenContext.GetGivenName(this.MenuMooringEA);
                 LineStorage.SetEntryValue(this.KeywordMooringEACurve.Item, mooringEA);
             }
 
@@ -2112,26 +2112,26 @@ namespace BRANELOR.Cyrarex.Core
         private void RunGenerateMooredSecond(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordStorage Keyword, byte KeywordId, ref bool AddedSomething)
         {
             // menu boolean
-            bool mooringEABool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringEA));
+            bool mooringEABool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuMooringEA));
 
             // menu boolean
-            bool mooringMBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringM));
+            bool mooringMBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuMooringM));
 
             // menu boolean
-            bool mooringDoBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringDo));
+            bool mooringDoBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuMooringDo));
 
             // menu boolean
-            bool mooringDdBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringDd));
+            bool mooringDdBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuMooringDd));
 
             // menu boolean
-            bool mooringDbBool = !string.IsNullOrWhiteSpace(GenContext.GetPendingMenuValue(this.MenuMooringDb));
+            bool mooringDbBool = !string.IsNullOrWhiteSpace(GenContext.GetUsedName(this.MenuMooringDb));
 
             // menu values
-            string mooringEA = mooringEABool ? GenContext.MarkMenuAsUsed(this.MenuMooringEA) : null;
-            string mooringM = mooringMBool ? GenContext.MarkMenuAsUsed(this.MenuMooringM) : null;
-            string mooringDo = mooringDoBool ? GenContext.MarkMenuAsUsed(this.MenuMooringDo) : null;
-            string mooringDd = mooringDdBool ? GenContext.MarkMenuAsUsed(this.MenuMooringDd) : null;
-            string mooringDb = mooringDbBool ? GenContext.MarkMenuAsUsed(this.MenuMooringDb) : null;
+            string mooringEA = mooringEABool ? GenContext.GetGivenName(this.MenuMooringEA) : null;
+            string mooringM = mooringMBool ? GenContext.GetGivenName(this.MenuMooringM) : null;
+            string mooringDo = mooringDoBool ? GenContext.GetGivenName(this.MenuMooringDo) : null;
+            string mooringDd = mooringDdBool ? GenContext.GetGivenName(this.MenuMooringDd) : null;
+            string mooringDb = mooringDbBool ? GenContext.GetGivenName(this.MenuMooringDb) : null;
 
             // test something - return early
             if (!mooringEABool &&

@@ -144,27 +144,27 @@ namespace BRANELOR.Cyrarex.Core
             MenuItem GridLookup = new MenuItem(this.GridMenu.MenuId, MenuDefinition.GridSlotNames[4]);
 
             //skip empty grid entries and the entries that follow them with a matching lookup state
-            if (String.IsNullOrEmpty(GenContext.GetPendingMenuValue(GridCount)))
+            if (String.IsNullOrEmpty(GenContext.GetUsedName(GridCount)))
             {
-                while (GenContext.DataMatched(KeywordId) && String.IsNullOrEmpty(GenContext.GetPendingMenuValue(GridCount)))
+                while (GenContext.IsInProgress() && String.IsNullOrEmpty(GenContext.GetUsedName(GridCount)))
                 {
-                    GenContext.MarkMenuAsUsed(GridX);
-                    GenContext.MarkMenuAsUsed(GridY);
-                    GenContext.MarkMenuAsUsed(GridValue);
-                    GenContext.MarkMenuAsUsed(GridCount);
-                    GenContext.MarkMenuAsUsed(GridLookup);
+                    GenContext.GetGivenName(GridX);
+                    GenContext.GetGivenName(GridY);
+                    GenContext.GetGivenName(GridValue);
+                    GenContext.GetGivenName(GridCount);
+                    GenContext.GetGivenName(GridLookup);
                 }
-                while (GenContext.DataMatched(KeywordId) && (GenContext.GetPendingMenuValue(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase)))
+                while (GenContext.IsInProgress() && (GenContext.GetUsedName(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase)))
                 {
-                    GenContext.MarkMenuAsUsed(GridX);
-                    GenContext.MarkMenuAsUsed(GridY);
-                    GenContext.MarkMenuAsUsed(GridValue);
-                    GenContext.MarkMenuAsUsed(GridCount);
-                    GenContext.MarkMenuAsUsed(GridLookup);
+                    GenContext.GetGivenName(GridX);
+                    GenContext.GetGivenName(GridY);
+                    GenContext.GetGivenName(GridValue);
+                    GenContext.GetGivenName(GridCount);
+                    GenContext.GetGivenName(GridLookup);
                 }
             }
 
-            if (GenContext.DataMatched(KeywordId) == false) { return; }
+            if (GenContext.IsInProgress() == false) { return; }
             MenuItem LookupX = new MenuItem(this.SumWaveScatDataMenu.MenuId, this.SumWaveScatDataMenu.LookupX);
             MenuItem LookupY = new MenuItem(this.SumWaveScatDataMenu.MenuId, this.SumWaveScatDataMenu.LookupY);
             MenuItem LookupFileName = new MenuItem(this.SumWaveScatDataMenu.MenuId, this.SumWaveScatDataMenu.LookupFileName);
@@ -172,15 +172,15 @@ namespace BRANELOR.Cyrarex.Core
             //determine whether the keyword syntax matches the lookup state of the grid entry
             List<KeywordSyntaxBase> CurrentSyntax = new List<KeywordSyntaxBase>();
             Boolean OriginalLookup = LineStorage.GetSyntax().FindSyntaxEntry(keyGuiRangeColumn.Item, CurrentSyntax);
-            Boolean GridLookup2 = GenContext.GetPendingMenuValue(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase);
+            Boolean GridLookup2 = GenContext.GetUsedName(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase);
             if (!OriginalLookup.Equals(GridLookup2)) { return; }
 
             //get grid values
-            string valGridX = GenContext.MarkMenuAsUsed(GridX);
-            string valGridY = GenContext.MarkMenuAsUsed(GridY);
-            string valGridValue = GenContext.MarkMenuAsUsed(GridValue);
-            string valGridCount = GenContext.MarkMenuAsUsed(GridCount);
-            GenContext.MarkMenuAsUsed(GridLookup);
+            string valGridX = GenContext.GetGivenName(GridX);
+            string valGridY = GenContext.GetGivenName(GridY);
+            string valGridValue = GenContext.GetGivenName(GridValue);
+            string valGridCount = GenContext.GetGivenName(GridCount);
+            GenContext.GetGivenName(GridLookup);
 
             if (String.IsNullOrEmpty(valGridValue)) { return; }
 
@@ -211,24 +211,24 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             //ignore entries with blank values
-            while (GenContext.DataMatched(KeywordId) && String.IsNullOrEmpty(GenContext.GetPendingMenuValue(GridValue)))
+            while (GenContext.IsInProgress() && String.IsNullOrEmpty(GenContext.GetUsedName(GridValue)))
             {
-                GenContext.MarkMenuAsUsed(GridX);
-                GenContext.MarkMenuAsUsed(GridY);
-                GenContext.MarkMenuAsUsed(GridValue);
-                GenContext.MarkMenuAsUsed(GridCount);
-                GenContext.MarkMenuAsUsed(GridLookup);
+                GenContext.GetGivenName(GridX);
+                GenContext.GetGivenName(GridY);
+                GenContext.GetGivenName(GridValue);
+                GenContext.GetGivenName(GridCount);
+                GenContext.GetGivenName(GridLookup);
             }
 
-            if (valGridCount != GenContext.GetPendingMenuValue(GridCount))
+            if (valGridCount != GenContext.GetUsedName(GridCount))
             {
-                while (GenContext.DataMatched(KeywordId) && GenContext.GetPendingMenuValue(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase))
+                while (GenContext.IsInProgress() && GenContext.GetUsedName(GridLookup).Equals(new EnumState().GetItemDescription(GridLookupEnum.Disabled).ToString(), StringComparison.OrdinalIgnoreCase))
                 {
-                    GenContext.MarkMenuAsUsed(GridX);
-                    GenContext.MarkMenuAsUsed(GridY);
-                    GenContext.MarkMenuAsUsed(GridValue);
-                    GenContext.MarkMenuAsUsed(GridCount);
-                    GenContext.MarkMenuAsUsed(GridLookup);
+                    GenContext.GetGivenName(GridX);
+                    GenContext.GetGivenName(GridY);
+                    GenContext.GetGivenName(GridValue);
+                    GenContext.GetGivenName(GridCount);
+                    GenContext.GetGivenName(GridLookup);
                 }
             }
 
@@ -288,7 +288,7 @@ namespace BRANELOR.Cyrarex.Core
 
             if (keyFileRangeIndex.Length > 0) //if file based range
             {
-                var internalRuleId = ImpContext.GetInternalLookupRuleIdByName(dataGridMenuName);
+                var internalRuleId = ImpContext.GetMenuSelectionByName(dataGridMenuName);
 
                 string valColX = ImpContext.GetKeywordValWithDefault(keyFileRangeColumn, ref nullVal);
                 string valColY = ImpContext.GetKeywordValWithDefault(keyFileRangeRow, ref nullVal);
@@ -318,7 +318,7 @@ namespace BRANELOR.Cyrarex.Core
             }
             else if (keyGuiRangeIndex.Length > 0) //if gui based range
             {
-                var internalRuleId = ImpContext.GetInternalRuleIdByName(dataGridMenuName);
+                var internalRuleId = ImpContext.GetMenuSelectionByName(dataGridMenuName);
 
                 string valRangeX = ImpContext.GetKeywordValWithDefault(keyGuiRangeColumn, ref nullVal);
                 string valRangeY = ImpContext.GetKeywordValWithDefault(keyGuiRangeRow, ref nullVal);

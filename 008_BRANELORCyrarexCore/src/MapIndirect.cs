@@ -58,7 +58,7 @@ namespace BRANELOR.Cyrarex.Core
         {
             if (this.KeywordItem.KeywordId != KeywordId) { return; }
 
-            GenContext.MarkMenuAsUsed(this.MenuItem);
+            GenContext.GetGivenName(this.MenuItem);
             Line.SetEntryValue(this.KeywordItem.Item, String.Empty);
             AddedSomething = true;
         }

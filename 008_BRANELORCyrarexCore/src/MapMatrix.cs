@@ -141,7 +141,7 @@ namespace BRANELOR.Cyrarex.Core
 		private bool GenerateRowValLine(MenuStorageHelper GenContext, KeywordLineStorage LineStorage, KeywordItem ColKeywordItem,
 			KeywordItem RowKeywordItem, KeywordItem ValKeywordItem, MenuItem ColMenuItem, MenuItem RowMenuItem, MenuItem ValMenuItem)
 		{
-			if (!GenContext.MergeMenu(ColKeywordItem)) return false;
+			if (!GenContext.HasAppendedMatrix(ColKeywordItem)) return false;
 
 			string[] keywordFullRowVec;
 			GenContext.GenerateRowForKeyword(ColKeywordItem, out keywordFullRowVec);
@@ -160,9 +160,9 @@ namespace BRANELOR.Cyrarex.Core
 					{
 						LineStorage.SetEntryValue(ValKeywordItem.Item, keywordRow[row]);
 					}
-					GenContext.MarkMenuAsUsed(ColMenuItem);
-					GenContext.MarkMenuAsUsed(RowMenuItem);
-					GenContext.MarkMenuAsUsed(ValMenuItem);
+					GenContext.GetGivenName(ColMenuItem);
+					GenContext.GetGivenName(RowMenuItem);
+					GenContext.GetGivenName(ValMenuItem);
 				}
 			}
 			return true;

@@ -149,22 +149,22 @@ namespace BRANELOR.Cyrarex.Core
                         MenuItem MenuItem4 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[3]);
                         MenuItem MenuItem5 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[4]);
 
-                        Boolean SimpleCondition = IsComplex || GenContext.GetPendingMenuValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD);
+                        Boolean SimpleCondition = IsComplex || GenContext.GetUsedName(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD);
                         List<KeywordSyntaxBase> Syntax = new List<KeywordSyntaxBase>();
                         Boolean SimpleOut = LineStorage.GetSyntax().FindSyntaxEntry(KeywordItem1.Item, Syntax);
 
                         if (SimpleOut != SimpleCondition)
                             return;
 
-                        String Value1 = GenContext.MarkMenuAsUsed(MenuItem1);
-                        String Value2 = GenContext.MarkMenuAsUsed(MenuItem2);
-                        String Value3 = GenContext.MarkMenuAsUsed(MenuItem3);
+                        String Value1 = GenContext.GetGivenName(MenuItem1);
+                        String Value2 = GenContext.GetGivenName(MenuItem2);
+                        String Value3 = GenContext.GetGivenName(MenuItem3);
 
                         if (!IsComplex)
-                            GenContext.MarkMenuAsUsed(MenuItem4);
+                            GenContext.GetGivenName(MenuItem4);
 
                         if (!IsComplex)
-                            GenContext.MarkMenuAsUsed(MenuItem5);
+                            GenContext.GetGivenName(MenuItem5);
 
                         if (SimpleOut && SimpleCondition)
                         {
@@ -437,29 +437,29 @@ namespace BRANELOR.Cyrarex.Core
             MenuItem MenuItem4 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[3]); //Distinguisher
             MenuItem MenuItem5 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[4]); //Selector
 
-            if (String.IsNullOrEmpty(GenContext.GetPendingMenuValue(MenuItem4)))
+            if (String.IsNullOrEmpty(GenContext.GetUsedName(MenuItem4)))
             {
-                while (GenContext.DataMatched(KeywordId) && 
-                    String.IsNullOrEmpty(GenContext.GetPendingMenuValue(MenuItem4)))
+                while (GenContext.IsInProgress() && 
+                    String.IsNullOrEmpty(GenContext.GetUsedName(MenuItem4)))
                 {
-                    GenContext.MarkMenuAsUsed(MenuItem1);
-                    GenContext.MarkMenuAsUsed(MenuItem2);
-                    GenContext.MarkMenuAsUsed(MenuItem3);
-                    GenContext.MarkMenuAsUsed(MenuItem4);
-                    GenContext.MarkMenuAsUsed(MenuItem5);
+                    GenContext.GetGivenName(MenuItem1);
+                    GenContext.GetGivenName(MenuItem2);
+                    GenContext.GetGivenName(MenuItem3);
+                    GenContext.GetGivenName(MenuItem4);
+                    GenContext.GetGivenName(MenuItem5);
                 }
 
-                while (GenContext.DataMatched(KeywordId) && GenContext.GetPendingMenuValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase))
+                while (GenContext.IsInProgress() && GenContext.GetUsedName(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase))
                 {
-                    GenContext.MarkMenuAsUsed(MenuItem1);
-                    GenContext.MarkMenuAsUsed(MenuItem2);
-                    GenContext.MarkMenuAsUsed(MenuItem3);
-                    GenContext.MarkMenuAsUsed(MenuItem4);
-                    GenContext.MarkMenuAsUsed(MenuItem5);
+                    GenContext.GetGivenName(MenuItem1);
+                    GenContext.GetGivenName(MenuItem2);
+                    GenContext.GetGivenName(MenuItem3);
+                    GenContext.GetGivenName(MenuItem4);
+                    GenContext.GetGivenName(MenuItem5);
                 }
             }
 
-            if (!GenContext.DataMatched(KeywordId))
+            if (!GenContext.IsInProgress())
                 return;
 
             var LifeFreqX = new MenuItem(LifeFreqRAOsDataMenu.MenuId, LifeFreqRAOsDataMenu.LookupX);
@@ -470,16 +470,16 @@ namespace BRANELOR.Cyrarex.Core
             List<KeywordSyntaxBase> Syntax = new List<KeywordSyntaxBase>();
 
             Boolean SimpleOut = LineStorage.GetSyntax().FindSyntaxEntry(KeywordItem1.Item, Syntax);
-            Boolean SimpleCondition = GenContext.GetPendingMenuValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase);
+            Boolean SimpleCondition = GenContext.GetUsedName(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase);
 
             if (SimpleOut != SimpleCondition)
                 return;
 
-            String Value1 = GenContext.MarkMenuAsUsed(MenuItem1);
-            String Value2 = GenContext.MarkMenuAsUsed(MenuItem2);
-            String Value3 = GenContext.MarkMenuAsUsed(MenuItem3);
-            String Value4 = GenContext.MarkMenuAsUsed(MenuItem4);
-            GenContext.MarkMenuAsUsed(MenuItem5);
+            String Value1 = GenContext.GetGivenName(MenuItem1);
+            String Value2 = GenContext.GetGivenName(MenuItem2);
+            String Value3 = GenContext.GetGivenName(MenuItem3);
+            String Value4 = GenContext.GetGivenName(MenuItem4);
+            GenContext.GetGivenName(MenuItem5);
 
             if (String.IsNullOrEmpty(Value3))
                 return;
@@ -509,26 +509,26 @@ namespace BRANELOR.Cyrarex.Core
                 }
             }
 
-            while (GenContext.DataMatched(KeywordId) &&
-                String.IsNullOrEmpty(GenContext.GetPendingMenuValue(MenuItem3)))
+            while (GenContext.IsInProgress() &&
+                String.IsNullOrEmpty(GenContext.GetUsedName(MenuItem3)))
             {
-                GenContext.MarkMenuAsUsed(MenuItem1);
-                GenContext.MarkMenuAsUsed(MenuItem2);
-                GenContext.MarkMenuAsUsed(MenuItem3);
-                GenContext.MarkMenuAsUsed(MenuItem4);
-                GenContext.MarkMenuAsUsed(MenuItem5);
+                GenContext.GetGivenName(MenuItem1);
+                GenContext.GetGivenName(MenuItem2);
+                GenContext.GetGivenName(MenuItem3);
+                GenContext.GetGivenName(MenuItem4);
+                GenContext.GetGivenName(MenuItem5);
             }
 
-            if (Value4 != GenContext.GetPendingMenuValue(MenuItem4))
+            if (Value4 != GenContext.GetUsedName(MenuItem4))
             {
-                while (GenContext.DataMatched(KeywordId) &&
-                    GenContext.GetPendingMenuValue(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase))
+                while (GenContext.IsInProgress() &&
+                    GenContext.GetUsedName(MenuItem5).Equals(_Resources.MenuName_List_COORD_CALC_COORD, StringComparison.OrdinalIgnoreCase))
                 {
-                    GenContext.MarkMenuAsUsed(MenuItem1);
-                    GenContext.MarkMenuAsUsed(MenuItem2);
-                    GenContext.MarkMenuAsUsed(MenuItem3);
-                    GenContext.MarkMenuAsUsed(MenuItem4);
-                    GenContext.MarkMenuAsUsed(MenuItem5);
+                    GenContext.GetGivenName(MenuItem1);
+                    GenContext.GetGivenName(MenuItem2);
+                    GenContext.GetGivenName(MenuItem3);
+                    GenContext.GetGivenName(MenuItem4);
+                    GenContext.GetGivenName(MenuItem5);
                 }
             }
 

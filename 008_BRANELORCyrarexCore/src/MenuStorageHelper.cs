@@ -590,32 +590,14 @@ namespace BRANELOR.Cyrarex.Core
 
         #region Operations the maps call
 
-        // Reading leaves the item of the menu's current row in place; using a value consumes it
-        // (GetGivenName), so the menu moves on to its next row once every item of the row is used.
-
         /// <summary>True when the rule has no menu to generate from.</summary>
         internal bool Errors
         {
             get { return this.m_MenusByMenuId.Count < 1; }
         }
 
-        /// <summary>The value of the item in the menu's current row, left in place.</summary>
-        internal string GetPendingMenuValue(MenuItem item) { return GetUsedName(item); }
-
-        /// <summary>The value of the item in the menu's current row, consumed.</summary>
-        internal string MarkMenuAsUsed(MenuItem item) { return GetGivenName(item); }
-
-        /// <summary>Keeps what a line could not take for the next line.</summary>
-        internal void MarkMenuAsUsedReplacingLeftover(MenuItem item, string leftover) { SetUsedName(item, leftover); }
-
-        /// <summary>True while a menu still has rows to give for the keyword.</summary>
-        internal bool DataMatched(byte keywordId) { return IsInProgress(); }
-
         internal List<string> GetMenu(MenuItem item) { return GetParamListForMenuItem(item) ?? new List<string>(); }
         internal List<string> GetQualifiedValues(MenuItem item) { return Cache_GetParamListForMenuItem(item) ?? new List<string>(); }
-
-        /// <summary>True when a matrix for the keyword waits to be written.</summary>
-        internal bool MergeMenu(KeywordItem keyword) { return HasAppendedMatrix(keyword); }
 
         /// <summary>The next line of the keyword's matrix, or no values.</summary>
         internal void GenerateRowForKeyword(KeywordItem keyword, out string[] row)
