@@ -14,19 +14,9 @@ namespace BRANELOR.Cyrarex.Core
             _evaluatedValue = evaluatedValue;
         }
 
-        public string GetValue()
-        {
-            return _value;
-        }
-
         public void SetValue(string value)
         {
             _value = value;
-        }
-
-        public string GetEvaluatedValue()
-        {
-            return _evaluatedValue;
         }
 
         public void SetEvaluatedValue(string evaluatedValue)

@@ -18,11 +18,6 @@ namespace BRANELOR.Cyrarex.Core
 		private readonly Object _topContainerAccessLock = new Object();
 
 		/// <summary>
-		/// The slot definition must not be null, because every slot-backed property reads it
-		/// without a check. Clear runs with no top container, so no evaluation happens during
-		/// construction.
-		/// </summary>
-		/// <summary>
 		/// For the XML serializer.
 		/// </summary>
 		private MenuStorageRowItem()
@@ -37,6 +32,11 @@ namespace BRANELOR.Cyrarex.Core
 			_slotDef = SlotDef;
 		}
 
+		/// <summary>
+		/// The slot definition must not be null, because every slot-backed property reads it
+		/// without a check. Clear runs with no top container, so no evaluation happens during
+		/// construction.
+		/// </summary>
 		public MenuStorageRowItem(SlotDefinition SlotDef)
 		{
 			_slotDef = SlotDef;

@@ -77,14 +77,6 @@ namespace BRANELOR.Cyrarex.Core
 		}
 
 		/// <summary>
-		/// the name of an enum value
-		/// </summary>
-		public static string GetEnumEntryAsString(this Enum value)
-		{
-			return value.ToString();
-		}
-
-		/// <summary>
 		/// validate that the DimensionType enum has exactly the same name values as the KeywordEntrySyntaxDimension enum; add these message to messages; return true if it's true, false otherwise
 		/// </summary>
 		/// <param name="messages"></param>
@@ -105,10 +97,10 @@ namespace BRANELOR.Cyrarex.Core
 			List<string> erros = new List<string>();
 
 			// validate that the KeywordEntrySyntaxDimension is strict superset of DimensionType
-			var dtLs = typeof(DimensionType).GetEnumValues().OfType<DimensionType>().Select(e => e.GetEnumEntryAsString()).ToList();
-			// Enum names are compared as strings through GetEnumEntryAsString, so a rename on
+			var dtLs = typeof(DimensionType).GetEnumValues().OfType<DimensionType>().Select(e => e.ToString()).ToList();
+			// Enum names are compared as strings through ToString, so a rename on
 			// either side is caught as a mismatch even when the numeric values differ.
-			var keLs = typeof(KeywordEntrySyntaxDimension).GetEnumValues().OfType<KeywordEntrySyntaxDimension>().Select(e => e.GetEnumEntryAsString()).ToList();
+			var keLs = typeof(KeywordEntrySyntaxDimension).GetEnumValues().OfType<KeywordEntrySyntaxDimension>().Select(e => e.ToString()).ToList();
 
 			// 1. every enum part of DimensionType should be contained in KeywordEntrySyntaxDimension
 			foreach (var item in dtLs.Except(keLs))
@@ -141,7 +133,7 @@ namespace BRANELOR.Cyrarex.Core
 				}
 				catch (Exception)
 				{
-					erros.Add(string.Format("KeywordEntrySyntaxDimension enum item '{0}' isn't mapped into a DimensionType using MapDimensionType function", e.GetEnumEntryAsString()));
+					erros.Add(string.Format("KeywordEntrySyntaxDimension enum item '{0}' isn't mapped into a DimensionType using MapDimensionType function", e.ToString()));
 				}
 			}
 

@@ -18,8 +18,6 @@ namespace DifferenceEngine
 
     public enum DiffEngineLevel
     {
-        FastImperfect,
-        Medium,
         SlowPerfect
     }
 
@@ -46,11 +44,6 @@ namespace DifferenceEngine
         public int DestIndex { get; private set; }
         public int SourceIndex { get; private set; }
         public int Length { get; private set; }
-
-        public override string ToString()
-        {
-            return string.Format("{0} (Dest: {1}, Source: {2}) {3}", Status, DestIndex, SourceIndex, Length);
-        }
     }
 
     /// <summary>Computes the shortest edit between two lists (longest common subsequence).</summary>
@@ -60,10 +53,9 @@ namespace DifferenceEngine
         private IDiffList _dest;
         private readonly List<DiffResultSpan> _spans = new List<DiffResultSpan>();
 
-        /// <summary>Compares the lists; every level gives the exact result here. Returns the seconds it took.</summary>
-        public double ProcessDiff(IDiffList source, IDiffList destination, DiffEngineLevel level)
+        /// <summary>Compares the lists; the result is exact.</summary>
+        public void ProcessDiff(IDiffList source, IDiffList destination, DiffEngineLevel level)
         {
-            DateTime start = DateTime.Now;
             _source = source;
             _dest = destination;
             _spans.Clear();
@@ -117,7 +109,6 @@ namespace DifferenceEngine
                 s += dels;
                 d += adds;
             }
-            return (DateTime.Now - start).TotalSeconds;
         }
 
         /// <summary>The spans of the last ProcessDiff, in list order.</summary>
