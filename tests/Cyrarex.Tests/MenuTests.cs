@@ -84,12 +84,26 @@ namespace Cyrarex.Tests
             KeywordParser.UpdateKeywordStorage(s.Content.ToList(), s, gui, file);
         }
 
+        /// <summary>Parses the text and imports it into menus.</summary>
+        private static GuiFileStorage Import(string text, out KeywordFileStorage file)
+        {
+            file = Parse(text);
+            return KeywordParser.MenuFileStorageFromKeywordStorage(file);
+        }
+
+        /// <summary>Sets one cell, generates the section's keywords back into the file, and gives its text.</summary>
+        private static string Edit(GuiFileStorage gui, KeywordFileStorage file, string section, string menu, int row, string slot, string value)
+        {
+            Cell(gui, section, menu, row, slot).Value = value;
+            Generate(gui, section, file);
+            return Text(file);
+        }
+
         // Job 1: a parsed file imported into menus: each known section its menus, each keyword line a row.
         [Fact]
         public void ImportPutsKeywordValuesIntoMenus()
         {
-            KeywordFileStorage file = Parse(Sample);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Sample, out _);
 
             Assert.Equal(new[] { "Input", "GEOMETRY", "STATIC" }, gui.Content.Select(s => s.Name));
             Assert.Equal(new[] { "Title=Mooring line check" }, Rows(gui, "Input", "Run"));
@@ -101,8 +115,7 @@ namespace Cyrarex.Tests
         [Fact]
         public void UpdateMenuStorageOfOneSectionFollowsTheKeywords()
         {
-            KeywordFileStorage file = Parse(Sample);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Sample, out KeywordFileStorage file);
 
             KeywordParser.UpdateKeywordStorage(Sample.Replace(" L2, 250", " L2, 300\n L3, 40"), file);
             KeywordFileSectionStorage geometry = file.FindFirstFileSectionStorage("GEOMETRY");
@@ -116,8 +129,7 @@ namespace Cyrarex.Tests
         [Fact]
         public void UpdateMenuStorageOfOneKeywordFollowsIt()
         {
-            KeywordFileStorage file = Parse(Sample);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Sample, out KeywordFileStorage file);
 
             KeywordParser.UpdateKeywordStorage(Sample.Replace(" 50", " 70"), file);
             KeywordFileSectionStorage section = file.FindFirstFileSectionStorage("STATIC");
@@ -131,13 +143,9 @@ namespace Cyrarex.Tests
         [Fact]
         public void RoundTripShowsTheMenuEditAndNothingElse()
         {
-            KeywordFileStorage file = Parse(Sample);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Sample, out KeywordFileStorage file);
 
-            Cell(gui, "GEOMETRY", "Lines", 1, "Length").Value = "275";
-            Generate(gui, "GEOMETRY", file);
-
-            Assert.Equal(Sample.Replace(" L2, 250", " L2, 275"), Text(file));
+            Assert.Equal(Sample.Replace(" L2, 250", " L2, 275"), Edit(gui, file, "GEOMETRY", "Lines", 1, "Length", "275"));
         }
 
         // Job 2: the overload for one menu section: the edited value reaches its keyword, the other
@@ -145,8 +153,7 @@ namespace Cyrarex.Tests
         [Fact]
         public void GenerateFromOneMenuSection()
         {
-            KeywordFileStorage file = Parse(Sample);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Sample, out KeywordFileStorage file);
 
             Cell(gui, "STATIC", "Static analysis", 0, "Iterations").Value = "80";
             KeywordParser.UpdateKeywordStorage(gui.Content.First(s => s.Name == "STATIC"), file);
@@ -174,8 +181,7 @@ namespace Cyrarex.Tests
         [Fact]
         public void MenuFileSavesAndLoads()
         {
-            KeywordFileStorage file = Parse(Sample);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Sample, out KeywordFileStorage file);
 
             var stream = new MemoryStream();
             var writer = new StreamWriter(stream);
@@ -191,9 +197,7 @@ namespace Cyrarex.Tests
             Assert.Equal(Rows(gui, "GEOMETRY", "Lines"), Rows(loaded, "GEOMETRY", "Lines"));
             Assert.Equal(Rows(gui, "Input", "Run"), Rows(loaded, "Input", "Run"));
 
-            Cell(loaded, "GEOMETRY", "Lines", 0, "Length").Value = "120";
-            Generate(loaded, "GEOMETRY", file);
-            Assert.Equal(Sample.Replace(" L1, 100,", " L1, 120,"), Text(file));
+            Assert.Equal(Sample.Replace(" L1, 100,", " L1, 120,"), Edit(loaded, file, "GEOMETRY", "Lines", 0, "Length", "120"));
         }
 
         // Map kinds. MapDirect carries the jobs above (Run, Lines, Static analysis).
@@ -213,18 +217,14 @@ namespace Cyrarex.Tests
         [Fact]
         public void EmptyKeywordFollowsItsMenuValue()
         {
-            KeywordFileStorage file = Parse(Static.Replace("*TOLERANCE", "*SYMMETRIC\n*TOLERANCE"));
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Static.Replace("*TOLERANCE", "*SYMMETRIC\n*TOLERANCE"), out _);
             Assert.Equal("YES", Cell(gui, "STATIC", "Static analysis", 0, "Symmetric").Value);
 
-            KeywordFileStorage without = Parse(Static);
-            GuiFileStorage menus = KeywordParser.MenuFileStorageFromKeywordStorage(without);
+            GuiFileStorage menus = Import(Static, out KeywordFileStorage without);
             Assert.Equal("", Cell(menus, "STATIC", "Static analysis", 0, "Symmetric").Value ?? "");
             Generate(menus, "STATIC", without);
             Assert.DoesNotContain("*SYMMETRIC", Text(without));
-            Cell(menus, "STATIC", "Static analysis", 0, "Symmetric").Value = "YES";
-            Generate(menus, "STATIC", without);
-            Assert.Contains("*SYMMETRIC", Text(without));
+            Assert.Contains("*SYMMETRIC", Edit(menus, without, "STATIC", "Static analysis", 0, "Symmetric", "YES"));
         }
 
         // MapAssign: the import sets the menu to the assigned value whatever the keyword held, the
@@ -232,28 +232,22 @@ namespace Cyrarex.Tests
         [Fact]
         public void AssignSetsAValueEachWay()
         {
-            KeywordFileStorage file = Parse(Static);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Static, out KeywordFileStorage file);
             Assert.Equal(new[] { "Value=0.001, Norm=MAX" }, Rows(gui, "STATIC", "Tolerance"));
 
-            Cell(gui, "STATIC", "Tolerance", 0, "Value").Value = "0.002";
-            Generate(gui, "STATIC", file);
-            Assert.Contains("*TOLERANCE\n 0.002, MAX", Text(file));
+            Assert.Contains("*TOLERANCE\n 0.002, MAX", Edit(gui, file, "STATIC", "Tolerance", 0, "Value", "0.002"));
         }
 
         // MapIndirect: a menu answer that writes a tag-only entry.
         [Fact]
         public void IndirectWritesTheTagOfItsMenu()
         {
-            KeywordFileStorage file = Parse(Static);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Static, out KeywordFileStorage file);
 
             Generate(gui, "STATIC", file);
             Assert.Contains("*TOLERANCE\n 0.001, MAX\n", Text(file));
 
-            Cell(gui, "STATIC", "Tolerance", 0, "Verbose").Value = "YES";
-            Generate(gui, "STATIC", file);
-            Assert.Contains("*TOLERANCE\n 0.001, MAX, VERBOSE\n", Text(file));
+            Assert.Contains("*TOLERANCE\n 0.001, MAX, VERBOSE\n", Edit(gui, file, "STATIC", "Tolerance", 0, "Verbose", "YES"));
         }
 
         // Conditions (MapParam): on import the entry present chooses the menu's kind, on generation
@@ -261,13 +255,10 @@ namespace Cyrarex.Tests
         [Fact]
         public void ConditionsChooseTheMapsEachWay()
         {
-            KeywordFileStorage file = Parse(Static);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Static, out KeywordFileStorage file);
             Assert.Equal(new[] { "Node=N1, Kind=FORCE, Value=10", "Node=N2, Kind=MOMENT, Value=5" }, Rows(gui, "STATIC", "Loads"));
 
-            Cell(gui, "STATIC", "Loads", 0, "Kind").Value = "MOMENT";
-            Generate(gui, "STATIC", file);
-            Assert.Contains("*LOAD\n N1, M=10\n N2, M=5", Text(file));
+            Assert.Contains("*LOAD\n N1, M=10\n N2, M=5", Edit(gui, file, "STATIC", "Loads", 0, "Kind", "MOMENT"));
         }
 
         private const string Dynamic =
@@ -287,16 +278,12 @@ namespace Cyrarex.Tests
         [Fact]
         public void DirectGenSplitsAGenerationPattern()
         {
-            KeywordFileStorage file = Parse(Dynamic.Replace(" 5", " FROM=1, 10, 2"));
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Dynamic.Replace(" 5", " FROM=1, 10, 2"), out _);
             Assert.Equal("1:10:2", Cell(gui, "DYNAMIC", "Dynamic analysis", 0, "Output").Value);
 
-            KeywordFileStorage single = Parse(Dynamic);
-            GuiFileStorage menus = KeywordParser.MenuFileStorageFromKeywordStorage(single);
+            GuiFileStorage menus = Import(Dynamic, out KeywordFileStorage single);
             Assert.Equal("5", Cell(menus, "DYNAMIC", "Dynamic analysis", 0, "Output").Value);
-            Cell(menus, "DYNAMIC", "Dynamic analysis", 0, "Output").Value = "20:40";
-            Generate(menus, "DYNAMIC", single);
-            Assert.Contains("FROM=20, 40", Text(single));
+            Assert.Contains("FROM=20, 40", Edit(menus, single, "DYNAMIC", "Dynamic analysis", 0, "Output", "20:40"));
             Assert.DoesNotContain(" 5", Text(single));
         }
 
@@ -304,13 +291,10 @@ namespace Cyrarex.Tests
         [Fact]
         public void DatabaseParamsSwitchMenuItems()
         {
-            KeywordFileStorage file = Parse(Dynamic);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Dynamic, out KeywordFileStorage file);
             Assert.Equal(new[] { "Tensions=Enabled, Positions=Disabled" }, Rows(gui, "DYNAMIC", "Database"));
 
-            Cell(gui, "DYNAMIC", "Database", 0, "Curvatures").Value = "Disabled";
-            Generate(gui, "DYNAMIC", file);
-            Assert.Contains("*DATABASE\n 2, 3\n 1", Text(file));
+            Assert.Contains("*DATABASE\n 2, 3\n 1", Edit(gui, file, "DYNAMIC", "Database", 0, "Curvatures", "Disabled"));
         }
 
         // Job 6: a keyword value that fits none of the slot's options reaches the menu as it is and
@@ -318,14 +302,13 @@ namespace Cyrarex.Tests
         [Fact]
         public void ValueFittingNoOptionIsReported()
         {
-            KeywordFileStorage file = Parse(Dynamic.Replace(" EULER", " RK4"));
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Dynamic.Replace(" EULER", " RK4"), out _);
             MenuStorageRowItem scheme = Cell(gui, "DYNAMIC", "Dynamic analysis", 0, "Integration");
             Assert.Equal("RK4", scheme.Value);
             Assert.False(scheme.IsValid);
             Assert.Equal("Invalid option.", scheme.Issue);
 
-            GuiFileStorage fits = KeywordParser.MenuFileStorageFromKeywordStorage(Parse(Dynamic.Replace(" EULER", " euler")));
+            GuiFileStorage fits = Import(Dynamic.Replace(" EULER", " euler"), out _);
             Assert.Equal("EULER", Cell(fits, "DYNAMIC", "Dynamic analysis", 0, "Integration").Value);
             Assert.True(Cell(fits, "DYNAMIC", "Dynamic analysis", 0, "Integration").IsValid);
         }
@@ -335,8 +318,7 @@ namespace Cyrarex.Tests
         [Fact]
         public void MissingRequiredMenuIsReported()
         {
-            KeywordFileStorage file = Parse(Static);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Static, out KeywordFileStorage file);
             MenuStorageRowItem value = Cell(gui, "STATIC", "Tolerance", 0, "Value");
             value.Value = "";
             Assert.False(value.IsValid);
@@ -353,19 +335,14 @@ namespace Cyrarex.Tests
         [Fact]
         public void NamedTableRowIsLookedUpByItsName()
         {
-            KeywordFileStorage file = Parse(Sample);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(Sample, out KeywordFileStorage file);
             GuiFileSectionStorage geometry = gui.Content.First(s => s.Name == "GEOMETRY");
             var types = new MenuStorage(geometry.GuiFileSectDefs.FindMenu("Line types"));
             geometry.Content.Add(types);
             types.InsertNewRow(0, "1", "5");
-            Cell(gui, "GEOMETRY", "Lines", 1, "Type").Value = "1";
+            Assert.Contains(" L1, 100, DIA=0.5\n L2, 250, MASS=5\n", Edit(gui, file, "GEOMETRY", "Lines", 1, "Type", "1"));
 
-            Generate(gui, "GEOMETRY", file);
-            Assert.Contains(" L1, 100, DIA=0.5\n L2, 250, MASS=5\n", Text(file));
-
-            KeywordFileStorage masses = Parse(Sample.Replace(" L1, 100, DIA=0.5", " L1, 100, DIA=0.5, MASS=7").Replace(" L2, 250", " L2, 250, MASS=9"));
-            GuiFileStorage menus = KeywordParser.MenuFileStorageFromKeywordStorage(masses);
+            GuiFileStorage menus = Import(Sample.Replace(" L1, 100, DIA=0.5", " L1, 100, DIA=0.5, MASS=7").Replace(" L2, 250", " L2, 250, MASS=9"), out _);
             Assert.Equal(new[] { "Name=L1, Length=100, Diameter=0.5, Type=1", "Name=L2, Length=250, Type=2" }, Rows(menus, "GEOMETRY", "Lines"));
             Assert.Equal(new[] { "Type=1, Mass=7", "Type=2, Mass=9" }, Rows(menus, "GEOMETRY", "Line types"));
         }
@@ -373,14 +350,11 @@ namespace Cyrarex.Tests
         [Fact]
         public void MatrixLinesAreGridCells()
         {
-            KeywordFileStorage file = Parse("$DYNAMIC\n*DRAG\n 0 90\n 1, 1.2 0.8\n 2, 1.1 0.7");
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import("$DYNAMIC\n*DRAG\n 0 90\n 1, 1.2 0.8\n 2, 1.1 0.7", out KeywordFileStorage file);
             Assert.Equal(new[] { "Col=0, Row=1, Value=1.2", "Col=90, Row=1, Value=0.8", "Col=0, Row=2, Value=1.1", "Col=90, Row=2, Value=0.7" },
                 Rows(gui, "DYNAMIC", "Drag"));
 
-            Cell(gui, "DYNAMIC", "Drag", 2, "Value").Value = "1.5";
-            Generate(gui, "DYNAMIC", file);
-            Assert.Equal("$DYNAMIC\n*DRAG\n 0 90\n 1, 1.2 0.8\n 2, 1.5 0.7", Text(file));
+            Assert.Equal("$DYNAMIC\n*DRAG\n 0 90\n 1, 1.2 0.8\n 2, 1.5 0.7", Edit(gui, file, "DYNAMIC", "Drag", 2, "Value", "1.5"));
         }
 
         // MapGridSumWaveScat: each scatter line is a cell of the grid menu; a line naming a file of
@@ -389,16 +363,13 @@ namespace Cyrarex.Tests
         public void SumWaveScatterLinesAreGridCells()
         {
             const string text = "$DYNAMIC\n*SCATTER\n 1, 5, 0.2\n 1, 7, 0.3\n 2, 5, 0.4\n FILE=3, 9, 0.1, \"sea.txt\"";
-            KeywordFileStorage file = Parse(text);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(text, out KeywordFileStorage file);
             Assert.Equal(new[] { "Col=1, Row=5, Value=0.2, X=0, Y=Disabled", "Col=1, Row=7, Value=0.3, X=0, Y=Disabled",
                 "Col=2, Row=5, Value=0.4, X=0, Y=Disabled" }, Rows(gui, "DYNAMIC", "Scatter").Take(3));
             Assert.Contains("Col=3, Row=9, Value=0.1, X=0, Y=ALGLIB_GRID_LOOKUP", Rows(gui, "DYNAMIC", "Scatter"));
             Assert.Equal(new[] { "Height=3, Period=9, File=\"sea.txt\"" }, Rows(gui, "DYNAMIC", "Scatter files"));
 
-            Cell(gui, "DYNAMIC", "Scatter", 1, "Value").Value = "0.25";
-            Generate(gui, "DYNAMIC", file);
-            Assert.Equal(text.Replace("0.3", "0.25"), Text(file));
+            Assert.Equal(text.Replace("0.3", "0.25"), Edit(gui, file, "DYNAMIC", "Scatter", 1, "Value", "0.25"));
         }
 
         // MapGeomSets (mooring kind): the set's two lines are one row of the Mooring sets menu; an
@@ -406,13 +377,10 @@ namespace Cyrarex.Tests
         [Fact]
         public void GeometricSetLinesAreOneMenuRow()
         {
-            KeywordFileStorage file = Parse("$GEOMETRY\n*LINE\n L1, 100\n*SETS\n Chain76, CURVE=chaincurve\n , 110, 0.076, 0.14, 0.076");
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import("$GEOMETRY\n*LINE\n L1, 100\n*SETS\n Chain76, CURVE=chaincurve\n , 110, 0.076, 0.14, 0.076", out KeywordFileStorage file);
             Assert.Equal(new[] { "Name=Chain76, EA=chaincurve, Mass=110, Do=0.076, Dd=0.14, Db=0.076" }, Rows(gui, "GEOMETRY", "Mooring sets"));
 
-            Cell(gui, "GEOMETRY", "Mooring sets", 0, "EA").Value = "500000";
-            Generate(gui, "GEOMETRY", file);
-            Assert.Contains("*SETS\n Chain76\n 500000, 110, 0.076, 0.14, 0.076", Text(file));
+            Assert.Contains("*SETS\n Chain76\n 500000, 110, 0.076, 0.14, 0.076", Edit(gui, file, "GEOMETRY", "Mooring sets", 0, "EA", "500000"));
         }
 
         // MapGrid: each line (depth, heading, speed) is a row of the Current grid menu, each way.
@@ -420,13 +388,10 @@ namespace Cyrarex.Tests
         public void GridLinesAreGridRows()
         {
             const string text = "$DYNAMIC\n*CURRENT\n 0, 90, 1.5\n 50, 90, 1.0";
-            KeywordFileStorage file = Parse(text);
-            GuiFileStorage gui = KeywordParser.MenuFileStorageFromKeywordStorage(file);
+            GuiFileStorage gui = Import(text, out KeywordFileStorage file);
             Assert.Equal(new[] { "Col=0, Row=90, Value=1.5", "Col=50, Row=90, Value=1.0" }, Rows(gui, "DYNAMIC", "Current"));
 
-            Cell(gui, "DYNAMIC", "Current", 1, "Row").Value = "180";
-            Generate(gui, "DYNAMIC", file);
-            Assert.Equal(text.Replace("50, 90", "50, 180"), Text(file));
+            Assert.Equal(text.Replace("50, 90", "50, 180"), Edit(gui, file, "DYNAMIC", "Current", 1, "Row", "180"));
         }
     }
 }
