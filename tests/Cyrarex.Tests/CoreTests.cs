@@ -59,7 +59,7 @@ namespace Cyrarex.Tests
             return path;
         }
 
-        private static KeywordFileStorage Parse(string text)
+        internal static KeywordFileStorage Parse(string text)
         {
             KeywordTemplateInfo.LoadRules();
             var content = text.Split('\n').Select(l => new Tuple<string, bool>(l, false)).ToList();

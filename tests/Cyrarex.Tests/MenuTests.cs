@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Core.Converters;
-using BRANELOR.Cyrarex.Units;
 using Xunit;
 
 namespace Cyrarex.Tests
@@ -31,13 +30,6 @@ namespace Cyrarex.Tests
             "$STATIC\n" +
             "*ITERATIONS\n" +
             " 50";
-
-        private static KeywordFileStorage Parse(string text)
-        {
-            KeywordTemplateInfo.LoadRules();
-            var content = text.Split('\n').Select(l => new Tuple<string, bool>(l, false)).ToList();
-            return KeywordParser.KeywordFileStorageFromText(content, UnitSystem.Metric);
-        }
 
         private static string Text(KeywordFileStorage file)
         {
@@ -87,7 +79,7 @@ namespace Cyrarex.Tests
         /// <summary>Parses the text and imports it into menus.</summary>
         private static GuiFileStorage Import(string text, out KeywordFileStorage file)
         {
-            file = Parse(text);
+            file = CoreTests.Parse(text);
             return KeywordParser.MenuFileStorageFromKeywordStorage(file);
         }
 
@@ -166,7 +158,7 @@ namespace Cyrarex.Tests
         [Fact]
         public void UpdateKeywordStorageFromTextReplacesTheContent()
         {
-            KeywordFileStorage file = Parse(Sample);
+            KeywordFileStorage file = CoreTests.Parse(Sample);
 
             KeywordParser.UpdateKeywordStorage(Sample.Replace("*ITERATIONS\n 50", "*ITERATIONS\n 60"), file);
 
