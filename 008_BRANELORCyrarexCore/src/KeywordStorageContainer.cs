@@ -353,35 +353,19 @@ namespace BRANELOR.Cyrarex.Core
         
         /// <summary>
         /// Counts lines as KeywordFileStorage.FindLineForStorage does (1-based, in document order)
-        /// and returns the keyword holding the line numbered lineNumber, or null.
+        /// and returns the keyword (or the $section) holding the line numbered lineNumber, or null.
         /// </summary>
         internal KeywordStorage FindKeywordStorageForLine(int lineNumber, ref int currentLine)
         {
-            foreach (KeywordStorageBase child in Content)
-            {
-                if (child is KeywordLineStorage)
-                {
-                    if (++currentLine == lineNumber)
-                    {
-                        return this as KeywordStorage ?? GetAncestor<KeywordStorage>();
-                    }
-                }
-                else if (child is KeywordStorageContainer)
-                {
-                    KeywordStorage keyword = ((KeywordStorageContainer)child).FindKeywordStorageForLine(lineNumber, ref currentLine);
-                    if (keyword != null)
-                    {
-                        return keyword;
-                    }
-                }
-            }
-            return null;
+            return FindStorageForLine<KeywordStorage>(lineNumber, ref currentLine);
         }
 
-        /// <summary>
-        /// As FindKeywordStorageForLine, for the $section holding the line.
-        /// </summary>
         internal KeywordFileSectionStorage FindKeywordSectionStorageForLine(int lineNumber, ref int currentLine)
+        {
+            return FindStorageForLine<KeywordFileSectionStorage>(lineNumber, ref currentLine);
+        }
+
+        private T FindStorageForLine<T>(int lineNumber, ref int currentLine) where T : class, IStorageContainer
         {
             foreach (KeywordStorageBase child in Content)
             {
@@ -389,15 +373,15 @@ namespace BRANELOR.Cyrarex.Core
                 {
                     if (++currentLine == lineNumber)
                     {
-                        return this as KeywordFileSectionStorage ?? GetAncestor<KeywordFileSectionStorage>();
+                        return this as T ?? GetAncestor<T>();
                     }
                 }
                 else if (child is KeywordStorageContainer)
                 {
-                    KeywordFileSectionStorage section = ((KeywordStorageContainer)child).FindKeywordSectionStorageForLine(lineNumber, ref currentLine);
-                    if (section != null)
+                    T found = ((KeywordStorageContainer)child).FindStorageForLine<T>(lineNumber, ref currentLine);
+                    if (found != null)
                     {
-                        return section;
+                        return found;
                     }
                 }
             }
