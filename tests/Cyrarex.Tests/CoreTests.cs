@@ -273,16 +273,18 @@ namespace Cyrarex.Tests
         public void EvaluationSplitsValueAndUnitAndEvaluatesExpressions()
         {
             var parameters = new Dictionary<string, BRANELOR.Cyrarex.MathsParser.EqValue>(StringComparer.OrdinalIgnoreCase);
-            bool valid, evaluated, equation; string error;
+            bool valid = false, evaluated, equation = false; string error = null;
+            string Evaluate(string value, KeywordEntrySyntaxDimension dimension) =>
+                StorageConstraintHelper.EvaluateCommon(value, parameters, UnitSystem.Metric, dimension, out valid, out evaluated, out error, out equation);
 
-            Assert.Equal("0.005", StorageConstraintHelper.EvaluateCommon("5 mm", parameters, UnitSystem.Metric, KeywordEntrySyntaxDimension.Length, out valid, out evaluated, out error, out equation));
+            Assert.Equal("0.005", Evaluate("5 mm", KeywordEntrySyntaxDimension.Length));
             Assert.True(valid);
-            Assert.Equal("12500", StorageConstraintHelper.EvaluateCommon("12.5 kN", parameters, UnitSystem.Metric, KeywordEntrySyntaxDimension.Force, out valid, out evaluated, out error, out equation));
-            Assert.Equal("6", StorageConstraintHelper.EvaluateCommon("=[2*3]", parameters, UnitSystem.Metric, KeywordEntrySyntaxDimension.None, out valid, out evaluated, out error, out equation));
+            Assert.Equal("12500", Evaluate("12.5 kN", KeywordEntrySyntaxDimension.Force));
+            Assert.Equal("6", Evaluate("=[2*3]", KeywordEntrySyntaxDimension.None));
             Assert.True(equation);
-            Assert.Equal("0.006", StorageConstraintHelper.EvaluateCommon("=[2*3] mm", parameters, UnitSystem.Metric, KeywordEntrySyntaxDimension.Length, out valid, out evaluated, out error, out equation));
+            Assert.Equal("0.006", Evaluate("=[2*3] mm", KeywordEntrySyntaxDimension.Length));
 
-            StorageConstraintHelper.EvaluateCommon("=[2*]", parameters, UnitSystem.Metric, KeywordEntrySyntaxDimension.None, out valid, out evaluated, out error, out equation);
+            Evaluate("=[2*]", KeywordEntrySyntaxDimension.None);
             Assert.False(valid);
             Assert.NotEmpty(error);
         }
