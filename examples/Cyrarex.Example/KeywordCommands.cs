@@ -15,23 +15,10 @@ namespace Cyrarex.Example
     {
         public static int Keywords(string[] args)
         {
-            if (args.Length < 2)
-            {
-                Console.WriteLine("usage: keywords FILE");
-                return 1;
-            }
-
-            if (!KeywordTemplateInfo.LoadRules())
-            {
-                Console.WriteLine("the keyword templates did not load");
-                return 1;
-            }
-
-            string path = Path.GetFullPath(args[1]);
-            KeywordFileStorage storage = KeywordParser.KeywordFileStorageFromFile(path, true, null, (message, line) => Console.WriteLine("read: {0} (line {1})", message, line));
+            string path;
+            KeywordFileStorage storage = Load(args, "keywords", out path);
             if (storage == null)
             {
-                Console.WriteLine("cannot read " + path);
                 return 1;
             }
 
@@ -47,6 +34,33 @@ namespace Cyrarex.Example
             Console.WriteLine("--- written back:");
             Console.WriteLine(KeywordToTextConverter.ConvertToText(storage, false));
             return issues.Any(i => i.Level == IssueLevels.Error) ? 2 : 0;
+        }
+
+        /// <summary>
+        /// Loads the templates and parses the file named by args[1]; prints why and gives null when it can't.
+        /// </summary>
+        internal static KeywordFileStorage Load(string[] args, string command, out string path)
+        {
+            path = null;
+            if (args.Length < 2)
+            {
+                Console.WriteLine("usage: " + command + " FILE");
+                return null;
+            }
+
+            if (!KeywordTemplateInfo.LoadRules())
+            {
+                Console.WriteLine("the keyword templates did not load");
+                return null;
+            }
+
+            path = Path.GetFullPath(args[1]);
+            KeywordFileStorage storage = KeywordParser.KeywordFileStorageFromFile(path, true, null, (message, line) => Console.WriteLine("read: {0} (line {1})", message, line));
+            if (storage == null)
+            {
+                Console.WriteLine("cannot read " + path);
+            }
+            return storage;
         }
     }
 }

@@ -14,23 +14,9 @@ namespace Cyrarex.Example
     {
         public static int Menus(string[] args)
         {
-            if (args.Length < 2)
-            {
-                Console.WriteLine("usage: menus FILE");
-                return 1;
-            }
-
-            if (!KeywordTemplateInfo.LoadRules())
-            {
-                Console.WriteLine("the keyword templates did not load");
-                return 1;
-            }
-
-            string path = Path.GetFullPath(args[1]);
-            KeywordFileStorage storage = KeywordParser.KeywordFileStorageFromFile(path, true, null, (message, line) => Console.WriteLine("read: {0} (line {1})", message, line));
+            KeywordFileStorage storage = KeywordCommands.Load(args, "menus", out _);
             if (storage == null)
             {
-                Console.WriteLine("cannot read " + path);
                 return 1;
             }
 
