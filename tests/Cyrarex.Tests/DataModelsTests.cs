@@ -99,7 +99,7 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
-        public void ProjectFolder_TakesFoundItems_FindsNestedAndDropsRemoved()
+        public void ProjectFolder_TakesWhatItsScansFind_FindsNestedAndDropsRemoved()
         {
             string dir = TempDir();
             File.WriteAllText(Path.Combine(dir, "a.dat"), "");
@@ -107,15 +107,16 @@ namespace Cyrarex.Tests
             File.WriteAllText(Path.Combine(dir, "sub", "b.dat"), "");
             var folder = new ManagedFolderDM(dir);
 
-            // What a folder scan hands on: names relative to the folder, nested ones too.
-            folder.AddItems(new[] { "a.dat", Path.Combine("sub", "b.dat") });
-
+            // What the folder's first scan hands on, then a later scan of its sub-folder.
+            ProjectManager.RaiseFolderUpdated(folder.FullName, new[] { "a.dat", "sub" });
             Assert.Equal(new[] { "a.dat", "sub" }, folder.Subitems.Select(s => s.Name).OrderBy(n => n));
-            Assert.IsType<ManagedFolderDM>(folder.FindSubItem("sub"));
-            Assert.IsType<ManagedFileDM>(folder.FindSubItem(Path.Combine("sub", "b.dat")));
+            ProjectManager.RaiseFilesAdded(Path.Combine(dir, "sub"), new[] { "b.dat" });
+            var nested = folder.FindSubItem(Path.Combine("sub", "b.dat"));
+            Assert.IsType<ManagedFileDM>(nested);
+            Assert.Equal("sub", nested.ProjectRelativeFolder);
             Assert.Null(folder.FindSubItem("missing.dat"));
 
-            folder.RemoveItems(new[] { "a.dat" });
+            ProjectManager.RemoveHandlerToFolderUpdates(folder.FullName, new[] { "a.dat" });
             Assert.Equal(new[] { "sub" }, folder.Subitems.Select(s => s.Name));
         }
 

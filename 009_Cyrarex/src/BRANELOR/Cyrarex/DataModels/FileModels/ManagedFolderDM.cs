@@ -380,6 +380,7 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
             base(fullName)
         {
             PostConstruct();
+            ProjectManager.RootFolderDM = this;
         }
 
         public ManagedFolderDM(String name, ManagedFolderDM parent)
