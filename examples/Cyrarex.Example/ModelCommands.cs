@@ -10,8 +10,9 @@ namespace Cyrarex.Example
     /// <summary>
     /// `model &lt;keyword file&gt;`: opens the file's keyword document model (KeywordDocumentDM) and
     /// prints the issues of the licence and syntax checks, its sections, each line's kind with its
-    /// first issue, its menu model (MenuDocumentDM: menus, columns, rows), and the element force sources
-    /// the 3D display can colour by (ModelForceValuesSource).
+    /// first issue, its menu model (MenuDocumentDM: menus, columns, rows), and, from the force results beside
+    /// the file (ModelForceValuesSource), each element force the 3D display can colour by: its description,
+    /// units and ranges.
     /// </summary>
     internal static class ModelCommands
     {
@@ -51,12 +52,19 @@ namespace Cyrarex.Example
                         Console.WriteLine("  " + row.ToCSVText(false));
                 }
             }
+            // The force results beside the keyword file, as ModelVisualDM points its source at them.
             var forces = new ModelForceValuesSource();
-            foreach (ElementColourChoice choice in Enum.GetValues(typeof(ElementColourChoice)))
+            forces.SetDatabase(Path.GetFullPath(args[1]));
+            var choices = Enum.GetValues(typeof(ElementColourChoice)).Cast<ElementColourChoice>()
+                .Where(c => c != ElementColourChoice.NoColour && forces.ElementForceVariableAvailable(c)).ToList();
+            if (choices.Count == 0)
+                Console.WriteLine("force: no element force results beside " + args[1]);
+            foreach (ElementColourChoice choice in choices)
             {
-                string description = forces.GetElementForceDescription(choice);
-                if (description != null)
-                    Console.WriteLine("force " + choice + ": " + description);
+                // Each element's range is a (min, max) pair.
+                float[] ranges = forces.GetElementForceRanges(choice) ?? new float[0];
+                Console.WriteLine("force " + choice + ": " + forces.GetElementForceDescription(choice) + " (" + forces.GetElementForceUnits(choice) + "), ranges "
+                    + string.Join(", ", Enumerable.Range(0, ranges.Length / 2).Select(i => ranges[2 * i] + " to " + ranges[2 * i + 1])));
             }
             return 0;
         }

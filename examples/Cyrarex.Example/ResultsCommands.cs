@@ -74,7 +74,7 @@ namespace Cyrarex.Example
         private static int Seabed(string path)
         {
             var bed = new SeabedFile(path);
-            if (bed.NumSeabedPoints == 0)
+            if (bed.NumSeabedPoints == 0 || bed.SeabedPoints == null)
             {
                 Console.WriteLine("not a seabed file or result database: " + path + " (" + bed.ErrorMessage + ")");
                 return 1;
