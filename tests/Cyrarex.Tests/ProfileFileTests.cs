@@ -91,7 +91,8 @@ namespace Cyrarex.Tests
             Assert.Null(ProfileFileManager.GetProfileFile(Write(OneBox.Replace("/>", "Colour='NoSuchColour' />"))));
         }
 
-        // An item with bad values is left out; the rest of the profile still loads.
+        // An item with bad values is left out; the rest of the profile still loads, and compiles
+        // and decompiles back to the same panels.
         [Theory]
         [InlineData("<PolyMesh Positions='0 0 0 1 0 0 0 1 0' Indices='0 1 2 0' />")]
         [InlineData("<LineMesh Positions='0 0 0 1 0 0' Indices='0 1' />")]
@@ -103,11 +104,13 @@ namespace Cyrarex.Tests
         [InlineData("<Template Name='loop'><TemplatedItem TemplateName='loop' /></Template><TemplatedItem TemplateName='loop' />")]
         public void InvalidItemIsSkippedAndTheRestLoads(string badItem)
         {
-            AuxiliaryInfo ai = Load(OneBox + badItem);
+            ProfileFile pf = new ProfileFile(Write(OneBox + badItem));
+            AuxiliaryInfo ai = pf.AuxiliaryInfo;
 
             Assert.NotNull(ai);
             Assert.Equal(8, ai.AuxNodes.Count);
             Assert.Equal(12, ai.AuxPanels.Count);
+            Assert.Equal(12, ProfileFile.Decompile(pf.Compile()).AuxiliaryInfo.AuxPanels.Count);
         }
 
         [Fact]

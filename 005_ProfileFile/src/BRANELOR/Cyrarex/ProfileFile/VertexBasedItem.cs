@@ -42,6 +42,9 @@ namespace BRANELOR.Cyrarex.ProfileFile {
    return GetTransformedVertices (transformStack, _vertices);
    }
   protected abstract bool VertexCountValid (BRANELORPos[] vertices);
+  protected override void UpdateValidity () {
+   Valid = VertexCountValid (_vertices);
+   }
   protected VertexBasedItem() {
    Positions=string.Empty;
    }
