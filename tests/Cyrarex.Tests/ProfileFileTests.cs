@@ -137,17 +137,19 @@ namespace Cyrarex.Tests
             AuxiliaryInfo ai = Load(
                 "<Translate Offset='5 0 0'><Rotate Axis='0 0 1' Angle='90'><Scale ScaleX='2' ScaleY='1' ScaleZ='1'>" +
                 "<Line Positions='0 0 0 1 0 0' /></Scale></Rotate></Translate>" +
-                "<Cylinder Centre='0 0 0' Axis='0 1 0' Height='4' OuterDiameter='1' Segments='8' />");
+                "<Cylinder Centre='0 0 0' Axis='0 1 0' Height='4' OuterDiameter='1' Segments='8' />" +
+                "<Cylinder Centre='0 0 0' Axis='-1 1 0' Height='4' OuterDiameter='1' Segments='8' />");
 
             BRANELORPos end = ai.AuxNodes[ai.AuxElems[1].Node2].Location;
             Assert.Equal(5, end.X, 9);
             Assert.Equal(2, end.Y, 9);
             Assert.Equal(0, end.Z, 9);
             // The cylinder is built along +X and turned onto its axis: its top centre (node 2 + 17)
-            // lands on +Y.
+            // lands on +Y, and the second one's (node 20 + 17) on its axis towards -X.
             BRANELORPos top = ai.AuxNodes[19].Location;
             Assert.Equal(0, top.X, 9);
             Assert.Equal(2, top.Y, 9);
+            Assert.Equal(-Math.Sqrt(2), ai.AuxNodes[37].Location.X, 9);
         }
 
         [Fact]

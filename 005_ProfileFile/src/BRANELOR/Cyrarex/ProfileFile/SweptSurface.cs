@@ -107,9 +107,9 @@ namespace BRANELOR.Cyrarex.ProfileFile {
       var dir2 = centreLine [j+1] - centreLine [j];
       dir2.Normalize ();
       var axis = BRANELORPos.Cross (refAxis, dir2);
-      // Asin of the cross-product length gives an angle in 0 to pi/2, so segments turned more than
-      // 90 degrees from the first one get a smaller angle than their true turn.
-      var angle = Math.Asin (axis.Length);
+      // The cross-product length and the dot product give the true turn from the first segment, 0
+      // to pi.
+      var angle = Math.Atan2 (axis.Length, BRANELORPos.Dot (refAxis, dir2));
       // A zero-length axis means the segment is parallel to the first, so no rotation is applied.
       if (axis.Length==0 || Math.Abs (angle) < -2) {
        sectionTransforms [i] [0] = new BRANELORTransform ();
