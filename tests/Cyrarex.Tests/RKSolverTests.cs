@@ -317,15 +317,18 @@ namespace Cyrarex.Tests
                 return layer;
             }).ToArray();
 
-            var curves = SandSoilModel.GenerateCurves(UnitSystem.Metric, 9.81, 1.0, new[] { 0.5, 5.0 }, layers, null, 1.0);
+            var curves = SandSoilModel.GenerateCurves(UnitSystem.Metric, 9.81, 1.0, new[] { 0.5, 3.5, 3.75, 5.0 }, layers, null, 1.0);
 
             // 0.5 lies above the scour depth, so it has no curve.
-            Assert.Equal(new[] { 5.0 }, curves.Keys);
+            Assert.Equal(new[] { 3.5, 3.75, 5.0 }, curves.Keys);
             var curve = curves[5.0];
             Assert.Equal(21, curve.Count);
             // pu = min((2*4 + 3*1)*0.5*4, 4*1*0.5*4) = 8, alpha = 0.9, y0 = 4*0.9*8/(10*5).
             Assert.Equal(0.9 * 8 * Math.Tanh(4), curve[19].Item1, 6);
             Assert.Equal(4 * 0.9 * 8 / 50.0 * 1.1, curve[20].Item2, 6);
+            // From z/D = 2.625 on alpha is 0.9 too: at 3.5 and 3.75, pu = 4*1*0.5*(z - 1).
+            foreach (double z in new[] { 3.5, 3.75 })
+                Assert.Equal(0.9 * 2 * (z - 1) * Math.Tanh(4), curves[z][19].Item1, 6);
             Assert.Null(SandSoilModel.GenerateCurves(UnitSystem.Metric, 9.81, 1.0, null, layers, null, null));
         }
 
