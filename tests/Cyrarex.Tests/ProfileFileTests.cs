@@ -91,7 +91,8 @@ namespace Cyrarex.Tests
             Assert.Null(ProfileFileManager.GetProfileFile(Write(OneBox.Replace("/>", "Colour='NoSuchColour' />"))));
         }
 
-        // An item with bad values is left out; the rest of the profile still loads.
+        // An item with bad values is left out; the rest of the profile still loads, and compiles
+        // and decompiles back to the same panels.
         [Theory]
         [InlineData("<PolyMesh Positions='0 0 0 1 0 0 0 1 0' Indices='0 1 2 0' />")]
         [InlineData("<LineMesh Positions='0 0 0 1 0 0' Indices='0 1' />")]
@@ -103,11 +104,13 @@ namespace Cyrarex.Tests
         [InlineData("<Template Name='loop'><TemplatedItem TemplateName='loop' /></Template><TemplatedItem TemplateName='loop' />")]
         public void InvalidItemIsSkippedAndTheRestLoads(string badItem)
         {
-            AuxiliaryInfo ai = Load(OneBox + badItem);
+            ProfileFile pf = new ProfileFile(Write(OneBox + badItem));
+            AuxiliaryInfo ai = pf.AuxiliaryInfo;
 
             Assert.NotNull(ai);
             Assert.Equal(8, ai.AuxNodes.Count);
             Assert.Equal(12, ai.AuxPanels.Count);
+            Assert.Equal(12, ProfileFile.Decompile(pf.Compile()).AuxiliaryInfo.AuxPanels.Count);
         }
 
         [Fact]
@@ -134,17 +137,19 @@ namespace Cyrarex.Tests
             AuxiliaryInfo ai = Load(
                 "<Translate Offset='5 0 0'><Rotate Axis='0 0 1' Angle='90'><Scale ScaleX='2' ScaleY='1' ScaleZ='1'>" +
                 "<Line Positions='0 0 0 1 0 0' /></Scale></Rotate></Translate>" +
-                "<Cylinder Centre='0 0 0' Axis='0 1 0' Height='4' OuterDiameter='1' Segments='8' />");
+                "<Cylinder Centre='0 0 0' Axis='0 1 0' Height='4' OuterDiameter='1' Segments='8' />" +
+                "<Cylinder Centre='0 0 0' Axis='-1 1 0' Height='4' OuterDiameter='1' Segments='8' />");
 
             BRANELORPos end = ai.AuxNodes[ai.AuxElems[1].Node2].Location;
             Assert.Equal(5, end.X, 9);
             Assert.Equal(2, end.Y, 9);
             Assert.Equal(0, end.Z, 9);
             // The cylinder is built along +X and turned onto its axis: its top centre (node 2 + 17)
-            // lands on +Y.
+            // lands on +Y, and the second one's (node 20 + 17) on its axis towards -X.
             BRANELORPos top = ai.AuxNodes[19].Location;
             Assert.Equal(0, top.X, 9);
             Assert.Equal(2, top.Y, 9);
+            Assert.Equal(-Math.Sqrt(2), ai.AuxNodes[37].Location.X, 9);
         }
 
         [Fact]
