@@ -84,5 +84,16 @@ namespace Cyrarex.Tests
             visual.IsAnimating = true;
             Assert.False(visual.IsAnimating);
         }
+
+        // A keyword file that is not there (KeywordFileDM reports it) has no results either.
+        [Fact]
+        public void MissingKeywordFileGivesNoFramesAndNoAnimation()
+        {
+            var visual = new ModelVisualDM(new KeywordFileDM(Path.Combine(_dir, "missing.keyxm")));
+
+            Assert.False(visual.DynamicResultsAvailable);
+            visual.IsAnimating = true;
+            Assert.False(visual.IsAnimating);
+        }
     }
 }

@@ -118,7 +118,8 @@ namespace BRANELOR.Cyrarex.DataModels
         /// </summary>
         private void LoadResults()
         {
-            string resultsStub = keywordFile.FileName;
+            // A file that is not there has no file item (KeywordFileDM reports it): no results.
+            string resultsStub = keywordFile.FileDM?.FullName;
             List<float> times = new List<float>();
             motionsDatabase = null;
             if (resultsStub != null)
