@@ -14,7 +14,8 @@ namespace Cyrarex.WpfExample
     /// <summary>
     /// One window (Windows only): the keyword file named on the command line, as 009's data models
     /// give it (KeywordFileDM, ModelVisualDM), shown in a ModelViewUC beside a single 3D view, a
-    /// Plotter whose time cursor follows the model view, and a ScatterDiagram, in a SplitterView.
+    /// Plotter of the plot file named after it, whose time cursor follows the model view, and a
+    /// ScatterDiagram, in a SplitterView; toolbars of the view's and the Plotter's commands.
     /// </summary>
     public partial class MainWindow : Window, ISavedCameraProvider
     {
@@ -47,7 +48,17 @@ namespace Cyrarex.WpfExample
             }
 
             Plotter plotter = new Plotter();
-            plotter.SetBinding(Plotter.DynamicCurrentTimeProperty, new Binding("DynamicCurrentTime") { Source = modelView });
+            if (args.Length > 2)
+            {
+                plotter.CurrentPlot = Plot.Load(args[2]);
+                // After the plot: building its view hides the time cursor.
+                plotter.AnimationAttached = true;
+            }
+            // Two-way: the cursor, moved by Alt-click, sets the model view's time, and the cursor's own
+            // two-way binding to DynamicCurrentTime does not replace this one.
+            plotter.SetBinding(Plotter.DynamicCurrentTimeProperty, new Binding("DynamicCurrentTime") { Source = modelView, Mode = BindingMode.TwoWay });
+            PlotterBar.DataContext = plotter;
+            PlotterBar.ItemsSource = plotter.PlotterCommands;
 
             UniformGrid secondary = new UniformGrid { Columns = 1 };
             secondary.Children.Add(image);
