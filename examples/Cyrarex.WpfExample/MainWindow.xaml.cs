@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -8,6 +7,7 @@ using System.Windows.Data;
 using BRANELOR.Cyrarex.Controls;
 using BRANELOR.Cyrarex.DataModels;
 using BRANELOR.Cyrarex.DynDispImage;
+using BRANELOR.Cyrarex.Util.CommandSystem;
 
 namespace Cyrarex.WpfExample
 {
@@ -15,7 +15,8 @@ namespace Cyrarex.WpfExample
     /// One window (Windows only): the keyword file named on the command line, as 009's data models
     /// give it (KeywordFileDM, ModelVisualDM), shown in a ModelViewUC beside a single 3D view, a
     /// Plotter of the plot file named after it, whose time cursor follows the model view, and a
-    /// ScatterDiagram, in a SplitterView; toolbars of the view's and the Plotter's commands.
+    /// ScatterDiagram over a ScatterTable, in a SplitterView; toolbars of the view's and the
+    /// Plotter's commands, and the diagram's commands on its context menu.
     /// </summary>
     public partial class MainWindow : Window, ISavedCameraProvider
     {
@@ -60,10 +61,19 @@ namespace Cyrarex.WpfExample
             PlotterBar.DataContext = plotter;
             PlotterBar.ItemsSource = plotter.PlotterCommands;
 
+            // As the diagram's host the example fills the table, which handles the diagram's row and
+            // column commands; the commands for what was right-clicked bind to the diagram.
+            ScatterTable table = new ScatterTable();
+            ScatterDiagramHelper.PopulateDataTable(table, new double[,] { { 0, 10, 20, 30 }, { 0.5, 3, 8, 0 }, { 1.0, 5, 0, 2 } });
+            ScatterDiagram scatter = new ScatterDiagram { Data = table, SourceUpdateHandler = table, AllowResize = true };
+            CreateCommandBinding.SetCommands(scatter, scatter.Commands);
+            scatter.ContextMenu = (ContextMenu)FindResource("ScatterMenu");
+            scatter.ContextMenu.ItemsSource = scatter.Commands;
+
             UniformGrid secondary = new UniformGrid { Columns = 1 };
             secondary.Children.Add(image);
             secondary.Children.Add(plotter);
-            secondary.Children.Add(new ScatterDiagram { Data = new DataTable() });
+            secondary.Children.Add(scatter);
 
             Splitter.PrimarySection = modelView;
             Splitter.SecondarySection = secondary;
