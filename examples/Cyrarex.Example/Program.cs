@@ -18,10 +18,8 @@ namespace Cyrarex.Example
             }
             catch (Exception e)
             {
-                // Bad input: the library's own refusal as one line (through reflection, the inner one).
-                if (e is System.Reflection.TargetInvocationException && e.InnerException != null)
-                    e = e.InnerException;
-                Console.WriteLine("error: " + (e.InnerException == null ? e.Message : e.Message + " " + e.InnerException.Message).Replace(Environment.NewLine, " "));
+                // Bad input: the library's own refusal (the innermost one, through reflection or XML) as one line.
+                Console.WriteLine("error: " + e.GetBaseException().Message.Replace(Environment.NewLine, " "));
                 return 2;
             }
         }
