@@ -63,15 +63,21 @@ namespace BRANELOR.Cyrarex.DynDispImage
             // skipped rather than queued.
             if (m_resetMutex.WaitOne( 0 ))
                {
-               // fire event for 3DVD
-               OnDeviceReset( m_startDeviceReset );
+               try
+                  {
+                  // fire event for 3DVD
+                  OnDeviceReset( m_startDeviceReset );
 
-               // reset device
-               DynDispInterop.SafeResetDevice();
+                  // reset device
+                  DynDispInterop.SafeResetDevice();
 
-               // re-create resources
-               OnDeviceReset( m_endDeviceReset );
-               m_resetMutex.ReleaseMutex();
+                  // re-create resources
+                  OnDeviceReset( m_endDeviceReset );
+                  }
+               finally
+                  {
+                  m_resetMutex.ReleaseMutex();
+                  }
                }
             }
          catch { }
