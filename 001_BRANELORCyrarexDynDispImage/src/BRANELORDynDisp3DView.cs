@@ -1324,7 +1324,7 @@ namespace BRANELOR.Cyrarex.DynDispImage
             // The native buffer wraps bmpHandle without copying, so it is drawn into a managed
             // Bitmap first; only then can bmp be disposed and the HGlobal freed without the
             // returned image losing its pixels.
-            var bmp = new Bitmap(width, height, bpp, System.Drawing.Imaging.PixelFormat.Format32bppArgb, bmpHandle);
+            var bmp = new Bitmap(width, height, width * bpp / 8, System.Drawing.Imaging.PixelFormat.Format32bppArgb, bmpHandle);
             var cloneBmp = new Bitmap(width, height, bmp.PixelFormat);
             cloneBmp.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
             using (Graphics g = Graphics.FromImage(cloneBmp))
