@@ -57,8 +57,8 @@ namespace BRANELOR.Cyrarex.DynDispImage
         public bool
             ElementSetsShown;
         /// <summary>
-        /// GuidesShown, HeatmapPalette, AbsoluteForceValues and ElementSetsShown are not compared,
-        /// so settings that differ only in these count as equal.
+        /// All display option fields are compared, so settings that differ in any of them count
+        /// as different.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -162,6 +162,18 @@ namespace BRANELOR.Cyrarex.DynDispImage
 				return false;
 
             if (OverlappedLabelsShown != mdp.OverlappedLabelsShown)
+                return false;
+
+            if (GuidesShown != mdp.GuidesShown)
+                return false;
+
+            if (HeatmapPalette != mdp.HeatmapPalette)
+                return false;
+
+            if (AbsoluteForceValues != mdp.AbsoluteForceValues)
+                return false;
+
+            if (ElementSetsShown != mdp.ElementSetsShown)
                 return false;
 
             return true;
