@@ -60,7 +60,7 @@ internal static class PercentParser
                 return null;
 
             // The cast truncates. For example, 50 gives 127.5, which becomes 127.
-            return (byte)(2.55 * result); // (0-100)→(0-255)
+            return (byte)(result * 255 / 100); // (0-100)→(0-255)
         }
         catch (Exception)
         {
