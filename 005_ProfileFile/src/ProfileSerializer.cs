@@ -101,7 +101,8 @@ sealed class ProfileSerializer
         stream.WriteByte(0x02);
         stream.WriteByte(uuid);
 
-        node.Compile(stream);
+        if (!node.Compile(stream))
+            return false;
 
         var sub = node.GetSubItems();
         if (sub != null)
