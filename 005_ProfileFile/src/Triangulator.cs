@@ -15,7 +15,7 @@ internal static class Triangulator
         var externalTriangles = new List<Triangle3D>();
         var internalTriangles = new List<Triangle3D>();
 
-        if (figure.Count() < 2)
+        if (figure.Count() < 3)
         {
             return new int[0];
         }
