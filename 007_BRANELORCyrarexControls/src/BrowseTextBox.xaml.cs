@@ -276,9 +276,9 @@ namespace BRANELOR.Cyrarex.Controls
             }
             else if (BrowseFor == BrowseTextBoxBrowseForOptions.Folder)
             {
-                // An existing file path is passed as is; otherwise its parent folder is used if it
+                // An existing folder path is passed as is; otherwise its parent folder is used if it
                 // exists, else Documents.
-                if (!File.Exists(path))
+                if (!Directory.Exists(path))
                 {
                     if (!string.IsNullOrWhiteSpace(path) && Directory.Exists(Path.GetDirectoryName(path)))
                     {
