@@ -91,11 +91,11 @@ namespace BRANELOR.Cyrarex.Controls
                 var owner = new Wpf32Window(Application.Current.MainWindow);
                 if (colorDlg.ShowDialog(owner) == System.Windows.Forms.DialogResult.OK)
                 {
-                    // Named colours such as Red give Name as the word, not hex, so they are stored
-                    // as an empty string. Others become "#" followed by the ARGB hex, e.g.
+                    // Named colours such as Red give Name as the word, not hex, so their hex is
+                    // built from the ARGB value. All become "#" followed by the ARGB hex, e.g.
                     // "#ff336699".
                     set.LineColour = colorDlg.Color.IsNamedColor
-                        ? string.Empty
+                        ? "#" + colorDlg.Color.ToArgb().ToString("x8")
                         : "#" + colorDlg.Color.Name;
                 }
             }
