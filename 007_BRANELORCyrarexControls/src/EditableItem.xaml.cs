@@ -200,9 +200,9 @@ namespace BRANELOR.Cyrarex.Controls
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            // With no rules the TextBox binding is left untouched, and the file-name selection
-            // below is skipped as well.
-            if (this.ValidationRules.Count <= 0)
+            // With no rules the TextBox binding is left untouched; without KeepExtension as well,
+            // there is nothing to do here.
+            if (this.ValidationRules.Count <= 0 && !this.KeepExtension)
             {
                 return;
             }
