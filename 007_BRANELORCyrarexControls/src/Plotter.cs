@@ -224,7 +224,7 @@ namespace BRANELOR.Cyrarex.Controls
          DependencyProperty.Register("IsOrthographicView", typeof(bool), typeof(Plotter), new FrameworkPropertyMetadata(false, (e, x) =>
          {
             var plotter = e as Plotter;
-            if (plotter != null)
+            if (plotter != null && plotter._lightningChart != null)
             {
                using (plotter.BeginMutex(false))
                {
@@ -247,7 +247,7 @@ namespace BRANELOR.Cyrarex.Controls
          DependencyProperty.Register("ShowSurfaces", typeof(bool), typeof(Plotter), new FrameworkPropertyMetadata(true, (e, x) =>
          {
             var plotter = e as Plotter;
-            if (plotter != null)
+            if (plotter != null && plotter._lightningChart != null)
             {
                using (plotter.BeginMutex(false))
                {
@@ -1167,6 +1167,11 @@ namespace BRANELOR.Cyrarex.Controls
          _dataTransform = _cartesianPlot.DataTransform; //Backup for log/linear
 
          //attach time cursor
+         if (_timeIndicator != null)
+         {
+            BindingOperations.ClearBinding(_timeIndicator, VerticalLine.ValueProperty);
+            _cartesianPlot.Children.Remove(_timeIndicator);
+         }
          _timeIndicator = new VerticalLine
          {
             Stroke = new SolidColorBrush(Colors.DarkGray),
@@ -2069,8 +2074,8 @@ namespace BRANELOR.Cyrarex.Controls
 
       #region UpdateSurfacePlotterChartTitle
       /// <summary>
-      /// The title can be double-clicked to edit it. Each call adds another subscription, and
-      /// detaching removes one.
+      /// The title can be double-clicked to edit it. Each call keeps a single subscription, which
+      /// detaching removes.
       /// </summary>
       private void UpdateSurfacePlotterChartTitle()
       {
@@ -2085,6 +2090,7 @@ namespace BRANELOR.Cyrarex.Controls
             _lightningChart.Title.Shadow.Style = TextShadowStyle.Off;
             _lightningChart.Title.Color = Colors.Black;
             _lightningChart.Title.Font.Bold = false;
+            _lightningChart.Title.MouseDoubleClick -= OnViewTitle3DMouseDoubleClick;
             _lightningChart.Title.MouseDoubleClick += OnViewTitle3DMouseDoubleClick;
          }
       }
@@ -2093,7 +2099,7 @@ namespace BRANELOR.Cyrarex.Controls
       #region UpdateSurfacePlotterAxesTitles
       /// <summary>
       /// The units are appended after the helper runs, because the helper does not touch the text.
-      /// Each call adds another double-click subscription to the titles.
+      /// Each call keeps a single double-click subscription on each title.
       /// </summary>
       private void UpdateSurfacePlotterAxesTitles()
       {
@@ -2131,6 +2137,7 @@ namespace BRANELOR.Cyrarex.Controls
       private void UpdateSurfacePlotterAxesTitlesHelper(AxisTitle3D title)
       {
          title.MouseHighlight = MouseOverHighlight.None;
+         title.MouseDoubleClick -= OnViewXAxisTitle3DMouseDoubleClick;
          title.MouseDoubleClick += OnViewXAxisTitle3DMouseDoubleClick;
          title.Alignment = AxisTitleAlignment3D.YAxis;
          title.DistanceToAxis = 12;
