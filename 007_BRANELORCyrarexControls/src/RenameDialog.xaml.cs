@@ -140,12 +140,16 @@ namespace BRANELOR.Cyrarex.Controls
         }
 
         /// <summary>
-        /// Enter accepts and Escape cancels. Any other key returns early, so the dialog stays open.
+        /// Enter accepts a valid value and Escape cancels. Any other key returns early, so the dialog stays open.
         /// </summary>
         void textBox_KeyDown_1(object sender, KeyEventArgs e)
         {
             if (Key.Return == e.Key)
             {
+                if (!IsValid)
+                {
+                    return;
+                }
                 DialogResult = true;
             }
             else if (Key.Escape == e.Key)
