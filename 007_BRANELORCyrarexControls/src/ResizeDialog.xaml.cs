@@ -223,9 +223,11 @@ namespace BRANELOR.Cyrarex.Controls
             if (FirstRow > 0 && LastRow >= FirstRow && RowIncrement > 0)
             {
                 collection.Add(FirstRow);
-                while (collection.Last() + RowIncrement <= LastRow)
+                decimal rowValue = (decimal)FirstRow;
+                while (rowValue + (decimal)RowIncrement <= (decimal)LastRow)
                 {
-                    collection.Add(collection.Last() + RowIncrement);
+                    rowValue += (decimal)RowIncrement;
+                    collection.Add((double)rowValue);
                 }
                 CalculateRows(collection.ToArray());
             }
