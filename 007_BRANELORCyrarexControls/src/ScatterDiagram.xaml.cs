@@ -213,11 +213,25 @@ namespace BRANELOR.Cyrarex.Controls
 
         /// <summary>
         /// The default gradient comes from the property metadata, so the changed callback never
-        /// fires for it; the subscription is wired up here by hand.
+        /// fires for it; the subscription is made on load and dropped on unload.
         /// </summary>
         public ScatterDiagram()
         {
-            ColorGradient.CollectionChanged += this.onColorGradientUpdated;
+            this.Loaded += (s, e) =>
+            {
+                if (ColorGradient != null)
+                {
+                    ColorGradient.CollectionChanged -= this.onColorGradientUpdated;
+                    ColorGradient.CollectionChanged += this.onColorGradientUpdated;
+                }
+            };
+            this.Unloaded += (s, e) =>
+            {
+                if (ColorGradient != null)
+                {
+                    ColorGradient.CollectionChanged -= this.onColorGradientUpdated;
+                }
+            };
             InitializeComponent();
         }
 
@@ -1460,8 +1474,12 @@ namespace BRANELOR.Cyrarex.Controls
         /// </summary>
         private Brush getPlateColor(double max, double value)
         {
-            // With a single gradient stop Count-1 is zero, so the band width becomes infinite or
-            // NaN; callers only check that the gradient is not empty.
+            // With a single gradient stop there are no bands, so that stop is used for every value.
+            if (ColorGradient.Count == 1)
+            {
+                return new SolidColorBrush(ColorGradient[0].Color);
+            }
+
             var differenceWidth = max / (ColorGradient.Count - 1);
 
             int index = 0;
