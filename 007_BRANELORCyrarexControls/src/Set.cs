@@ -65,7 +65,7 @@ namespace BRANELOR.Cyrarex.Controls
             this.LineThickness = other.LineThickness;
             this.MarkerType = other.MarkerType;
             this.Name = other.Name;
-            this.PlotPoint = other.PlotPoint
+            this.PlotPoint = other.PlotPoint?
                 .Select(p => makeScalingDirect
                     ? new PlotPoint(p, other.XScale, other.YScale)
                     : new PlotPoint(p))
