@@ -119,11 +119,12 @@ namespace BRANELOR.Cyrarex.Controls
 
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
-            // A height change clears all bindings on both title blocks. They are bound again only
-            // when the template is reapplied.
+            // A height change clears all bindings on both title blocks. They are then bound again
+            // to their title properties.
             if (e.Property.Name.Equals("ActualHeight"))
             {
                 this.ClearUpdateRightOrTopTitleBindings();
+                this.SetUpdateTitleBindings();
             }
             // The base handler still runs for every property, including ActualHeight.
             base.OnPropertyChanged(e);
