@@ -356,7 +356,7 @@ namespace BRANELOR.Cyrarex.Core
       if ((v1x * v1x + v1y * v1y + v1z * v1z) <= float.Epsilon)
         return false;
 
-      if ((v0x * v1x + v0y * v1y + v0z * v1z) <= float.Epsilon)
+      if (Math.Abs(v0x * v1x + v0y * v1y + v0z * v1z) <= float.Epsilon)
         return true;
 
       return false;
