@@ -120,11 +120,10 @@ namespace BRANELOR.Cyrarex.Core
             for (int i = 0; i < thisConstraintArraySize; i++)
                 constraintsMatch[i] = false;
 
-            foreach (Constraint constraint in list.constraintField)
-                for (int i = 0; i < thisConstraintArraySize; i++)
-                    foreach (Constraint _constraint in this.constraintField)
-                        if (constraint.Equals(_constraint))
-                            constraintsMatch[i] = true;
+            for (int i = 0; i < thisConstraintArraySize; i++)
+                foreach (Constraint _constraint in this.constraintField)
+                    if (list.constraintField[i].Equals(_constraint))
+                        constraintsMatch[i] = true;
 
             foreach (bool constraintMatch in constraintsMatch)
                 if (!constraintMatch)
@@ -192,7 +191,7 @@ namespace BRANELOR.Cyrarex.Core
             {
                 Name = this.Name,
                 Description = this.Description,
-                _addedConstraints = this._addedConstraints,
+                _addedConstraints = this._addedConstraints == null ? null : new List<ConstraintList>(this._addedConstraints),
                 Constraint = this.Constraint
             };
         }
@@ -214,7 +213,7 @@ namespace BRANELOR.Cyrarex.Core
 
         private LimitationTypes DetermineValueLimitations(bool includeAddedConstraints = false)
         {
-            var constraints = this.Constraint.ToList();
+            var constraints = (this.Constraint ?? new Constraint[0]).ToList();
 
             // precompute useful linq queries
             this.PresetValues = new ReadOnlyCollection<string>
