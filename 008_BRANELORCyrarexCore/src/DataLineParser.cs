@@ -63,8 +63,8 @@ namespace BRANELOR.Cyrarex.Core
             // Multiple threads hitting this.  Lock on parser to ensure that only one thread is in the parser at any point in time.
             lock (KeywordDataStringCacheLock)
             {
-                // calculate the hash code of the string, which will be used as the key into the Set Length Cache
-                var hashHey = input.GetHashCode();
+                // calculate the hash code of the string and parse options, which will be used as the key into the Set Length Cache
+                var hashHey = CacheKey(input, localTagInfo, treatAllAsNonNumeric, isParameterLine);
 
                 // if this string hasn't been parsed before, run the parser
                 if (!ExpectedSetLengths.Contains(hashHey))
@@ -73,6 +73,18 @@ namespace BRANELOR.Cyrarex.Core
                 // return a copy of the parsed array
                 return KeywordDataStringCache[hashHey].ToArray();
             }
+        }
+
+        /// <summary>
+        /// Builds the cache key from the input text and the options that affect how it is split.
+        /// </summary>
+        private static long CacheKey(string input, Dictionary<string, TagType> localTagInfo, bool treatAllAsNonNumeric, bool isParameterLine)
+        {
+            int tagHash = 0;
+            if (localTagInfo != null)
+                foreach (var pair in localTagInfo)
+                    tagHash ^= unchecked(pair.Key.GetHashCode() * 31 + (int)pair.Value);
+            return unchecked(((long)input.GetHashCode() << 32) ^ ((long)(uint)tagHash << 2) ^ (treatAllAsNonNumeric ? 1L : 0L) ^ (isParameterLine ? 2L : 0L));
         }
 
         /// <summary>
@@ -194,7 +206,7 @@ namespace BRANELOR.Cyrarex.Core
             string[] values = (parsedString.ToString()).Split('\x7', '\x6');
             // This hash must be computed the same way as the lookup key in
             // UseParserToSplitSimpleList.
-            int len = input.GetHashCode();
+            long len = CacheKey(input, localTagInfo, treatAllAsNonNumeric, isParameterLine);
             // The newest entry goes to the front, so index 10 is always the oldest once the list
             // exceeds ten.
             ExpectedSetLengths.Insert(0, len);
