@@ -648,11 +648,11 @@ namespace BRANELOR.Cyrarex.Core
 					return false;
 				}
 				
-				int count = values.Count();
-				// Counts the distinct intersection against the raw count, so an input with
-				// repeated values (under the comparer) never matches even when all are present.
-				// Example: {"a","a"} against {"a"} gives 1 versus 2, false.
-				return (count > 0) && (Values.Intersect(values).Count() == count);
+				int count = values.Distinct(Values.Comparer).Count();
+				// Counts the distinct intersection against the distinct count, both under the
+				// set's comparer, so repeated values still match when all are present.
+				// Example: {"a","a"} against {"a"} gives 1 versus 1, true.
+				return (count > 0) && (Values.Intersect(values, Values.Comparer).Count() == count);
 			}
 			
 			internal bool HasValueRange(string value) {
