@@ -562,7 +562,7 @@ namespace BRANELOR.Cyrarex.Core
 			foreach (Map map in this.Map)
 			{
 				MapEmptyKeyword emptyKeyword = map.Item as MapEmptyKeyword;
-				if (emptyKeyword != null)
+				if (emptyKeyword != null && emptyKeyword.MapsKeyword(KeywordId))
 				{
 					MapItemAndParam emptyApKey = new MapItemAndParam(emptyKeyword, map.Parameter, map.ParameterValue);
 					mapProcs.Add(emptyApKey);
@@ -578,6 +578,8 @@ namespace BRANELOR.Cyrarex.Core
 		{
 			KeywordLineSyntax k1 = (KeywordLineSyntax)g1;
 			KeywordLineSyntax k2 = (KeywordLineSyntax)g2;
+			if (k1 == k2)
+				return 0;
 
 			KeywordSyntaxBase syntax = ((KeywordStorageContainer)g1).GetSyntax();
 			bool foundFirst = false;
