@@ -179,8 +179,11 @@ namespace BRANELOR.Cyrarex.Core
                         usedKeywords.Add(use.KeywordId, usedSyntax);
                 }
 
-                foreach (Map map in gr.Map)
-                    ApplyConstraintsAndUnitsToMenu(usedMenus, usedKeywords, map);
+                if (gr.Map != null)
+                {
+                    foreach (Map map in gr.Map)
+                        ApplyConstraintsAndUnitsToMenu(usedMenus, usedKeywords, map);
+                }
             }
         }
 
