@@ -664,7 +664,7 @@ namespace BRANELOR.Cyrarex.Core
               parentSyntax = firstSyntax.SubItemParent();
             }
           }
-          else if (m_currentLine < m_lineCount - 1)
+          else
           {
             KeywordSyntaxBase syntax = m_lines[m_currentLine].GetSyntax();
             if (syntax == null)
