@@ -386,7 +386,7 @@ namespace BRANELOR.Cyrarex.Core
             {
                 string commentSection = string.Empty;
                 var commentMatch = commentBit.Match(trimmedParaValue);
-                if (commentMatch.Success)
+                if (commentMatch.Success && commentMatch.Index == 0)
                 {
                     commentSection = commentMatch.Captures[0].Value;
                     trimmedParaValue = trimmedParaValue.Substring(commentSection.Length);
