@@ -39,6 +39,7 @@ namespace BRANELOR.Cyrarex.Core
             _unitSystem = unitSystem;
             IsValid = true;
             RequiredEntriesBlank = false;
+            _content = new ObservableStorageCollection<KeywordEntryStorage>(this);
 
             if( !placeHolderLineOnly )
             {
