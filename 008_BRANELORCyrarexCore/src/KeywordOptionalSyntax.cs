@@ -54,7 +54,7 @@ namespace BRANELOR.Cyrarex.Core
             linesMatched = 0;
             resultingOptionalStorage = null;
 
-            if (Items == null || Items.Length < 2) return false;
+            if (Items == null || Items.Length < 1) return false;
 
             if (Items[0] is KeywordLineSyntax)
                 return MatchAgainstRuleLines(content, possibleMatches, badLines, firstLine, lastLine, out linesMatched, out resultingOptionalStorage, ref noMoreData, ref deepestMatch, unitSystem);
