@@ -301,7 +301,7 @@ namespace BRANELOR.Cyrarex.Core
                         int startPos = GetLineIndexFromStorageLineIndex(span.DestIndex, currentList);
                         for (int i = 0; i < span.Length; i++)
                         {
-                            if ((startPos > 0) && (startPos + i) < currentList.Count)
+                            if ((startPos >= 0) && (startPos + i) < currentList.Count)
                                 currentList.Insert(startPos + i, (KeywordLineStorage)newList.GetByIndex(span.DestIndex + i));
                             else
                                 currentList.Add((KeywordLineStorage)newList.GetByIndex(span.DestIndex + i));
