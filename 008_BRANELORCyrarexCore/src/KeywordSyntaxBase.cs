@@ -40,9 +40,9 @@ namespace BRANELOR.Cyrarex.Core
 		}
 
 		/// <summary>
-		/// Starts at index 0 of the first non-null list, checked in the order lines, sections,
-		/// optionals, mixed. It returns null when all four are null. A non-null but empty array is
-		/// still chosen, and GetNextFrom then yields null at once.
+		/// Starts at index 0 of the first non-empty list, checked in the order lines, sections,
+		/// optionals, mixed. It returns null when all four are null or empty. A non-null but empty
+		/// array is passed over.
 		/// </summary>
 		protected KeywordSyntaxBasePosition GetHeadPositionFrom(
 			KeywordLineSyntax[] Lines,
@@ -52,19 +52,19 @@ namespace BRANELOR.Cyrarex.Core
 		{
 			KeywordSyntaxBasePosition pos = new KeywordSyntaxBasePosition();
 			pos.Index = 0;
-			if (Lines != null)
+			if (Lines != null && Lines.Length > 0)
 			{
 				pos.Area = KeywordSyntaxBaseArea.Lines;
 			}
-			else if (Sections != null)
+			else if (Sections != null && Sections.Length > 0)
 			{
 				pos.Area = KeywordSyntaxBaseArea.Sections;
 			}
-			else if (Optionals != null)
+			else if (Optionals != null && Optionals.Length > 0)
 			{
 				pos.Area = KeywordSyntaxBaseArea.Optionals;
 			}
-			else if (Mixed != null)
+			else if (Mixed != null && Mixed.Length > 0)
 			{
 				pos.Area = KeywordSyntaxBaseArea.Mixed;
 			}
@@ -78,7 +78,7 @@ namespace BRANELOR.Cyrarex.Core
 
 		/// <summary>
 		/// Returns the item at Pos and advances Pos in place. When a list is used up, Pos moves to
-		/// the head of the next non-null list; after the last one it becomes null. Example: 2 lines
+		/// the head of the next non-empty list; after the last one it becomes null. Example: 2 lines
 		/// and 1 section give line 0, line 1, section 0, then Pos is null.
 		/// </summary>
 		protected KeywordSyntaxSubItem GetNextFrom(ref KeywordSyntaxBasePosition Pos,
@@ -113,18 +113,30 @@ namespace BRANELOR.Cyrarex.Core
 			}
 			else if (Pos.Area == KeywordSyntaxBaseArea.Mixed && mixedLength > Pos.Index)
 			{
-				// A mixed entry that is not a KeywordSyntaxSubItem gives null here, which stops
-				// the walk early.
-				nextItem = Mixed[Pos.Index] as KeywordSyntaxSubItem;
+				// Mixed entries that are not a KeywordSyntaxSubItem are passed over.
+				while (nextItem == null && mixedLength > Pos.Index)
+				{
+					nextItem = Mixed[Pos.Index] as KeywordSyntaxSubItem;
+					if (nextItem == null)
+					{
+						Pos.Index++;
+					}
+				}
 			}
 
 			if (nextItem == null)
 			{
+				Pos = null;
 				return null;
 			}
 
 			// Alter the position to reflect the next position to be returned.
 			Pos.Index++;
+			while (Pos.Area == KeywordSyntaxBaseArea.Mixed && Pos.Index < mixedLength &&
+				!(Mixed[Pos.Index] is KeywordSyntaxSubItem))
+			{
+				Pos.Index++;
+			}
 			if (Pos.Area == KeywordSyntaxBaseArea.Lines && Pos.Index >= lineLength)
 			{
 				Pos = GetHeadPositionFrom(null, Sections, Optionals, Mixed);
@@ -412,6 +424,8 @@ namespace BRANELOR.Cyrarex.Core
 			P1Root.FindSyntaxItemLocation(P1, ref P1Loc);
 			// Both paths are searched from P1Root, which equals P2Root after the check above.
 			P1Root.FindSyntaxItemLocation(P2, ref P2Loc);
+			P1Loc.Add(P1);
+			P2Loc.Add(P2);
 
 			// Level 0 is the shared root, so the comparison starts at level 1.
 			int CurrentLevel = 1;
