@@ -11,7 +11,7 @@ namespace BRANELOR.Cyrarex.Core
 		
 		private ExclusiveSection[][] keywordTemplateExclusiveSectionsField;
 		
-		[XmlArrayItemAttribute("ExclusiveSection", typeof(ExclusiveSection), IsNullable=false)]
+		[XmlArrayItemAttribute("ExclusiveSection", typeof(ExclusiveSection[]), IsNullable=false)]
 		public ExclusiveSection[][] KeywordTemplateExclusiveSections {
 			get {
 				return this.keywordTemplateExclusiveSectionsField;
