@@ -161,7 +161,6 @@ namespace BRANELOR.Cyrarex.Core
                                 {
                                     extra = true;
                                 }
-                                extra = !singleIsList;
                             } 
                             else
                             { // save it and  mark as leftover
