@@ -1509,7 +1509,7 @@ namespace BRANELOR.Cyrarex.Core
             }
 
             // on depedancy EIzz
-            if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessLinear) && !string.IsNullOrEmpty(flexEIyy))
+            if ((StiffnessOption == BendingStiffnessOption.BendingStiffnessLinear) && !string.IsNullOrEmpty(flexEIzz))
             {
                 flexEIzz = GenContext.GetGivenName(this.MenuFlexEIzz);
                 LineStorage.SetEntryValue(this.KeywordFlexEIzzCurve.Item, flexEIzz);
