@@ -299,9 +299,17 @@ namespace BRANELOR.Cyrarex.Core
                 MenuStorageRow rowMenu = dataGridMenu.Content.FirstOrDefault(e => e.Content[0].Value == valColX && e.Content[1].Value == valColY);
                 if (rowMenu != null) //update existing grid entry
                 {
+                    bool hadLookup = rowMenu.Content[4].Value == Strings.ALGLIB_GRID_LOOKUP;
                     rowMenu.Content[2].Value = valColValue;
                     rowMenu.Content[3].Value = valColCount;
                     rowMenu.Content[4].Value = Strings.ALGLIB_GRID_LOOKUP;
+                    if (!hadLookup)
+                    {
+                        ImpContext.AddMenuPropagatedValue(LookupX, valColX, nullVal);
+                        ImpContext.AddMenuPropagatedValue(LookupY, valColY, nullVal);
+                        ImpContext.AddMenuPropagatedValue(LookupFileName, valColFileName, nullVal);
+                        ImpContext.PropagateMigratedItems(GuiFileSection);
+                    }
                 }
                 else //add new grid entry
                 {
