@@ -201,7 +201,7 @@ namespace BRANELOR.Cyrarex.Core
 					if (col == 0)
 					{
 						DoubleMatrix[row, col] = RowQualDdl[row];
-						StringMatrix[row, col] = RowValList[row];
+						StringMatrix[row, col] = row < RowValList.Count ? RowValList[row] : String.Empty;
 					}
 					else
 					{
@@ -235,7 +235,7 @@ namespace BRANELOR.Cyrarex.Core
 
 			GenContext.AppendMatrix(ColKeywordtem, DoubleMatrix, StringMatrix);
 
-			int RowCount = ColQualDdl.Count;
+			int RowCount = Math.Min(ColQualDdl.Count, RowQualifierList.Count);
 			for (int row = 0; row < RowCount; row++)
 				LineStorage.SetEntryValue(ColKeywordtem.Item, RowQualifierList[row]);
 
