@@ -44,6 +44,8 @@ namespace BRANELOR.Cyrarex.Core
                 // does nothing.
                 if (!object.ReferenceEquals(_parent, value))
                 {
+                    if (value != null && !IsValidParent(value))
+                        throw new ArgumentException("The container is not a valid parent for this object.", "value");
                     OnParentChanging(value);
                     _parent = value;
                     OnParentChanged();
