@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using BRANELOR.Cyrarex.DataModels;
 using AnalysisInteraction = BRANELOR.Cyrarex.DataModels.AnalysisInteraction;
@@ -84,7 +85,7 @@ sealed class AnalysisJobKey
     /// <summary>
     /// Builds the hash from name, post-processing flag, files in order, job type, root and
     /// verbosity. Dependents and the callback are left out, so keys differing only in those hash
-    /// alike. Equals is not overridden, so hash-based collections still compare by reference. A
+    /// alike. Equals compares these settings and the dependents flag, but not the callback. A
     /// null file sequence throws here.
     /// </summary>
     public override int GetHashCode()
@@ -103,5 +104,23 @@ sealed class AnalysisJobKey
             _hashCode = builder.ToString().GetHashCode();
         }
         return _hashCode;
+    }
+
+    public override bool Equals(object obj)
+    {
+        AnalysisJobKey other = obj as AnalysisJobKey;
+        if (other == null)
+        {
+            return false;
+        }
+        if (ReferenceEquals(this, other))
+        {
+            return true;
+        }
+        return _name == other._name && _postProcessingOnly == other._postProcessingOnly
+            && _runDependents == other._runDependents && _jobType == other._jobType
+            && _jobRoot == other._jobRoot && _verbose == other._verbose
+            && (ReferenceEquals(_files, other._files)
+                || (_files != null && other._files != null && _files.SequenceEqual(other._files)));
     }
 }
