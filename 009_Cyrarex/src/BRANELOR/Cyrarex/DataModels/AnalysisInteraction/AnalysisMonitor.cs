@@ -468,14 +468,25 @@ namespace BRANELOR.Cyrarex.DataModels.AnalysisInteraction
                         {
                             DebugReport("Terminating Analysis...");
 
-                            // Final state, summary and communicator shutdown run on a worker
-                            // thread, so Detach returns without waiting for the remote close.
+                            // Final state and summary are set here; only the communicator shutdown
+                            // runs on a worker thread, so Detach returns without waiting for the
+                            // remote close.
+                            var communicator = _analysisMonitorCommunicator;
+                            _analysisMonitorCommunicator = null;
+                            State = MonitorStates.AnalysisMonitor_Disconnected;
+                            SetFinalStatus();
+
                             ThreadingUtil.QueueWorkItem(() =>
                             {
-                                State = MonitorStates.AnalysisMonitor_Disconnected;
-                                SetFinalStatus();
-
-                                CloseAnalysisMonitorCommunicator();
+                                try
+                                {
+                                    DebugReport("Disposing and closing analysis communicator...");
+                                    communicator.Dispose();
+                                }
+                                catch (Exception ex)
+                                {
+                                    ExceptionReport("Failed to properly close analysis monitor communicator.", ex);
+                                }
                             });
                         } // If.
 
