@@ -105,7 +105,7 @@ namespace BRANELOR.Cyrarex.DataModels
                 // missingMenu is null when every menu name of the feature is among the defined
                 // menus.
                 string missingMenu = MenuNames.Except(menusDefined).FirstOrDefault();
-                return (missingMenu != null);
+                return (missingMenu == null);
             }
         }
 
