@@ -411,7 +411,7 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
 
         public sealed override int GetHashCode()
         {
-            return base.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.FullName);
         }
 
         public static bool operator !=(FSItemBase item1, FSItemBase item2)
