@@ -45,10 +45,9 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
         {
             try
             {
-                // Only the last path segment is joined to the parent, so a nested name is checked
-                // under the parent directly; the item itself is still created with the name as
-                // given.
-                var actualName = Path.Combine(parent.FullName, Path.GetFileName(name));
+                // The name as given is joined to the parent, so the path checked is the same
+                // path the item itself is created with.
+                var actualName = Path.Combine(parent.FullName, name);
                 if (!ProjectManager.ItemExists(actualName))
                     return null;
                 if (IsPathDirectory(actualName))
