@@ -257,7 +257,7 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
                 HashSet<string> forRemoval = new HashSet<string>();
                 foreach (var sn in subitemNames)
                 {
-                    if (!FSItemBase.IsValidName(sn))
+                    if (!FSItemBase.IsValidPath(sn))
                         throw new ArgumentException(MsgR.MANAGED_FOLDER_SUBITEM_NAME_INVALID, "subitemName");
                     bool isRooted = Path.IsPathRooted(sn);
                     if (isRooted && sn.Equals(FullName, StringComparison.OrdinalIgnoreCase) && !sn.StartsWith(FullName)) // Remove root item from itself
