@@ -367,16 +367,20 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
 
             reverseLinks[slave][master] = circular;
             forwardLinks[master][slave] = circular;
-            // Only the new slave and everything reachable from it can have gained this master as
-            // an indirect dependency. The Contains check keeps each observed list free of
-            // duplicates.
-            if (observed.Count > 0)
+            // Only the new slave and everything reachable from it can have gained this master and
+            // its masters as indirect dependencies. The Contains check keeps each observed list
+            // free of duplicates.
+            if (observed.Count > 0 && !circular)
             {
                 var affected = this.CollectForward(slave, true, null);
                 affected.Add(slave);
+                var masters = this.CollectReverse(master, true, null);
+                masters.Add(master);
                 foreach (var item in affected)
-                    if (observed.ContainsKey(item) && !observed[item].Items.Contains(master, observed.Comparer))
-                        observed[item].Items.Add(master);
+                    if (observed.ContainsKey(item))
+                        foreach (var m in masters)
+                            if (!observed[item].Items.Contains(m, observed.Comparer))
+                                observed[item].Items.Add(m);
             }
         }
 
@@ -412,14 +416,16 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
 
         private void DetachNode(string master)
         {
-            // Only the reverse links and the observed lists are changed. The master's own
-            // forwardLinks entry stays as it is.
+            // The reverse links and the observed lists are changed first, then the master's own
+            // forwardLinks entry is removed.
             foreach (var s in forwardLinks[master].Keys)
             {
                 if (reverseLinks.ContainsKey(s))
                 {
                     SetModified(true);
                     reverseLinks[s].Remove(master);
+                    if (reverseLinks[s].Count == 0)
+                        reverseLinks.Remove(s);
                 }
                 if (observed.ContainsKey(s))
                 {
@@ -427,6 +433,7 @@ namespace BRANELOR.Cyrarex.DataModels.FileModels
                     observed[s].Items.Remove(master);
                 }
             }
+            forwardLinks.Remove(master);
         }
 
         private void MoveNode(string oldId, string newId)
