@@ -159,11 +159,21 @@ namespace BRANELOR.Cyrarex.DataModels
                     using (GetSectionStorage().WaitToReadLock())
                         using (Children.BeginBulkOperation())
                         {
-                            Children.ForEach(@as => @as.Dispose());
+                            Children.ForEach(@as =>
+                            {
+                                if (@as is KeywordDM)
+                                    (@as as KeywordDM).ContentChanged -= Parent.OnKeywordChildChanged;
+                                @as.Dispose();
+                            });
                             Children.Clear();
                             GenerateChildren();
                             if (IsActive)
-                                Children.ForEach(@as => @as.Activate());
+                                Children.ForEach(@as =>
+                                {
+                                    @as.Activate();
+                                    if (@as is KeywordDM)
+                                        (@as as KeywordDM).ContentChanged += Parent.OnKeywordChildChanged;
+                                });
                         }
                     break;
             }
