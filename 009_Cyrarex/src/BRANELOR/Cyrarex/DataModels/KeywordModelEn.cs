@@ -118,9 +118,9 @@ namespace BRANELOR.Cyrarex.DataModels
 
         protected override void OnSetDirtyFlag()
         {
-            if (IsDirty)
+            if (IsDirty && _ParentDataModel != null)
             {
-                // Dirty marks the parent too, which must not be null here.
+                // Dirty marks the parent too, when there is one.
                 _ParentDataModel.IsDirty = true;
             }
         }
@@ -247,7 +247,7 @@ namespace BRANELOR.Cyrarex.DataModels
             string insertString = @"*SECTION*" + (ParentSection == null ? null : ParentSection.Name) + Environment.NewLine
                                   + @"*KEYWORD*" + Name + Environment.NewLine;
 
-            if (!keywordContent.Trim().StartsWith(@"*KEYWORD*"))
+            if (!keywordContent.Trim().StartsWith(@"*KEYWORD*") && !keywordContent.Trim().StartsWith(@"*SECTION*"))
             {
                 keywordContent = keywordContent.Insert(0, insertString);
             }
