@@ -187,12 +187,12 @@ namespace BRANELOR.Cyrarex.DataModels
                 new StringBuilder(),
                 (sb, cell) =>
                 {
-                    // A null DisplayValue together with a null chosen value would make the
-                    // Contains call below throw.
+                    // A null DisplayValue together with a null chosen value is written as an
+                    // empty field.
                     string displayValue = cell.DisplayValue ?? (useEvaluatedValues ? cell.EvaluatedValue : cell.Value);
                     // Values containing a comma are wrapped in double quotes, e.g. 1,5 becomes
                     // "1,5"; inner quotes are left as they are.
-                    string quote = displayValue.Contains(',') ? "\"" : string.Empty;
+                    string quote = displayValue != null && displayValue.Contains(',') ? "\"" : string.Empty;
                     sb.AppendFormat("{0}{1}{0},", quote, displayValue);
                     return sb;
                 }).ToString().TrimEnd(',');
