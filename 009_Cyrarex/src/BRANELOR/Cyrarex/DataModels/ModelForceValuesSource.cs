@@ -21,8 +21,8 @@ namespace BRANELOR.Cyrarex.DataModels
         private string databaseFileName;
         private DBFFile databaseFile;
         /// <summary>
-        /// This holds the creation time of the file when it was last loaded. Update compares it to
-        /// detect a replaced file.
+        /// This holds the last write time of the file when it was last loaded. Update compares it
+        /// to detect a replaced or rewritten file.
         /// </summary>
         private DateTime lastModifiedTime;
         /// <summary>
@@ -617,10 +617,9 @@ namespace BRANELOR.Cyrarex.DataModels
             }
             try
             {
-                // The creation time, not the last write time, is stored as the change stamp.
-                // Update compares against the same property, so a file is only seen as new when it
-                // is recreated, for example deleted and written again.
-                lastModifiedTime = System.IO.File.GetCreationTime(databaseFileName);
+                // The last write time is stored as the change stamp. Update compares against the
+                // same property, so a file is seen as new when it is recreated or rewritten.
+                lastModifiedTime = System.IO.File.GetLastWriteTime(databaseFileName);
                 DBFFile newDatabaseFile = new DBFFile(databaseFileName);
                 // If the header cannot be read, databaseFile stays null, yet DatabaseChanged is
                 // still raised so listeners re-query and find nothing available.
@@ -655,11 +654,20 @@ namespace BRANELOR.Cyrarex.DataModels
             {
                 return;
             }
-            // With no open file this retries the load on every call. While the file is absent,
-            // each query raises DatabaseChanged again through UpdateDatabase.
+            // With no open file this retries the load only when the file exists and its stamp
+            // differs from the one last seen, so repeated queries do not raise DatabaseChanged.
+            // While the file is absent the stamp is forgotten, so a file put back with its old
+            // stamp is loaded again.
             if (databaseFile == null)
             {
-                UpdateDatabase();
+                if (!System.IO.File.Exists(databaseFileName))
+                {
+                    lastModifiedTime = DateTime.MinValue;
+                }
+                else if (System.IO.File.GetLastWriteTime(databaseFileName) != lastModifiedTime)
+                {
+                    UpdateDatabase();
+                }
             }
             else if (!System.IO.File.Exists(databaseFileName))
             {
@@ -669,7 +677,7 @@ namespace BRANELOR.Cyrarex.DataModels
                 // above and retry the load.
                 FireEvent(DatabaseChanged);
             }
-            else if (System.IO.File.GetCreationTime(databaseFileName) != lastModifiedTime)
+            else if (System.IO.File.GetLastWriteTime(databaseFileName) != lastModifiedTime)
             {
                 // Database has changed, we need to recompute it.
                 UpdateDatabase();
