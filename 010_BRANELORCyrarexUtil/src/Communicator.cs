@@ -314,7 +314,12 @@ namespace BRANELOR.Cyrarex.Util
 
 				using (_theLock.WaitToWrite())
 				{
-					_isCommunicating = false;
+					// A task added after the last check found the flag set and started no worker,
+					// so it is picked up by a new pass.
+					if (client != null && _tasks.Count > 0)
+						ThreadingUtil.QueueWorkItem(PerformCommunication);
+					else
+						_isCommunicating = false;
 				}
 			}
 			catch (Exception ex)
