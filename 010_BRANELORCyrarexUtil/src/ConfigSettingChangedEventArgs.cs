@@ -32,9 +32,9 @@ namespace BRANELOR.Cyrarex.Util
 		public ConfigSettingChangedEventArgs(String key, String newValue)
 		{
 			this._key = key;
-			// An addition sets old and new to the same value, so the two are not told apart by
-			// OldValue being null.
-			this._newValue = this._oldValue = newValue;
+			// An addition has no previous value, so OldValue is null.
+			this._newValue = newValue;
+			this._oldValue = null;
 		}
 
 		/// <summary>
