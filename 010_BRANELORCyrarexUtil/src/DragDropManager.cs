@@ -222,6 +222,7 @@ namespace BRANELOR.Cyrarex.Util
 	            {
                     
 	                dragCanGo = false;
+	                dropSucceded = false;
 	
 	                // Setup drag our data for drag and drop
 	                var data = dragSource.GetDataObject(dragSourceElement);
@@ -298,7 +299,9 @@ namespace BRANELOR.Cyrarex.Util
                     }
                     else
                     {
-                        dragAdornerStartPoint = new Point(draggedElement.Width / 2, draggedElement.Height / 2);
+                        draggedElement.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                        dragAdornerStartPoint = new Point((double.IsNaN(draggedElement.Width) ? draggedElement.DesiredSize.Width : draggedElement.Width) / 2,
+                                                          (double.IsNaN(draggedElement.Height) ? draggedElement.DesiredSize.Height : draggedElement.Height) / 2);
                     }
                 }
 
