@@ -180,7 +180,7 @@ namespace BRANELOR.Cyrarex.Util
             return (AdornedElement as FrameworkElement).ActualWidth + HorizontalOffset;
           }
 
-          return (AdornedElement as FrameworkElement).ActualWidth - Content.DesiredSize.Width - 1 - HorizontalOffset;
+          return (AdornedElement as FrameworkElement).ActualWidth - Content.DesiredSize.Width + HorizontalOffset;
         case HorizontalAlignment.Center:
           return ((AdornedElement as FrameworkElement).ActualWidth - Content.DesiredSize.Width) / 2 +
                  HorizontalOffset;
