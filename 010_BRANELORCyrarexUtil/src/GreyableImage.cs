@@ -195,6 +195,8 @@ namespace BRANELOR.Cyrarex.Util
         {
             if (Source == null)
             {
+                _colorImage = null;
+                _greyImage = null;
                 return;
             }
 
@@ -287,7 +289,7 @@ namespace BRANELOR.Cyrarex.Util
                 // Leading separators are trimmed so the path joins the prefix with a single slash.
                 // For example, "/a.png" becomes "/FResources/Controls/a.png".
                 file = @"/FResources/Controls/" + file.TrimStart(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar });
-                fromUri = new Uri(file);
+                fromUri = new Uri(file, UriKind.Relative);
             }
             return fromUri;
         }
