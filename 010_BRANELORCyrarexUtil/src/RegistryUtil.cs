@@ -349,11 +349,13 @@ namespace BRANELOR.Cyrarex.Util
                         switch (type)
                         {
                             case RegistryValueKind.String:
-                                // The byte count is the character count plus one terminator, which
-                                // matches StringToHGlobalAnsi only when each character takes one
-                                // byte. For example, "abc" gives 4 bytes.
-                                cbData = ((string)value).Length + 1;
+                                // The byte count is the length of the ANSI buffer written by
+                                // StringToHGlobalAnsi, including its terminator. For example,
+                                // "abc" gives 4 bytes.
                                 pData = Marshal.StringToHGlobalAnsi((string)value);
+                                while (0 != Marshal.ReadByte(pData, cbData))
+                                    cbData++;
+                                cbData++;
                                 break;
                             case RegistryValueKind.DWord:
                                 cbData = Marshal.SizeOf(typeof(int));
@@ -571,15 +573,20 @@ namespace BRANELOR.Cyrarex.Util
                         if ((Win32.ERROR_SUCCESS == result) || (Win32.ERROR_FILE_NOT_FOUND == result))
                             return true;
                         DebugReport("Deleting the subkey [{0}][{1}] failed: {2}", root, keyPath, ConvertWin32ErrorNumbertoMessage(result));
+                        success = false;
                     }
                     else if (Win32.ERROR_FILE_NOT_FOUND == result)
                         return true;
                     else
+                    {
                         DebugReport("Opening root key  root [{0}] failed: {1}", root, ConvertWin32ErrorNumbertoMessage(result));
+                        success = false;
+                    }
                 }
                 catch (Exception e)
                 {
                     DebugReportException(e, "Failed to delete subkey [{0}][{1}]");
+                    success = false;
                 }
                 finally
                 {
