@@ -355,11 +355,13 @@ namespace BRANELOR.Cyrarex.Util
 			CloselistenForAnnoucements();
 			StopDirectDiscovery();
 
+			bool ghostingHeld = false;
 			try
 			{
 				// Waits up to 500 ms for a running ghost check to finish before the endpoint maps
 				// are cleared.
-				if (!m_ghostingMutex.WaitOne(500))
+				ghostingHeld = m_ghostingMutex.WaitOne(500);
+				if (!ghostingHeld)
 				{
 					DebugReport("Ghost Detection Mutex had to be forcefully relased");
 					m_ghostingMutex.ReleaseMutex();
@@ -376,6 +378,12 @@ namespace BRANELOR.Cyrarex.Util
 				}
 			}
 			catch (Exception ex) { ExceptionReport("Bad Ghost Detection Lock", ex); }
+
+			if (ghostingHeld)
+			{
+				try { m_ghostingMutex.ReleaseMutex(); }
+				catch { }
+			}
 		}
 
 		public static void RegisterService(string service, string version, string address, IDebugReporter reporter = null)
