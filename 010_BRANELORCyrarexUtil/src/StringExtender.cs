@@ -50,18 +50,18 @@ namespace BRANELOR.Cyrarex.Util
             _convertCharDict[30] = '\0'; // 0x001E
             _convertCharDict[31] = '\0'; // 0x001F
             _convertCharDict[127] = '\0'; // 0x007F
-            // Every entry from 0x00A0 through 0x2015 maps to '-'.
-            _convertCharDict[160] = '-'; // 0x00A0
-            _convertCharDict[8194] = '-'; // 0x2002
-            _convertCharDict[8195] = '-'; // 0x2003
-            _convertCharDict[8196] = '-'; // 0x2004
-            _convertCharDict[8197] = '-'; // 0x2005
-            _convertCharDict[8198] = '-'; // 0x2006
-            _convertCharDict[8199] = '-'; // 0x2007
-            _convertCharDict[8200] = '-'; // 0x2008
-            _convertCharDict[8201] = '-'; // 0x2009
-            _convertCharDict[8202] = '-'; // 0x200A
-            _convertCharDict[8203] = '-'; // 0x200B
+            // Entries from 0x00A0 through 0x200B map to ' ', and 0x2012 through 0x2015 map to '-'.
+            _convertCharDict[160] = ' '; // 0x00A0
+            _convertCharDict[8194] = ' '; // 0x2002
+            _convertCharDict[8195] = ' '; // 0x2003
+            _convertCharDict[8196] = ' '; // 0x2004
+            _convertCharDict[8197] = ' '; // 0x2005
+            _convertCharDict[8198] = ' '; // 0x2006
+            _convertCharDict[8199] = ' '; // 0x2007
+            _convertCharDict[8200] = ' '; // 0x2008
+            _convertCharDict[8201] = ' '; // 0x2009
+            _convertCharDict[8202] = ' '; // 0x200A
+            _convertCharDict[8203] = ' '; // 0x200B
             _convertCharDict[8210] = '-'; // 0x2012
             _convertCharDict[8211] = '-'; // 0x2013
             _convertCharDict[8212] = '-'; // 0x2014
