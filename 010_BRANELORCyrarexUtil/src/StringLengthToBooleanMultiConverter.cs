@@ -10,12 +10,13 @@ namespace BRANELOR.Cyrarex.Util
 
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Each item is cast to String, so a non-string item such as
-            // DependencyProperty.UnsetValue throws. A null item throws at Length. An empty array
+            // Each item is read as a String, so a non-string item such as
+            // DependencyProperty.UnsetValue gives false. A null item gives false. An empty array
             // gives true.
-            foreach (String value in values)
+            foreach (object item in values)
             {
-                if (0 == value.Length)
+                String value = item as String;
+                if (value == null || 0 == value.Length)
                     return false;
             }
 
