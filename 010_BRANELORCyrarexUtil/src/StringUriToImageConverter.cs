@@ -37,7 +37,7 @@ namespace BRANELOR.Cyrarex.Util
                     if (!Uri.TryCreate(parameterString, UriKind.Absolute, out uri))
                     {
                         parameterString = "/" + parameterString.TrimStart(System.IO.Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-                        uri = new Uri(parameterString);
+                        uri = new Uri(parameterString, UriKind.Relative);
                     }
                 }
 
