@@ -248,11 +248,11 @@ namespace BRANELOR.Cyrarex.Util
                         gfxDetails["AdapterRAM"] = string.Format("{0:F2} MB", systemRamSizeMB);
                         // A missing value defaults to 2, which has no case below and so shows as
                         // "-".
-                        gfxDetails["AvailabilityAndStatus"] = GetAvailabilityAndStatus(props.ContainsKey("Availability") ? (ushort)props["Availability"] : (ushort)2);
-                        gfxDetails["StatusInfo"] = GetStatusInfo(props.ContainsKey("StatusInfo") ? (ushort)props["StatusInfo"] : (ushort)2);
-                        gfxDetails["VideoProcessor"] = props.ContainsKey("VideoProcessor") ? (string)props["VideoProcessor"] : string.Empty;
-                        gfxDetails["VideoArchitecture"] = props.ContainsKey("VideoArchitecture") ? (string)props["VideoArchitecture"] : string.Empty;
-                        gfxDetails["VideoMemoryType"] = props.ContainsKey("VideoMemoryType") ? (string)props["VideoMemoryType"] : string.Empty;
+                        gfxDetails["AvailabilityAndStatus"] = GetAvailabilityAndStatus(props.ContainsKey("Availability") ? Convert.ToUInt16(props["Availability"]) : (ushort)2);
+                        gfxDetails["StatusInfo"] = GetStatusInfo(props.ContainsKey("StatusInfo") ? Convert.ToUInt16(props["StatusInfo"]) : (ushort)2);
+                        gfxDetails["VideoProcessor"] = props.ContainsKey("VideoProcessor") ? Convert.ToString(props["VideoProcessor"]) : string.Empty;
+                        gfxDetails["VideoArchitecture"] = props.ContainsKey("VideoArchitecture") ? Convert.ToString(props["VideoArchitecture"]) : string.Empty;
+                        gfxDetails["VideoMemoryType"] = props.ContainsKey("VideoMemoryType") ? Convert.ToString(props["VideoMemoryType"]) : string.Empty;
 
                         // Adapters are keyed by ProcessorId or an empty string; adapters sharing a
                         // key overwrite each other, so only the last one is kept.
