@@ -352,7 +352,7 @@ namespace BRANELOR.Cyrarex.Util
                         inDoubleQuotes = !inDoubleQuotes;
                         bld.Append( chars[j] );
                     }
-                    else if( chars[j] == '\'' & respSingleQuotes )
+                    else if( chars[j] == '\'' & respSingleQuotes & !inDoubleQuotes )
                     {
                         inSingleQuotes = !inSingleQuotes;
                         bld.Append( chars[j] );
@@ -449,7 +449,7 @@ namespace BRANELOR.Cyrarex.Util
 
             // A column starts just after a gap position that is followed by a non-gap, so "ab  cd"
             // and "x   yz" give starts 0 and 4.
-            for( int i = 1; i < maxLength - 1; i++ )
+            for( int i = 0; i < maxLength - 1; i++ )
                 if( colStart[i] && !colStart[i + 1] )
                     colStarts.Add( i + 1 );
 
