@@ -181,16 +181,16 @@ namespace BRANELOR.Cyrarex.Util
             // After the run, a non-null entry means a newer request came in. That request runs at
             // once on this same thread; otherwise the id is removed and the next request queues a
             // fresh item.
+            bool runAgain = false;
             lock (_taskDictionary)
             {
                 if (_taskDictionary.ContainsKey(taskGuid))
                 {
                     if (_taskDictionary[taskGuid] != null) // version is queued for execution
                     {
-                        // This call is recursive and runs while the lock is held. The lock can be
-                        // re-entered by the same thread, so the nested call can take the lock
-                        // again.
-                        RunMethod(taskGuid);
+                        // The recursive call is made after the lock is released, so other
+                        // callers are not blocked while the newer method runs.
+                        runAgain = true;
                     }
                     else
                     {
@@ -198,6 +198,8 @@ namespace BRANELOR.Cyrarex.Util
                     }
                 }
             }
+
+            if (runAgain) RunMethod(taskGuid);
         }
 
         #endregion
@@ -644,23 +646,29 @@ namespace BRANELOR.Cyrarex.Util
         {
             dispatcher.BeginInvoke(priority, new Action(delegate
             {
-                // If the method throws, the code after it does not run and the entry stays in the
-                // table, so every later request for this id is only stored and never posted.
-                method();
-                lock (_uiTaskCancel) // if we have a queue version, run it!
+                // If the method throws, the table is still updated in the finally block before the
+                // exception reaches the dispatcher, so later requests for this id are not lost.
+                try
                 {
-                    if (_uiTaskCancel.ContainsKey(taskGuid))
+                    method();
+                }
+                finally
+                {
+                    lock (_uiTaskCancel) // if we have a queue version, run it!
                     {
-                        if (_uiTaskCancel[taskGuid] != null)
+                        if (_uiTaskCancel.ContainsKey(taskGuid))
                         {
-                            // The waiting version is posted again on the dispatcher and its slot
-                            // is cleared. This keeps the id busy while the new run is queued.
-                            ExecuteMethod(taskGuid, info, dispatcher, priority, _uiTaskCancel[taskGuid]);
-                            _uiTaskCancel[taskGuid] = null;
-                        }
-                        else
-                        {
-                            _uiTaskCancel.Remove(taskGuid); // done! we can remove it
+                            if (_uiTaskCancel[taskGuid] != null)
+                            {
+                                // The waiting version is posted again on the dispatcher and its slot
+                                // is cleared. This keeps the id busy while the new run is queued.
+                                ExecuteMethod(taskGuid, info, dispatcher, priority, _uiTaskCancel[taskGuid]);
+                                _uiTaskCancel[taskGuid] = null;
+                            }
+                            else
+                            {
+                                _uiTaskCancel.Remove(taskGuid); // done! we can remove it
+                            }
                         }
                     }
                 }
