@@ -405,7 +405,9 @@ namespace BRANELOR.Cyrarex.Util
             if (source is TreeView)
                 return false;
 
-            return IsWithinScrollbar(VisualTreeHelper.GetParent(source));
+            return IsWithinScrollbar(source is Visual || source is System.Windows.Media.Media3D.Visual3D
+                ? VisualTreeHelper.GetParent(source)
+                : LogicalTreeHelper.GetParent(source));
         }
 
         /// <summary>
@@ -514,15 +516,18 @@ namespace BRANELOR.Cyrarex.Util
 
         /// <summary>
         /// Returns the models from anchor to toselect in display order, with both ends included.
-        /// Equal ends yield a single item. Returns an empty list when neither end is found.
+        /// Equal ends yield a single item. Returns only toselect unless both ends are found.
         /// </summary>
         private List<object> FindItemsBetween(object anchor, object toselect)
         {
             List<object> result = new List<object>();
             if (anchor == toselect)
                 result.Add(anchor);
-            else
-                FindItemsBetween(treeView.Items, anchor, toselect, result);
+            else if (!FindItemsBetween(treeView.Items, anchor, toselect, result))
+            {
+                result.Clear();
+                result.Add(toselect);
+            }
             return result;
         }
 
