@@ -179,7 +179,25 @@ namespace BRANELOR.Cyrarex.Util
  
 			private void focusSource_Unloaded(object sender, RoutedEventArgs e)
 			{
+				FrameworkElement element = _focusSource;
 				ReleaseEventSource();
+				if (element != null)
+				{
+					// The released binder is removed from the element and a new one is made
+					// when the element is loaded again.
+					element.ClearValue(FocusBinderProperty);
+					element.Loaded += focusSource_Loaded;
+				}
+			}
+
+			private static void focusSource_Loaded(object sender, RoutedEventArgs e)
+			{
+				FrameworkElement element = (FrameworkElement)sender;
+				element.Loaded -= focusSource_Loaded;
+				if (GetBindFocusTo(element) != null && element.ReadLocalValue(FocusBinderProperty) == DependencyProperty.UnsetValue)
+				{
+					element.SetValue(FocusBinderProperty, new KeyboardFocusBinder(element));
+				}
 			}
  
 			private FrameworkElement _focusSource;
