@@ -196,7 +196,8 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
             using (BinaryReader BinFile = OpenDBBinaryReader())
             {
                 Value = GetForceValue(BinFile, slice, param, item, dof);
-                BinFile.Close();
+                if (BinFile != null)
+                    BinFile.Close();
             }
 
             return Value;
