@@ -1587,6 +1587,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
                     this.SeekToNextRecordStart(reader, true);
                     this.ReadDB(reader, out this._nodeSetDef[i, j]);
                 }
+                this.SeekToNextRecordStart(reader, true);
             }
         }
 
@@ -3589,7 +3590,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
 
                         while (timestep != time)
                         {
-                            if ((forward && timestep < time) && step < this._numTimeSlicesDB)
+                            if ((forward && timestep < time) && step < this._numTimeSlicesDB - 1)
                             {
                                 // After ReadSingle the reader sits 4 bytes past the time value, so
                                 // the seek moves forward by one stride less 4 bytes.
