@@ -287,7 +287,11 @@ namespace BRANELOR.Cyrarex.RKSolver
                     float? tempThickness = null;
                     float? tempReaDensity = null;
 
-                    tempCoatingMaterial = entryDicForGetter.ItemOrDefault( "COATING_MATERIAL" ).EvaluatedValue;
+                    var tempCoatingMaterialEntry = entryDicForGetter.ItemOrDefault( "COATING_MATERIAL" );
+                    if ( null != tempCoatingMaterialEntry )
+                    {
+                        tempCoatingMaterial = tempCoatingMaterialEntry.EvaluatedValue;
+                    }
                     var tempThicknessEntry = entryDicForGetter.ItemOrDefault( "THICKNESS" );
                     if ( null != tempThicknessEntry )
                     {
@@ -301,9 +305,9 @@ namespace BRANELOR.Cyrarex.RKSolver
                         tempReaDensity = tempReaDensityEntry.EvaluatedValueAsFloat;
                     }
 
-                    // A coating row needs a current set name, a material, and numeric thickness
-                    // and density. Otherwise it is dropped without notice.
-                    if ( null != setName && null != tempCoatingMaterial && tempThickness.HasValue && tempReaDensity.HasValue )
+                    // A coating row needs a coating type, a current set name, a material, and numeric
+                    // thickness and density. Otherwise it is dropped without notice.
+                    if ( tempType.HasValue && null != setName && null != tempCoatingMaterial && tempThickness.HasValue && tempReaDensity.HasValue )
                     {
                         CoatingInfo aInfo = new CoatingInfo( tempType.Value, tempCoatingMaterial,
                             (float)tempThickness.Value, (float)tempReaDensity.Value );
