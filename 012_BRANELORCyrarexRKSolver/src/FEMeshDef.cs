@@ -811,7 +811,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     // CURVE lines attach to the most recent ORIGINAL line, and any such line
                     // before the first ORIGINAL is skipped because blockname is still null.
                     blockname = dict_entry.ItemOrDefault("ORIGINAL")[0].EvaluatedValue;
-                    originalname = dict_entry.ItemOrDefault("ORIGINAL_NEW")[0].EvaluatedValue;
+                    originalname = dict_entry.ContainsKey("ORIGINAL_NEW") ? dict_entry["ORIGINAL_NEW"][0].EvaluatedValue : null;
                 }
                 else if (dict_entry.ContainsKey("ELEMENT"))
                 {
