@@ -74,15 +74,15 @@ namespace BRANELOR.Cyrarex.RKSolver
                                     band = j;
                                     col = k;
                                 }
-                                else
+                            }
+                            else
+                            {
+                                // A column counter above 1 would mean the same column was
+                                // chosen as a pivot twice; the system is then reported as
+                                // singular.
+                                if (control1[k] > 1)
                                 {
-                                    // A column counter above 1 would mean the same column was
-                                    // chosen as a pivot twice; the system is then reported as
-                                    // singular.
-                                    if (control1[k] > 1)
-                                    {
-                                        return false;
-                                    }
+                                    return false;
                                 }
                             }
                         }
@@ -113,7 +113,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                 store1[i] = band;
                 store2[i] = col;
 
-                if (mtr1[col, col] == 0.0)
+                if (aw == 0.0)
                 {
                     return false;
                 }
