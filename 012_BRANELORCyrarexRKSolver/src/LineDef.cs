@@ -476,9 +476,8 @@ namespace BRANELOR.Cyrarex.RKSolver
                     }
                     else
                     {
-                        // The last section's open end uses the line's start element length, not
-                        // its end element length.
-                        this.sections[i].EndElementLength = this.StartElementLength;
+                        // The last section's open end uses the line's end element length.
+                        this.sections[i].EndElementLength = this.EndElementLength;
                     }
                 }
             }
