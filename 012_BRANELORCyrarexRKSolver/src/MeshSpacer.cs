@@ -602,7 +602,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     // At the middle block, the two solved bounding positions are expanded into
                     // MidTotalSegments evenly spaced nodes. For example, bounds 4 and 10 with 3
                     // segments give 6, 8 and 10. If N0 is 0 this reads B[-1] and throws.
-                    if (i == N0)
+                    if (i == N0 && MidTotalSegments > 0)
                     {
                         double valueLeft = B[i - 1, 0];
                         double valueRight = B[i, 0];
