@@ -539,15 +539,15 @@ internal sealed class MeshedLine
         // as quadratic:
         if (hasmiddle)
         {
-            // Entries still at -1 mean that end was not found; a pair is written when at least one
-            // side is known.
+            // Entries still at -1 mean that end was not found; a pair is written only when both
+            // sides are known.
             foreach (int qid in startnodes.Keys)
             {
                 int start = startnodes[qid];
                 int end = -1;
-                endnodes.TryGetValue(qid, out end);
-                if (start != -1 || end != -1)
-                { model.AddNodeCurvGenerate(start, end, quadlineid, 1); }
+                if (!endnodes.TryGetValue(qid, out end)) { end = -1; }
+                if (start != -1 && end != -1)
+                { model.AddNodeCurvGenerate(start, end, qid, 1); }
             }
         }
     }
