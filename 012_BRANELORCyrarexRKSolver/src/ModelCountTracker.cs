@@ -106,12 +106,19 @@ namespace BRANELOR.Cyrarex.RKSolver
                         m_MaxCable = MaxCableNumber;
                 }
             }
-            // The body and vessel id lists are taken as stored and are not parsed, so they do not
-            // feed the profile id maxima. Those maxima stay at -1 from here.
+            // The body and vessel id lists are kept as stored; values in them that parse as
+            // integers also feed the profile id maxima.
             if (FileDefStorage.ContainsType(Units.LKSetEx.Get(0x721B0039)))
             {
                 // profile model body ids
                 m_ByPassedBodyIds = FileDefStorage.GetValues(Units.LKSetEx.Get(0x721B0039));
+                IEnumerable<int> numbers = m_ByPassedBodyIds.Where(a => int.TryParse(a, out tempInt)).Select(a => int.Parse(a));
+                if (numbers.Count() > 0)
+                {
+                    int MaxBodyId = numbers.Max();
+                    if (MaxBodyId > m_MaxProfBodyId)
+                        m_MaxProfBodyId = MaxBodyId;
+                }
             }
             else
             {
@@ -121,6 +128,13 @@ namespace BRANELOR.Cyrarex.RKSolver
             {
                 // profile model vessel ids
                 m_ByPassedVesselIds = FileDefStorage.GetValues(Units.LKSetEx.Get(0x721B0001));
+                IEnumerable<int> numbers = m_ByPassedVesselIds.Where(a => int.TryParse(a, out tempInt)).Select(a => int.Parse(a));
+                if (numbers.Count() > 0)
+                {
+                    int MaxVesselId = numbers.Max();
+                    if (MaxVesselId > m_MaxProfVesselId)
+                        m_MaxProfVesselId = MaxVesselId;
+                }
             }
             else
             {
