@@ -85,6 +85,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         List<GuideSurfaceInfo> m_GuideSurfaces;
 
         bool m_InModesDatabase;
+        bool m_ModelDeleted;
 
         int m_FirstProfileNode;
         int m_FirstProfileElement;
@@ -376,6 +377,10 @@ namespace BRANELOR.Cyrarex.RKSolver
             else
             {
                 this.AddModelContents(model,false);
+                if (m_ModelDeleted)
+                {
+                    model = null;
+                }
             }
 
             return model;
@@ -673,12 +678,14 @@ namespace BRANELOR.Cyrarex.RKSolver
             //Pass the Unit System Information to the BRANELORDynDispImage.
             DyndispModel.DefineUnitSystem((int)this.m_UnitSystem);
 
-            // If finalising fails, the display model is deleted. Only the local reference is
-            // cleared, not the caller's.
+            // If finalising fails, the display model is deleted and the deletion is recorded so
+            // the creating caller can return null.
+            m_ModelDeleted = false;
             if (!DyndispModel.FinalizeModelDefinition())
             {
                 DyndispModel.DeleteModel();
                 DyndispModel = null;
+                m_ModelDeleted = true;
             }
 
         }
@@ -1956,7 +1963,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 
                 if (start == null || end == null || start.Position == null || end.Position == null)
                 {
-                    return;
+                    continue;
                 }
                 // A zero weight is replaced by 1 so the catenary profile can still be computed.
                 // This happens whenever ocean or geometric data is missing, because the section
@@ -2268,7 +2275,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             // regenerated. For example, 10 to 20 by 2 gives nodes 12, 14, 16 and 18, spaced one
             // fifth of the distance apart.
             int numNodes = (EndNode - StartNode) / inc;
-            if ((StartNode + (numNodes * inc)) >= EndNode)
+            if (inc > 0 ? (StartNode + (numNodes * inc)) >= EndNode : (StartNode + (numNodes * inc)) <= EndNode)
             {
                 numNodes--;
             }
@@ -3684,14 +3691,18 @@ namespace BRANELOR.Cyrarex.RKSolver
         {
             Dictionary<string, HashSet<int>> ret = new Dictionary<string, HashSet<int>>();
             var defs = this.m_SetDefinitions.Values;
-            for (int outerDex = 0; outerDex < defs.Count - 1; outerDex++)
+            for (int outerDex = 0; outerDex < defs.Count; outerDex++)
             {
                 // this set from outer loop.
                 string setname = defs.ElementAt(outerDex).SetName;
                 HashSet<int> theseElements = new HashSet<int>(defs.ElementAt(outerDex).Elements);
                 bool found = false;
-                for (int innerDex = outerDex + 1; (innerDex < defs.Count) && found == false; innerDex++)
+                for (int innerDex = 0; (innerDex < defs.Count) && found == false; innerDex++)
                 {
+                    if (innerDex == outerDex)
+                    {
+                        continue;
+                    }
                     // get the elements from a different set.
                     HashSet<int> otherElements = new HashSet<int>(defs.ElementAt(innerDex).Elements);
 
@@ -4421,6 +4432,10 @@ namespace BRANELOR.Cyrarex.RKSolver
 
             public void AddProfile(VesselPositionInfo position, ProfileFile.ProfileFile profile)
             {
+                if (profile.AuxiliaryInfo == null)
+                {
+                    return;
+                }
                 foreach (var node in profile.AuxiliaryInfo.AuxNodes)
                 {
                     // Each aux node is added both plus and minus its offset from the profile
