@@ -117,16 +117,16 @@ namespace BRANELOR.Cyrarex.RKSolver
             // If no data is found, use defaults.
             double k0 = k0Data.Count > 0 ?
                 Interpolator.Interpolate(k0Data, depth, true, true, 0.0) :
-                SandSoilModelDefaultValue(c, 1);
+                SandSoilModelDefaultValue(phi, 1);
             double k = kData.Count > 0 ?
                 Interpolator.Interpolate(kData, depth, true, true, 0.0) :
-                SandSoilModelDefaultValue(c, 2);
+                SandSoilModelDefaultValue(phi, 2);
             double gamma0 = gamma0Data.Count > 0 ?
                 Interpolator.Interpolate(gamma0Data, depth, true, true, 0.0) :
-                SandSoilModelDefaultValue(c, 3);
+                SandSoilModelDefaultValue(phi, 3);
             double gamma = gammaData.Count > 0 ?
                 Interpolator.Interpolate(gammaData, depth, true, true, 0.0) :
-                SandSoilModelDefaultValue(c, depth, waterTable, waterTableDepth);
+                SandSoilModelDefaultValue(phi, depth, waterTable, waterTableDepth);
 
             // Pu is the smaller of Pd and Pm. Both grow with the embedded length (depth minus
             // scour).
