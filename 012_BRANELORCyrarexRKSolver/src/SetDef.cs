@@ -196,13 +196,13 @@ namespace BRANELOR.Cyrarex.RKSolver
             if (seenSets.Contains(SetName))
                 return new HashSet<int>();
             
-            //append current set name to seen list
-            seenSets.Add(SetName);
-
-            // The name is marked seen before the cache is returned, so a cycle back to this set
-            // still yields an empty result.
+            // A cycle back to this set is caught by the check above, so a cached result can be
+            // returned before the name is marked seen.
             if (_itemsCache != null)
                 return _itemsCache;
+
+            //append current set name to seen list
+            seenSets.Add(SetName);
 
             HashSet<int> @out = new HashSet<int>();
             foreach (SetItem setItem in _setItems)
@@ -220,6 +220,10 @@ namespace BRANELOR.Cyrarex.RKSolver
                     }
                 }
             }
+
+            // The set leaves the current path once its items are gathered, so sibling subsets can
+            // still reach sets they share.
+            seenSets.Remove(SetName);
 
             // The cached result reflects the seen-sets of this call; a set reached inside a cycle
             // may cache a partial result.
