@@ -83,7 +83,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 			double ultimateResistance = 0.0;
 			// Above the switch depth the shallow expression is used, measured from the scour line;
 			// below it the flat 9 * strength * D limit applies.
-			if (sectionDepth < y50Max)
+			if (sectionDepth - scourDepth < y50Max)
 			{
 				ultimateResistance = 3.0 * strength * D + density * (sectionDepth - scourDepth) * D + J * strength * (sectionDepth - scourDepth);
 			}
