@@ -286,8 +286,9 @@ namespace BRANELOR.Cyrarex.RKSolver
             float bending =             effectiveTension > 0 ? bendingStressInner1         : bendingStressInner2;
             float bending2 =            effectiveTension > 0 ? bendingStress1         : bendingStress2;
 
-            float vmInner  = (float)Math.Sqrt(Math.Pow(bending + effectiveTension, 2.0) + 3 * Math.Pow(hoopStress, 2.0));
-            float vmOuter = (float)Math.Sqrt(Math.Pow(bending2 + effectiveTension, 2.0) + 3 * Math.Pow(hoopStress2, 2.0));
+            float axialStress = AxialStress(effectiveTension, area);
+            float vmInner  = (float)Math.Sqrt(Math.Pow(bending + axialStress, 2.0) + 3 * Math.Pow(hoopStress, 2.0));
+            float vmOuter = (float)Math.Sqrt(Math.Pow(bending2 + axialStress, 2.0) + 3 * Math.Pow(hoopStress2, 2.0));
 
             return Math.Max(vmInner, vmOuter);
         }
