@@ -148,7 +148,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             double y50 = strain * D;
             // Displacement where the initial line J * depth * y meets the parabola 0.5 * pu *
             // sqrt(y/y50); below it the linear branch is used.
-            double intersection = Math.Pow(0.5 * ultimateResistance / (J * sectionDepth), 2.0) / y50;
+            double intersection = Math.Pow(0.5 * ultimateResistance / (J * (sectionDepth - scourDepth)), 2.0) / y50;
 
             double lastResistance = 0.0;
             double z50 = 0.0;
@@ -167,7 +167,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     double resistance;
                     if (displacement <= intersection)
                     {
-                        resistance = J * sectionDepth * displacement;
+                        resistance = J * (sectionDepth - scourDepth) * displacement;
                     }
                     else if (displacement <= factorA * y50)
                     {
@@ -207,7 +207,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     double resistance;
                     if (displacement <= intersection)
                     {
-                        resistance = J * sectionDepth * displacement;
+                        resistance = J * (sectionDepth - scourDepth) * displacement;
                     }
                     else if (displacement <= 0.6 * yp)
                     {
