@@ -216,14 +216,10 @@ internal sealed class SegmentedCableProfile : CableProfile
                 } 
                 else
                 {
-                    // Only the left section is stored, except at the last joint, where the right
-                    // section is stored too. Any other right section gets rebuilt when the next
-                    // joint is visited.
+                    // Both the left and the right section are stored, so every stored section
+                    // matches the current joint positions.
                     _completecableprofiles[nodeIndex] = a;
-                    if (nodeIndex == numNodes-1)
-                    {
-                        _completecableprofiles[nodeIndex + 1] = b;
-                    }
+                    _completecableprofiles[nodeIndex + 1] = b;
                     foundImprovement = true;
                 }
                 // Summed even for moves that were undone; this total is the score compared across
@@ -427,7 +423,7 @@ internal sealed class SegmentedCableProfile : CableProfile
         if (position > _meshdividers[last - 1]) { return last - 1; }
         // Ties go to the lower index. Example: dividers 0, 10, 20 and position 4 give 0, while 6
         // gives 1.
-        for (int i = 0; i < last - 2; i++)
+        for (int i = 0; i < last - 1; i++)
         {
             if (DoubleComparer.AlmostEquals(_meshdividers[i], position))
             { return i; }
