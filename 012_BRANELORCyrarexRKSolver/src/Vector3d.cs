@@ -178,9 +178,9 @@ namespace BRANELOR.Cyrarex.RKSolver
 
 
         /// <summary>
-        /// The WPF Vector3D takes the components in the order z, x, y, so the axes are rotated and
-        /// not copied one to one.
+        /// The WPF Vector3D takes the components in the order x, y, z, so the axes are copied
+        /// one to one.
         /// </summary>
-        public static implicit operator Vector3D(Vector3d ThisObj) => new Vector3D(ThisObj.z, ThisObj.x, ThisObj.y);
+        public static implicit operator Vector3D(Vector3d ThisObj) => new Vector3D(ThisObj.x, ThisObj.y, ThisObj.z);
     }
 }
