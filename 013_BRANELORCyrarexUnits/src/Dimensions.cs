@@ -232,6 +232,7 @@ namespace BRANELOR.Cyrarex.Units
                 Tuple<Dimension, UnitBase> dimension = Dimensions.Instance.GetDimensionAndUnitByCleanSuffix(cleanedSuffix);
                 if (dimension != null && dimension.Item1 == this)
                     return dimension.Item2;
+                return SearchUnitByCleanSuffix(cleanedSuffix);
             }
             catch
             { }
