@@ -170,6 +170,27 @@ namespace Cyrarex.Tests
             }
         }
 
+        [Fact]
+        public void DecompiledPointsReadBackUnderAnyCulture()
+        {
+            var ms = new MemoryStream();
+            new Polygon("0 0 0 0.5 0 0 1 1 0").Compile(ms);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var back = new Polygon();
+                int offset = 0;
+                Assert.True(back.Decompile(ms.ToArray(), ref offset, (int)ms.Length));
+
+                Assert.Equal("0 0 0 0.5 0 0 1 1 0", back.Positions);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         // Job 2: compile to the binary form and decompile it back.
         [Fact]
         public void CompileAndDecompileGiveTheSameGeometry()
