@@ -244,6 +244,17 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void SetSizeKeepsAFlatAxisFlat()
+        {
+            AuxiliaryInfo ai = Load("<Quad Positions='0 0 0 1 0 0 1 1 0 0 1 0' />");
+
+            ai.SetSize(2, 2, 1);
+
+            Assert.Equal(new BRANELORPos(2, 2, 0), ai.AuxNodes[3].Location);
+            Assert.Equal(0, ai.Width);
+        }
+
+        [Fact]
         public void DumpListsNodesElementsPanelsAndSections()
         {
             string dump = Path.Combine(_dir, "dump.txt");
