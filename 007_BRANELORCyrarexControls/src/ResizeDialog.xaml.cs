@@ -210,9 +210,11 @@ namespace BRANELOR.Cyrarex.Controls
             if (FirstColumn > 0 && LastColumn >= FirstColumn && ColumnIncrement > 0)
             {
                 collection.Add(FirstColumn);
-                while(collection.Last() + ColumnIncrement <= LastColumn)
+                decimal columnValue = (decimal)FirstColumn;
+                while(columnValue + (decimal)ColumnIncrement <= (decimal)LastColumn)
                 {
-                    collection.Add(collection.Last() + ColumnIncrement);
+                    columnValue += (decimal)ColumnIncrement;
+                    collection.Add((double)columnValue);
                 }
                 CalculateColumns(collection.ToArray());
             }
