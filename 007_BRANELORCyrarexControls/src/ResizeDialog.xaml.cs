@@ -168,6 +168,10 @@ namespace BRANELOR.Cyrarex.Controls
         {
             if (Key.Return == e.Key)
             {
+                if (!IsValid)
+                {
+                    return;
+                }
                 DialogResult = true;
             }
             else if (Key.Escape == e.Key)
