@@ -237,6 +237,18 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void Exports_OfAPlotWithASetWithoutPoints_StillWriteTheOtherSets()
+        {
+            Plot plot = MakePlot();
+            plot.Graph.Set = new[] { plot.Graph.Set[0], new Set { Name = "Empty" } };
+
+            string[] lines = ToText(plot).Split(new[] { "\r\n" }, StringSplitOptions.None);
+
+            Assert.Equal("\"Tension\"", lines[0]);
+            Assert.Equal("2,10", lines[2]);
+        }
+
+        [Fact]
         public void UpdateAxisExtents_RecordsVisibleRangeOnce()
         {
             Plot plot = MakePlot();
