@@ -688,7 +688,7 @@ namespace BRANELOR.Cyrarex.Core
 				return _referenceOnlyMenu[MenuId];
 
 			//see if we can matchup the Menu to any of the menu referenced by a GenerationRule.Map
-			foreach (Map map in this.Map)
+			foreach (Map map in this.Map ?? new Map[0])
 			{
 				MapItemBase mapItemBase = map.Item as MapItemBase;
 				if (mapItemBase != null && mapItemBase.MapsMenu(MenuId))
