@@ -270,6 +270,13 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void ListParameterKeepsAnUnlabelledItemBeforeALabelledOne()
+        {
+            Assert.Equal(new[] { "P_1=1", "P_#b=2" },
+                KeywordFileStorage.ResolveListParameter("P", "/1, #b: 2/").Select(t => t.Item1 + "=" + t.Item3));
+        }
+
+        [Fact]
         public void EvaluationSplitsValueAndUnitAndEvaluatesExpressions()
         {
             var parameters = new Dictionary<string, BRANELOR.Cyrarex.MathsParser.EqValue>(StringComparer.OrdinalIgnoreCase);
