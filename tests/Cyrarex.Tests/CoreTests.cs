@@ -277,6 +277,13 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void SplittingTheSameTextWithOtherOptionsSplitsItAnew()
+        {
+            Assert.Equal(new[] { "7.25", "8.5" }, DataLineParser.UseParserToSplitSimpleList("7.25 8.5", false));
+            Assert.Equal(new[] { "7.25 8.5" }, DataLineParser.UseParserToSplitSimpleList("7.25 8.5", true));
+        }
+
+        [Fact]
         public void EvaluationSplitsValueAndUnitAndEvaluatesExpressions()
         {
             var parameters = new Dictionary<string, BRANELOR.Cyrarex.MathsParser.EqValue>(StringComparer.OrdinalIgnoreCase);
