@@ -364,6 +364,19 @@ namespace Cyrarex.Tests
             Assert.Equal(text.Replace("0.3", "0.25"), Edit(gui, file, "DYNAMIC", "Scatter", 1, "Value", "0.25"));
         }
 
+        // MapGridSumWaveScat: a file line whose cell the grid already holds (filled in as empty by
+        // the lines before it) keeps its file in the look-up menu, each way.
+        [Fact]
+        public void SumWaveScatterFileLineOnAFilledInCellKeepsItsFile()
+        {
+            const string text = "$DYNAMIC\n*SCATTER\n 1, 5, 0.2\n 1, 7, 0.3\n 2, 5, 0.4\n FILE=2, 7, 0.1, \"sea.txt\"";
+            GuiFileStorage gui = Import(text, out KeywordFileStorage file);
+            Assert.Contains("Col=2, Row=7, Value=0.1, X=0, Y=ALGLIB_GRID_LOOKUP", Rows(gui, "DYNAMIC", "Scatter"));
+            Assert.Equal(new[] { "Height=2, Period=7, File=\"sea.txt\"" }, Rows(gui, "DYNAMIC", "Scatter files"));
+
+            Assert.Equal(text.Replace("0.3", "0.25"), Edit(gui, file, "DYNAMIC", "Scatter", 1, "Value", "0.25"));
+        }
+
         // MapGeomSets (mooring kind): the set's two lines are one row of the Mooring sets menu; an
         // axial stiffness that is a number goes to the second line, a curve name to the first.
         [Fact]
