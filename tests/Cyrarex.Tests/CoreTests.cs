@@ -102,6 +102,19 @@ namespace Cyrarex.Tests
             return KeywordTemplateInfo.GetKnownKeywordsForSection(section).OrderBy(n => n, StringComparer.Ordinal);
         }
 
+        // A keyword's entry look-up, asked again with the same list, gives the entry's path again.
+        [Fact]
+        public void FindSyntaxEntryGivesThePathAgainInAReusedList()
+        {
+            var line = new KeywordLineSyntax { KeywordEntrySyntax = new[] { new KeywordEntrySyntax { Name = "Name" } } };
+            var keyword = new KeywordSyntax { Name = "LINE", KeywordLineSyntax = new[] { line } };
+            var path = new List<KeywordSyntaxBase>();
+
+            Assert.True(keyword.FindSyntaxEntry("Name", path));
+            Assert.True(keyword.FindSyntaxEntry("Name", path));
+            Assert.Equal(new KeywordSyntaxBase[] { keyword, line }, path);
+        }
+
         // Job 2: a file with an include, parameters, "=[...]" expressions and a unit.
         [Fact]
         public void ParseFileWithIncludeParametersExpressionsAndUnits()
