@@ -170,6 +170,18 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void Feature_CanExecuteOnlyWhenAllItsMenusAreDefined()
+        {
+            string text = "$GEOMETRY\n*LINE\n L1, 100, DIA=0.5";
+            KeywordFileStorage storage = KeywordParser.KeywordFileStorageFromText(text.Split('\n').Select(l => Tuple.Create(l, false)).ToList(), UnitSystem.SI);
+            var section = new MenuDocumentDM(KeywordParser.MenuFileStorageFromKeywordStorage(storage, false), null).Children.Single();
+            string menu = section.Children.Single().Name;
+
+            Assert.True(new FeatureDM(new FeatureDefinition { Name = "Lines", MenuDefinitionNames = new[] { menu } }).CanExecute(section));
+            Assert.False(new FeatureDM(new FeatureDefinition { Name = "More", MenuDefinitionNames = new[] { menu, "NOMENU" } }).CanExecute(section));
+        }
+
+        [Fact]
         public void WaveGenerator_SendsEachWaveInOrder_AndAnswersTheWaveCount()
         {
             lock (NativeRecord)
