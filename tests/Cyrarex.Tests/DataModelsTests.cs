@@ -182,6 +182,35 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void ForceSource_WithoutResultsFile_QueriesRaiseNoChange_UntilTheFileComesBack()
+        {
+            string stub = Path.Combine(TempDir(), "run");
+            string results = Path.ChangeExtension(stub, StringResources.LookupString(1233764175));
+            var db = new RKSolverTests.DbImage(0, 3, 1, 12, new[] { 0, 0, 0, 0, 1, 0, 0, 1 });
+            var source = new ModelForceValuesSource();
+            int changed = 0;
+            source.DatabaseChanged += (s, e) => changed++;
+
+            source.SetDatabase(stub);
+            source.GetElementForceRanges(ElementColourChoice.ForceAxialA);
+            source.GetElementForceRanges(ElementColourChoice.ForceAxialA);
+            Assert.Equal(1, changed);
+
+            // Written, deleted, then put back with its old write time (restored).
+            DateTime stamp = new DateTime(2024, 1, 1, 12, 0, 0);
+            db.Save(results, RKSolverTests.DbImage.HeaderRecords + 3);
+            File.SetLastWriteTime(results, stamp);
+            Assert.NotNull(source.GetElementForceRanges(ElementColourChoice.ForceAxialA));
+            File.Delete(results);
+            source.GetElementForceRanges(ElementColourChoice.ForceAxialA);
+            Assert.Null(source.GetElementForceRanges(ElementColourChoice.ForceAxialA));
+            db.Save(results, RKSolverTests.DbImage.HeaderRecords + 3);
+            File.SetLastWriteTime(results, stamp);
+            Assert.NotNull(source.GetElementForceRanges(ElementColourChoice.ForceAxialA));
+            Assert.Equal(4, changed);
+        }
+
+        [Fact]
         public void WaveGenerator_SendsEachWaveInOrder_AndAnswersTheWaveCount()
         {
             lock (NativeRecord)
