@@ -211,6 +211,19 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void MasterSlave_ObservedListTakesTheMastersOfANewMaster_AndARemovedMasterKeepsNoSlaves()
+        {
+            var links = new MasterSlaveStorage();
+            links.AddLink("a", "b");
+            var observed = links.Observe("c");
+
+            links.AddLink("b", "c");
+            Assert.Equal(links.GetAllReverse("c").OrderBy(n => n), observed.OrderBy(n => n));
+            links.RemoveNode("a");
+            Assert.Empty(links.GetUnresolvedForward("a"));
+        }
+
+        [Fact]
         public void WaveGenerator_SendsEachWaveInOrder_AndAnswersTheWaveCount()
         {
             lock (NativeRecord)
