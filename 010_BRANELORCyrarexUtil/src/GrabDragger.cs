@@ -70,17 +70,17 @@ namespace BRANELOR.Cyrarex.Util
             try
             {
                 using (var stm = Application.GetResourceStream(new Uri(
-                    @"/BRANELOR.Cyrarex.Util;component/mcsdrag65.cur")).Stream)
+                    @"/BRANELOR.Cyrarex.Util;component/mcsdrag65.cur", UriKind.Relative)).Stream)
                 {
                     _dragCursor = new Cursor(stm);
                 }
                 using (var stm = Application.GetResourceStream(new Uri(
-                    @"/BRANELOR.Cyrarex.Util;component/mcsdragw65.cur")).Stream)
+                    @"/BRANELOR.Cyrarex.Util;component/mcsdragw65.cur", UriKind.Relative)).Stream)
                 {
                     _horizontalCursor = new Cursor(stm);
                 }
                 using (var stm = Application.GetResourceStream(new Uri(
-                    @"/BRANELOR.Cyrarex.Util;component/mcsdrag65.cur")).Stream)
+                    @"/BRANELOR.Cyrarex.Util;component/mcsdrag65.cur", UriKind.Relative)).Stream)
                 {
                     _verticalCursor = new Cursor(stm);
                 }
