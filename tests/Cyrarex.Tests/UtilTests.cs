@@ -314,5 +314,19 @@ namespace Cyrarex.Tests
             Assert.Equal(new[] { "x", "yz", "f g" }, rows[1]);
             Assert.Equal(new List<int> { 0, 4, 7 }, TextImportWizard.IdentifyColumnStarts(new List<string> { "ab  cd  e", "x   yz 'f g'" }, false, true));
         }
+
+        [Fact]
+        public void TextTransform_Delimited_ApostropheInsideDoubleQuotesKeepsTheLaterColumns()
+        {
+            var data = new TextImportWizardData
+            {
+                RespectDoubleQuotes = true,
+                RespectSingleQuotes = true,
+                StripQuotes = true,
+                UseCommaDelimiter = true,
+            };
+            string[][] rows = TextImportWizard.TextTransform(new[] { "1,\"O'Neill\",3,4" }, 4, data, 14);
+            Assert.Equal(new[] { "1", "O'Neill", "3", "4" }, rows[0]);
+        }
     }
 }
