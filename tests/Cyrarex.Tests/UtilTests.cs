@@ -328,5 +328,14 @@ namespace Cyrarex.Tests
             string[][] rows = TextImportWizard.TextTransform(new[] { "1,\"O'Neill\",3,4" }, 4, data, 14);
             Assert.Equal(new[] { "1", "O'Neill", "3", "4" }, rows[0]);
         }
+
+        [Fact]
+        public void TextTransform_FixedWidth_OneLeadingBlankKeepsTheFirstColumn()
+        {
+            var data = new TextImportWizardData { ColumnDelims = TextImportWizardData.ColumnDelimiters.FixedWidth };
+            string[][] rows = TextImportWizard.TextTransform(new[] { " 1.5  2.5", " 3.0  4.0" }, 2, data, 14);
+            Assert.Equal(new[] { "1.5", "2.5" }, rows[0]);
+            Assert.Equal(new[] { "3.0", "4.0" }, rows[1]);
+        }
     }
 }
