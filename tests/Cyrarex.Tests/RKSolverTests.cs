@@ -301,6 +301,13 @@ namespace Cyrarex.Tests
             Assert.False(GaussSolver.Solve(new double[,] { { 1, 2 }, { 2, 4 } }, new double[,] { { 1 }, { 2 } }));
         }
 
+        // Once column 0 is a pivot, the rest of the singular system is all zero: no pivot is left.
+        [Fact]
+        public void GaussSolverRefusesASystemWhoseLastPivotIsZero()
+        {
+            Assert.False(GaussSolver.Solve(new double[,] { { 2, 1 }, { 4, 2 } }, new double[,] { { 1 }, { 2 } }));
+        }
+
         [Fact]
         public void SandCurvesFollowTheLayerData()
         {
