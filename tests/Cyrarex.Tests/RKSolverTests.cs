@@ -154,6 +154,15 @@ namespace Cyrarex.Tests
             Assert.Equal(106f, db.GetForceRanges(DBExplicitElementForce.torque)[1, 0]);
         }
 
+        // The analysis runs to 1 s but the file holds one slice, at 0.5 s: a later time gives it.
+        [Fact]
+        public void TimeAfterTheLastStoredSliceGivesTheLastSlice()
+        {
+            var db = new DBFFile(WriteForces("running.dbf", 12));
+
+            Assert.Equal(0, db.GetTimeIndex(0.75f));
+        }
+
         // Longitudinal stress takes 8 times its records, so the later plastic terms sit after it.
         [Fact]
         public void PlasticTermsAfterLongitudinalStressAreFound()
