@@ -349,6 +349,15 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void VonMisesStressDividesTheTensionByTheArea()
+        {
+            // No bending and no pressure: the stress is the tension over the area, 1000 / 0.01.
+            float stress = StandardForceCalculator.VonMisesStress(0.3f, 0.2f, 0.01f, 1000f, new float[4], 0f, 0f);
+
+            Assert.Equal(100000f, stress, 1);
+        }
+
+        [Fact]
         public void SpringModelSettlesAtItsStaticExtension()
         {
             var top = new Node(1, true, new Vector3d(0, 0, 0));
