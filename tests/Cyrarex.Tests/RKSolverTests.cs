@@ -358,6 +358,24 @@ namespace Cyrarex.Tests
         }
 
         [Fact]
+        public void SetsSharingASubsetBothGetItsElements()
+        {
+            // A holds B and C, and both of them hold D.
+            var sets = new[] { new SetDef("A"), new SetDef("B"), new SetDef("C"), new SetDef("D") };
+            sets[0].Add("B");
+            sets[0].Add("C");
+            sets[1].Add(1);
+            sets[1].Add("D");
+            sets[2].Add(2);
+            sets[2].Add("D");
+            sets[3].Add(3);
+            Assert.True(SetDef.ResolveSetDefinitions(sets, new Dictionary<string, int>()));
+
+            Assert.Equal(new[] { 1, 2, 3 }, sets[0].Elements.OrderBy(e => e));
+            Assert.Equal(new[] { 2, 3 }, sets[2].Elements.OrderBy(e => e));
+        }
+
+        [Fact]
         public void SpringModelSettlesAtItsStaticExtension()
         {
             var top = new Node(1, true, new Vector3d(0, 0, 0));
