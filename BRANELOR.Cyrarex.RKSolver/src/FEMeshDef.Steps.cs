@@ -4,13 +4,12 @@ using System.Linq;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.RKSolver.Seabed;
 using BRANELOR.Cyrarex.Util;
-using ah = BRANELOR.Cyrarex.Util.FlexKnownKeywords;
 
 namespace BRANELOR.Cyrarex.RKSolver
 {
     /// <summary>
     /// The steps that GeneratePreLinesItems, GenerateElementProperties and Generate (FEMeshDef.cs)
-    /// run, each handing on to the pieces (FEMeshDef.2 to .7, FEMeshDef_VisualisationObjects) that
+    /// run, each handing on to the pieces (FEMeshDef.CablesNodesSets, .GeometricSets, .TaperAndHydroSets, .FluidStressCoatingWaterSeabed, .GuideSurfaceProperties, .GuideSurfacesRestraintsVessels, FEMeshDef_VisualisationObjects) that
     /// read that part of the keyword file. Steps with no part in a model description (initial
     /// conditions, analysis settings, output requests) read nothing.
     /// </summary>
@@ -204,32 +203,32 @@ namespace BRANELOR.Cyrarex.RKSolver
 
         private void CreateGuideSurfaceGauge(IModelDescription visDef, Dictionary<string, KeywordEntryStorage> entries, ref int entryCounter, ref bool haveAll)
         {
-            CreateGuideSurfaceFromBox(visDef, entries, ah.GAUGE_FLOW, false, ref entryCounter, ref haveAll);
+            CreateGuideSurfaceFromBox(visDef, entries, FlexKnownKeywords.GAUGE_FLOW, false, ref entryCounter, ref haveAll);
         }
 
         private void CreateGuideSurfaceWakeAlign(IModelDescription visDef, Dictionary<string, KeywordEntryStorage> entries, ref int entryCounter, ref bool haveAll)
         {
-            CreateGuideSurfaceFromBox(visDef, entries, ah.WAKE_ALIGNMENT, false, ref entryCounter, ref haveAll);
+            CreateGuideSurfaceFromBox(visDef, entries, FlexKnownKeywords.WAKE_ALIGNMENT, false, ref entryCounter, ref haveAll);
         }
 
         private void CreateGuideSurfaceVortexInducedMotion(IModelDescription visDef, Dictionary<string, KeywordEntryStorage> entries, ref int entryCounter, ref bool haveAll)
         {
-            CreateGuideSurfaceFromBox(visDef, entries, ah.VORTEX_INDUCED_MOTION, false, ref entryCounter, ref haveAll);
+            CreateGuideSurfaceFromBox(visDef, entries, FlexKnownKeywords.VORTEX_INDUCED_MOTION, false, ref entryCounter, ref haveAll);
         }
 
         private void CreateGuideSurfaceMooringMesh(IModelDescription visDef, Dictionary<string, KeywordEntryStorage> entries, ref int entryCounter, ref bool haveAll)
         {
-            CreateGuideSurfaceFromBox(visDef, entries, ah.MOORING_MESH, false, ref entryCounter, ref haveAll);
+            CreateGuideSurfaceFromBox(visDef, entries, FlexKnownKeywords.MOORING_MESH, false, ref entryCounter, ref haveAll);
         }
 
         private void CreateGuideSurfaceBlade(IModelDescription visDef, Dictionary<string, KeywordEntryStorage> entries, ref int entryCounter, ref bool haveAll)
         {
-            CreateGuideSurfaceFromBox(visDef, entries, ah.BLADE, true, ref entryCounter, ref haveAll);
+            CreateGuideSurfaceFromBox(visDef, entries, FlexKnownKeywords.BLADE, true, ref entryCounter, ref haveAll);
         }
 
         private void CreateGuideSurfaceTower(IModelDescription visDef, Dictionary<string, KeywordEntryStorage> entries, ref int entryCounter, ref bool haveAll)
         {
-            CreateGuideSurfaceFromBox(visDef, entries, ah.TOWER, true, ref entryCounter, ref haveAll);
+            CreateGuideSurfaceFromBox(visDef, entries, FlexKnownKeywords.TOWER, true, ref entryCounter, ref haveAll);
         }
 
         /// <summary>
@@ -243,12 +242,12 @@ namespace BRANELOR.Cyrarex.RKSolver
             string name = null;
             if (isFsi)
             {
-                name = entries.ContainsKey(ah.FSI_NAME) ? entries.ItemOrDefault(ah.FSI_NAME).EvaluatedValue : string.Empty;
+                name = entries.ContainsKey(FlexKnownKeywords.FSI_NAME) ? entries.ItemOrDefault(FlexKnownKeywords.FSI_NAME).EvaluatedValue : string.Empty;
                 if (string.IsNullOrEmpty(name)) return;
             }
             string[] keys = isFsi
-                ? new[] { ah.FSI_X_MIN, ah.FSI_X_MAX, ah.FSI_Y_MIN, ah.FSI_Y_MAX, ah.FSI_Z_MIN, ah.FSI_Z_MAX, ah.FSI_TRS_X, ah.FSI_TRS_Y, ah.FSI_TRS_Z, kindKey, ah.FSI_ANGLE }
-                : new[] { ah.X_MIN, ah.X_MAX, ah.Y_MIN, ah.Y_MAX, ah.Z_MIN, ah.Z_MAX, ah.TRS_X, ah.TRS_Y, ah.TRS_Z, kindKey, ah.ANGLE };
+                ? new[] { FlexKnownKeywords.FSI_X_MIN, FlexKnownKeywords.FSI_X_MAX, FlexKnownKeywords.FSI_Y_MIN, FlexKnownKeywords.FSI_Y_MAX, FlexKnownKeywords.FSI_Z_MIN, FlexKnownKeywords.FSI_Z_MAX, FlexKnownKeywords.FSI_TRS_X, FlexKnownKeywords.FSI_TRS_Y, FlexKnownKeywords.FSI_TRS_Z, kindKey, FlexKnownKeywords.FSI_ANGLE }
+                : new[] { FlexKnownKeywords.X_MIN, FlexKnownKeywords.X_MAX, FlexKnownKeywords.Y_MIN, FlexKnownKeywords.Y_MAX, FlexKnownKeywords.Z_MIN, FlexKnownKeywords.Z_MAX, FlexKnownKeywords.TRS_X, FlexKnownKeywords.TRS_Y, FlexKnownKeywords.TRS_Z, kindKey, FlexKnownKeywords.ANGLE };
             double[] v = new double[keys.Length];
             for (int i = 0; i < keys.Length; i++)
             {
@@ -259,7 +258,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     haveAll = false;
             }
             double elementSize = 0.1;
-            KeywordEntryStorage sizeAttr = entries.ItemOrDefault(isFsi ? ah.FSI_ELEMENT_SIZE : ah.ELEMENT_SIZE);
+            KeywordEntryStorage sizeAttr = entries.ItemOrDefault(isFsi ? FlexKnownKeywords.FSI_ELEMENT_SIZE : FlexKnownKeywords.ELEMENT_SIZE);
             if (sizeAttr != null && sizeAttr.EvaluatedValueAsFloat.HasValue)
                 elementSize = (float)sizeAttr.EvaluatedValueAsFloat;
 
@@ -274,7 +273,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// Adds a box (bounds moved by the translation) as a flat guide surface: its origin is the
         /// box's lowest corner, its normal runs along x (up in the model) and its edge along y
         /// turned by the angle (degrees) about x; the y and z extents are its height and width and
-        /// the element size its thickness, as the flat-surface readers of FEMeshDef.6 pass them.
+        /// the element size its thickness, as the flat-surface readers of FEMeshDef.GuideSurfaceProperties pass them.
         /// </summary>
         private static void AddGuideSurfaceBox(IModelDescription visDef, int number, string name,
                                                double xMin, double xMax, double yMin, double yMax, double zMin, double zMax,

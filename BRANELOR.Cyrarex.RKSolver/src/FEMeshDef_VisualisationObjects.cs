@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.Util;
-using ah = BRANELOR.Cyrarex.Util.FlexKnownKeywords;
 
 namespace BRANELOR.Cyrarex.RKSolver
 {
@@ -59,10 +58,10 @@ namespace BRANELOR.Cyrarex.RKSolver
                 // A water-depth line is checked before distance and ends the whole method. Profile
                 // points gathered from earlier lines are then never added, and later lines are
                 // never read.
-                if(entries.ContainsKey(ah.WATERDEPTH))
+                if(entries.ContainsKey(FlexKnownKeywords.WATERDEPTH))
                 {
                     var depth = 0.0f;
-                    var dAttr = entries.ItemOrDefault(ah.WATERDEPTH);
+                    var dAttr = entries.ItemOrDefault(FlexKnownKeywords.WATERDEPTH);
 
                     if (dAttr != null && dAttr.EvaluatedValueAsFloat.HasValue)
                         depth = (float)dAttr.EvaluatedValueAsFloat;
@@ -76,12 +75,12 @@ namespace BRANELOR.Cyrarex.RKSolver
                     // Reached whether or not a seabed was added.
                     return;
                 }
-                else if (entries.ContainsKey(ah.DIST))
+                else if (entries.ContainsKey(FlexKnownKeywords.DIST))
                 {
                     var depth = 0.0f;
                     var dist = 0.0f;
 
-                    var dist_attr = entries.ItemOrDefault(ah.DIST);
+                    var dist_attr = entries.ItemOrDefault(FlexKnownKeywords.DIST);
                     if (dist_attr != null && dist_attr.EvaluatedValueAsFloat.HasValue)
                         dist = (float)dist_attr.EvaluatedValueAsFloat;
                     else
@@ -89,7 +88,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 
                     // Here the profile height is read from HEIGHT, while the v105 reader uses
                     // SEAB_DEPTH.
-                    var dep_attr = entries.ItemOrDefault(ah.HEIGHT);
+                    var dep_attr = entries.ItemOrDefault(FlexKnownKeywords.HEIGHT);
                     if (dep_attr != null && dep_attr.EvaluatedValueAsFloat.HasValue)
                         depth = (float)dep_attr.EvaluatedValueAsFloat;
                     else
@@ -159,10 +158,10 @@ namespace BRANELOR.Cyrarex.RKSolver
 
                 // A water-depth line takes priority over profile lines and returns at once, so any
                 // profile points collected so far are not added.
-                if (entries.ContainsKey(ah.WATERDEPTH))
+                if (entries.ContainsKey(FlexKnownKeywords.WATERDEPTH))
                 {
                     var depth = 0.0f;
-                    var dAttr = entries.ItemOrDefault(ah.WATERDEPTH);
+                    var dAttr = entries.ItemOrDefault(FlexKnownKeywords.WATERDEPTH);
 
                     if(dAttr != null && dAttr.EvaluatedValueAsFloat.HasValue)
                         depth = (float)dAttr.EvaluatedValueAsFloat;
@@ -174,18 +173,18 @@ namespace BRANELOR.Cyrarex.RKSolver
 
                     return;
                 }
-                else if (entries.ContainsKey(ah.SEAB_DIST))
+                else if (entries.ContainsKey(FlexKnownKeywords.SEAB_DIST))
                 {
                     var depth = 0.0f;
                     var dist = 0.0f;
 
-                    var dist_attr = entries.ItemOrDefault(ah.SEAB_DIST);
+                    var dist_attr = entries.ItemOrDefault(FlexKnownKeywords.SEAB_DIST);
                     if (dist_attr != null && dist_attr.EvaluatedValueAsFloat.HasValue)
                         dist = (float)dist_attr.EvaluatedValueAsFloat;
                     else
                         haveAll = false;
 
-                    var dep_attr = entries.ItemOrDefault(ah.SEAB_DEPTH);
+                    var dep_attr = entries.ItemOrDefault(FlexKnownKeywords.SEAB_DEPTH);
                     if (dep_attr != null && dep_attr.EvaluatedValueAsFloat.HasValue)
                         depth = (float)dep_attr.EvaluatedValueAsFloat;
                     else
@@ -226,10 +225,10 @@ namespace BRANELOR.Cyrarex.RKSolver
         private void AddColoursRequired(IModelDescription visDef)
         {
             // Find standard colours.
-            var cat = keyStore.FindFirstKeywordStorage(ah.COLORS, ah.MESH);
+            var cat = keyStore.FindFirstKeywordStorage(FlexKnownKeywords.COLORS, FlexKnownKeywords.MESH);
             // The set-colour keyword is looked up before any colour is added, but it is only
             // applied after all colour definitions exist.
-            var sett = keyStore.FindFirstKeywordStorage(ah.SET_COLOUR, ah.MESH);
+            var sett = keyStore.FindFirstKeywordStorage(FlexKnownKeywords.SET_COLOUR, FlexKnownKeywords.MESH);
 
             // Add user defined colours before standard colours so that
             // user defined colours override standard colours.
@@ -275,11 +274,11 @@ namespace BRANELOR.Cyrarex.RKSolver
                 
                 // The tag line is not cleared at the end of this branch, so its other entries stay
                 // in the dictionary and merge into the next colour line. Only REDSTR is removed.
-                if(entries.ContainsKey(ah.REDSTR))
+                if(entries.ContainsKey(FlexKnownKeywords.REDSTR))
                 {
                     // This line must contain tag (not arguments). This value may have been clobbered though
                     // if RK keyword has different argument syntax.
-                    var tagAttr = entries.ItemOrDefault(ah.REDSTR);
+                    var tagAttr = entries.ItemOrDefault(FlexKnownKeywords.REDSTR);
                     if(tagAttr != null && tagAttr.EvaluatedValue != null)
                     {
                         // A later tag line replaces an earlier tag that got no colour line.
@@ -288,7 +287,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 
                     // Discard first matched entry due to RK keyword argument syntax 
                     // allowing this argument as text string.
-                    entries.Remove(ah.REDSTR);    
+                    entries.Remove(FlexKnownKeywords.REDSTR);    
                 }
                 else
                 {
@@ -303,26 +302,26 @@ namespace BRANELOR.Cyrarex.RKSolver
                     var haveAll = true;
 
 
-                    var redAttr = entries.ItemOrDefault(ah.RED);
+                    var redAttr = entries.ItemOrDefault(FlexKnownKeywords.RED);
                     if(redAttr != null && redAttr.EvaluatedValueAsInt.HasValue)
                         red = redAttr.EvaluatedValueAsInt.Value;
                     else
                         haveAll = false;
 
 
-                    var greenAttr = entries.ItemOrDefault(ah.GREEN);
+                    var greenAttr = entries.ItemOrDefault(FlexKnownKeywords.GREEN);
                     if (greenAttr != null && greenAttr.EvaluatedValueAsInt.HasValue)
                         green = greenAttr.EvaluatedValueAsInt.Value;
                     else
                         haveAll = false;
 
-                    var blueAttr = entries.ItemOrDefault(ah.BLUE);
+                    var blueAttr = entries.ItemOrDefault(FlexKnownKeywords.BLUE);
                     if (blueAttr != null && blueAttr.EvaluatedValueAsInt.HasValue)
                         blue = blueAttr.EvaluatedValueAsInt.Value;
                     else
                         haveAll = false;
 
-                    var alphaAttr = entries.ItemOrDefault(ah.ALPHA);
+                    var alphaAttr = entries.ItemOrDefault(FlexKnownKeywords.ALPHA);
                     // A missing alpha leaves 255 and does not clear haveAll.
                     if (alphaAttr != null && alphaAttr.EvaluatedValueAsInt.HasValue)
                         alpha = alphaAttr.EvaluatedValueAsInt.Value;
@@ -399,7 +398,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 
 
                 // Set name
-                var tagAttr = entries.ItemOrDefault(ah.TAG);
+                var tagAttr = entries.ItemOrDefault(FlexKnownKeywords.TAG);
                 if(tagAttr != null && tagAttr.EvaluatedValue != null)
                 {
                     setTag = tagAttr.EvaluatedValue;
@@ -408,7 +407,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     haveAll = false;
 
                 // Colour name
-                var coloursTagAttr = entries.ItemOrDefault(ah.WITH_COLORS);
+                var coloursTagAttr = entries.ItemOrDefault(FlexKnownKeywords.WITH_COLORS);
                 if (coloursTagAttr != null && coloursTagAttr.EvaluatedValue != null)
                 {
                     colourTag = coloursTagAttr.EvaluatedValue;
@@ -437,7 +436,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         {
             // Only the first guide-surfaces keyword under the mesh is read, and without it no
             // guide surface is added.
-            var guideSurf = keyStore.FindFirstKeywordStorage(ah.GUIDE_SURFACES, ah.MESH);
+            var guideSurf = keyStore.FindFirstKeywordStorage(FlexKnownKeywords.GUIDE_SURFACES, FlexKnownKeywords.MESH);
             if (guideSurf == null) return;
 
             var lines = guideSurf.GetMatchedLineList();
@@ -460,42 +459,42 @@ namespace BRANELOR.Cyrarex.RKSolver
                 }
 
                 // Check for FSI setup.
-                if (entries.ContainsKey(ah.FLOATER))
+                if (entries.ContainsKey(FlexKnownKeywords.FLOATER))
                 {
                     CreateGuideSurfaceFromFsi(visDef, entries, ref entryCounter, ref haveAll);
                     entries.Clear();
                 }
-                else if (entries.ContainsKey(ah.GAUGE_FLOW))
+                else if (entries.ContainsKey(FlexKnownKeywords.GAUGE_FLOW))
                 {
                     CreateGuideSurfaceGauge(visDef, entries, ref entryCounter, ref haveAll);
                     entries.Clear();
                 }
-                else if (entries.ContainsKey(ah.GAUGE_WAVE))
+                else if (entries.ContainsKey(FlexKnownKeywords.GAUGE_WAVE))
                 {
                     CreateGuideSurfaceGaugeWave(visDef, entries, ref entryCounter, ref haveAll);
                     entries.Clear();
                 }
-                else if (entries.ContainsKey(ah.WAKE_ALIGNMENT))
+                else if (entries.ContainsKey(FlexKnownKeywords.WAKE_ALIGNMENT))
                 {
                      CreateGuideSurfaceWakeAlign(visDef, entries, ref entryCounter, ref haveAll);
                     entries.Clear();
                 }
-                else if (entries.ContainsKey(ah.VORTEX_INDUCED_MOTION))
+                else if (entries.ContainsKey(FlexKnownKeywords.VORTEX_INDUCED_MOTION))
                 {
                     CreateGuideSurfaceVortexInducedMotion(visDef, entries, ref entryCounter, ref haveAll);     
                     entries.Clear();
                 }
-                else if (entries.ContainsKey(ah.MOORING_MESH))
+                else if (entries.ContainsKey(FlexKnownKeywords.MOORING_MESH))
                 {
                     CreateGuideSurfaceMooringMesh(visDef, entries, ref entryCounter, ref haveAll);
                     entries.Clear();
                 }
-                else if (entries.ContainsKey(ah.BLADE))
+                else if (entries.ContainsKey(FlexKnownKeywords.BLADE))
                 {
                     CreateGuideSurfaceBlade(visDef, entries, ref entryCounterFsi, ref haveAll);
                     entries.Clear();
                 }
-                else if (entries.ContainsKey(ah.TOWER))
+                else if (entries.ContainsKey(FlexKnownKeywords.TOWER))
                 {
                     CreateGuideSurfaceTower(visDef, entries, ref entryCounterFsi, ref haveAll);
                     entries.Clear();
@@ -524,74 +523,74 @@ namespace BRANELOR.Cyrarex.RKSolver
             // Default element size, kept when ELEMENT_SIZE is missing or does not evaluate.
             var element_size = 0.1;
 
-            var xMinAttr = entries.ItemOrDefault(ah.X_MIN);
+            var xMinAttr = entries.ItemOrDefault(FlexKnownKeywords.X_MIN);
             if (xMinAttr != null && xMinAttr.EvaluatedValueAsFloat.HasValue)
                 x_min = (float)xMinAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var xMaxAttr = entries.ItemOrDefault(ah.X_MAX);
+            var xMaxAttr = entries.ItemOrDefault(FlexKnownKeywords.X_MAX);
             if (xMaxAttr != null && xMaxAttr.EvaluatedValueAsFloat.HasValue)
                 x_max = (float)xMaxAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var yMinAttr = entries.ItemOrDefault(ah.Y_MIN);
+            var yMinAttr = entries.ItemOrDefault(FlexKnownKeywords.Y_MIN);
             if(yMinAttr != null && yMinAttr.EvaluatedValueAsFloat.HasValue)
                 y_min = (float)yMinAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var yMaxAttr = entries.ItemOrDefault(ah.Y_MAX);
+            var yMaxAttr = entries.ItemOrDefault(FlexKnownKeywords.Y_MAX);
             if (yMaxAttr != null && yMaxAttr.EvaluatedValueAsFloat.HasValue)
                 y_max = (float)yMaxAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var zMinAttr = entries.ItemOrDefault(ah.Z_MIN);
+            var zMinAttr = entries.ItemOrDefault(FlexKnownKeywords.Z_MIN);
             if (zMinAttr != null && zMinAttr.EvaluatedValueAsFloat.HasValue)
                 z_min = (float)zMinAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var zMaxAttr = entries.ItemOrDefault(ah.Z_MAX);
+            var zMaxAttr = entries.ItemOrDefault(FlexKnownKeywords.Z_MAX);
             if (zMaxAttr != null && zMaxAttr.EvaluatedValueAsFloat.HasValue)
                 z_max = (float)zMaxAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var trsXAttr = entries.ItemOrDefault(ah.TRS_X);
+            var trsXAttr = entries.ItemOrDefault(FlexKnownKeywords.TRS_X);
             if(trsXAttr != null && trsXAttr.EvaluatedValueAsFloat.HasValue)
                 trsX = (float)trsXAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var trsYAttr = entries.ItemOrDefault(ah.TRS_Y);
+            var trsYAttr = entries.ItemOrDefault(FlexKnownKeywords.TRS_Y);
             if(trsYAttr != null && trsYAttr.EvaluatedValueAsFloat.HasValue)
                 trsY = (float)trsYAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var trsZAttr = entries.ItemOrDefault(ah.TRS_Z);
+            var trsZAttr = entries.ItemOrDefault(FlexKnownKeywords.TRS_Z);
             if (trsZAttr != null && trsZAttr.EvaluatedValueAsFloat.HasValue)
                 trsZ = (float)trsZAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
             // The gauge value is read from the same GAUGE_WAVE entry that selected this reader.
-            var gaugeAttr = entries.ItemOrDefault(ah.GAUGE_WAVE);
+            var gaugeAttr = entries.ItemOrDefault(FlexKnownKeywords.GAUGE_WAVE);
             if (gaugeAttr != null && gaugeAttr.EvaluatedValueAsFloat.HasValue)
                 gauge = (float)gaugeAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var rotAttr = entries.ItemOrDefault(ah.ANGLE);
+            var rotAttr = entries.ItemOrDefault(FlexKnownKeywords.ANGLE);
             if (rotAttr != null && rotAttr.EvaluatedValueAsFloat.HasValue)
                 angle = (float)rotAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var elementSizeAttr = entries.ItemOrDefault(ah.ELEMENT_SIZE);
+            var elementSizeAttr = entries.ItemOrDefault(FlexKnownKeywords.ELEMENT_SIZE);
             // A missing element size does not clear haveAll.
             if (elementSizeAttr != null && elementSizeAttr.EvaluatedValueAsFloat.HasValue)
                 element_size = (float)elementSizeAttr.EvaluatedValueAsFloat;
@@ -626,79 +625,79 @@ namespace BRANELOR.Cyrarex.RKSolver
             // Default element size when FSI_ELEMENT_SIZE is missing or unevaluated.
             var element_size = 0.1;
 
-            var surfaceName = entries.ContainsKey(ah.FSI_NAME) ? entries.ItemOrDefault(ah.FSI_NAME).EvaluatedValue : string.Empty;
+            var surfaceName = entries.ContainsKey(FlexKnownKeywords.FSI_NAME) ? entries.ItemOrDefault(FlexKnownKeywords.FSI_NAME).EvaluatedValue : string.Empty;
             // A missing or empty name returns before any value is read, leaving haveAll and the
             // counter unchanged.
             if (surfaceName == string.Empty) return;
 
-            var xMinAttr = entries.ItemOrDefault(ah.FSI_X_MIN);
+            var xMinAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_X_MIN);
             if (xMinAttr != null && xMinAttr.EvaluatedValueAsFloat.HasValue)
                 x_min = (float)xMinAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var xMaxAttr = entries.ItemOrDefault(ah.FSI_X_MAX);
+            var xMaxAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_X_MAX);
             if (xMaxAttr != null && xMaxAttr.EvaluatedValueAsFloat.HasValue)
                 x_max = (float)xMaxAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var yMinAttr = entries.ItemOrDefault(ah.FSI_Y_MIN);
+            var yMinAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_Y_MIN);
             if (yMinAttr != null && yMinAttr.EvaluatedValueAsFloat.HasValue)
                 y_min = (float)yMinAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var yMaxAttr = entries.ItemOrDefault(ah.FSI_Y_MAX);
+            var yMaxAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_Y_MAX);
             if (yMaxAttr != null && yMaxAttr.EvaluatedValueAsFloat.HasValue)
                 y_max = (float)yMaxAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var zMinAttr = entries.ItemOrDefault(ah.FSI_Z_MIN);
+            var zMinAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_Z_MIN);
             if (zMinAttr != null && zMinAttr.EvaluatedValueAsFloat.HasValue)
                 z_min = (float)zMinAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var zMaxAttr = entries.ItemOrDefault(ah.FSI_Z_MAX);
+            var zMaxAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_Z_MAX);
             if (zMaxAttr != null && zMaxAttr.EvaluatedValueAsFloat.HasValue)
                 z_max = (float)zMaxAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var trsXAttr = entries.ItemOrDefault(ah.FSI_TRS_X);
+            var trsXAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_TRS_X);
             if (trsXAttr != null && trsXAttr.EvaluatedValueAsFloat.HasValue)
                 trsX = (float)trsXAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var trsYAttr = entries.ItemOrDefault(ah.FSI_TRS_Y);
+            var trsYAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_TRS_Y);
             if (trsYAttr != null && trsYAttr.EvaluatedValueAsFloat.HasValue)
                 trsY = (float)trsYAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var trsZAttr = entries.ItemOrDefault(ah.FSI_TRS_Z);
+            var trsZAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_TRS_Z);
             if (trsZAttr != null && trsZAttr.EvaluatedValueAsFloat.HasValue)
                 trsZ = (float)trsZAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
             // The floater value comes from the FLOATER entry that routed the line here.
-            var floaterAttr = entries.ItemOrDefault(ah.FLOATER);
+            var floaterAttr = entries.ItemOrDefault(FlexKnownKeywords.FLOATER);
             if (floaterAttr != null && floaterAttr.EvaluatedValueAsFloat.HasValue)
                 floater = (float)floaterAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var rotAttr = entries.ItemOrDefault(ah.FSI_ANGLE);
+            var rotAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_ANGLE);
             if (rotAttr != null && rotAttr.EvaluatedValueAsFloat.HasValue)
                 angle = (float)rotAttr.EvaluatedValueAsFloat;
             else
                 haveAll = false;
 
-            var elementSizeAttr = entries.ItemOrDefault(ah.FSI_ELEMENT_SIZE);
+            var elementSizeAttr = entries.ItemOrDefault(FlexKnownKeywords.FSI_ELEMENT_SIZE);
             if (elementSizeAttr != null && elementSizeAttr.EvaluatedValueAsFloat.HasValue)
                 element_size = (float)elementSizeAttr.EvaluatedValueAsFloat;
 

@@ -16,15 +16,12 @@ namespace BRANELOR.Cyrarex.RKSolver
     }
 }
 
-namespace BRANELOR.Cyrarex.Util
+namespace BRANELOR.Cyrarex.RKSolver
 {
-    // In this namespace, not the solver's: FEMeshDef_VisualisationObjects.cs names the keyword
-    // table FlexKnownKeywords "ah" by a using alias, which a type ah in the solver's namespace
-    // would hide.
     /// <summary>Hidden strings of the soil models (unit and column names), fetched by number.</summary>
-    internal static class ah
+    internal static class HiddenStrings
     {
-        internal static string jk(int id)
+        internal static string Lookup(int id)
         {
             return id.ToString();
         }

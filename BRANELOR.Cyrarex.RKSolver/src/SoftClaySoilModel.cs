@@ -35,9 +35,9 @@ namespace BRANELOR.Cyrarex.RKSolver
 			SoftClaySoilModel.DetermineScaleFactors(unitSystem, gravity, ref lengthFactor, ref densityFactor, ref stiffnessFactor, ref stressFactor);
 			double scaledDiameter = diameter * lengthFactor;
 			double scaledScourDepth = (!scourDepth.HasValue) ? 0.0 : ((double)scourDepth * lengthFactor);
-			List<Tuple<double, double>> yNCValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, ah.jk(1907000440), sort: true);
-			List<Tuple<double, double>> yDensityValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, ah.jk(1907003105), sort: true);
-			List<Tuple<double, double>> yInitComputedStrainValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, ah.jk(1907000416), sort: true);
+			List<Tuple<double, double>> yNCValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, HiddenStrings.Lookup(1907000440), sort: true);
+			List<Tuple<double, double>> yDensityValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, HiddenStrings.Lookup(1907003105), sort: true);
+			List<Tuple<double, double>> yInitComputedStrainValues = FragmentedDataSet.GetSpecifiedValues(softClayDataByDepth, HiddenStrings.Lookup(1907000416), sort: true);
 			TupleDoubleListExtender.Scale(yNCValues, lengthFactor, stressFactor);
 			TupleDoubleListExtender.Scale(yDensityValues, lengthFactor, densityFactor);
 			TupleDoubleListExtender.Scale(yInitComputedStrainValues, lengthFactor, 1.0);

@@ -25,22 +25,22 @@ namespace BRANELOR.Cyrarex.RKSolver
 			// UnifiedUS uses US factors only when gravity lies in 9 to 10, i.e. it is given in SI
 			// units.
 			bool useUSFactors = unitSystem == UnitSystem.US || (unitSystem == UnitSystem.UnifiedUS && gravity >= 9.0 && gravity <= 10.0);
-			Dimensions.Instance.GetConversionFactor(ah.jk(1907000425), ah.jk(1907000210), out double factor);
+			Dimensions.Instance.GetConversionFactor(HiddenStrings.Lookup(1907000425), HiddenStrings.Lookup(1907000210), out double factor);
 			if (useUSFactors)
 			{
-				Dimensions.Instance.GetConversionFactor(ah.jk(1907009779), ah.jk(1907000210), out lengthFactor);
-				Dimensions.Instance.GetConversionFactor(ah.jk(1907000219), ah.jk(1907000200), out densityFactor);
+				Dimensions.Instance.GetConversionFactor(HiddenStrings.Lookup(1907009779), HiddenStrings.Lookup(1907000210), out lengthFactor);
+				Dimensions.Instance.GetConversionFactor(HiddenStrings.Lookup(1907000219), HiddenStrings.Lookup(1907000200), out densityFactor);
 				// Density is divided by the cube of the base length factor so it is expressed per
 				// working volume.
 				densityFactor /= Math.Pow(factor, 3.0);
-				Dimensions.Instance.GetConversionFactor(ah.jk(1907000247), ah.jk(1907000225), out stiffnessFactor);
+				Dimensions.Instance.GetConversionFactor(HiddenStrings.Lookup(1907000247), HiddenStrings.Lookup(1907000225), out stiffnessFactor);
 				stiffnessFactor /= factor;
-				Dimensions.Instance.GetConversionFactor(ah.jk(1907000238), ah.jk(1907000279), out stressFactor);
+				Dimensions.Instance.GetConversionFactor(HiddenStrings.Lookup(1907000238), HiddenStrings.Lookup(1907000279), out stressFactor);
 			}
 			else
 			{
 				lengthFactor = factor;
-				Dimensions.Instance.GetConversionFactor(ah.jk(1907000257), ah.jk(1907000200), out densityFactor);
+				Dimensions.Instance.GetConversionFactor(HiddenStrings.Lookup(1907000257), HiddenStrings.Lookup(1907000200), out densityFactor);
 				densityFactor /= Math.Pow(factor, 3.0);
 				// In the non-US branch stiffness and stress derive only from the length factor:
 				// per length and per length squared.

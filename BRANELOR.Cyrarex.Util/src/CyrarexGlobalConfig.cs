@@ -28,13 +28,13 @@ namespace BRANELOR.Cyrarex.Util
       // Company, a fixed folder and a version-formatted folder make one subpath, so config, logs
       // and database all sit in one tree per version.
       var subpath = System.IO.Path.Combine(
-        shortCommpany, ap.ic(1661403241),
-        string.Format(ap.ic(1661403255), shortVersion));
+        shortCommpany, HiddenStrings.Lookup(1661403241),
+        string.Format(HiddenStrings.Lookup(1661403255), shortVersion));
 
       var fullpath_config =
         System.IO.Path.Combine(
           Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData),
-          subpath, ap.ic(1661403273));
+          subpath, HiddenStrings.Lookup(1661403273));
 
       #endregion
 
@@ -51,12 +51,12 @@ namespace BRANELOR.Cyrarex.Util
       s_debugLoggingRootDir =
         System.IO.Path.Combine(
           Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData),
-          subpath, ap.ic(1661403298));
+          subpath, HiddenStrings.Lookup(1661403298));
 
       s_standardExamplesRootDir =
         System.IO.Path.Combine(
           Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments), subpath,
-          ap.ic(1661403314));
+          HiddenStrings.Lookup(1661403314));
 
       s_databaseRootDir =
         System.IO.Path.Combine(
@@ -77,8 +77,8 @@ namespace BRANELOR.Cyrarex.Util
       {
         if (s_default == null)
         {
-          s_default = new CyrarexGlobalConfig(ap.ic(1661403339),
-            ap.ic(1661403348));
+          s_default = new CyrarexGlobalConfig(HiddenStrings.Lookup(1661403339),
+            HiddenStrings.Lookup(1661403348));
         }
 
         return s_default;
@@ -103,7 +103,7 @@ namespace BRANELOR.Cyrarex.Util
           bool enable_wcf;
 
           // ReSharper disable PossibleNullReferenceException
-          if (bool.TryParse(m_appConfigFile[ap.ic(1661403363)] as string, out enable_wcf))
+          if (bool.TryParse(m_appConfigFile[HiddenStrings.Lookup(1661403363)] as string, out enable_wcf))
           {
             // ReSharper restore PossibleNullReferenceException
             m_enableWCFDetectionBlock = enable_wcf;
@@ -120,7 +120,7 @@ namespace BRANELOR.Cyrarex.Util
       {
         m_enableWCFDetectionBlock = value;
         // Cache and file are updated together so the next read needs no parsing.
-        m_appConfigFile[ap.ic(1661403363)] = (m_enableWCFDetectionBlock = value);
+        m_appConfigFile[HiddenStrings.Lookup(1661403363)] = (m_enableWCFDetectionBlock = value);
       }
     }
 
@@ -150,7 +150,7 @@ namespace BRANELOR.Cyrarex.Util
           bool enable;
 
           // ReSharper disable PossibleNullReferenceException
-          if (bool.TryParse(m_appConfigFile[ap.ic(1661403904)] as string, out enable))
+          if (bool.TryParse(m_appConfigFile[HiddenStrings.Lookup(1661403904)] as string, out enable))
           {
             // ReSharper restore PossibleNullReferenceException
             m_enableDebugLog = enable;
@@ -166,7 +166,7 @@ namespace BRANELOR.Cyrarex.Util
       set
       {
         m_enableDebugLog = value;
-        m_appConfigFile[ap.ic(1661403904)] = value;
+        m_appConfigFile[HiddenStrings.Lookup(1661403904)] = value;
       }
     }
 
@@ -179,7 +179,7 @@ namespace BRANELOR.Cyrarex.Util
           bool enable;
 
           // ReSharper disable PossibleNullReferenceException
-          if (bool.TryParse(m_appConfigFile[ap.ic(1661403922)] as string, out enable))
+          if (bool.TryParse(m_appConfigFile[HiddenStrings.Lookup(1661403922)] as string, out enable))
           {
             // ReSharper restore PossibleNullReferenceException
             m_enableMetrics = enable;
@@ -196,7 +196,7 @@ namespace BRANELOR.Cyrarex.Util
       set
       {
         m_enableMetrics = value;
-        m_appConfigFile[ap.ic(1661403922)] = value;
+        m_appConfigFile[HiddenStrings.Lookup(1661403922)] = value;
       }
     }
 
@@ -209,7 +209,7 @@ namespace BRANELOR.Cyrarex.Util
       get
       {
         // ReSharper disable once PossibleNullReferenceException
-        return (m_appConfigFile[ap.ic(1661403965)] as string) ??
+        return (m_appConfigFile[HiddenStrings.Lookup(1661403965)] as string) ??
                s_debugLoggingRootDir;
       }
     }
@@ -219,7 +219,7 @@ namespace BRANELOR.Cyrarex.Util
       get
       {
         // ReSharper disable once PossibleNullReferenceException
-        return (m_appConfigFile[ap.ic(1661403983)] as string) ??
+        return (m_appConfigFile[HiddenStrings.Lookup(1661403983)] as string) ??
                s_standardExamplesRootDir;
       }
     }
@@ -229,9 +229,9 @@ namespace BRANELOR.Cyrarex.Util
       get
       {
         // No fallback here: the result is null when the file has no string entry.
-        return m_appConfigFile[ap.ic(1661404001)] as string;
+        return m_appConfigFile[HiddenStrings.Lookup(1661404001)] as string;
       }
-      set { m_appConfigFile[ap.ic(1661404001)] = value; }
+      set { m_appConfigFile[HiddenStrings.Lookup(1661404001)] = value; }
     }
 
     // path to Service's database
@@ -241,7 +241,7 @@ namespace BRANELOR.Cyrarex.Util
       {
         return
           // ReSharper disable once PossibleNullReferenceException
-          (m_appConfigFile[ap.ic(1661404037)] as string) ??
+          (m_appConfigFile[HiddenStrings.Lookup(1661404037)] as string) ??
           s_databaseRootDir;
       }
     }
@@ -259,7 +259,7 @@ namespace BRANELOR.Cyrarex.Util
         if (!m_serviceRestartDelay.HasValue)
         {
           int delay;
-          if (int.TryParse(m_appConfigFile[ap.ic(1661404055)] as string, out delay))
+          if (int.TryParse(m_appConfigFile[HiddenStrings.Lookup(1661404055)] as string, out delay))
           {
             m_serviceRestartDelay = delay;
           }
@@ -302,14 +302,14 @@ namespace BRANELOR.Cyrarex.Util
       System.ComponentModel.PropertyChangedEventArgs e2 = null;
       switch (e.SettingKey)
       {
-        case string key when key == ap.ic(1661403363): m_enableWCFDetectionBlock = default(bool?); e2 = new System.ComponentModel.PropertyChangedEventArgs(ap.ic(1661404081)); break;
-        case string key when key == ap.ic(1661403904): m_enableDebugLog = default(bool?); e2 = new System.ComponentModel.PropertyChangedEventArgs(ap.ic(1661411260)); break;
-        case string key when key == ap.ic(1661403922): m_enableMetrics = default(bool?); e2 = new System.ComponentModel.PropertyChangedEventArgs(ap.ic(1661404112)); break;
-        case string key when key == ap.ic(1661403965): e2 = new System.ComponentModel.PropertyChangedEventArgs(ap.ic(1661404157)); break;
-        case string key when key == ap.ic(1661403983): e2 = new System.ComponentModel.PropertyChangedEventArgs(ap.ic(1661403671)); break;
-        case string key when key == ap.ic(1661404001): e2 = new System.ComponentModel.PropertyChangedEventArgs(ap.ic(1661404001)); break;
-        case string key when key == ap.ic(1661404037): e2 = new System.ComponentModel.PropertyChangedEventArgs(ap.ic(1661403701)); break;
-        case string key when key == ap.ic(1661404055): m_serviceRestartDelay = default(int?); e2 = new System.ComponentModel.PropertyChangedEventArgs(ap.ic(1661404055)); break;
+        case string key when key == HiddenStrings.Lookup(1661403363): m_enableWCFDetectionBlock = default(bool?); e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404081)); break;
+        case string key when key == HiddenStrings.Lookup(1661403904): m_enableDebugLog = default(bool?); e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661411260)); break;
+        case string key when key == HiddenStrings.Lookup(1661403922): m_enableMetrics = default(bool?); e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404112)); break;
+        case string key when key == HiddenStrings.Lookup(1661403965): e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404157)); break;
+        case string key when key == HiddenStrings.Lookup(1661403983): e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661403671)); break;
+        case string key when key == HiddenStrings.Lookup(1661404001): e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404001)); break;
+        case string key when key == HiddenStrings.Lookup(1661404037): e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661403701)); break;
+        case string key when key == HiddenStrings.Lookup(1661404055): m_serviceRestartDelay = default(int?); e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404055)); break;
         default: return;
       }
       SettingChanged?.Invoke(this, e2);

@@ -19,7 +19,7 @@ namespace BRANELOR.Cyrarex.Util
     /// </summary>
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-      return string.Format(NumberHandlerCulture.Culture, ap.ic(1661404802), (float)value);
+      return string.Format(NumberHandlerCulture.Culture, HiddenStrings.Lookup(1661404802), (float)value);
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

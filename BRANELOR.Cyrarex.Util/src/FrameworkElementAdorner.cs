@@ -14,28 +14,28 @@ namespace BRANELOR.Cyrarex.Util
   {
     public static readonly DependencyProperty ContentProperty =
       DependencyProperty.Register(
-        ap.ic(1661403728), typeof(FrameworkElement),
+        HiddenStrings.Lookup(1661403728), typeof(FrameworkElement),
         typeof(FrameworkElementAdorner));
 
     public static readonly DependencyProperty HorizontalPlacementProperty =
-      DependencyProperty.Register(ap.ic(1661408457),
+      DependencyProperty.Register(HiddenStrings.Lookup(1661408457),
         typeof(AdornerPlacement),
         typeof(FrameworkElementAdorner),
         new FrameworkPropertyMetadata(AdornerPlacement.Inside));
 
     public static readonly DependencyProperty VerticalPlacementProperty =
-      DependencyProperty.Register(ap.ic(1661408483),
+      DependencyProperty.Register(HiddenStrings.Lookup(1661408483),
         typeof(AdornerPlacement),
         typeof(FrameworkElementAdorner),
         new FrameworkPropertyMetadata(AdornerPlacement.Inside));
 
     public static readonly DependencyProperty HorizontalOffsetProperty =
-      DependencyProperty.Register(ap.ic(1661408507),
+      DependencyProperty.Register(HiddenStrings.Lookup(1661408507),
         typeof(double), typeof(FrameworkElementAdorner),
         new FrameworkPropertyMetadata(0.0));
 
     public static readonly DependencyProperty VerticalOffsetProperty =
-      DependencyProperty.Register(ap.ic(1661409040),
+      DependencyProperty.Register(HiddenStrings.Lookup(1661409040),
         typeof(double), typeof(FrameworkElementAdorner),
         new FrameworkPropertyMetadata(0.0));
 

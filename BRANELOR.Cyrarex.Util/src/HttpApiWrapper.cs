@@ -94,8 +94,8 @@ namespace BRANELOR.Cyrarex.Util
         /// <returns>Is succeeded (false in case of exception)</returns>
         public static bool AddURLReservationFoEveryone(string networkURL, IDebugReporter errorReporter = null)
         {
-            // The ACL string comes from ap.ic and is passed unchanged as the security descriptor.
-            return AddURLReservation(networkURL, ap.ic(1661406222), errorReporter);
+            // The ACL string comes from HiddenStrings.Lookup and is passed unchanged as the security descriptor.
+            return AddURLReservation(networkURL, HiddenStrings.Lookup(1661406222), errorReporter);
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace BRANELOR.Cyrarex.Util
                 {
                     if (errorReporter != null)
                     {
-                        errorReporter.DebugReport(ap.ic(1661406245), HttpAPIResult);
+                        errorReporter.DebugReport(HiddenStrings.Lookup(1661406245), HttpAPIResult);
                     }
 
                     return null;
@@ -179,7 +179,7 @@ namespace BRANELOR.Cyrarex.Util
                         detailsRecord = (HTTP_SERVICE_CONFIG_URLACL_SET)System.Runtime.InteropServices.Marshal.PtrToStructure(pDetailsRecord, typeof(HTTP_SERVICE_CONFIG_URLACL_SET));
                         // The URL prefix and the SDDL string are read from the marshalled record
                         // before the buffer is freed below.
-                        result = string.Format(ap.ic(1661406306), detailsRecord.KeyDesc.UrlPrefix, detailsRecord.ParamDesc.StringSecurityDescriptor);
+                        result = string.Format(HiddenStrings.Lookup(1661406306), detailsRecord.KeyDesc.UrlPrefix, detailsRecord.ParamDesc.StringSecurityDescriptor);
                     }
                 }
                 else if (WIN32_ErrorCodes.ERROR_FILE_NOT_FOUND == HttpAPIResult)
@@ -191,7 +191,7 @@ namespace BRANELOR.Cyrarex.Util
 
                 if (HttpAPIResult != WIN32_ErrorCodes.ERROR_SUCCESS && errorReporter != null)
                 {
-                    errorReporter.DebugReport(ap.ic(1661406354), HttpAPIResult);
+                    errorReporter.DebugReport(HiddenStrings.Lookup(1661406354), HttpAPIResult);
                 }
 
                 // These frees run only when no exception occurs; if something above throws, the
@@ -204,7 +204,7 @@ namespace BRANELOR.Cyrarex.Util
             {
                 if (errorReporter != null)
                 {
-                    errorReporter.ExceptionReport(ap.ic(1661406432), ex);
+                    errorReporter.ExceptionReport(HiddenStrings.Lookup(1661406432), ex);
                 }
             }
             finally
@@ -232,16 +232,16 @@ namespace BRANELOR.Cyrarex.Util
             // entries at all.
             if (!string.IsNullOrWhiteSpace(searchPattern))
             {
-                StringBuilder filterExpression = new StringBuilder(ap.ic(1661408890));
+                StringBuilder filterExpression = new StringBuilder(HiddenStrings.Lookup(1661408890));
 
-                // A pattern with no wildcard is wrapped in the ap.ic affix on both sides before
+                // A pattern with no wildcard is wrapped in the HiddenStrings.Lookup affix on both sides before
                 // being turned into a regex.
                 if (!StringExtender.Contains(searchPattern, new char[] { '*', '?' }))
                 {
-                    searchPattern = ap.ic(1661406984) + searchPattern + ap.ic(1661406984);
+                    searchPattern = HiddenStrings.Lookup(1661406984) + searchPattern + HiddenStrings.Lookup(1661406984);
                 }
 
-                // The builder starts from the ap.ic prefix, so an alternation bar is added only
+                // The builder starts from the HiddenStrings.Lookup prefix, so an alternation bar is added only
                 // when that prefix is longer than one character.
                 if (filterExpression.Length > 1)
                 {
@@ -250,7 +250,7 @@ namespace BRANELOR.Cyrarex.Util
 
                 // The pattern is escaped first so that only the wildcard characters are rewritten
                 // into regex syntax. The trailing $ anchors the match at the end of the URL.
-                filterExpression.Append(Regex.Escape(searchPattern).Replace(ap.ic(1661406992), ap.ic(1661407003)).Replace(ap.ic(1661407010), ap.ic(1661403193)));
+                filterExpression.Append(Regex.Escape(searchPattern).Replace(HiddenStrings.Lookup(1661406992), HiddenStrings.Lookup(1661407003)).Replace(HiddenStrings.Lookup(1661407010), HiddenStrings.Lookup(1661403193)));
                 filterExpression.Append('$');
 
                 // Matching ignores case. RegexOptions.Compiled has a one-time setup cost on every
@@ -267,7 +267,7 @@ namespace BRANELOR.Cyrarex.Util
                 {
                     if (errorReporter != null)
                     {
-                        errorReporter.DebugReport(ap.ic(1661406245), HttpAPIResult);
+                        errorReporter.DebugReport(HiddenStrings.Lookup(1661406245), HttpAPIResult);
                     }
 
                     return results;
@@ -346,7 +346,7 @@ namespace BRANELOR.Cyrarex.Util
 
                 if (HttpAPIResult != WIN32_ErrorCodes.ERROR_SUCCESS && errorReporter != null)
                 {
-                    errorReporter.DebugReport(ap.ic(1661406354), HttpAPIResult);
+                    errorReporter.DebugReport(HiddenStrings.Lookup(1661406354), HttpAPIResult);
                 }
 
                 System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pSQuery);
@@ -356,7 +356,7 @@ namespace BRANELOR.Cyrarex.Util
             {
                 if (errorReporter != null)
                 {
-                    errorReporter.DebugReport(ap.ic(1661407021), ex);
+                    errorReporter.DebugReport(HiddenStrings.Lookup(1661407021), ex);
                 }
             }
             finally
@@ -408,7 +408,7 @@ namespace BRANELOR.Cyrarex.Util
                 {
                     if (errorReporter != null)
                     {
-                        errorReporter.DebugReport(ap.ic(1661406245), HttpAPIResult);
+                        errorReporter.DebugReport(HiddenStrings.Lookup(1661406245), HttpAPIResult);
                     }
 
                     return false;
@@ -436,7 +436,7 @@ namespace BRANELOR.Cyrarex.Util
 
                 if (HttpAPIResult != WIN32_ErrorCodes.ERROR_SUCCESS && errorReporter != null)
                 {
-                    errorReporter.DebugReport(ap.ic(1661407050), HttpAPIResult);
+                    errorReporter.DebugReport(HiddenStrings.Lookup(1661407050), HttpAPIResult);
                 }
 
                 System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pSQuery);
@@ -446,7 +446,7 @@ namespace BRANELOR.Cyrarex.Util
             {
                 if (errorReporter != null)
                 {
-                    errorReporter.ExceptionReport(ap.ic(1661407131), ex);
+                    errorReporter.ExceptionReport(HiddenStrings.Lookup(1661407131), ex);
                 }
 
                 // The finally block still calls HttpTerminate before this false is returned.
@@ -475,9 +475,9 @@ namespace BRANELOR.Cyrarex.Util
             // exception is caught here.
             string Result = new NTAccount(domain, user).Translate(typeof(SecurityIdentifier)).ToString();
 
-            // The SID string is wrapped by the ap.ic format to build the descriptor that
+            // The SID string is wrapped by the HiddenStrings.Lookup format to build the descriptor that
             // AddURLReservation stores.
-            return string.Format(ap.ic(1661407167), Result);
+            return string.Format(HiddenStrings.Lookup(1661407167), Result);
         }
 
         /// <summary>
@@ -498,7 +498,7 @@ namespace BRANELOR.Cyrarex.Util
                 {
                     if (errorReporter != null)
                     {
-                        errorReporter.DebugReport(ap.ic(1661406245), HttpAPIResult);
+                        errorReporter.DebugReport(HiddenStrings.Lookup(1661406245), HttpAPIResult);
                     }
 
                     return false;
@@ -540,20 +540,20 @@ namespace BRANELOR.Cyrarex.Util
                         {
                             if (errorReporter != null)
                             {
-                                errorReporter.DebugReport(ap.ic(1661407189), HttpAPIResult);
+                                errorReporter.DebugReport(HiddenStrings.Lookup(1661407189), HttpAPIResult);
                             }
                         }
                     }
                     else if (errorReporter != null)
                     {
-                        errorReporter.DebugReport(ap.ic(1661407050), HttpAPIResult);
+                        errorReporter.DebugReport(HiddenStrings.Lookup(1661407050), HttpAPIResult);
                     }
                 }
                 else if (HttpAPIResult != WIN32_ErrorCodes.ERROR_SUCCESS)
                 {
                     if (errorReporter != null)
                     {
-                        errorReporter.DebugReport(ap.ic(1661407189), HttpAPIResult);
+                        errorReporter.DebugReport(HiddenStrings.Lookup(1661407189), HttpAPIResult);
                     }
                 }
 

@@ -101,7 +101,7 @@ namespace BRANELOR.Cyrarex.Util
             }
             catch (Exception e)
             {
-                return new ValidationResult(false, e.Message + ap.ic(1661406859));
+                return new ValidationResult(false, e.Message + HiddenStrings.Lookup(1661406859));
             }
 
             string error = string.Empty;
@@ -112,7 +112,7 @@ namespace BRANELOR.Cyrarex.Util
                 // fails by default.
                 if (nValue < Min || (!IncludeMin && nValue == Min))
                 {
-                    error += ap.ic(1661404691) + (IncludeMin ? ap.ic(1661404725) : string.Empty) + Min;
+                    error += HiddenStrings.Lookup(1661404691) + (IncludeMin ? HiddenStrings.Lookup(1661404725) : string.Empty) + Min;
                 }
             }
 
@@ -122,20 +122,20 @@ namespace BRANELOR.Cyrarex.Util
                 {
                     // Each failure appends a phrase, with a different separator once the message
                     // is not empty, so every broken rule is listed in one message.
-                    error += (error.Length == 0 ? ap.ic(1661404755) : ap.ic(1661404742)) + ap.ic(1661404775) + (IncludeMax ? ap.ic(1661404725) : string.Empty) + Max;
+                    error += (error.Length == 0 ? HiddenStrings.Lookup(1661404755) : HiddenStrings.Lookup(1661404742)) + HiddenStrings.Lookup(1661404775) + (IncludeMax ? HiddenStrings.Lookup(1661404725) : string.Empty) + Max;
                 }
             }
 
             // This also holds for negative values, since -3 % 2 is -1, which is not 0.
             if (EvenOnly && (nValue % 2 != 0))
             {
-                error += (error.Length == 0 ? ap.ic(1661404755) : ap.ic(1661404742)) + ap.ic(1661406890);
+                error += (error.Length == 0 ? HiddenStrings.Lookup(1661404755) : HiddenStrings.Lookup(1661404742)) + HiddenStrings.Lookup(1661406890);
             }
 
             // Setting both EvenOnly and OddOnly rejects every value.
             if (OddOnly && (nValue % 2 == 0))
             {
-                error += (error.Length == 0 ? ap.ic(1661404755) : ap.ic(1661404742)) + ap.ic(1661406912);
+                error += (error.Length == 0 ? HiddenStrings.Lookup(1661404755) : HiddenStrings.Lookup(1661404742)) + HiddenStrings.Lookup(1661406912);
             }
 
             if (error.Length == 0)
@@ -143,7 +143,7 @@ namespace BRANELOR.Cyrarex.Util
                 return ValidationResult.ValidResult;
             }
 
-            return new ValidationResult(false, error + ap.ic(1661403193));
+            return new ValidationResult(false, error + HiddenStrings.Lookup(1661403193));
         }
     }
 }

@@ -18,19 +18,19 @@ namespace BRANELOR.Cyrarex.Util
                 case 11:
                 case 12:
                 case 13:
-                    return num + ap.ic(1661406935);
+                    return num + HiddenStrings.Lookup(1661406935);
             }
 
             switch (num % 10)
             {
                 case 1:
-                    return num + ap.ic(1661406942);
+                    return num + HiddenStrings.Lookup(1661406942);
                 case 2:
-                    return num + ap.ic(1661406953);
+                    return num + HiddenStrings.Lookup(1661406953);
                 case 3:
-                    return num + ap.ic(1661406960);
+                    return num + HiddenStrings.Lookup(1661406960);
                 default:
-                    return num + ap.ic(1661406935);
+                    return num + HiddenStrings.Lookup(1661406935);
             }
         }
 

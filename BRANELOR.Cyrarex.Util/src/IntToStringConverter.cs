@@ -10,7 +10,7 @@ namespace BRANELOR.Cyrarex.Util
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The unboxing cast throws if value is null or not a boxed int.
-            return string.Format(ap.ic(1661406971), (int)value);
+            return string.Format(HiddenStrings.Lookup(1661406971), (int)value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -17,7 +17,7 @@ namespace BRANELOR.Cyrarex.Util
         {
             if (IsInvalidValue(x) || IsInvalidValue(x0) || IsInvalidValue(x1) || IsInvalidValue(y0) || IsInvalidValue(y1))
             {
-                throw new InvalidOperationException(ap.ic(1661406753));
+                throw new InvalidOperationException(HiddenStrings.Lookup(1661406753));
             }
 
             // Equal y values return early, which also skips the division when x0 equals x1.
@@ -246,7 +246,7 @@ namespace BRANELOR.Cyrarex.Util
                 // wrong value.
                 if (nextX < prevX)
                 {
-                    throw new InvalidOperationException(ap.ic(1661406795));
+                    throw new InvalidOperationException(HiddenStrings.Lookup(1661406795));
                 }
 
                 // we got point with bigger x value than one we search for                

@@ -4,9 +4,9 @@ namespace BRANELOR.Cyrarex.Util
     /// Accessor of the assembly's hidden strings, fetched by number. The table is not part of this
     /// code: each string is returned as its id in text.
     /// </summary>
-    internal static class ap
+    internal static class HiddenStrings
     {
-        internal static string ic(int id)
+        internal static string Lookup(int id)
         {
             return id.ToString();
         }
