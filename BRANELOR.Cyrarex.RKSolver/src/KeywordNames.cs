@@ -1,11 +1,11 @@
 namespace BRANELOR.Cyrarex.RKSolver
 {
     // The names of the keyword-file sections and entries that the mesh definition (FEMeshDef.*.cs)
-    // reads. A name the code spells out (FEMeshDef.3's notes: LENGTH_1, WIDTH_1, LENGTH_T, THICKNESS,
+    // reads. A name the code spells out (FEMeshDef.GeometricSets's notes: LENGTH_1, WIDTH_1, LENGTH_T, THICKNESS,
     // HEIGHT_2; a yes is YES) is that name; every other name is its own value. The keyword templates
     // of 008 (BRANELOR.Cyrarex.Core, data/*.KeywordSyntax.xml) hold the same names.
 
-    /// <summary>Entries of the rigid-body and taper mesh keywords (FEMeshDef.3.cs).</summary>
+    /// <summary>Entries of the rigid-body and taper mesh keywords (FEMeshDef.GeometricSets.cs).</summary>
     internal static class RKKeywords
     {
         internal const string RKSOLVER_FEMESH_MOORING_BRIDLEL = "RKSOLVER_FEMESH_MOORING_BRIDLEL";
@@ -67,7 +67,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         internal const string SET_YES = "YES";
     }
 
-    /// <summary>Entries of the guide-surface keywords (FEMeshDef.6.cs).</summary>
+    /// <summary>Entries of the guide-surface keywords (FEMeshDef.GuideSurfaceProperties.cs).</summary>
     internal static class ProfileInterface
     {
         internal const string dxDist = "DXDIST";
@@ -94,7 +94,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         internal const string zNorm = "ZNORM";
     }
 
-    /// <summary>Keywords of the project text file read by FEMeshDef.2.cs.</summary>
+    /// <summary>Keywords of the project text file read by FEMeshDef.CablesNodesSets.cs.</summary>
     internal static class Traslator
     {
         internal static class TextProjectFile
@@ -128,7 +128,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         internal const string HeadKw_MESH = "MESH";
     }
 
-    /// <summary>Keywords of the hydrodynamic and internal fluid sets (FEMeshDef.4.cs).</summary>
+    /// <summary>Keywords of the hydrodynamic and internal fluid sets (FEMeshDef.TaperAndHydroSets.cs).</summary>
     internal static class RKStrings
     {
         internal const string HydroProperty = "HYDRO_PROPERTY";
