@@ -480,16 +480,16 @@ namespace BRANELOR.Cyrarex.Units
         {
             StringBuilder sb = new StringBuilder();
             if (args.Severity == XmlSeverityType.Error)
-                sb.Append(Resources.XML2StrSE);
+                sb.Append(Resources.SchemaError);
             else
-                sb.Append(Resources.XML2StrW);
+                sb.Append(Resources.SchemaWarning);
 
-            sb.Append(Resources.XML2StrF);
-            sb.Append(Resources.XML2StrL);
+            sb.Append(Resources.SchemaInDimensionsFile);
+            sb.Append(Resources.SchemaLineLabel);
             sb.Append(args.Exception.LineNumber);
-            sb.Append(Resources.XML2StrC);
+            sb.Append(Resources.SchemaColumnLabel);
             sb.Append(args.Exception.LinePosition);
-            sb.Append(Resources.XML2StrM);
+            sb.Append(Resources.SchemaMessageSeparator);
             sb.Append(args.Message);
 
             AppendToValidationReport(sb.ToString());
@@ -657,12 +657,12 @@ namespace BRANELOR.Cyrarex.Units
         public static bool ValidateDefinitions(List<string> messages)
         {
             if (messages == null)
-                throw new ArgumentNullException(Resources.ArgUsDimLoadnull0);
+                throw new ArgumentNullException(Resources.MessagesParameterName);
 
             messages.Add(string.Empty);
-            messages.Add(Resources.ARUSDvdsArasm);
-            messages.Add(Resources.ArUsvdsArrpt);
-            messages.Add(Resources.ARUSDvdsArasm);
+            messages.Add(Resources.ReportBorder);
+            messages.Add(Resources.ReportTitle);
+            messages.Add(Resources.ReportBorder);
             messages.Add(string.Empty);
 
             _validationReport = new List<string>();
@@ -676,34 +676,34 @@ namespace BRANELOR.Cyrarex.Units
                     string sType = GetDimensionTypeAsString(d.Type);
 
                     if (IsValidateAttributeValue(d.Description, out errMessage) == false)
-                        AppendToValidationReport(Resources.ARUSDVDSStr0, sType, errMessage);
+                        AppendToValidationReport(Resources.InvalidDescription, sType, errMessage);
 
                     if (d.IsDualSystem == true && d.MetricToImperial == 1.0)
                     {
                         string[] suffixParts = d.BaseMetric.Suffix.Split('/');
                         if (suffixParts.Length != 2 || suffixParts[0] != suffixParts[1])
-                            AppendToValidationReport(Resources.ArUSDVDSTPf, sType);
+                            AppendToValidationReport(Resources.MetricToImperialOneWithoutUnitRatio, sType);
                     }
 
                     if (d.BaseCommon != null)
                     {
                         string[] messageList = d.BaseCommon.Validate();
                         foreach (string message in messageList)
-                            AppendToValidationReport(Resources.ARUSDVDSSTcm, sType, message);
+                            AppendToValidationReport(Resources.CommonUnitError, sType, message);
                     }
 
                     if (d.BaseMetric != null)
                     {
                         string[] messageList = d.BaseMetric.Validate();
                         foreach (string message in messageList)
-                            AppendToValidationReport(Resources.ARUSDVDSSTmbm, sType, message);
+                            AppendToValidationReport(Resources.MetricBaseUnitError, sType, message);
                     }
 
                     if (d.BaseImperial != null)
                     {
                         string[] messageList = d.BaseImperial.Validate();
                         foreach (string message in messageList)
-                            AppendToValidationReport(Resources.ARUSDVDSSTibm, sType, message);
+                            AppendToValidationReport(Resources.ImperialBaseUnitError, sType, message);
                     }
 
                     if (d.CommonScaled != null)
@@ -712,7 +712,7 @@ namespace BRANELOR.Cyrarex.Units
                         {
                             string[] messageList = cs.Validate();
                             foreach (string message in messageList)
-                                AppendToValidationReport(Resources.ARUSDvdsSTcsm, sType, message);
+                                AppendToValidationReport(Resources.CommonScaledUnitError, sType, message);
                         }
                     }
 
@@ -722,7 +722,7 @@ namespace BRANELOR.Cyrarex.Units
                         {
                             string[] messageList = ms.Validate();
                             foreach (string message in messageList)
-                                AppendToValidationReport(Resources.ARUSDVDSSTmsm, sType, message);
+                                AppendToValidationReport(Resources.MetricScaledUnitError, sType, message);
                         }
                     }
 
@@ -732,7 +732,7 @@ namespace BRANELOR.Cyrarex.Units
                         {
                             string[] messageList = _is.Validate();
                             foreach (string message in messageList)
-                                AppendToValidationReport(Resources.ARUSDVDSSTismm, sType, message);
+                                AppendToValidationReport(Resources.ImperialScaledUnitError, sType, message);
                         }
                     }
                 }
@@ -744,7 +744,7 @@ namespace BRANELOR.Cyrarex.Units
                 return false;
             }
 
-            messages.Add(Resources.ARUSDVDSStrsvlf);
+            messages.Add(Resources.AllDefinitionsValid);
             return true;
         }
 
@@ -797,22 +797,22 @@ namespace BRANELOR.Cyrarex.Units
             }
             catch (Exception ex)
             {
-                AppendToValidationReport(Resources.ARUSDVDSLXDE0);
-                AppendToValidationReport(Resources.ARUSDVDSplsrv100);
+                AppendToValidationReport(Resources.DefinitionsNotLoaded);
+                AppendToValidationReport(Resources.ReportSeparator);
                 string indent = string.Empty;
                 while (ex != null)
                 {
-                    AppendToValidationReport(Resources.ARUSDVDSType3, indent, ex.GetType().Name, ex.Message);
-                    AppendToValidationReport(Resources.ARUSDVDSType4, indent);
+                    AppendToValidationReport(Resources.ExceptionLine, indent, ex.GetType().Name, ex.Message);
+                    AppendToValidationReport(Resources.StackTraceHeading, indent);
                     string[] stackTraceLines = ex.StackTrace.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string line in stackTraceLines)
                     {
-                        AppendToValidationReport(Resources.ARUSDVDSType5, indent, line);
+                        AppendToValidationReport(Resources.StackTraceLine, indent, line);
                     }
                     ex = ex.InnerException;
-                    indent += Resources.ARUSDVDSType1;
+                    indent += Resources.ExceptionIndent;
                 }
-                AppendToValidationReport(Resources.ARUSDVDSplsrv100);
+                AppendToValidationReport(Resources.ReportSeparator);
             }
             finally
             {
@@ -944,19 +944,19 @@ namespace BRANELOR.Cyrarex.Units
 
             if (value == null)
             {
-                message = Resources.ARUSDVDSSTCMN0;
+                message = Resources.ValueMissing;
             }
             else if (value.Trim().Length == 0)
             {
-                message = Resources.ARUSDVDSSTAE;
+                message = Resources.ValueEmpty;
             }
             else if (value.TrimStart(null).Length != value.Length)
             {
-                message = Resources.ARUSDVDSSTHWpP;
+                message = Resources.ValueStartsWithWhiteSpace;
             }
             else if (value.TrimEnd(null).Length != value.Length)
             {
-                message = Resources.ARUSDVDSSTHWaP;
+                message = Resources.ValueEndsWithWhiteSpace;
             }
 
             return message == null;

@@ -16,35 +16,35 @@ namespace BRANELOR.Cyrarex.Units.Properties
         internal static string DimensionValidatorEmbededResourceFileName { get { return "BRANELOR.Cyrarex.Units.Schemas.UnitsSchema.xsd"; } }
 
         // Schema validation messages.
-        internal static string XML2StrSE { get { return "Schema error"; } }
-        internal static string XML2StrW { get { return "Schema warning"; } }
-        internal static string XML2StrF { get { return " in Dimensions.xml"; } }
-        internal static string XML2StrL { get { return ", line "; } }
-        internal static string XML2StrC { get { return ", column "; } }
-        internal static string XML2StrM { get { return ": "; } }
+        internal static string SchemaError { get { return "Schema error"; } }
+        internal static string SchemaWarning { get { return "Schema warning"; } }
+        internal static string SchemaInDimensionsFile { get { return " in Dimensions.xml"; } }
+        internal static string SchemaLineLabel { get { return ", line "; } }
+        internal static string SchemaColumnLabel { get { return ", column "; } }
+        internal static string SchemaMessageSeparator { get { return ": "; } }
 
         // Validation report.
-        internal static string ARUSDvdsArasm { get { return "==============================================================================="; } }
-        internal static string ArUsvdsArrpt { get { return "=    -- Validating unit definitions (Dimensions.xml)                          ="; } }
-        internal static string ARUSDVDSplsrv100 { get { return "-------------------------------------------------------------------------------"; } }
-        internal static string ARUSDVDSStr0 { get { return "Dimension '{0}': invalid Description - {1}"; } }
-        internal static string ArUSDVDSTPf { get { return "Dimension '{0}': MetricToImperial is 1 but the metric suffix is not a ratio of one unit to itself"; } }
-        internal static string ARUSDVDSSTcm { get { return "Dimension '{0}', common unit: {1}"; } }
-        internal static string ARUSDVDSSTmbm { get { return "Dimension '{0}', metric base unit: {1}"; } }
-        internal static string ARUSDVDSSTibm { get { return "Dimension '{0}', imperial base unit: {1}"; } }
-        internal static string ARUSDvdsSTcsm { get { return "Dimension '{0}', common scaled unit: {1}"; } }
-        internal static string ARUSDVDSSTmsm { get { return "Dimension '{0}', metric scaled unit: {1}"; } }
-        internal static string ARUSDVDSSTismm { get { return "Dimension '{0}', imperial scaled unit: {1}"; } }
-        internal static string ARUSDVDSStrsvlf { get { return "All unit definitions are valid."; } }
-        internal static string ARUSDVDSLXDE0 { get { return "The unit definitions could not be loaded."; } }
-        internal static string ARUSDVDSType3 { get { return "{0}{1}: {2}"; } }
-        internal static string ARUSDVDSType4 { get { return "{0}Stack trace:"; } }
-        internal static string ARUSDVDSType5 { get { return "{0}{1}"; } }
-        internal static string ARUSDVDSType1 { get { return "    "; } }
-        internal static string ARUSDVDSSTCMN0 { get { return "the value is missing"; } }
-        internal static string ARUSDVDSSTAE { get { return "the value is empty"; } }
-        internal static string ARUSDVDSSTHWpP { get { return "the value starts with white space"; } }
-        internal static string ARUSDVDSSTHWaP { get { return "the value ends with white space"; } }
-        internal static string ArgUsDimLoadnull0 { get { return "messages"; } }
+        internal static string ReportBorder { get { return "==============================================================================="; } }
+        internal static string ReportTitle { get { return "=    -- Validating unit definitions (Dimensions.xml)                          ="; } }
+        internal static string ReportSeparator { get { return "-------------------------------------------------------------------------------"; } }
+        internal static string InvalidDescription { get { return "Dimension '{0}': invalid Description - {1}"; } }
+        internal static string MetricToImperialOneWithoutUnitRatio { get { return "Dimension '{0}': MetricToImperial is 1 but the metric suffix is not a ratio of one unit to itself"; } }
+        internal static string CommonUnitError { get { return "Dimension '{0}', common unit: {1}"; } }
+        internal static string MetricBaseUnitError { get { return "Dimension '{0}', metric base unit: {1}"; } }
+        internal static string ImperialBaseUnitError { get { return "Dimension '{0}', imperial base unit: {1}"; } }
+        internal static string CommonScaledUnitError { get { return "Dimension '{0}', common scaled unit: {1}"; } }
+        internal static string MetricScaledUnitError { get { return "Dimension '{0}', metric scaled unit: {1}"; } }
+        internal static string ImperialScaledUnitError { get { return "Dimension '{0}', imperial scaled unit: {1}"; } }
+        internal static string AllDefinitionsValid { get { return "All unit definitions are valid."; } }
+        internal static string DefinitionsNotLoaded { get { return "The unit definitions could not be loaded."; } }
+        internal static string ExceptionLine { get { return "{0}{1}: {2}"; } }
+        internal static string StackTraceHeading { get { return "{0}Stack trace:"; } }
+        internal static string StackTraceLine { get { return "{0}{1}"; } }
+        internal static string ExceptionIndent { get { return "    "; } }
+        internal static string ValueMissing { get { return "the value is missing"; } }
+        internal static string ValueEmpty { get { return "the value is empty"; } }
+        internal static string ValueStartsWithWhiteSpace { get { return "the value starts with white space"; } }
+        internal static string ValueEndsWithWhiteSpace { get { return "the value ends with white space"; } }
+        internal static string MessagesParameterName { get { return "messages"; } }
     }
 }
