@@ -540,9 +540,9 @@ namespace BRANELOR.Cyrarex.Units
         {
             dblValue = 0;
 
-            double cv;
+            double baseValue;
             string suffix;
-            if (GetNumberAndSuffix(strValue, out cv, out suffix) == false)
+            if (GetNumberAndSuffix(strValue, out baseValue, out suffix) == false)
                 return false;
 
             double conversionFactor = 1.0;
@@ -557,7 +557,7 @@ namespace BRANELOR.Cyrarex.Units
             if (dim.GetConversionFactor(system, ub, out conversionFactor) == false)
                 return false;
 
-            dblValue = cv * conversionFactor;
+            dblValue = baseValue * conversionFactor;
 
             return true;
         }
@@ -650,8 +650,8 @@ namespace BRANELOR.Cyrarex.Units
 
         public static string CleanSuffix(string suffix)
         {
-            char[] a = suffix.Trim().ToCharArray();
-            return CleanSuffix(a, a.Length, 0);
+            char[] chars = suffix.Trim().ToCharArray();
+            return CleanSuffix(chars, chars.Length, 0);
         }
 
         public static bool ValidateDefinitions(List<string> messages)
@@ -852,22 +852,22 @@ namespace BRANELOR.Cyrarex.Units
             baseNumber = 0;
             cleanSuffix = string.Empty;
 
-            char[] a = strValue.TrimStart(new char[] { '<', ' ', '\t' }).TrimEnd(new char[] { '>', ' ', '\t' }).ToCharArray();
-            int numChars = a.GetLength(0);
+            char[] chars = strValue.TrimStart(new char[] { '<', ' ', '\t' }).TrimEnd(new char[] { '>', ' ', '\t' }).ToCharArray();
+            int numChars = chars.GetLength(0);
 
             int breakLoc = -1;
             bool exponent = false;
             for (int ii = 0; ii < numChars; ii += 1)
             {
-                if (IsNumChar(a[ii]) == false)
+                if (IsNumChar(chars[ii]) == false)
                 {
                     if (exponent == false)
                     {
-                        if (a[ii] == 'e' || a[ii] == 'E')
+                        if (chars[ii] == 'e' || chars[ii] == 'E')
                         {
                             if (ii < numChars - 1)
                             {
-                                if (IsNumChar(a[ii + 1]))
+                                if (IsNumChar(chars[ii + 1]))
                                 {
                                     exponent = true;
                                     continue;
@@ -886,15 +886,15 @@ namespace BRANELOR.Cyrarex.Units
                 baseNumber = 1.0;
             else if (breakLoc < 1)
                 return false;
-            else if (BRANELORDoubleParser.TryParse(new string(a, 0, breakLoc), out baseNumber) == false)
+            else if (BRANELORDoubleParser.TryParse(new string(chars, 0, breakLoc), out baseNumber) == false)
                 return false;
 
-            cleanSuffix = CleanSuffix(a, numChars, breakLoc);
+            cleanSuffix = CleanSuffix(chars, numChars, breakLoc);
 
             return true;
         }
 
-        private static string CleanSuffix(char[] a, int numChars, int breakLoc)
+        private static string CleanSuffix(char[] chars, int numChars, int breakLoc)
         {
             StringBuilder sb = new StringBuilder();
 
@@ -902,30 +902,30 @@ namespace BRANELOR.Cyrarex.Units
             bool bAppendSpace = false;
             for (int ii = breakLoc; ii < numChars; ii += 1)
             {
-                if (Char.IsWhiteSpace(a[ii]))
+                if (Char.IsWhiteSpace(chars[ii]))
                 {
                     if (!bAppendSpace && bIsAlpha)
                         bAppendSpace = true;
                     bIsAlpha = false;
                     continue;
                 }
-                else if (Char.IsLetter(a[ii]))
+                else if (Char.IsLetter(chars[ii]))
                 {
                     if (bAppendSpace == true)
                         sb.Append(' ');
-                    sb.Append(a[ii]);
+                    sb.Append(chars[ii]);
                     bAppendSpace = false;
                     bIsAlpha = true;
                     continue;
                 }
-                else if (Char.IsDigit(a[ii]) && ii > 0 && a[ii - 1] == '^')
+                else if (Char.IsDigit(chars[ii]) && ii > 0 && chars[ii - 1] == '^')
                 {
-                    sb.Append(a[ii]);
+                    sb.Append(chars[ii]);
                     bAppendSpace = false;
                     bIsAlpha = true;
                     continue;
                 }
-                sb.Append(a[ii]);
+                sb.Append(chars[ii]);
                 bAppendSpace = false;
                 bIsAlpha = false;
             }

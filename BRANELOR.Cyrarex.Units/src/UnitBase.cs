@@ -40,11 +40,11 @@ namespace BRANELOR.Cyrarex.Units {
             // The aliases string is used as a regular expression pattern, anchored at the start
             // and allowing only trailing non-word characters. It is grouped so that ^ and $ anchor
             // every alternative, e.g. "kN|kilonewtons?".
-            string r = GetSuffixAliases();
+            string aliases = GetSuffixAliases();
             // Null, empty or whitespace aliases leave the regex null, so alias matching never
             // succeeds for this unit.
-            if (!string.IsNullOrWhiteSpace(r)) {
-                this.suffixAliasRegex = new Regex(string.Format(@"^(?:{0})\W*$", r),
+            if (!string.IsNullOrWhiteSpace(aliases)) {
+                this.suffixAliasRegex = new Regex(string.Format(@"^(?:{0})\W*$", aliases),
                     RegexOptions.IgnoreCase | RegexOptions.Compiled);
             }
         }
@@ -70,22 +70,22 @@ namespace BRANELOR.Cyrarex.Units {
         /// <summary>Returns a array of validation errors found in this unit.</summary>
         /// <returns>Returns a array of validation errors found in this unit.</returns>
         internal string[] Validate() {
-            // Each check reuses r as the message text from the failed check.
-            string r;
+            // Each check reuses message as the text from the failed check.
+            string message;
             List<string> validationErrors = new List<string>();
-            if (!Dimensions.IsValidateAttributeValue(GetName(), out r))
-                validationErrors.Add(string.Format("Invalid Unit Name - {0}", r));
-            if (!Dimensions.IsValidateAttributeValue(GetDefaultSuffix(), out r))
-                validationErrors.Add(string.Format("Invalid Unit Suffix - {0}", r));
+            if (!Dimensions.IsValidateAttributeValue(GetName(), out message))
+                validationErrors.Add(string.Format("Invalid Unit Name - {0}", message));
+            if (!Dimensions.IsValidateAttributeValue(GetDefaultSuffix(), out message))
+                validationErrors.Add(string.Format("Invalid Unit Suffix - {0}", message));
             // Null aliases are allowed and skip both alias checks; an empty string is still
             // checked.
             if (GetSuffixAliases() != null) {
                 // The pattern check runs only when the attribute value check passes, so one alias
                 // yields at most one error.
-                if (!Dimensions.IsValidateAttributeValue(GetSuffixAliases(), out r))
-                    validationErrors.Add(string.Format("Invalid Unit Alias - {0}", r));
-                else if (!Dimensions.IsValidRegex(GetSuffixAliases(), out r))
-                    validationErrors.Add(string.Format("Invalid Unit Alias - {0}", r));
+                if (!Dimensions.IsValidateAttributeValue(GetSuffixAliases(), out message))
+                    validationErrors.Add(string.Format("Invalid Unit Alias - {0}", message));
+                else if (!Dimensions.IsValidRegex(GetSuffixAliases(), out message))
+                    validationErrors.Add(string.Format("Invalid Unit Alias - {0}", message));
             }
             // An empty array means the unit has no validation errors.
             return validationErrors.ToArray();
