@@ -987,7 +987,7 @@ namespace BRANELOR.Cyrarex.Units
             {
                 XmlEnumAttribute[] attributes = (XmlEnumAttribute[])memberInfo[0].GetCustomAttributes(typeof(XmlEnumAttribute), false);
                 if ((attributes != null) && (attributes.Length > 0))
-                    return ((XmlEnumAttribute)attributes[0]).Name;
+                    return attributes[0].Name;
             }
 
             return enumString;
