@@ -220,7 +220,7 @@ namespace BRANELOR.Cyrarex.Util
                     var props = memory.Properties.OfType<PropertyData>().ToDictionary(a => a.Name, a => a.Value);
                     // Example: a module of 8589934592 bytes adds 8192 MB, shown as "8.00 GB" after
                     // the division by 1024.
-                    systemRamSizeMB += ((ulong)(props.ContainsKey("Capacity") ? (ulong)props["Capacity"] : 0)) / 1024 / 1024;
+                    systemRamSizeMB += (props.ContainsKey("Capacity") ? (ulong)props["Capacity"] : 0) / 1024 / 1024;
                 }
             }
             catch
@@ -244,7 +244,7 @@ namespace BRANELOR.Cyrarex.Util
                         gfxDetails["Name"] = props.ContainsKey("Name") ? (string)props["Name"] : string.Empty;
                         // AdapterRAM is a 32-bit value; integer division truncates to whole MB,
                         // e.g. 1073741824 bytes gives 1024, shown as "1024.00 MB".
-                        systemRamSizeMB = ((uint)(props.ContainsKey("AdapterRAM") ? (uint)props["AdapterRAM"] : 0)) / 1024 / 1024;
+                        systemRamSizeMB = (props.ContainsKey("AdapterRAM") ? (uint)props["AdapterRAM"] : 0) / 1024 / 1024;
                         gfxDetails["AdapterRAM"] = string.Format("{0:F2} MB", systemRamSizeMB);
                         // A missing value defaults to 2, which has no case below and so shows as
                         // "-".
