@@ -299,20 +299,20 @@ namespace BRANELOR.Cyrarex.Util
       }
 
       // ensure fresh evaluation of related values
-      System.ComponentModel.PropertyChangedEventArgs e2 = null;
+      System.ComponentModel.PropertyChangedEventArgs changedArgs = null;
       switch (e.SettingKey)
       {
-        case string key when key == HiddenStrings.Lookup(1661403363): m_enableWCFDetectionBlock = default(bool?); e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404081)); break;
-        case string key when key == HiddenStrings.Lookup(1661403904): m_enableDebugLog = default(bool?); e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661411260)); break;
-        case string key when key == HiddenStrings.Lookup(1661403922): m_enableMetrics = default(bool?); e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404112)); break;
-        case string key when key == HiddenStrings.Lookup(1661403965): e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404157)); break;
-        case string key when key == HiddenStrings.Lookup(1661403983): e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661403671)); break;
-        case string key when key == HiddenStrings.Lookup(1661404001): e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404001)); break;
-        case string key when key == HiddenStrings.Lookup(1661404037): e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661403701)); break;
-        case string key when key == HiddenStrings.Lookup(1661404055): m_serviceRestartDelay = default(int?); e2 = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404055)); break;
+        case string key when key == HiddenStrings.Lookup(1661403363): m_enableWCFDetectionBlock = default(bool?); changedArgs = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404081)); break;
+        case string key when key == HiddenStrings.Lookup(1661403904): m_enableDebugLog = default(bool?); changedArgs = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661411260)); break;
+        case string key when key == HiddenStrings.Lookup(1661403922): m_enableMetrics = default(bool?); changedArgs = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404112)); break;
+        case string key when key == HiddenStrings.Lookup(1661403965): changedArgs = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404157)); break;
+        case string key when key == HiddenStrings.Lookup(1661403983): changedArgs = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661403671)); break;
+        case string key when key == HiddenStrings.Lookup(1661404001): changedArgs = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404001)); break;
+        case string key when key == HiddenStrings.Lookup(1661404037): changedArgs = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661403701)); break;
+        case string key when key == HiddenStrings.Lookup(1661404055): m_serviceRestartDelay = default(int?); changedArgs = new System.ComponentModel.PropertyChangedEventArgs(HiddenStrings.Lookup(1661404055)); break;
         default: return;
       }
-      SettingChanged?.Invoke(this, e2);
+      SettingChanged?.Invoke(this, changedArgs);
     }
 
     /// <summary>

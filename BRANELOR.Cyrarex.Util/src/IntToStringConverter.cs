@@ -15,10 +15,10 @@ namespace BRANELOR.Cyrarex.Util
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            int retEnum = 0;
-            if (int.TryParse(value as string, out retEnum))
+            int parsed = 0;
+            if (int.TryParse(value as string, out parsed))
             {
-                return retEnum;
+                return parsed;
             }
             // A null result is returned for unparsable text.
             return null;

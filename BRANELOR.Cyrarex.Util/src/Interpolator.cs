@@ -394,24 +394,23 @@ namespace BRANELOR.Cyrarex.Util
                 tangent[i] = (points[i].Item2 - points[i - 1].Item2 + (points[i + 1].Item2 - points[i].Item2)) / 2;
             }
 
-            // Here "Y" holds the x coordinate and "Z" the y value.
-            double prevY = points[0].Item1;
-            double prevZ = points[0].Item2;
+            double prevX = points[0].Item1;
+            double prevY = points[0].Item2;
             double prevTan = tangent[0];
 
             for (int i = 1; i < rows; ++i)
             {
-                double nextY = points[i].Item1;
-                double nextZ = points[i].Item2;
+                double nextX = points[i].Item1;
+                double nextY = points[i].Item2;
                 double nextTan = tangent[i];
 
                 // Search to see if x is in the actual range. If so, interpolate the value and then exit the loop.
                 // if it isn't in this range then go onto the next range. If it isn't in any, then do the default 
                 // simple linear interpolation.
-                if (x < nextY)
+                if (x < nextX)
                 {
                     // These calculate the blending between the neighbouring points.
-                    double t = (x - prevY) / (nextY - prevY);
+                    double t = (x - prevX) / (nextX - prevX);
 
                     // Cubic Hermite basis on t in [0,1]. At t=0, h1=1 and the rest are 0; at t=1,
                     // h3=1, so the curve passes through both points.
@@ -423,11 +422,11 @@ namespace BRANELOR.Cyrarex.Util
                     double h4 = Math.Pow(t, 3) - Math.Pow(t, 2);
 
                     // These compute the points using the tangents and the original points.
-                    return prevZ * h1 + prevTan * h2 + nextZ * h3 + nextTan * h4;
+                    return prevY * h1 + prevTan * h2 + nextY * h3 + nextTan * h4;
                 }
 
+                prevX = nextX;
                 prevY = nextY;
-                prevZ = nextZ;
                 prevTan = nextTan;
             }
 

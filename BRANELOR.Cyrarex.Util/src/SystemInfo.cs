@@ -232,7 +232,7 @@ namespace BRANELOR.Cyrarex.Util
 
         public static Dictionary<string, Dictionary<string, string>> GetGFXDetails()
         {
-            float systemRamSizeMB = 0;
+            float adapterRamSizeMB = 0;
             Dictionary<string, Dictionary<string, string>> ret = new Dictionary<string, Dictionary<string, string>>();
             try
             {
@@ -244,8 +244,8 @@ namespace BRANELOR.Cyrarex.Util
                         gfxDetails["Name"] = props.ContainsKey("Name") ? (string)props["Name"] : string.Empty;
                         // AdapterRAM is a 32-bit value; integer division truncates to whole MB,
                         // e.g. 1073741824 bytes gives 1024, shown as "1024.00 MB".
-                        systemRamSizeMB = (props.ContainsKey("AdapterRAM") ? (uint)props["AdapterRAM"] : 0) / 1024 / 1024;
-                        gfxDetails["AdapterRAM"] = string.Format("{0:F2} MB", systemRamSizeMB);
+                        adapterRamSizeMB = (props.ContainsKey("AdapterRAM") ? (uint)props["AdapterRAM"] : 0) / 1024 / 1024;
+                        gfxDetails["AdapterRAM"] = string.Format("{0:F2} MB", adapterRamSizeMB);
                         // A missing value defaults to 2, which has no case below and so shows as
                         // "-".
                         gfxDetails["AvailabilityAndStatus"] = GetAvailabilityAndStatus(props.ContainsKey("Availability") ? Convert.ToUInt16(props["Availability"]) : (ushort)2);

@@ -199,8 +199,8 @@ namespace BRANELOR.Cyrarex.Util
                     return;
             }
 
-            var data2 = new List<string>();
-            var rowNums2 = new List<int>();
+            var keptData = new List<string>();
+            var keptRowNums = new List<int>();
 
             // Prepare the regular expression to check for comments.
             StringBuilder bld = new StringBuilder();
@@ -258,13 +258,13 @@ namespace BRANELOR.Cyrarex.Util
             {
                 if( !commentLine.IsMatch( data[i] ) )
                 {
-                    data2.Add( data[i] );
-                    rowNums2.Add( rowNums[i] );
+                    keptData.Add( data[i] );
+                    keptRowNums.Add( rowNums[i] );
                 }
             }
 
-            data = data2;
-            rowNums = rowNums2;
+            data = keptData;
+            rowNums = keptRowNums;
         }
 
         /// <summary>
