@@ -37,8 +37,6 @@ namespace BRANELOR.Cyrarex.MathsParser
         /// <returns></returns>
         public override ElementType GetElementType()
         {
-            int reqArgs = _function.NumRequredArgs;
-
             return ElementType.stringconst;
         }
 
