@@ -102,10 +102,10 @@ namespace BRANELOR.Cyrarex.MathsParser
                 return clParenFrag;
             }
 
-            EqCommaFragment jumpFrag = new EqCommaFragment();
-            if (jumpFrag.Add(c))
+            EqCommaFragment commaFrag = new EqCommaFragment();
+            if (commaFrag.Add(c))
             {
-                return jumpFrag;
+                return commaFrag;
             }
 
             return null;
