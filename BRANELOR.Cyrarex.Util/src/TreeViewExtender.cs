@@ -172,14 +172,14 @@ namespace BRANELOR.Cyrarex.Util
             }
         }
 
-        private static object GetRealSelectedValueCache(DependencyObject a)
+        private static object GetRealSelectedValueCache(DependencyObject obj)
         {
-            return a.GetValue(_RealSelectedValueCacheProperty);
+            return obj.GetValue(_RealSelectedValueCacheProperty);
         }
 
-        private static void SetRealSelectedValueCache(DependencyObject a, object b)
+        private static void SetRealSelectedValueCache(DependencyObject obj, object value)
         {
-            a.SetValue(_RealSelectedValueCacheProperty, b);
+            obj.SetValue(_RealSelectedValueCacheProperty, value);
         }
 
         /// <summary>
@@ -195,9 +195,9 @@ namespace BRANELOR.Cyrarex.Util
             return (bool)obj.GetValue(IsSelectedProperty);
         }
 
-        private static void SetIsSelected(DependencyObject a, bool b)
+        private static void SetIsSelected(DependencyObject obj, bool value)
         {
-            a.SetValue(IsSelectedProperty, b);
+            obj.SetValue(IsSelectedProperty, value);
         }
         #endregion static dependency methods
 
