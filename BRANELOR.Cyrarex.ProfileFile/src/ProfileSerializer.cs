@@ -42,9 +42,9 @@ sealed class ProfileSerializer
         classUids.Add(new Tuple<byte, Type>(20, typeof(Template)));
     }
 
-    private static bool GetUUIDForClass(Type c, out byte uuid)
+    private static bool GetUUIDForClass(Type type, out byte uuid)
     {
-        var ctype = c;
+        var ctype = type;
         var cls = classUids.FirstOrDefault(x => x.Item2 == ctype);
         if (cls != null)
         {
@@ -191,12 +191,12 @@ sealed class ProfileSerializer
         return (bufferOffset < bufferLength);
     }
 
-    public static void WriteValue<T>(MemoryStream bw, T prim) where T : struct
+    public static void WriteValue<T>(MemoryStream ms, T prim) where T : struct
     {
-        WriteArray(bw, new T[1] { prim });
+        WriteArray(ms, new T[1] { prim });
     }
 
-    public static void WriteArray<T>(MemoryStream bw, T[] array) where T : struct
+    public static void WriteArray<T>(MemoryStream ms, T[] array) where T : struct
     {
         if (array.Length < 1)
             return;
@@ -206,91 +206,91 @@ sealed class ProfileSerializer
         var bytes = new byte[len * array.Length];
 
         Buffer.BlockCopy(array, 0, bytes, 0, len * array.Length);
-        bw.Write(bytes, 0, len * array.Length);
+        ms.Write(bytes, 0, len * array.Length);
 
     }
 
-    public static void ReadValue<T>(byte[] br, ref int bufferOffset, out T value) where T : struct
+    public static void ReadValue<T>(byte[] content, ref int bufferOffset, out T value) where T : struct
     {
         T[] result = new T[] { default(T) };
-        ReadArray(br, ref bufferOffset, result);
+        ReadArray(content, ref bufferOffset, result);
         value = result[0];
     }
 
-    public static void ReadArray<T>(byte[] br, ref int bufferOffset, T[] array) where T : struct
+    public static void ReadArray<T>(byte[] content, ref int bufferOffset, T[] array) where T : struct
     {
         if (array.Length < 1)
             return;
 
         var len = GetSizeInBytes(array[0]);
 
-        Buffer.BlockCopy(br, bufferOffset, array, 0, len * array.Length);
+        Buffer.BlockCopy(content, bufferOffset, array, 0, len * array.Length);
 
         bufferOffset += len * array.Length;
     }
 
-    public static void WriteString(MemoryStream bw, string value)
+    public static void WriteString(MemoryStream ms, string value)
     {
         if (value == null)
         {
-            WriteValue(bw, 0);
+            WriteValue(ms, 0);
             return;
         }
-        WriteValue(bw, value.Length);
+        WriteValue(ms, value.Length);
 
-        WriteArray(bw, value.ToCharArray());
+        WriteArray(ms, value.ToCharArray());
     }
 
-    public static void ReadString(byte[] br, ref int bufferOffset, out string value)
+    public static void ReadString(byte[] content, ref int bufferOffset, out string value)
     {
         int length;
-        ReadValue(br, ref bufferOffset, out length);
+        ReadValue(content, ref bufferOffset, out length);
         if (length == 0)
         {
             value = string.Empty;
             return;
         }
 
-        if (length < 0 || bufferOffset > br.Length || length > (br.Length - bufferOffset) / sizeof(char))
+        if (length < 0 || bufferOffset > content.Length || length > (content.Length - bufferOffset) / sizeof(char))
             throw new InvalidDataException("String length exceeds the remaining buffer.");
 
         var chars = new char[length];
 
-        ReadArray(br, ref bufferOffset, chars);
+        ReadArray(content, ref bufferOffset, chars);
 
         value = new string(chars);
     }
 
-    public static void WriteColour(MemoryStream bw, BRANELORColour value)
+    public static void WriteColour(MemoryStream ms, BRANELORColour value)
     {
-        byte[] b1 = { value.A, value.R, value.G, value.B };
-        bw.Write(b1, 0, 4);
+        byte[] argb = { value.A, value.R, value.G, value.B };
+        ms.Write(argb, 0, 4);
     }
 
-    public static void ReadColour(byte[] br, ref int bufferOffset, out BRANELORColour value)
+    public static void ReadColour(byte[] content, ref int bufferOffset, out BRANELORColour value)
     {
         value = new BRANELORColour();
-        value.A = br[bufferOffset];
-        value.R = br[bufferOffset + 1];
-        value.G = br[bufferOffset + 2];
-        value.B = br[bufferOffset + 3];
+        value.A = content[bufferOffset];
+        value.R = content[bufferOffset + 1];
+        value.G = content[bufferOffset + 2];
+        value.B = content[bufferOffset + 3];
         bufferOffset += 4;
     }
 
-    public static void WritePosition(MemoryStream bw, BRANELORPos value)
+    public static void WritePosition(MemoryStream ms, BRANELORPos value)
     {
-        var b1 = new double[3] { value.X, value.Y, value.Z };
-        WriteArray(bw, b1);
+        var coordinates = new double[3] { value.X, value.Y, value.Z };
+        WriteArray(ms, coordinates);
     }
 
-    public static void ReadPosition(byte[] br, ref int bufferOffset, out BRANELORPos value)
+    public static void ReadPosition(byte[] content, ref int bufferOffset, out BRANELORPos value)
     {
         value = new BRANELORPos();
-        var b1 = new double[3] { 0, 0, 0 };
-        ReadArray(br, ref bufferOffset, b1);
-        value.X = b1[0];
-        value.Y = b1[1];
-        value.Z = b1[2];
+        var coordinates = new double[3] { 0, 0, 0 };
+        ReadArray(content, ref bufferOffset, coordinates);
+        value.X = coordinates[0];
+        value.Y = coordinates[1];
+        value.Z = coordinates[2];
     }
 
     static int GetSizeInBytes<T>(T prim)
