@@ -44,8 +44,7 @@ sealed class ProfileSerializer
 
     private static bool GetUUIDForClass(Type type, out byte uuid)
     {
-        var ctype = type;
-        var cls = classUids.FirstOrDefault(x => x.Item2 == ctype);
+        var cls = classUids.FirstOrDefault(x => x.Item2 == type);
         if (cls != null)
         {
             uuid = cls.Item1;
