@@ -49,5 +49,5 @@ internal static class VersionClass
     /// The parts are joined without separators: "8" + "10" + "2" gives 8102. If the joined text
     /// does not parse, TryParse leaves the result at 0.
     /// </summary>
-    public static int AsInt { get { int iRevision = 0; int.TryParse(Major + Minor + Build, out iRevision); return iRevision; } }
+    public static int AsInt { get { int value = 0; int.TryParse(Major + Minor + Build, out value); return value; } }
 }
