@@ -29,29 +29,29 @@ namespace BRANELOR.Cyrarex.Core
             this.m_GenerationInfosByMenuId = new Dictionary<byte, MenuStorageHelperMenuGenerationInfos>();
             // Table menus start with an empty key-driven state and get rows only once a parent
             // sets the name to use, so only plain menus are primed below.
-            foreach (byte num in menuStorages.Keys)
+            foreach (byte menuId in menuStorages.Keys)
             {
                 MenuStorageHelperMenuGenerationInfos infos;
-                if (this.IsMenuTable(num))
+                if (this.IsMenuTable(menuId))
                 {
-                    string item = this.GetTableItemForMenuId(num).Item;
-                    infos = new MenuStorageHelperMenuGenerationInfos(this, num, menuStorages[num], item);
+                    string item = this.GetTableItemForMenuId(menuId).Item;
+                    infos = new MenuStorageHelperMenuGenerationInfos(this, menuId, menuStorages[menuId], item);
                 }
                 else
                 {
-                    infos = new MenuStorageHelperMenuGenerationInfos(this, num, menuStorages[num]);
+                    infos = new MenuStorageHelperMenuGenerationInfos(this, menuId, menuStorages[menuId]);
                 }
-                this.m_GenerationInfosByMenuId.Add(num, infos);
+                this.m_GenerationInfosByMenuId.Add(menuId, infos);
             }
             // Runs after every state exists, because loading a row evaluates map params and can
             // reach other menus through this helper.
-            foreach (byte num2 in this.m_GenerationInfosByMenuId.Keys)
+            foreach (byte menuId in this.m_GenerationInfosByMenuId.Keys)
             {
-                if (!this.IsMenuTable(num2))
+                if (!this.IsMenuTable(menuId))
                 {
                     // Loads the first row of each plain menu so its items are available before any
                     // generation step asks for them.
-                    this.CreateNextMenuStorageRow(num2);
+                    this.CreateNextMenuStorageRow(menuId);
                 }
             }
             this.m_Cache_MapKeywords_Matrix = new Dictionary<KeywordItem, double[,]>();
@@ -72,10 +72,10 @@ namespace BRANELOR.Cyrarex.Core
         public Dictionary<byte, List<string>> Cache_GetGeneratedMenuItemsInMenus()
         {
             Dictionary<byte, List<string>> dictionary = new Dictionary<byte, List<string>>();
-            foreach (byte num in this.m_GenerationInfosByMenuId.Keys)
+            foreach (byte menuId in this.m_GenerationInfosByMenuId.Keys)
             {
-                List<string> list = this.m_GenerationInfosByMenuId[num].Cache_GetGeneratedMenuItems();
-                dictionary.Add(num, list);
+                List<string> list = this.m_GenerationInfosByMenuId[menuId].Cache_GetGeneratedMenuItems();
+                dictionary.Add(menuId, list);
             }
             return dictionary;
         }
@@ -83,9 +83,9 @@ namespace BRANELOR.Cyrarex.Core
         public List<MenuItem> Cache_GetGeneratedMenuItems()
         {
             List<MenuItem> list = new List<MenuItem>();
-            foreach (byte num in this.m_GenerationInfosByMenuId.Keys)
+            foreach (byte menuId in this.m_GenerationInfosByMenuId.Keys)
             {
-                List<MenuItem> items = this.m_GenerationInfosByMenuId[num].Cache_GetGeneratedMenuItemList();
+                List<MenuItem> items = this.m_GenerationInfosByMenuId[menuId].Cache_GetGeneratedMenuItemList();
                 list.AddRange(items);
             }
             return list;
@@ -106,11 +106,11 @@ namespace BRANELOR.Cyrarex.Core
             {
                 return false;
             }
-            foreach (byte num in this.m_GenerationInfosByMenuId.Keys)
+            foreach (byte menuId in this.m_GenerationInfosByMenuId.Keys)
             {
                 // Indexes menuIsReadOnly directly, so every menu id in the storages must also have
                 // a read-only entry or this throws KeyNotFoundException.
-                if (!this.menuIsReadOnly[num] && this.m_GenerationInfosByMenuId[num].StorageRowCanBeCreated())
+                if (!this.menuIsReadOnly[menuId] && this.m_GenerationInfosByMenuId[menuId].StorageRowCanBeCreated())
                 {
                     return true;
                 }
@@ -133,9 +133,9 @@ namespace BRANELOR.Cyrarex.Core
             {
                 return false;
             }
-            foreach (byte num in this.m_GenerationInfosByMenuId.Keys)
+            foreach (byte menuId in this.m_GenerationInfosByMenuId.Keys)
             {
-                if (this.m_GenerationInfosByMenuId[num].StorageRowRetrievalIsInProgress())
+                if (this.m_GenerationInfosByMenuId[menuId].StorageRowRetrievalIsInProgress())
                 {
                     return true;
                 }
@@ -151,14 +151,14 @@ namespace BRANELOR.Cyrarex.Core
         internal MenuStorageHelper Clone()
         {
             MenuStorageHelper helper = new MenuStorageHelper(this.m_MenusByMenuId, this.menuIsReadOnly, base.m_MapNamedTables, base.m_MapParams, this.keywordSection, this.m_GenerationRule, base.m_MapVariables);
-            foreach (byte num in this.m_GenerationInfosByMenuId.Keys)
+            foreach (byte menuId in this.m_GenerationInfosByMenuId.Keys)
             {
-                helper.m_GenerationInfosByMenuId[num] = this.m_GenerationInfosByMenuId[num].Clone(helper);
+                helper.m_GenerationInfosByMenuId[menuId] = this.m_GenerationInfosByMenuId[menuId].Clone(helper);
             }
             helper.m_MapKeywords_ListPointers = new Dictionary<string, int>();
-            foreach (string str in this.m_MapKeywords_ListPointers.Keys)
+            foreach (string key in this.m_MapKeywords_ListPointers.Keys)
             {
-                helper.m_MapKeywords_ListPointers.Add(str, this.m_MapKeywords_ListPointers[str]);
+                helper.m_MapKeywords_ListPointers.Add(key, this.m_MapKeywords_ListPointers[key]);
             }
             // Copies the dictionaries but not the arrays inside them. Both helpers point at the
             // same matrices, each with its own line pointer.
@@ -179,7 +179,7 @@ namespace BRANELOR.Cyrarex.Core
             {
                 return null;
             }
-            List<MenuItem> list2 = this.Cache_GetGeneratedMenuItems();
+            List<MenuItem> generatedItems = this.Cache_GetGeneratedMenuItems();
             foreach (MapItemAndParam param in maps)
             {
                 if (base.MapParamIsAffected(param))
@@ -195,9 +195,9 @@ namespace BRANELOR.Cyrarex.Core
                     }
                     else
                     {
-                        foreach (MenuItem item2 in list2)
+                        foreach (MenuItem generatedItem in generatedItems)
                         {
-                            if (param.MapItem.MapsMenuItem(item2))
+                            if (param.MapItem.MapsMenuItem(generatedItem))
                             {
                                 if (!relatedMaps.Contains(param.MapItem))
                                 {
@@ -250,42 +250,42 @@ namespace BRANELOR.Cyrarex.Core
         internal void SetItemForGenerationAndEmptyRelated(byte menuId, Dictionary<string, RelatedItem> menuItems, string givenName, string usedName)
         {
             MenuStorageHelperMenuGenerationInfos infos = this.m_GenerationInfosByMenuId[menuId];
-            List<MenuItem> list = new List<MenuItem>();
-            foreach (string str in menuItems.Keys)
+            List<MenuItem> itemsToConsume = new List<MenuItem>();
+            foreach (string itemName in menuItems.Keys)
             {
-                MenuItem item = new MenuItem(menuId, str);
+                MenuItem item = new MenuItem(menuId, itemName);
                 MenuItem referingMenuItem = this.GetReferingMenuItem(item);
                 if ((referingMenuItem != null) && this.m_GenerationInfosByMenuId.ContainsKey(referingMenuItem.MenuId))
                 {
-                    MenuStorageHelperMenuGenerationInfos infos2 = this.m_GenerationInfosByMenuId[referingMenuItem.MenuId];
+                    MenuStorageHelperMenuGenerationInfos referingInfos = this.m_GenerationInfosByMenuId[referingMenuItem.MenuId];
                     // The item being consumed has already been cleared in menuItems, so its name
                     // comes from the givenName argument.
-                    if (str == usedName)
+                    if (itemName == usedName)
                     {
-                        infos2.SetUsedNameForCurrentRow(givenName);
+                        referingInfos.SetUsedNameForCurrentRow(givenName);
                     }
                     else
                     {
-                        infos2.SetUsedNameForCurrentRow(menuItems[str].GetGivenName());
+                        referingInfos.SetUsedNameForCurrentRow(menuItems[itemName].GetGivenName());
                     }
                     // Also raises the child table's end level, which holds back that table's own
                     // row advance until the parent row is exhausted.
-                    infos2.SetSelectedChildMenu(menuId);
+                    referingInfos.SetSelectedChildMenu(menuId);
                     if (!this.m_GenerationRule.DoesSlotMapToSyntaxInContext(item, this))
                     {
-                        list.Add(item);
+                        itemsToConsume.Add(item);
                     }
                     if (!this.m_GenerationRule.DoesSlotMapToSyntaxInContext(referingMenuItem, this))
                     {
-                        list.Add(referingMenuItem);
+                        itemsToConsume.Add(referingMenuItem);
                     }
                 }
             }
             // Consumed after the loop, because consuming can move menus to new rows while the loop
             // is still reading them.
-            foreach (MenuItem item2 in list)
+            foreach (MenuItem itemToConsume in itemsToConsume)
             {
-                this.GetGivenName(item2);
+                this.GetGivenName(itemToConsume);
             }
         }
 
@@ -378,20 +378,20 @@ namespace BRANELOR.Cyrarex.Core
             {
                 return null;
             }
-            List<string> list2 = new List<string>();
-            foreach (string str in storageRowMenuItemParams)
+            List<string> evaluatedParams = new List<string>();
+            foreach (string param in storageRowMenuItemParams)
             {
-                string result = str;
+                string result = param;
                 try
                 {
-                    result = EquationManager.EvaluateExpression(str, this.m_MapVariables).StringValue;
+                    result = EquationManager.EvaluateExpression(param, this.m_MapVariables).StringValue;
                 }
                 catch
                 {
                 }
-                list2.Add(result);
+                evaluatedParams.Add(result);
             }
-            return list2;
+            return evaluatedParams;
         }
 
         internal List<string> GetParamListForMenuItem(MenuItem item)
@@ -462,11 +462,11 @@ namespace BRANELOR.Cyrarex.Core
             int pointer = this.m_Cache_MapKeywords_MatrixPointer[keyword];
             int numberOfLines = this.m_Cache_MapKeywords_Matrix[keyword].GetLength(0);
             int arraylength = this.m_Cache_MapKeywords_Matrix[keyword].GetLength(1);
-            double[] numArray = new double[arraylength];
+            double[] values = new double[arraylength];
             string[] returnedValue = new string[arraylength];
             for (int i = 0; i < arraylength; i++)
             {
-                numArray[i] = this.m_Cache_MapKeywords_Matrix[keyword][pointer, i];
+                values[i] = this.m_Cache_MapKeywords_Matrix[keyword][pointer, i];
                 returnedValue[i] = this.m_Cache_MapKeywords_MatrixString[keyword][pointer, i];
             }
             if (pointer == (numberOfLines - 1))
@@ -480,7 +480,7 @@ namespace BRANELOR.Cyrarex.Core
                 this.m_Cache_MapKeywords_MatrixPointer[keyword]++;
             }
             outValues = returnedValue;
-            return numArray;
+            return values;
         }
 
         /// <summary>
@@ -496,46 +496,46 @@ namespace BRANELOR.Cyrarex.Core
             }
             MenuStorage storage = this.m_MenusByMenuId[menu];
             MenuDefinition menuDefinition = storage.MenuDefinition;
-            int num = columnsAndValuesToMatch.Count;
-            int num2 = columnNamesToReturn.Count;
-            if ((num < 1) || (num2 < 1))
+            int matchCount = columnsAndValuesToMatch.Count;
+            int returnCount = columnNamesToReturn.Count;
+            if ((matchCount < 1) || (returnCount < 1))
             {
                 return null;
             }
-            int[] numArray = new int[num];
-            int[] numArray2 = new int[num2];
-            for (int i = 0; i < num; i++)
+            int[] matchColumnIndices = new int[matchCount];
+            int[] returnColumnIndices = new int[returnCount];
+            for (int i = 0; i < matchCount; i++)
             {
-                ItemAndValueAndType type = columnsAndValuesToMatch[i];
-                numArray[i] = -1;
+                ItemAndValueAndType criterion = columnsAndValuesToMatch[i];
+                matchColumnIndices[i] = -1;
                 for (int j = 0; j < menuDefinition.SlotDefinition.GetLength(0); j++)
                 {
-                    SlotDefinition definition2 = menuDefinition.SlotDefinition[j];
-                    if (type.ItemName == definition2.Name)
+                    SlotDefinition slot = menuDefinition.SlotDefinition[j];
+                    if (criterion.ItemName == slot.Name)
                     {
-                        numArray[i] = j;
+                        matchColumnIndices[i] = j;
                         break;
                     }
                 }
-                if (numArray[i] == -1)
+                if (matchColumnIndices[i] == -1)
                 {
                     return null;
                 }
             }
-            for (int k = 0; k < num2; k++)
+            for (int k = 0; k < returnCount; k++)
             {
-                string item = columnNamesToReturn[k];
-                numArray2[k] = -1;
+                string columnName = columnNamesToReturn[k];
+                returnColumnIndices[k] = -1;
                 for (int m = 0; m < menuDefinition.SlotDefinition.GetLength(0); m++)
                 {
-                    SlotDefinition definition3 = menuDefinition.SlotDefinition[m];
-                    if (item == definition3.Name)
+                    SlotDefinition slot = menuDefinition.SlotDefinition[m];
+                    if (columnName == slot.Name)
                     {
-                        numArray2[k] = m;
+                        returnColumnIndices[k] = m;
                         break;
                     }
                 }
-                if (numArray2[k] == -1)
+                if (returnColumnIndices[k] == -1)
                 {
                     return null;
                 }
@@ -543,46 +543,46 @@ namespace BRANELOR.Cyrarex.Core
             for (int n = 0; n < storage.Content.Count; n++)
             {
                 MenuStorageRow row = storage.Content[n];
-                bool flag = true;
-                for (int num6 = 0; num6 < num; num6++)
+                bool rowMatches = true;
+                for (int criterionIndex = 0; criterionIndex < matchCount; criterionIndex++)
                 {
-                    int index = numArray[num6];
+                    int index = matchColumnIndices[criterionIndex];
                     string evaluatedValue = row.Content[index].EvaluatedValue;
-                    ItemAndValueAndType type2 = columnsAndValuesToMatch[num6];
+                    ItemAndValueAndType criterion = columnsAndValuesToMatch[criterionIndex];
                     // A numeric criterion fails when either side does not parse, and otherwise
                     // matches by AlmostEquals, so 2 and "2.0" match. Text criteria compare
                     // ordinally and ignore case.
-                    if (type2.ValueIsNumber)
+                    if (criterion.ValueIsNumber)
                     {
-                        string valueToMatch = type2.ValueToMatch;
-                        double num11;
-                        double num12;
-                        if (!(BRANELORDoubleParser.TryParse(evaluatedValue, out num11) && BRANELORDoubleParser.TryParse(valueToMatch, out num12)))
+                        string valueToMatch = criterion.ValueToMatch;
+                        double rowNumber;
+                        double numberToMatch;
+                        if (!(BRANELORDoubleParser.TryParse(evaluatedValue, out rowNumber) && BRANELORDoubleParser.TryParse(valueToMatch, out numberToMatch)))
                         {
-                            flag = false;
+                            rowMatches = false;
                         }
                         else
                         {
-                            flag &= DoubleComparer.AlmostEquals(num11, num12);
+                            rowMatches &= DoubleComparer.AlmostEquals(rowNumber, numberToMatch);
                         }
                     }
                     else
                     {
-                        ItemAndValueAndType type3 = columnsAndValuesToMatch[num6];
+                        ItemAndValueAndType type3 = columnsAndValuesToMatch[criterionIndex];
                         string valueToMatch = type3.ValueToMatch;
-                        flag &= valueToMatch.Equals(evaluatedValue, StringComparison.OrdinalIgnoreCase);
+                        rowMatches &= valueToMatch.Equals(evaluatedValue, StringComparison.OrdinalIgnoreCase);
                     }
                 }
-                if (flag)
+                if (rowMatches)
                 {
-                    List<string> list = new List<string>();
-                    for (int num14 = 0; num14 < num2; num14++)
+                    List<string> requestedValues = new List<string>();
+                    for (int returnIndex = 0; returnIndex < returnCount; returnIndex++)
                     {
-                        int num15 = numArray2[num14];
-                        string unevaluatedValue = row.Content[num15].Value;
-                        list.Add(unevaluatedValue);
+                        int columnIndex = returnColumnIndices[returnIndex];
+                        string unevaluatedValue = row.Content[columnIndex].Value;
+                        requestedValues.Add(unevaluatedValue);
                     }
-                    return list;
+                    return requestedValues;
                 }
             }
             return null;

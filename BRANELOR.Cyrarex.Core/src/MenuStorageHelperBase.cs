@@ -16,10 +16,10 @@ namespace BRANELOR.Cyrarex.Core
         protected List<MapNamedTable> m_MapNamedTables;
         protected Dictionary<string, EqValue> m_MapVariables;
 
-        public MenuStorageHelperBase(MapParam[] mapParams, MappingDirection mapType, List<MapNamedTable> mapNamedTables, Dictionary<string, EqValue> mapVars)
+        public MenuStorageHelperBase(MapParam[] mapParams, MappingDirection mappingDirection, List<MapNamedTable> mapNamedTables, Dictionary<string, EqValue> mapVars)
         {
             this.m_MapParams = mapParams;
-            this.m_MappingDirection = mapType;
+            this.m_MappingDirection = mappingDirection;
             this.m_MapNamedTables = mapNamedTables;
             this.m_MapVariables = mapVars;
             this.m_Cache_MapParams_AlreadyEvaluated = new Dictionary<string, bool>();
@@ -141,11 +141,11 @@ namespace BRANELOR.Cyrarex.Core
             }
             foreach (MapNamedTable current in this.m_MapNamedTables)
             {
-                MenuItem item = current.GetTableMenuItem();
-                MenuItem item2 = current.GetReferingMenuItem();
-                if (item.MenuId == menuId)
+                MenuItem tableItem = current.GetTableMenuItem();
+                MenuItem referingItem = current.GetReferingMenuItem();
+                if (tableItem.MenuId == menuId)
                 {
-                    return item2;
+                    return referingItem;
                 }
             }
             return null;

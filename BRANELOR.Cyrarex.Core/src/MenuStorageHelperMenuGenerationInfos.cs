@@ -48,9 +48,9 @@ namespace BRANELOR.Cyrarex.Core
             string[] slotOrder = null;
             this.m_MenuStorage.GetRowSlotNames(out slotOrder);
             this.m_RelatedItems = new Dictionary<string, MenuStorageHelper.RelatedItem>();
-            foreach (string str in slotOrder)
+            foreach (string slotName in slotOrder)
             {
-                this.m_RelatedItems[str] = new MenuStorageHelper.RelatedItem();
+                this.m_RelatedItems[slotName] = new MenuStorageHelper.RelatedItem();
             }
             this.m_CurrentStorageRowPointer = 0;
             // A table gets no rows until a parent sets the name to use and its matching rows are
@@ -265,9 +265,9 @@ namespace BRANELOR.Cyrarex.Core
                     {
                         // Only the first consumption from a row hands names on to the child
                         // tables, which avoids reloading them for every item.
-                        bool flag = !this.m_RowRetrievalInProgress;
+                        bool firstConsumptionFromRow = !this.m_RowRetrievalInProgress;
                         this.m_RowRetrievalInProgress = true;
-                        if (flag)
+                        if (firstConsumptionFromRow)
                         {
                             this.m_MenuStorageHelper.SetItemForGenerationAndEmptyRelated(this.m_MenuId, this.m_RelatedItems, item.GetGivenName(), menuItem);
                         }
