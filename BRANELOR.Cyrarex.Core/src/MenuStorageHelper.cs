@@ -568,8 +568,7 @@ namespace BRANELOR.Cyrarex.Core
                     }
                     else
                     {
-                        ItemAndValueAndType type3 = columnsAndValuesToMatch[criterionIndex];
-                        string valueToMatch = type3.ValueToMatch;
+                        string valueToMatch = criterion.ValueToMatch;
                         rowMatches &= valueToMatch.Equals(evaluatedValue, StringComparison.OrdinalIgnoreCase);
                     }
                 }
