@@ -460,14 +460,14 @@ namespace BRANELOR.Cyrarex.Core
 
                 foreach (var indParaValue in indParaValues)
                 {
-                    string item2 = indParaValue.Item1;
-                    if (string.IsNullOrWhiteSpace(item2))
+                    string itemLabel = indParaValue.Item1;
+                    if (string.IsNullOrWhiteSpace(itemLabel))
                     {
-                        item2 = counter.ToString();
+                        itemLabel = counter.ToString();
                         counter++;
                     }
 
-                    retVal.Add(new Tuple<string, string, string>(string.Format("{0}_{1}", paraName, item2), item2, indParaValue.Item2));
+                    retVal.Add(new Tuple<string, string, string>(string.Format("{0}_{1}", paraName, itemLabel), itemLabel, indParaValue.Item2));
                 }
             }
 

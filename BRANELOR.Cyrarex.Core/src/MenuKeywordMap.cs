@@ -670,9 +670,9 @@ namespace BRANELOR.Cyrarex.Core
 
                 foreach (var item in ValidCoord2s)
                 {
-                    foreach (var item2 in Coords2)
+                    foreach (var coord2 in Coords2)
                     {
-                        if (!item.Contains(item2))
+                        if (!item.Contains(coord2))
                         {
                             MenuItem1 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[0]);
                             MenuItem2 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[1]);
@@ -681,7 +681,7 @@ namespace BRANELOR.Cyrarex.Core
                             MenuItem5 = new MenuItem(GridMenu.MenuId, MenuDefinition.GridSlotNames[4]);
 
                             ImpContext.AddMenuPropagatedValue(MenuItem1, item.Key, ValueAdded);
-                            ImpContext.AddMenuPropagatedValue(MenuItem2, item2, ValueAdded);
+                            ImpContext.AddMenuPropagatedValue(MenuItem2, coord2, ValueAdded);
                             ImpContext.AddMenuPropagatedValue(MenuItem3, String.Empty, ValueAdded);
                             ImpContext.AddMenuPropagatedValue(MenuItem4, String.Empty, ValueAdded);
                             ImpContext.AddMenuPropagatedValue(MenuItem5, _Resources.MenuName_List_FXY_CALC_COORD, ValueAdded);
