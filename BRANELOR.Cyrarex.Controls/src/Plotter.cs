@@ -1133,8 +1133,8 @@ namespace BRANELOR.Cyrarex.Controls
 
          if (!_cartesianPlot.Viewport.Output.Contains(touch))
             return;
-         var d = currentTransform.ScreenToData(touch);
-         TimeIndicator.Value = d.X;
+         var dataPoint = currentTransform.ScreenToData(touch);
+         TimeIndicator.Value = dataPoint.X;
          e.Handled = true;
       }
 
@@ -1366,8 +1366,8 @@ namespace BRANELOR.Cyrarex.Controls
       /// </summary>
       public Color DefaultColour()
       {
-         var process = _seriesCounter % 6;
-         var tmpColour = DefaultExcelColours(process);
+         var baseIndex = _seriesCounter % 6;
+         var tmpColour = DefaultExcelColours(baseIndex);
 
          var lighteningLevel = _seriesCounter / 6;
 
@@ -1777,7 +1777,7 @@ namespace BRANELOR.Cyrarex.Controls
       private string GetPlotterCurrentSeriesColor(Set set)
       {
          string hexColor = String.Empty;
-         var lineGraph = _cartesianPlot.Children.OfType<LineGraph>().FirstOrDefault((by) => MatchesGuid(by, set.SetID));
+         var lineGraph = _cartesianPlot.Children.OfType<LineGraph>().FirstOrDefault((graph) => MatchesGuid(graph, set.SetID));
          if (lineGraph != null)
             hexColor = lineGraph.Stroke.ToString();
          return hexColor;
@@ -2394,7 +2394,7 @@ namespace BRANELOR.Cyrarex.Controls
             _crosshairRectangleXAxis.Center.Z = z;
             _crosshairMarkerSeries.Points = new SeriesPoint3D[] { new SeriesPoint3D(x, y, z) };
             // This uses an exact double match on Z. Points[0] throws for a series with no points.
-            var series = _lightningChart.View3D.PointLineSeries3D.FirstOrDefault(by => by.Points[0].Z == z);
+            var series = _lightningChart.View3D.PointLineSeries3D.FirstOrDefault(lineSeries => lineSeries.Points[0].Z == z);
             float markerSize = 2; //default
             if (series != null)
                markerSize = series.LineStyle.Width + 1; // +1 just makes it look better
@@ -2637,7 +2637,7 @@ namespace BRANELOR.Cyrarex.Controls
          {
             foreach (Set set in removedSets)
             {
-               _lightningChart.View3D.PointLineSeries3D.RemoveAll((by) => this.MatchesGuidForSurface(by, set.SetID));
+               _lightningChart.View3D.PointLineSeries3D.RemoveAll((lineSeries) => this.MatchesGuidForSurface(lineSeries, set.SetID));
             }
          }
       }
@@ -2661,7 +2661,7 @@ namespace BRANELOR.Cyrarex.Controls
                // bug 21278, for some reason the graph technically has two separate sets. At least one of them is not a "Static Analysis"
                // and is added to the surfaceplots. We should find a way to ID them correctly so the Cyrarex data should treat them
                // properly from the start, but for now we'll handle both possibilities here.
-               var currentPlotSeries = _lightningChart.View3D.PointLineSeries3D.FirstOrDefault(by => MatchesGuidForSurface(by, set.SetID) || by.Title.Text == set.Name);
+               var currentPlotSeries = _lightningChart.View3D.PointLineSeries3D.FirstOrDefault(lineSeries => MatchesGuidForSurface(lineSeries, set.SetID) || lineSeries.Title.Text == set.Name);
                if (currentPlotSeries != null)
                   UpdateSurfacePlotterNewSets(currentPlotSeries, set);
             }
@@ -2737,9 +2737,9 @@ namespace BRANELOR.Cyrarex.Controls
          {
             _lightningChart.View3D.SurfaceMeshSeries3D.Clear();
             var convertedSets = new List<Set>();
-            foreach (var clone in CurrentPlot.Graph.Set)
+            foreach (var originalSet in CurrentPlot.Graph.Set)
             {
-               var tmpSet = new Set(clone, true);
+               var tmpSet = new Set(originalSet, true);
                if (tmpSet.SpecifiedZ != null)
                {
                   // Only the axis UnitScale is applied here. Per-set X/Y/Z scale factors are not
@@ -2869,26 +2869,26 @@ namespace BRANELOR.Cyrarex.Controls
                continue;
 
             var xMin = plotPointsOfSet[0].X;
-            foreach (var e in sortedUniqueXVals)
+            foreach (var uniqueX in sortedUniqueXVals)
             {
                // Xs below the set's first point are skipped. Because of this, currentIndex - 1 is
                // valid whenever an insert happens after the first match.
-               if (e < xMin)
+               if (uniqueX < xMin)
                   continue;
                // Stop once past the set's last point, so no points are extrapolated beyond its
                // end.
                if (currentIndex >= plotPointsOfSet.Count) break;
                // The tolerance is the same one used to build the unique list. Values within 1e-9
                // of an existing X count as that X, and no point is inserted for them.
-               if (DoubleComparer.AlmostEquals(e, plotPointsOfSet[currentIndex].X, CONVERTED_POINTS_THRESH))
+               if (DoubleComparer.AlmostEquals(uniqueX, plotPointsOfSet[currentIndex].X, CONVERTED_POINTS_THRESH))
                {
                   currentIndex++;
                }
                else
                {
                   var pt = new PlotPoint();
-                  pt.X = e;
-                  pt.Y = Interpolator.Interpolate(e, plotPointsOfSet[currentIndex - 1].X, plotPointsOfSet[currentIndex].X, plotPointsOfSet[currentIndex - 1].Y, plotPointsOfSet[currentIndex].Y);
+                  pt.X = uniqueX;
+                  pt.Y = Interpolator.Interpolate(uniqueX, plotPointsOfSet[currentIndex - 1].X, plotPointsOfSet[currentIndex].X, plotPointsOfSet[currentIndex - 1].Y, plotPointsOfSet[currentIndex].Y);
                   // After an insert, currentIndex points at the original point again. Incrementing
                   // it keeps that original point as the next one to match.
                   plotPointsOfSet.Insert(currentIndex, pt);
@@ -2974,13 +2974,13 @@ namespace BRANELOR.Cyrarex.Controls
             outputSets.Add(newSet);
             // This compares the padded set with the next input set. If the next set's first X or
             // last X differs, firstIndx or lastIndx moves by one grid slot. setIndex-- then makes
-            // the loop visit the same set index again, and output is appended again. flag stays
+            // the loop visit the same set index again, and output is appended again. endsMatch stays
             // true only when both ends already match, and only then does the loop advance without
             // reprocessing.
             if (setIndex < origSets.Count - 1)
             {
                var nextSet = origSets[setIndex + 1];
-               bool flag = true;
+               bool endsMatch = true;
                if (!DoubleComparer.AlmostEquals(newSet.PlotPoint[0].X, nextSet.PlotPoint[0].X, CONVERTED_POINTS_THRESH))
                {
                   // The next set starts further right, so the grid start moves one slot to the
@@ -2988,12 +2988,12 @@ namespace BRANELOR.Cyrarex.Controls
                   if (newSet.PlotPoint[0].X < nextSet.PlotPoint[0].X)
                   {
                      firstIndx++;
-                     flag = false;
+                     endsMatch = false;
                   }
                   else if (orig_firstIndx > 0)
                   {
                      firstIndx--;
-                     flag = false;
+                     endsMatch = false;
                   }
                }
                if (!DoubleComparer.AlmostEquals(newSet.PlotPoint[newSet.PlotPoint.Length - 1].X, nextSet.PlotPoint[nextSet.PlotPoint.Length - 1].X, CONVERTED_POINTS_THRESH))
@@ -3002,15 +3002,15 @@ namespace BRANELOR.Cyrarex.Controls
                   if (newSet.PlotPoint[newSet.PlotPoint.Length - 1].X > nextSet.PlotPoint[nextSet.PlotPoint.Length - 1].X)
                   {
                      lastIndx--;
-                     flag = false;
+                     endsMatch = false;
                   }
                   else if (orig_lastIndx < setOrigZ.PlotPoint.Length - 1)
                   {
                      lastIndx++;
-                     flag = false;
+                     endsMatch = false;
                   }
                }
-               if (!flag) setIndex--;
+               if (!endsMatch) setIndex--;
             }
          }
 
@@ -3026,7 +3026,7 @@ namespace BRANELOR.Cyrarex.Controls
       private string GetSurfaceCurrentSeriesColor(Set set)
       {
          string hexColor = String.Empty;
-         var pointLineSeries = _lightningChart.View3D.PointLineSeries3D.FirstOrDefault(by => MatchesGuidForSurface(by, set.SetID));
+         var pointLineSeries = _lightningChart.View3D.PointLineSeries3D.FirstOrDefault(lineSeries => MatchesGuidForSurface(lineSeries, set.SetID));
          if (pointLineSeries != null)
             hexColor = pointLineSeries.LineStyle.Color.ToString();
          return hexColor;
@@ -3102,19 +3102,19 @@ namespace BRANELOR.Cyrarex.Controls
       /// [0..10], [2..8] and [4..6], the middle set keeps its points from X 4 up to X 8. A set with
       /// neither a previous nor a next neighbour is emptied.
       /// </summary>
-      private void RestrictSizes(List<Set> set)
+      private void RestrictSizes(List<Set> group)
       {
-         for (int i = 0; i < set.Count; i++)
+         for (int i = 0; i < group.Count; i++)
          {
             bool inFront = i == 0;
-            bool inBack = i == set.Count - 1;
+            bool inBack = i == group.Count - 1;
 
-            List<PlotPoint> pp = new List<PlotPoint>(set[i].PlotPoint);
+            List<PlotPoint> pp = new List<PlotPoint>(group[i].PlotPoint);
             // j never advances. Each pass either removes pp[0] or breaks, so the loop always works
             // on the current first point.
             for (int j = 0; j < pp.Count; j = (j + 1) - 1)
             {
-               if ((!inFront && pp[j].X >= set[i - 1].PlotPoint[0].X) || (!inBack && pp[j].X >= set[i + 1].PlotPoint[0].X))
+               if ((!inFront && pp[j].X >= group[i - 1].PlotPoint[0].X) || (!inBack && pp[j].X >= group[i + 1].PlotPoint[0].X))
                {
                   break;
                }
@@ -3125,7 +3125,7 @@ namespace BRANELOR.Cyrarex.Controls
             }
             for (int j = pp.Count - 1; j >= 0; j--)
             {
-               if ((!inFront && pp[j].X <= set[i - 1].PlotPoint[set[i - 1].PlotPoint.Length - 1].X) || (!inBack && pp[j].X <= set[i + 1].PlotPoint[set[i + 1].PlotPoint.Length - 1].X))
+               if ((!inFront && pp[j].X <= group[i - 1].PlotPoint[group[i - 1].PlotPoint.Length - 1].X) || (!inBack && pp[j].X <= group[i + 1].PlotPoint[group[i + 1].PlotPoint.Length - 1].X))
                {
                   break;
                }
@@ -3134,7 +3134,7 @@ namespace BRANELOR.Cyrarex.Controls
                   pp.RemoveAt(j);
                }
             }
-            set[i].PlotPoint = pp.ToArray();
+            group[i].PlotPoint = pp.ToArray();
          }
       }
 
