@@ -353,11 +353,11 @@ namespace BRANELOR.Cyrarex.Controls
         /// <summary>
         /// The menu is rebuilt only when the target actually changes.
         /// </summary>
-        private void setCurrentCommandType(ClickTarget set)
+        private void setCurrentCommandType(ClickTarget target)
         {
-            if (this.currentCommandType != set)
+            if (this.currentCommandType != target)
             {
-                this.currentCommandType = set;
+                this.currentCommandType = target;
                 this.updateCommands();
             }
         }
@@ -401,9 +401,9 @@ namespace BRANELOR.Cyrarex.Controls
             return this.dataGridColumnHeaderInside;
         }
 
-        private void setDataGridColumnHeaderInside(int set)
+        private void setDataGridColumnHeaderInside(int index)
         {
-            this.dataGridColumnHeaderInside = set;
+            this.dataGridColumnHeaderInside = index;
         }
 
         internal int GetRowIndex()
@@ -411,9 +411,9 @@ namespace BRANELOR.Cyrarex.Controls
             return this.dataGridRowHeaderInside;
         }
 
-        private void setDataGridRowHeaderInside(int set)
+        private void setDataGridRowHeaderInside(int index)
         {
-            this.dataGridRowHeaderInside = set;
+            this.dataGridRowHeaderInside = index;
         }
 
         private int dataGridColumnHeaderInside;
@@ -1047,15 +1047,15 @@ namespace BRANELOR.Cyrarex.Controls
             {
                 // The rectangle bounds come from the extremes of the selection, so a
                 // non-rectangular selection is widened to its bounding box. The constructor
-                // receives the row bounds first, then the column bounds, despite the local names.
-                var leftInit = selectedIndices.Min(e => e.Row);
-                var rightInit = selectedIndices.Max(e => e.Row);
-                var top = selectedIndices.Min(e => e.Column);
-                var bottom = selectedIndices.Max(e => e.Column);
+                // receives the row bounds first, then the column bounds.
+                var topRow = selectedIndices.Min(e => e.Row);
+                var bottomRow = selectedIndices.Max(e => e.Row);
+                var leftColumn = selectedIndices.Min(e => e.Column);
+                var rightColumn = selectedIndices.Max(e => e.Column);
 
                 // The new block's number is one more than the count after removals, which can
                 // repeat a number already in use.
-                Blocks.Add(new BlockDescriptor(leftInit, rightInit, top, bottom, Blocks.Count + 1));
+                Blocks.Add(new BlockDescriptor(topRow, bottomRow, leftColumn, rightColumn, Blocks.Count + 1));
             }
         }
 
@@ -1069,13 +1069,13 @@ namespace BRANELOR.Cyrarex.Controls
         /// Afterwards the borders are redrawn, because changing the reference does not raise a
         /// collection change.
         /// </summary>
-        internal void MarkAsReference(DataGridCellInfo e)
+        internal void MarkAsReference(DataGridCellInfo cell)
         {
-            if (Blocks != null && e.IsValid && IsBlockCell(e) && !this.IsReferenceCell(e))
+            if (Blocks != null && cell.IsValid && IsBlockCell(cell) && !this.IsReferenceCell(cell))
             {
-                var block = GetBlockAt(e);
-                var index = e.Column.DisplayIndex + 1;
-                var record = dataGrid.Items.IndexOf(e.Item);
+                var block = GetBlockAt(cell);
+                var index = cell.Column.DisplayIndex + 1;
+                var record = dataGrid.Items.IndexOf(cell.Item);
 
                 block.SetReferenceCell(record, index);
                 this.updateDataGridBlocks();
@@ -1103,11 +1103,11 @@ namespace BRANELOR.Cyrarex.Controls
                             .ForEach(e => Blocks.Remove(e));
         }
 
-        internal void RemoveBlockAt(DataGridCellInfo e)
+        internal void RemoveBlockAt(DataGridCellInfo cell)
         {
-            if (Blocks != null && e.IsValid && IsBlockCell(e))
+            if (Blocks != null && cell.IsValid && IsBlockCell(cell))
             {
-                var block = GetBlockAt(e);
+                var block = GetBlockAt(cell);
                 Blocks.Remove(block);
             }
         }
@@ -1117,11 +1117,11 @@ namespace BRANELOR.Cyrarex.Controls
             ResetReferenceAt(dataGrid.CurrentCell);
         }
 
-        internal void ResetReferenceAt(DataGridCellInfo e)
+        internal void ResetReferenceAt(DataGridCellInfo cell)
         {
-            if (Blocks != null && e.IsValid && IsBlockCell(e))
+            if (Blocks != null && cell.IsValid && IsBlockCell(cell))
             {
-                var block = GetBlockAt(e);
+                var block = GetBlockAt(cell);
                 block.ResetReference();
                 this.updateDataGridBlocks();
             }
@@ -1132,15 +1132,15 @@ namespace BRANELOR.Cyrarex.Controls
             return IsReferenceCell(dataGrid.CurrentCell);
         }
 
-        internal bool IsReferenceCell(DataGridCellInfo e)
+        internal bool IsReferenceCell(DataGridCellInfo cell)
         {
-            if (Blocks != null && e.IsValid)
+            if (Blocks != null && cell.IsValid)
             {
-                var block = GetBlockAt(e);
+                var block = GetBlockAt(cell);
                 if (block != null)
                 {
-                    var index = e.Column.DisplayIndex + 1;
-                    var record = dataGrid.Items.IndexOf(e.Item);
+                    var index = cell.Column.DisplayIndex + 1;
+                    var record = dataGrid.Items.IndexOf(cell.Item);
 
                     if (block.IsReference(record, index))
                     {
@@ -1173,11 +1173,11 @@ namespace BRANELOR.Cyrarex.Controls
             return false;
         }
 
-        internal bool IsBlockCell(DataGridCellInfo e)
+        internal bool IsBlockCell(DataGridCellInfo cell)
         {
-            if (Blocks != null && e.IsValid)
+            if (Blocks != null && cell.IsValid)
             {
-                var block = GetBlockAt(e);
+                var block = GetBlockAt(cell);
 
                 if (block != null)
                 {
@@ -1227,12 +1227,12 @@ namespace BRANELOR.Cyrarex.Controls
         /// Returns the first block whose range contains the cell, using the table's 1-based column
         /// numbering, or null.
         /// </summary>
-        internal BlockDescriptor GetBlockAt(DataGridCellInfo e)
+        internal BlockDescriptor GetBlockAt(DataGridCellInfo cell)
         {
-            if (Blocks != null && e.IsValid)
+            if (Blocks != null && cell.IsValid)
             {
-                var column = e.Column.DisplayIndex + 1;
-                var record = dataGrid.Items.IndexOf(e.Item);
+                var column = cell.Column.DisplayIndex + 1;
+                var record = dataGrid.Items.IndexOf(cell.Item);
 
                 return Blocks.FirstOrDefault(block => block.ContainsCell(record, column));
             }
