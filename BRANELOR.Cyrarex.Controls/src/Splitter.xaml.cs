@@ -123,7 +123,7 @@ namespace BRANELOR.Cyrarex.Controls
             // to their title properties.
             if (e.Property.Name.Equals("ActualHeight"))
             {
-                this.ClearUpdateRightOrTopTitleBindings();
+                this.ClearUpdateTitleBindings();
                 this.SetUpdateTitleBindings();
             }
             // The base handler still runs for every property, including ActualHeight.
@@ -175,7 +175,7 @@ namespace BRANELOR.Cyrarex.Controls
             }
         }
 
-        private void ClearUpdateRightOrTopTitleBindings()
+        private void ClearUpdateTitleBindings()
         {
             TextBlock textBlockB = this.GetTemplateChild("PART_RTSelector") as TextBlock;
             if (textBlockB != null)

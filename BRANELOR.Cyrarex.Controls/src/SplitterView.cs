@@ -675,10 +675,10 @@ namespace BRANELOR.Cyrarex.Controls
                 {
                     Decorator _PrimaryPanel, _SecondaryPanel;
 
-                    _PrimaryPanel = this.GetTemplateChild(PART_SECONDARYPANEL) as Decorator;
-                    _SecondaryPanel = this.GetTemplateChild(PART_PRIMARYPANEL) as Decorator;
+                    _SecondaryPanel = this.GetTemplateChild(PART_SECONDARYPANEL) as Decorator;
+                    _PrimaryPanel = this.GetTemplateChild(PART_PRIMARYPANEL) as Decorator;
 
-                    if (_PrimaryPanel == null || _SecondaryPanel == null)
+                    if (_SecondaryPanel == null || _PrimaryPanel == null)
                     {
                         return;
                     }
@@ -687,18 +687,18 @@ namespace BRANELOR.Cyrarex.Controls
                     // have only one visual parent. Each panel is cleared before either is
                     // reassigned, otherwise attaching a child that is still parented elsewhere
                     // would fail.
-                    UIElement current = _PrimaryPanel.Child;
-                    UIElement newValue = _SecondaryPanel.Child;
+                    UIElement current = _SecondaryPanel.Child;
+                    UIElement newValue = _PrimaryPanel.Child;
 
                     // Title bindings follow each panel's content, so they are cleared before the
                     // move and rebuilt afterwards to point at the content's new panel.
                     this.UnbindSplitter();
 
-                    _SecondaryPanel.Child = null;
                     _PrimaryPanel.Child = null;
+                    _SecondaryPanel.Child = null;
 
-                    _PrimaryPanel.Child = newValue;
-                    _SecondaryPanel.Child = current;
+                    _SecondaryPanel.Child = newValue;
+                    _PrimaryPanel.Child = current;
 
                     this.CreateTemplateBindings();
                 }
@@ -811,11 +811,11 @@ namespace BRANELOR.Cyrarex.Controls
         /// </summary>
         private void CreateTemplateBindings()
         {
-            Decorator primaryPanel = GetTemplateChild(PART_SECONDARYPANEL) as Decorator;
-            Decorator secondaryPanel = GetTemplateChild(PART_PRIMARYPANEL) as Decorator;
+            Decorator secondaryPanel = GetTemplateChild(PART_SECONDARYPANEL) as Decorator;
+            Decorator primaryPanel = GetTemplateChild(PART_PRIMARYPANEL) as Decorator;
             Splitter splitter = this.GetTemplateChild(PART_SPLITTER) as Splitter;
 
-            if (primaryPanel != null && secondaryPanel != null && splitter != null)
+            if (secondaryPanel != null && primaryPanel != null && splitter != null)
             {
                 // Each title is bound to the ViewTitle attached property on the Content of the
                 // panel's child, so that child is expected to be a ContentControl whose content
@@ -824,17 +824,17 @@ namespace BRANELOR.Cyrarex.Controls
 
                 // Set the bindings to the Titlebar values
                 titleBinding.Path = new PropertyPath(ViewTitleProperty);
-                titleBinding.Source = (primaryPanel.Child as ContentControl).Content;
+                titleBinding.Source = (secondaryPanel.Child as ContentControl).Content;
                 BindingOperations.SetBinding(splitter, Splitter.RightOrTopTitleProperty, titleBinding);
                 // UnbindSplitter removes these handlers again. Each apply or swap pairs one
                 // removal with one addition, so the handlers do not accumulate.
-                primaryPanel.IsKeyboardFocusWithinChanged += new DependencyPropertyChangedEventHandler(OnFocusedPanelChanged);
+                secondaryPanel.IsKeyboardFocusWithinChanged += new DependencyPropertyChangedEventHandler(OnFocusedPanelChanged);
 
                 titleBinding = new Binding();
                 titleBinding.Path = new PropertyPath(ViewTitleProperty);
-                titleBinding.Source = (secondaryPanel.Child as ContentControl).Content;
+                titleBinding.Source = (primaryPanel.Child as ContentControl).Content;
                 BindingOperations.SetBinding(splitter, Splitter.LeftOrBottomTitleProperty, titleBinding);
-                secondaryPanel.IsKeyboardFocusWithinChanged += new DependencyPropertyChangedEventHandler(OnFocusedPanelChanged);
+                primaryPanel.IsKeyboardFocusWithinChanged += new DependencyPropertyChangedEventHandler(OnFocusedPanelChanged);
             }
 
             RowDefinition top = this.GetTemplateChild(PART_TOPROWDEFINTION) as RowDefinition;
@@ -887,16 +887,16 @@ namespace BRANELOR.Cyrarex.Controls
                 System.Windows.Data.BindingOperations.ClearAllBindings(splitter);
             }
 
-            Decorator topPanel = GetTemplateChild(PART_SECONDARYPANEL) as Decorator;
-            if (topPanel != null)
+            Decorator secondaryPanel = GetTemplateChild(PART_SECONDARYPANEL) as Decorator;
+            if (secondaryPanel != null)
             {
-                topPanel.IsKeyboardFocusWithinChanged -= new DependencyPropertyChangedEventHandler(OnFocusedPanelChanged);
+                secondaryPanel.IsKeyboardFocusWithinChanged -= new DependencyPropertyChangedEventHandler(OnFocusedPanelChanged);
             }
 
-            Decorator bottomPanel = GetTemplateChild(PART_PRIMARYPANEL) as Decorator;
-            if(bottomPanel != null)
+            Decorator primaryPanel = GetTemplateChild(PART_PRIMARYPANEL) as Decorator;
+            if(primaryPanel != null)
             {
-                bottomPanel.IsKeyboardFocusWithinChanged -= new DependencyPropertyChangedEventHandler(OnFocusedPanelChanged);
+                primaryPanel.IsKeyboardFocusWithinChanged -= new DependencyPropertyChangedEventHandler(OnFocusedPanelChanged);
             }
 
             RowDefinition row1 = this.GetTemplateChild(PART_TOPROWDEFINTION) as RowDefinition;
