@@ -30,7 +30,7 @@ namespace BRANELOR.Cyrarex.Controls
             this.removedSets = new HashSet<PlotDataSet>();
             // Colours are matched to sets by position. A set with no matching colour gets null,
             // for example when there are 3 sets and 2 colours.
-            this.sets = new ObservableCollection<PlotDataSet>(dataSets.Select((e, x) => new PlotDataSet(e, setColours.ElementAtOrDefault(x))));
+            this.sets = new ObservableCollection<PlotDataSet>(dataSets.Select((dataSet, index) => new PlotDataSet(dataSet, setColours.ElementAtOrDefault(index))));
             this.DataContext = this;
         }
 

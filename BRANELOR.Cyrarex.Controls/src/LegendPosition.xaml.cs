@@ -50,12 +50,12 @@ namespace BRANELOR.Cyrarex.Controls
 			Point mousePosition = Mouse.GetPosition(owner);
 			// Mouse.GetPosition is relative to the main window; converting to screen coordinates
 			// is needed because Top and Left are screen positions.
-			Point mousePositionInWindowCoords = owner.PointToScreen(mousePosition);
+			Point mousePositionOnScreen = owner.PointToScreen(mousePosition);
 			legendPos.Owner = owner;
 			// Offset by 16 so the popup opens just up and left of the pointer, leaving the cursor
 			// inside it.
-			legendPos.Top = mousePositionInWindowCoords.Y + -16;
-			legendPos.Left = mousePositionInWindowCoords.X + -16;
+			legendPos.Top = mousePositionOnScreen.Y + -16;
+			legendPos.Left = mousePositionOnScreen.X + -16;
 			legendPos.GraphLegend = currentGraphLegend;
 			// Blocks until one of the close paths runs: a button click, a click outside the
 			// window, or Escape.
@@ -95,9 +95,9 @@ namespace BRANELOR.Cyrarex.Controls
             Mouse.Capture(this, CaptureMode.SubTree);
         }
 
-        void LegendPosition_KeyDown(object o, KeyEventArgs k)
+        void LegendPosition_KeyDown(object sender, KeyEventArgs e)
         {
-            if (k.Key == Key.Escape)
+            if (e.Key == Key.Escape)
             {
                 this.Close();
             }

@@ -29,22 +29,22 @@ namespace BRANELOR.Cyrarex.Controls
         /// arrays.
         /// </summary>
         public static readonly DependencyProperty FirstRowProperty =
-            DependencyProperty.Register("FirstRow", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, FirstRow_Changed));
+            DependencyProperty.Register("FirstRow", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, Input_Changed));
 
         public static readonly DependencyProperty LastRowProperty =
-            DependencyProperty.Register("LastRow", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, FirstRow_Changed));
+            DependencyProperty.Register("LastRow", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, Input_Changed));
 
         public static readonly DependencyProperty RowIncrementProperty =
-            DependencyProperty.Register("RowIncrement", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, FirstRow_Changed));
+            DependencyProperty.Register("RowIncrement", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, Input_Changed));
 
         public static readonly DependencyProperty FirstColumnProperty =
-            DependencyProperty.Register("FirstColumn", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, FirstRow_Changed));
+            DependencyProperty.Register("FirstColumn", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, Input_Changed));
 
         public static readonly DependencyProperty LastColumnProperty =
-            DependencyProperty.Register("LastColumn", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, FirstRow_Changed));
+            DependencyProperty.Register("LastColumn", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, Input_Changed));
 
         public static readonly DependencyProperty ColumnIncrementProperty =
-            DependencyProperty.Register("ColumnIncrement", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, FirstRow_Changed));
+            DependencyProperty.Register("ColumnIncrement", typeof(double), typeof(ResizeDialog), new FrameworkPropertyMetadata(1d, Input_Changed));
 
         public static readonly DependencyProperty IsValidProperty =
             DependencyProperty.Register("IsValid", typeof(bool), typeof(ResizeDialog), new FrameworkPropertyMetadata(false));
@@ -88,7 +88,7 @@ namespace BRANELOR.Cyrarex.Controls
             }
         }
 
-        private void CalculateRows(double[] value)
+        private void SetRows(double[] value)
         {
             rows = value;
         }
@@ -101,7 +101,7 @@ namespace BRANELOR.Cyrarex.Controls
             }
         }
 
-        private void CalculateColumns(double[] value)
+        private void SetColumns(double[] value)
         {
             columns = value;
         }
@@ -185,9 +185,9 @@ namespace BRANELOR.Cyrarex.Controls
             Close();
         }
 
-        private static void FirstRow_Changed(DependencyObject e, DependencyPropertyChangedEventArgs args)
+        private static void Input_Changed(DependencyObject d, DependencyPropertyChangedEventArgs args)
         {
-            ResizeDialog rd = e as ResizeDialog;
+            ResizeDialog rd = d as ResizeDialog;
             if(rd != null)
                 rd.CalculateArrays();
         }
@@ -204,8 +204,8 @@ namespace BRANELOR.Cyrarex.Controls
         {
             // Both arrays are cleared first, so an invalid input leaves its array null instead of
             // holding stale values.
-            CalculateColumns(null);
-            CalculateRows(null);
+            SetColumns(null);
+            SetRows(null);
 
             HashSet<double> collection = new HashSet<double>();
             
@@ -220,7 +220,7 @@ namespace BRANELOR.Cyrarex.Controls
                     columnValue += (decimal)ColumnIncrement;
                     collection.Add((double)columnValue);
                 }
-                CalculateColumns(collection.ToArray());
+                SetColumns(collection.ToArray());
             }
 
             // The same set is reused for rows, so it must be emptied first.
@@ -235,7 +235,7 @@ namespace BRANELOR.Cyrarex.Controls
                     rowValue += (decimal)RowIncrement;
                     collection.Add((double)rowValue);
                 }
-                CalculateRows(collection.ToArray());
+                SetRows(collection.ToArray());
             }
 
             IsValid = (Rows != null && Columns != null);
