@@ -18,7 +18,7 @@ namespace BRANELOR.Cyrarex.Controls
         {
             ExistingColumn,
             NewColumn,
-            ExitingRow,
+            ExistingRow,
             NewRow
         }
 
@@ -64,7 +64,7 @@ namespace BRANELOR.Cyrarex.Controls
                     this.Title = "Add New Column";
                     this.Label = "New column parameter value:";
                     break;
-                case NamingTargets.ExitingRow:
+                case NamingTargets.ExistingRow:
                     this.Icon = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/Icons/Icon_generic_edit_16.png"));
                     this.Title = "Rename Row";
                     this.Label = "New row parameter value:";

@@ -56,7 +56,7 @@ namespace BRANELOR.Cyrarex.Controls
             // used with no offset. If the value does not parse as a number, no dialog is shown.
             if (BRANELORDoubleParser.TryParse(m_Diagram.Data.Rows[m_Diagram.GetRowIndex()][0].ToString(), out newRowCaption))
             {
-                RenameDialog dlg = new RenameDialog(newRowCaption, RenameDialog.NamingTargets.ExitingRow)
+                RenameDialog dlg = new RenameDialog(newRowCaption, RenameDialog.NamingTargets.ExistingRow)
                 {
                     Owner = Application.Current.MainWindow
                 };
