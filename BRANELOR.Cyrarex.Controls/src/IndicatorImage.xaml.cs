@@ -40,7 +40,7 @@ namespace BRANELOR.Cyrarex.Controls
 			{
 				// Either source change recomputes the image from the current Value, so the two
 				// sources may be set in any order, before or after Value.
-				ctl.StateImage.Source = (bool)ctl.Value ? ctl.OnSource : ctl.OffSource;
+				ctl.StateImage.Source = ctl.Value ? ctl.OnSource : ctl.OffSource;
 			}
 		}
 		public static readonly DependencyProperty OffSourceProperty = DependencyProperty.Register(ResourceNames.IndicatorOffSource, typeof(System.Windows.Media.ImageSource), typeof(IndicatorImage), new FrameworkPropertyMetadata(new PropertyChangedCallback(OffSourcePropertyChanged)));
@@ -57,7 +57,7 @@ namespace BRANELOR.Cyrarex.Controls
 			IndicatorImage ctl = d as IndicatorImage;
 			if (ctl != null)
 			{
-				ctl.StateImage.Source = (bool)ctl.Value ? ctl.OnSource : ctl.OffSource;
+				ctl.StateImage.Source = ctl.Value ? ctl.OnSource : ctl.OffSource;
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace BRANELOR.Cyrarex.Controls
 			if (ctl != null)
 			{
 				// A null tooltip for the active state leaves the control with no tooltip at all.
-				ctl.ToolTip = (bool)ctl.Value ? ctl.OnToolTip : ctl.OffToolTip;
+				ctl.ToolTip = ctl.Value ? ctl.OnToolTip : ctl.OffToolTip;
 			}
 		}
 		public static readonly DependencyProperty OffToolTipProperty = DependencyProperty.Register(ResourceNames.IndicatorOffToolTip, typeof(string), typeof(IndicatorImage), new FrameworkPropertyMetadata(new PropertyChangedCallback(OffToolTipPropertyChanged)));
@@ -98,7 +98,7 @@ namespace BRANELOR.Cyrarex.Controls
 			IndicatorImage ctl = d as IndicatorImage;
 			if (ctl != null)
 			{
-				ctl.ToolTip = (bool)ctl.Value ? ctl.OnToolTip : ctl.OffToolTip;
+				ctl.ToolTip = ctl.Value ? ctl.OnToolTip : ctl.OffToolTip;
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace BRANELOR.Cyrarex.Controls
 		/// shown. Two-way by default, so a binding writes user changes back to its source without
 		/// Mode being given.
 		/// </summary>
-		public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(ResourceNames.IndicatorValue, typeof(bool), typeof(IndicatorImage), new FrameworkPropertyMetadata((bool)false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, new PropertyChangedCallback(OnValuePropertyChanged)));
+		public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(ResourceNames.IndicatorValue, typeof(bool), typeof(IndicatorImage), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, new PropertyChangedCallback(OnValuePropertyChanged)));
 		/// <summary>
 		/// Get/Set The Value of the IndicatorIamge. A True value means that the indicator is ON
 		/// and a false value means that it is OFF
@@ -128,8 +128,8 @@ namespace BRANELOR.Cyrarex.Controls
 			if (ctl != null)
 			{
 				// Image and tooltip are updated together so they always describe the same state.
-				ctl.StateImage.Source = (bool)ctl.Value ? ctl.OnSource : ctl.OffSource;
-				ctl.ToolTip = (bool)ctl.Value ? ctl.OnToolTip : ctl.OffToolTip;
+				ctl.StateImage.Source = ctl.Value ? ctl.OnSource : ctl.OffSource;
+				ctl.ToolTip = ctl.Value ? ctl.OnToolTip : ctl.OffToolTip;
 			}
 		}
 	}

@@ -1311,7 +1311,7 @@ namespace BRANELOR.Cyrarex.Controls
                text = text + " (" + x.Units + ")";
             }
 
-            _cartesianPlot.Children.Add((IPlotterElement)new HorizontalTitleEditor(this) { Content = text });
+            _cartesianPlot.Children.Add(new HorizontalTitleEditor(this) { Content = text });
          }
 
          firstRun = true;
@@ -1333,7 +1333,7 @@ namespace BRANELOR.Cyrarex.Controls
                text = text + " (" + y.Units + ")";
             }
 
-            _cartesianPlot.Children.Add((IPlotterElement)new VerticalTitleEditor(this) { Content = text });
+            _cartesianPlot.Children.Add(new VerticalTitleEditor(this) { Content = text });
          }
       }
       #endregion

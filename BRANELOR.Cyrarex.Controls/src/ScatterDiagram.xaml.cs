@@ -1310,7 +1310,7 @@ namespace BRANELOR.Cyrarex.Controls
                                 }
 
                                 var column = dataGrid.Columns[x + columnStartIndex];
-                                if ((r as DataRow) is not { } dataRow)
+                                if (r is not { } dataRow)
                                 {
                                     continue;
                                 }
@@ -1496,10 +1496,10 @@ namespace BRANELOR.Cyrarex.Controls
             var fromColorPercent = 1 - toColorPercent;
 
             Color c = default(Color);
-            c.ScA = (float)((float)fromColor.ScA * fromColorPercent + (float)toColor.ScA * toColorPercent);
-            c.ScR = (float)((float)fromColor.ScR * fromColorPercent + (float)toColor.ScR * toColorPercent);
-            c.ScG = (float)((float)fromColor.ScG * fromColorPercent + (float)toColor.ScG * toColorPercent);
-            c.ScB = (float)((float)fromColor.ScB * fromColorPercent + (float)toColor.ScB * toColorPercent);
+            c.ScA = (float)(fromColor.ScA * fromColorPercent + toColor.ScA * toColorPercent);
+            c.ScR = (float)(fromColor.ScR * fromColorPercent + toColor.ScR * toColorPercent);
+            c.ScG = (float)(fromColor.ScG * fromColorPercent + toColor.ScG * toColorPercent);
+            c.ScB = (float)(fromColor.ScB * fromColorPercent + toColor.ScB * toColorPercent);
 
             return new SolidColorBrush(c);
         }
