@@ -92,13 +92,12 @@ namespace BRANELOR.Cyrarex.Controls
 
         public Graph(Graph other, bool makeScalingDirect)
         {
-            var doMakeScalingDirect = makeScalingDirect;
             this.Legend = other.Legend;
             this.ShowMajorGridLines = other.ShowMajorGridLines;
             this.ShowMinorGridLines = other.ShowMinorGridLines;
             this.Show3D = other.Show3D;
             this.Axes = new Axes(other.Axes);
-            this.Set = other.Set.Select(e => new Set(e, doMakeScalingDirect)).ToArray();
+            this.Set = other.Set.Select(e => new Set(e, makeScalingDirect)).ToArray();
         }
 
         public Graph()

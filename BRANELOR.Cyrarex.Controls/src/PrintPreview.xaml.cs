@@ -40,8 +40,7 @@ namespace BRANELOR.Cyrarex.Controls
         /// </summary>
         public void LoadDocumentViewer(XpsDocument xpsPackage)
         {
-            System.Windows.Documents.FixedDocumentSequence fds = xpsPackage.GetFixedDocumentSequence();
-            this.DocumentViewer.Document = fds;
+            this.DocumentViewer.Document = xpsPackage.GetFixedDocumentSequence();
         }
 
         

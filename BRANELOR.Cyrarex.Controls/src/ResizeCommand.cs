@@ -77,9 +77,7 @@ namespace BRANELOR.Cyrarex.Controls
             ResizeDialog dlg = new ResizeDialog(firstRow, lastRow, rowDelta, firstCol, lastCol, colDelta)
                 { Owner = Application.Current.MainWindow };
 
-            bool? executeResult = dlg.ShowDialog();
-
-            if (executeResult == true)
+            if (dlg.ShowDialog() == true)
             {
                 // Resampling clears the existing data, so it needs a second confirmation after the
                 // dialog.
