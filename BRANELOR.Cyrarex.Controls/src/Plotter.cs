@@ -2658,7 +2658,7 @@ namespace BRANELOR.Cyrarex.Controls
          {
             foreach (Set set in CurrentPlot.Graph.Set)
             {
-               // bug 21278, for some reason the graph technically has two separate sets. At least one of them is not a "Static Analysis"
+               // For some reason the graph technically has two separate sets. At least one of them is not a "Static Analysis"
                // and is added to the surfaceplots. We should find a way to ID them correctly so the Cyrarex data should treat them
                // properly from the start, but for now we'll handle both possibilities here.
                var currentPlotSeries = _lightningChart.View3D.PointLineSeries3D.FirstOrDefault(lineSeries => MatchesGuidForSurface(lineSeries, set.SetID) || lineSeries.Title.Text == set.Name);
