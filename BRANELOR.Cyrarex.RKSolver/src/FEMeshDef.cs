@@ -89,7 +89,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             ModelDesc.ResolveSetDefinitions();
         }
 
-        private void GenerateNodeLabels(IModelDescription a)
+        private void GenerateNodeLabels(IModelDescription modelDesc)
         {
             // Only the first matching keyword storage is read, so lines under any later storage
             // with the same keywords are not processed.
@@ -145,7 +145,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     //now add the combo
                     if (labeldef != null && number != -1)
                     {
-                        a.AddNodeLabel(labeldef, number);
+                        modelDesc.AddNodeLabel(labeldef, number);
                     }
                 }
                 else if (elemlist_flag)
@@ -174,7 +174,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     //now add the combo
                     if (labeldef != null && number != -1)
                     {
-                        a.AddElementLabel(labeldef, number);
+                        modelDesc.AddElementLabel(labeldef, number);
                     }
                 }
 
@@ -184,7 +184,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             }
         }
 
-        private void GenerateNodeNodes(IModelDescription a)
+        private void GenerateNodeNodes(IModelDescription modelDesc)
         {
             // A line containing a NODE entry defines a single node. Any other line is read as a
             // generated range from N1 to N2.
@@ -227,9 +227,9 @@ namespace BRANELOR.Cyrarex.RKSolver
                         {
                             number = entry_node.EvaluatedValueAsInt.Value;
                         }
-                        else if (a.IsNodeLabel(entry_node.EvaluatedValue)) //it cannot be an int value, check whether it is a labeldef
+                        else if (modelDesc.IsNodeLabel(entry_node.EvaluatedValue)) //it cannot be an int value, check whether it is a labeldef
                         {
-                            number = a.GetNodeFromLabel(entry_node.EvaluatedValue);
+                            number = modelDesc.GetNodeFromLabel(entry_node.EvaluatedValue);
                         }
                     }
 
@@ -269,7 +269,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     if (parse_success)
                     {
                         // The final argument is always 0 for nodes coming from this keyword.
-                        a.AddNodeDirect(number, x, y, z, 0);
+                        modelDesc.AddNodeDirect(number, x, y, z, 0);
                     }
                 }
                 else
@@ -287,9 +287,9 @@ namespace BRANELOR.Cyrarex.RKSolver
                         {
                             start = entry_start.EvaluatedValueAsInt.Value;
                         }
-                        else if (a.IsNodeLabel(entry_start.EvaluatedValue))
+                        else if (modelDesc.IsNodeLabel(entry_start.EvaluatedValue))
                         {
-                            start = a.GetNodeFromLabel(entry_start.EvaluatedValue);
+                            start = modelDesc.GetNodeFromLabel(entry_start.EvaluatedValue);
                         }
                     }
                     if (start == -1) parse_success = false;
@@ -301,9 +301,9 @@ namespace BRANELOR.Cyrarex.RKSolver
                         {
                             end = entry_end.EvaluatedValueAsInt.Value;
                         }
-                        else if (a.IsNodeLabel(entry_end.EvaluatedValue))
+                        else if (modelDesc.IsNodeLabel(entry_end.EvaluatedValue))
                         {
-                            end = a.GetNodeFromLabel(entry_end.EvaluatedValue);
+                            end = modelDesc.GetNodeFromLabel(entry_end.EvaluatedValue);
                         }
                     }
                     if (end == -1) parse_success = false;
@@ -319,7 +319,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 
                     // The range is added only when both ends resolved, either as integers or as
                     // known node labels.
-                    if (parse_success) a.AddNodesGenerate(start, end, increment);
+                    if (parse_success) modelDesc.AddNodesGenerate(start, end, increment);
                 }
 
                 //clear for next line
@@ -331,7 +331,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// Auxiliary nodes accept only an integer node number here. Labels are not resolved, so a
         /// labelled auxiliary node is dropped.
         /// </summary>
-        private void GenerateNodeAUXNs(IModelDescription a)
+        private void GenerateNodeAUXNs(IModelDescription modelDesc)
         {
             KeywordStorage node_storage = keyStore.FindFirstKeywordStorage("AUXN", "NODE");
             if (node_storage == null) return;
@@ -395,7 +395,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 
                 // An auxiliary node needs its number and X. Y and Z are optional, as for ordinary
                 // nodes.
-                if (parse_success) a.AddNodeAuxDirect(node, x, y, z);
+                if (parse_success) modelDesc.AddNodeAuxDirect(node, x, y, z);
 
                 //clear for next line
                 dict_entry.Clear();
@@ -406,7 +406,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// Each equivalence line needs both nodes, given as integers or known labels. If either is
         /// missing, the pair is not added.
         /// </summary>
-        private void GenerateNodeEQUIVs(IModelDescription a)
+        private void GenerateNodeEQUIVs(IModelDescription modelDesc)
         {
             KeywordStorage node_storage = keyStore.FindFirstKeywordStorage("EQUIV", "NODE");
             if (node_storage == null) return;
@@ -438,9 +438,9 @@ namespace BRANELOR.Cyrarex.RKSolver
                     {
                         nnode1 = entry_nnode1.EvaluatedValueAsInt.Value;
                     }
-                    else if (a.IsNodeLabel(entry_nnode1.EvaluatedValue))
+                    else if (modelDesc.IsNodeLabel(entry_nnode1.EvaluatedValue))
                     {
-                        nnode1 = a.GetNodeFromLabel(entry_nnode1.EvaluatedValue);
+                        nnode1 = modelDesc.GetNodeFromLabel(entry_nnode1.EvaluatedValue);
                     }
                 }
                 if (nnode1 == -1) parse_success = false;
@@ -453,21 +453,21 @@ namespace BRANELOR.Cyrarex.RKSolver
                     {
                         nnode2 = entry_nnode2.EvaluatedValueAsInt.Value;
                     }
-                    else if (a.IsNodeLabel(entry_nnode2.EvaluatedValue))
+                    else if (modelDesc.IsNodeLabel(entry_nnode2.EvaluatedValue))
                     {
-                        nnode2 = a.GetNodeFromLabel(entry_nnode2.EvaluatedValue);
+                        nnode2 = modelDesc.GetNodeFromLabel(entry_nnode2.EvaluatedValue);
                     }
                 }
                 if (nnode2 == -1) parse_success = false;
                 
-                if (parse_success) a.AddNodeEquivalent(nnode1, nnode2);
+                if (parse_success) modelDesc.AddNodeEquivalent(nnode1, nnode2);
 
                 //clear for next line
                 dict_entry.Clear();
             }
         }
 
-        private void GenerateElementElems(IModelDescription a)
+        private void GenerateElementElems(IModelDescription modelDesc)
         {
             // Elements are looked up under the same NODE qualifier as the node keywords.
             KeywordStorage elem_storage = keyStore.FindFirstKeywordStorage("ELEM", "NODE");
@@ -523,9 +523,9 @@ namespace BRANELOR.Cyrarex.RKSolver
                             N1 = entry_N1.EvaluatedValueAsInt.Value;
 
                         }
-                        else if (a.IsNodeLabel(entry_N1.EvaluatedValue))
+                        else if (modelDesc.IsNodeLabel(entry_N1.EvaluatedValue))
                         {
-                            N1 = a.GetNodeFromLabel(entry_N1.EvaluatedValue);
+                            N1 = modelDesc.GetNodeFromLabel(entry_N1.EvaluatedValue);
                         }
                     }
                     //if N1 is not valid, then fail
@@ -539,9 +539,9 @@ namespace BRANELOR.Cyrarex.RKSolver
                             N2 = entry_N2.EvaluatedValueAsInt.Value;
 
                         }
-                        else if (a.IsNodeLabel(entry_N2.EvaluatedValue))
+                        else if (modelDesc.IsNodeLabel(entry_N2.EvaluatedValue))
                         {
-                            N2 = a.GetNodeFromLabel(entry_N2.EvaluatedValue);
+                            N2 = modelDesc.GetNodeFromLabel(entry_N2.EvaluatedValue);
                         }
                     }
                     //if N2 is not valid, then fail
@@ -550,7 +550,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     //now add the combo
                     if (parse_success)
                     {
-                        a.AddElementDirect(number, N1, N2);
+                        modelDesc.AddElementDirect(number, N1, N2);
                     }
                 }
                 else
@@ -597,7 +597,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                         // With start 1, end 9 and ISKIP 2, the range would cover 1, 3, 5, 7 and 9
                         // if the generator steps by ISKIP. A null increment leaves the step to
                         // AddElementsGenerate.
-                        a.AddElementsGenerate(start, end, increment);
+                        modelDesc.AddElementsGenerate(start, end, increment);
                     }
                 }
 
@@ -610,7 +610,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// Auxiliary elements read their end nodes from NNODE1 and NNODE2 as integers only, so
         /// labels are not accepted.
         /// </summary>
-        private void GenerateElementAUXEs(IModelDescription a)
+        private void GenerateElementAUXEs(IModelDescription modelDesc)
         {
             KeywordStorage elem_storage = keyStore.FindFirstKeywordStorage("AUXE", "NODE");
             if (elem_storage == null) return;
@@ -675,7 +675,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                 //now add the combo
                 if (parse_success)
                 {
-                    a.AddElementAuxDirect(number, N1, N2);
+                    modelDesc.AddElementAuxDirect(number, N1, N2);
                 }
 
                 //clear for next line
@@ -687,7 +687,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// Each ENODES line gives up to four node numbers for a panel. Values that are absent or
         /// not integers are passed on as -1.
         /// </summary>
-        private void GenerateMergeNodes(IModelDescription a)
+        private void GenerateMergeNodes(IModelDescription modelDesc)
         {
             KeywordStorage elem_storage = keyStore.FindFirstKeywordStorage("ENODES", "NODE");
             if (elem_storage == null) return;
@@ -763,10 +763,10 @@ namespace BRANELOR.Cyrarex.RKSolver
                 {
                     // A panel has three corners; a fourth node gives a second panel on the
                     // other half of the quadrilateral. Missing corners reach AddPanel as -1.
-                    a.AddPanel(++panelNumber, N1, N2, N3);
+                    modelDesc.AddPanel(++panelNumber, N1, N2, N3);
                     if (N4 != -1)
                     {
-                        a.AddPanel(++panelNumber, N1, N3, N4);
+                        modelDesc.AddPanel(++panelNumber, N1, N3, N4);
                     }
                 }
 
@@ -775,7 +775,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             }
         }
 
-        private void GenerateElementPropertyAssignment(IModelDescription a)
+        private void GenerateElementPropertyAssignment(IModelDescription modelDesc)
         {
             KeywordStorage elem_storage = keyStore.FindFirstKeywordStorage("AUXB", "NODE");
             if (elem_storage == null) return;
@@ -824,7 +824,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                             // a time, and the rest of the list is still assigned.
                             if (name.EvaluatedValueAsInt.HasValue)
                             {
-                                a.AddOrUpdateAuxiliaryPanelBody(blockname, originalname, name.EvaluatedValueAsInt.Value);
+                                modelDesc.AddOrUpdateAuxiliaryPanelBody(blockname, originalname, name.EvaluatedValueAsInt.Value);
                             }
                         }
                     }
@@ -879,11 +879,11 @@ namespace BRANELOR.Cyrarex.RKSolver
                         // argument, instead of passing a default value.
                         if (!userinstance.HasValue)
                         {
-                            a.AddOrUpdateAuxiliaryPanelBody(blockname, originalname, name, url);
+                            modelDesc.AddOrUpdateAuxiliaryPanelBody(blockname, originalname, name, url);
                         }
                         else
                         {
-                            a.AddOrUpdateAuxiliaryPanelBody(blockname, originalname, name, url, userinstance.Value);
+                            modelDesc.AddOrUpdateAuxiliaryPanelBody(blockname, originalname, name, url, userinstance.Value);
                         }
                         
                     }

@@ -90,17 +90,17 @@ namespace BRANELOR.Cyrarex.RKSolver
         }
         #endregion
 
-        private void InitLineDefs(KeywordFileStorage a)
+        private void InitLineDefs(KeywordFileStorage fileStore)
         {
             KeywordStorage lineDefs, matDefT, matDefM, projectD;
 
             // All four blocks are looked up before any parsing. Project definitions are parsed
             // before line definitions because ApplyProjectMaterials, run at the end of
             // ParseLineDefs, reads materialList.
-            lineDefs = a.FindFirstKeywordStorage("*LINE_DEF", "*ENDLINE_DEF");
-            matDefT = a.FindFirstKeywordStorage("*MATERIAL_DEF", "*ENDLINE_DEF");
-            matDefM = a.FindFirstKeywordStorage("*MATERIAL_DEF_MANS", "*ENDLINE_DEF");
-            projectD = a.FindFirstKeywordStorage("*PROJECT_DEF", "*ENDLINE_DEF");
+            lineDefs = fileStore.FindFirstKeywordStorage("*LINE_DEF", "*ENDLINE_DEF");
+            matDefT = fileStore.FindFirstKeywordStorage("*MATERIAL_DEF", "*ENDLINE_DEF");
+            matDefM = fileStore.FindFirstKeywordStorage("*MATERIAL_DEF_MANS", "*ENDLINE_DEF");
+            projectD = fileStore.FindFirstKeywordStorage("*PROJECT_DEF", "*ENDLINE_DEF");
 
             // Without a *LINE_DEF block nothing is parsed at all, including project and material
             // blocks, so materialList stays empty.
@@ -252,11 +252,11 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <param name="kList">The keyword storage over the material definitions.</param>
         private void ParseMaterialDefs(KeywordStorage kList)
         {
-            List<KeywordLineStorage> a = kList.GetMatchedLineList();
+            List<KeywordLineStorage> lines = kList.GetMatchedLineList();
             Dictionary<string, string> tuple = new Dictionary<string, string>();
             string lineName = null, connectedLine = null;
 
-            foreach (KeywordLineStorage line in a)
+            foreach (KeywordLineStorage line in lines)
             {
                 foreach (KeywordEntryStorage entry in line.Content)
                 {
@@ -339,11 +339,11 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <param name="kList">The keyword storage over the material definitions.</param>
         private void ParseMaterialDefsMans(KeywordStorage kList)
         {
-            List<KeywordLineStorage> a = kList.GetMatchedLineList();
+            List<KeywordLineStorage> lines = kList.GetMatchedLineList();
             Dictionary<string, string> tuple = new Dictionary<string, string>();
             string lineName = null;
 
-            foreach (KeywordLineStorage line in a)
+            foreach (KeywordLineStorage line in lines)
             {
                 foreach (KeywordEntryStorage entry in line.Content)
                 {
@@ -394,7 +394,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <param name="kList">The keyword storage over the line definitions.</param>
         private void ParseLineDefs(KeywordStorage kList)
         {
-            List<KeywordLineStorage> a = kList.GetMatchedLineList();
+            List<KeywordLineStorage> lines = kList.GetMatchedLineList();
             string linedef = null;
             double NRMAG = 0.0;
             double? NRYAW = null, NRPIT = null;
@@ -402,7 +402,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             Dictionary<string, KeywordEntryStorage> tuple = new Dictionary<string, KeywordEntryStorage>();
             List<string> materialIds = new List<string>();
 
-            foreach (KeywordLineStorage line in a)
+            foreach (KeywordLineStorage line in lines)
             {
                 foreach (KeywordEntryStorage entry in line.Content)
                 {
