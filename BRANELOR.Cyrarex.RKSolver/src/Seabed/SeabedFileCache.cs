@@ -29,9 +29,9 @@ namespace BRANELOR.Cyrarex.RKSolver.Seabed
                 return this._file;
             }
 
-            public void SetFile(SeabedFile a)
+            public void SetFile(SeabedFile file)
             {
-                this._file = a;
+                this._file = file;
             }
 
             public DateTime GetLastWriteTime()
@@ -39,9 +39,9 @@ namespace BRANELOR.Cyrarex.RKSolver.Seabed
                 return this._lastWriteTime;
             }
 
-            public void SetLastWriteTime(DateTime a)
+            public void SetLastWriteTime(DateTime lastWriteTime)
             {
-                this._lastWriteTime = a;
+                this._lastWriteTime = lastWriteTime;
             }
 
             public DateTime GetLastAccessTime()
@@ -49,9 +49,9 @@ namespace BRANELOR.Cyrarex.RKSolver.Seabed
                 return this._lastAccessTime;
             }
 
-            public void SetLastAccessTime(DateTime a)
+            public void SetLastAccessTime(DateTime lastAccessTime)
             {
-                this._lastAccessTime = a;
+                this._lastAccessTime = lastAccessTime;
             }
         }
 
@@ -77,36 +77,36 @@ namespace BRANELOR.Cyrarex.RKSolver.Seabed
             {
                 // Full path is the key, so relative and absolute spellings of the same file share
                 // one entry.
-                string text = Path.GetFullPath(path);
-                if (!File.Exists(text))
+                string fullPath = Path.GetFullPath(path);
+                if (!File.Exists(fullPath))
                 {
                     // A file that has vanished from disk is dropped from the cache so a stale copy
                     // is never returned.
-                    if (SeabedFileCache._cache.ContainsKey(text))
+                    if (SeabedFileCache._cache.ContainsKey(fullPath))
                     {
-                        SeabedFileCache._cache.Remove(text);
+                        SeabedFileCache._cache.Remove(fullPath);
                     }
                     return null;
                 }
-                DateTime lastWriteTime = File.GetLastWriteTime(text);
-                if (!SeabedFileCache._cache.ContainsKey(text))
+                DateTime lastWriteTime = File.GetLastWriteTime(fullPath);
+                if (!SeabedFileCache._cache.ContainsKey(fullPath))
                 {
-                    SeabedFileCache.AddEntry(text, lastWriteTime);
+                    SeabedFileCache.AddEntry(fullPath, lastWriteTime);
                 }
                 else
                 {
                     // Only a strictly newer write time triggers a reload; the existing SeabedFile
                     // object is reloaded in place, so callers holding it see the new data.
-                    if (SeabedFileCache._cache[text].GetLastWriteTime() < lastWriteTime)
+                    if (SeabedFileCache._cache[fullPath].GetLastWriteTime() < lastWriteTime)
                     {
-                        SeabedFileCache._cache[text].GetFile().Load(text);
-                        SeabedFileCache._cache[text].SetLastWriteTime(lastWriteTime);
+                        SeabedFileCache._cache[fullPath].GetFile().Load(fullPath);
+                        SeabedFileCache._cache[fullPath].SetLastWriteTime(lastWriteTime);
                     }
                 }
                 // Access time drives eviction, so it is refreshed on every successful lookup, hit
                 // or miss.
-                SeabedFileCache._cache[text].SetLastAccessTime(DateTime.Now);
-                result = SeabedFileCache._cache[text].GetFile();
+                SeabedFileCache._cache[fullPath].SetLastAccessTime(DateTime.Now);
+                result = SeabedFileCache._cache[fullPath].GetFile();
             }
             catch
             {
@@ -119,29 +119,29 @@ namespace BRANELOR.Cyrarex.RKSolver.Seabed
         /// Creates and stores an entry for a path known not to be cached, evicting first so the
         /// count never exceeds the maximum.
         /// </summary>
-        private static void AddEntry(string a, DateTime b)
+        private static void AddEntry(string fullPath, DateTime lastWriteTime)
         {
             if (SeabedFileCache._cache.Count >= _maxCacheSize)
             {
                 SeabedFileCache.RemoveOldestEntry();
             }
             SeabedFile stacksAtSeabedFile = null;
-            string extension = Path.GetExtension(a);
+            string extension = Path.GetExtension(fullPath);
             // Extension match is case-insensitive and accepts either database extension; anything
             // else is read as a plain seabed file.
             if (string.Equals(extension, "." + QAFile.dbStringExtenstion, StringComparison.OrdinalIgnoreCase) || string.Equals(extension, "." + QAFile.dbStringExtenstion64, StringComparison.OrdinalIgnoreCase))
             {
-                stacksAtSeabedFile = new DBSeabedFile(a);
+                stacksAtSeabedFile = new DBSeabedFile(fullPath);
             }
             else
             {
-                stacksAtSeabedFile = new SeabedFile(a);
+                stacksAtSeabedFile = new SeabedFile(fullPath);
             }
             SeabedFileCache.CacheEntry entry = new SeabedFileCache.CacheEntry();
             entry.SetFile(stacksAtSeabedFile);
-            entry.SetLastWriteTime(b);
+            entry.SetLastWriteTime(lastWriteTime);
             entry.SetLastAccessTime(DateTime.Now);
-            SeabedFileCache._cache.Add(a, entry);
+            SeabedFileCache._cache.Add(fullPath, entry);
         }
 
         /// <summary>
@@ -151,22 +151,22 @@ namespace BRANELOR.Cyrarex.RKSolver.Seabed
         private static void RemoveOldestEntry()
         {
             string key = null;
-            DateTime t = DateTime.Now;
-            bool flag = true;
+            DateTime oldestAccessTime = DateTime.Now;
+            bool isFirst = true;
             foreach (KeyValuePair<string, SeabedFileCache.CacheEntry> current in SeabedFileCache._cache)
             {
-                if (flag)
+                if (isFirst)
                 {
                     key = current.Key;
-                    t = current.Value.GetLastAccessTime();
-                    flag = false;
+                    oldestAccessTime = current.Value.GetLastAccessTime();
+                    isFirst = false;
                 }
                 else
                 {
-                    if (current.Value.GetLastAccessTime() < t)
+                    if (current.Value.GetLastAccessTime() < oldestAccessTime)
                     {
                         key = current.Key;
-                        t = current.Value.GetLastAccessTime();
+                        oldestAccessTime = current.Value.GetLastAccessTime();
                     }
                 }
             }
