@@ -123,8 +123,8 @@ namespace BRANELOR.Cyrarex.RKSolver
             return (this - Other).Magnitude();
         }
 
-        internal double SpanTo(Vector2d a) => y - a.y;
-        internal double DropTo(Vector2d a) => x - a.x;
+        internal double SpanTo(Vector2d Other) => y - Other.y;
+        internal double DropTo(Vector2d Other) => x - Other.x;
 
         public bool AlmostEquals(Vector2d Other)
         {

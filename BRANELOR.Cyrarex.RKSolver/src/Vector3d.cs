@@ -132,15 +132,15 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <summary>
         /// Distance in the y-z plane only, e.g. (5,3,4) against the origin gives 5.
         /// </summary>
-        internal double SpanTo(Vector3d a)
+        internal double SpanTo(Vector3d Other)
         {
             //Skip x-index.
-            var copy = this - a;
+            var copy = this - Other;
             copy.x = 0;
             return copy.Magnitude();
         }
 
-        internal double DropTo(Vector3d a) => x - a.x;
+        internal double DropTo(Vector3d Other) => x - Other.x;
 
         public bool AlmostEquals(Vector3d Other)
         {
