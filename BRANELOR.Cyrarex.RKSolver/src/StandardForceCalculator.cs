@@ -14,7 +14,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// </summary>
         public static float AxialForce(float outerDiam, float innerDiam, float effectiveTension, float extPressure, float intPressure)
         {
-            double value = (effectiveTension + Math.Pow(innerDiam, 2.0) * (3.141592653589793 / 4.0) * intPressure - Math.Pow(outerDiam, 2.0) * (3.141592653589793 / 4.0) * extPressure);
+            double value = (effectiveTension + Math.Pow(innerDiam, 2.0) * (Math.PI / 4.0) * intPressure - Math.Pow(outerDiam, 2.0) * (Math.PI / 4.0) * extPressure);
             return (float)value;
         }
 
@@ -315,7 +315,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             }
 
             // Same end-cap pressure correction as AxialForce.
-            var effectiveTenson = effectTension + (float)(Math.Pow(innerDiam, 2.0) * (3.141592653589793 / 4.0) * intPressure - Math.Pow(outerDiam, 2.0) * (3.141592653589793 / 4.0) * extPressure);
+            var effectiveTenson = effectTension + (float)(Math.Pow(innerDiam, 2.0) * (Math.PI / 4.0) * intPressure - Math.Pow(outerDiam, 2.0) * (Math.PI / 4.0) * extPressure);
 
             float hoopStress = 0.0f;
             if (minThickness > 0)
