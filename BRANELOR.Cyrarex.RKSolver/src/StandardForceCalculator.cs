@@ -14,8 +14,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// </summary>
         public static float AxialForce(float outerDiam, float innerDiam, float effectiveTension, float extPressure, float intPressure)
         {
-            double value = (effectiveTension + Math.Pow(innerDiam, 2.0) * (Math.PI / 4.0) * intPressure - Math.Pow(outerDiam, 2.0) * (Math.PI / 4.0) * extPressure);
-            return (float)value;
+            return (float)(effectiveTension + Math.Pow(innerDiam, 2.0) * (Math.PI / 4.0) * intPressure - Math.Pow(outerDiam, 2.0) * (Math.PI / 4.0) * extPressure);
         }
 
         public static float AxialStress(float axialForce, float area)
@@ -36,7 +35,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             float resultantCurvature = ResultantCurvature(curvY, curvZ);
             // Straight sections are reported with radius 999.999, which is also the upper cap for
             // very small curvatures.
-            float rb = (float)resultantCurvature == 0.0f ? 999.999f : 1 / (float)resultantCurvature;
+            float rb = resultantCurvature == 0.0f ? 999.999f : 1 / resultantCurvature;
             if (rb > 999.999f)
             {
                 rb = 999.999f;
@@ -350,20 +349,17 @@ namespace BRANELOR.Cyrarex.RKSolver
 
         public static float ResultantCurvature(float curvY, float curvZ)
         {
-            var value = (float)Math.Sqrt(Math.Pow(curvY, 2.0) + Math.Pow(curvZ, 2.0));
-            return value;
+            return (float)Math.Sqrt(Math.Pow(curvY, 2.0) + Math.Pow(curvZ, 2.0));
         }
 
         public static float ResultantShearForce(float yShear, float zShear)
         {
-            float value = (float)Math.Sqrt(Math.Pow(yShear, 2.0) + Math.Pow(zShear, 2.0));
-            return value;
+            return (float)Math.Sqrt(Math.Pow(yShear, 2.0) + Math.Pow(zShear, 2.0));
         }
 
         public static float ResultantBendingMoment(float yBM, float zBM)
         {
-            float value = (float)Math.Sqrt(Math.Pow(yBM, 2.0) + Math.Pow(zBM, 2.0));
-            return value;
+            return (float)Math.Sqrt(Math.Pow(yBM, 2.0) + Math.Pow(zBM, 2.0));
         }
 
     }

@@ -3642,8 +3642,8 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
                     {
                         // Loop body changed a bit here to support the TimeSlice mechanism - otherwise 
                         // pretty similar.
-                        Single timestep0 = this.GetTimeForSlice((Int32)timeIndex);
-                        Single timestep1 = this.GetTimeForSlice((Int32)timeIndex + 1);
+                        Single timestep0 = this.GetTimeForSlice(timeIndex);
+                        Single timestep1 = this.GetTimeForSlice(timeIndex + 1);
 
                         // This rounds to the nearer slice. For example, times 2.0 and 2.5 with a
                         // request of 2.3 give 0.3 > 0.25, so the later slice is chosen.
