@@ -24,8 +24,8 @@ namespace BRANELOR.Cyrarex.RKSolver
 			{
 				return null;
 			}
-			Dictionary<double, List<Tuple<double, double>>> dictionary = new Dictionary<double, List<Tuple<double, double>>>();
-			int length = depths.GetLength(0);
+			Dictionary<double, List<Tuple<double, double>>> returnPYCurves = new Dictionary<double, List<Tuple<double, double>>>();
+			int numDepths = depths.GetLength(0);
 			double lengthFactor = 1.0;
 			double densityFactor = 1.0;
 			double stiffnessFactor = 1.0;
@@ -44,18 +44,18 @@ namespace BRANELOR.Cyrarex.RKSolver
 			// The shallow/deep switch depth is found once for the whole profile, in scaled units,
 			// before any curve is built.
 			double y50Max = GetMax(yNCValues, yDensityValues, scaledDiameter, J);
-			for (int i = 0; i < length; i++)
+			for (int i = 0; i < numDepths; i++)
 			{
-				List<Tuple<double, double>> list = CreateCurve(depths[i] * lengthFactor, scaledDiameter, scaledScourDepth, yNCValues, yDensityValues, yInitComputedStrainValues, J, y50Max, staticLoading);
-				if (list != null)
+				List<Tuple<double, double>> curvePy = CreateCurve(depths[i] * lengthFactor, scaledDiameter, scaledScourDepth, yNCValues, yDensityValues, yInitComputedStrainValues, J, y50Max, staticLoading);
+				if (curvePy != null)
 				{
 					// Resistance is divided by the stiffness factor and displacement by the length
 					// factor, undoing the input scaling.
-					TupleDoubleListExtender.Scale(list, 1.0 / stiffnessFactor, 1.0 / lengthFactor);
-					dictionary.Add(depths[i], list);
+					TupleDoubleListExtender.Scale(curvePy, 1.0 / stiffnessFactor, 1.0 / lengthFactor);
+					returnPYCurves.Add(depths[i], curvePy);
 				}
 			}
-			return dictionary;
+			return returnPYCurves;
 		}
 
 		private static List<Tuple<double, double>> CreateCurve(double sectionDepth, double D, double scourDepth, List<Tuple<double, double>> yNCValues, List<Tuple<double, double>> yDensityValues, List<Tuple<double, double>> yInitComputedStrainValues, double J, double y50Max, bool staticLoading)
