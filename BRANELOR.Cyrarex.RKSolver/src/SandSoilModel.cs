@@ -145,7 +145,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             // the curve ends close to Alpha*pu. Zero gamma or depth divides by zero.
             double y0 = (4.0 * Alpha * pu) / (gamma * depth);
             double fLast = 0.0, yLast = 0.0;
-            int n = 20;
+            int n = NUM_PY_VALS;
             for (int i = 0; i < n; i++)
             {
                 // The normalized hTan curve.

@@ -100,7 +100,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 				double limitResistance = 0.72 * ultimateResistance;
 				// Cyclic curve keeps only points below both caps, then adds the cap point and a
 				// degraded tail at 0.72 * 0.72 of ultimate and 15 * y50.
-				for (int i = 0; i < 20; i++)
+				for (int i = 0; i < NUM_PY_VALS; i++)
 				{
 					// Quadratic spacing puts more points near zero; i = 19 reaches 8 * y50.
 					double displacement = maxDisplacement * Math.Pow(i / 19.0, 2.0);
@@ -118,7 +118,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 			else
 			{
 				double maxDisplacement = 8.0 * y50;
-				for (int i = 0; i < 20; i++)
+				for (int i = 0; i < NUM_PY_VALS; i++)
 				{
 					double displacement = maxDisplacement * Math.Pow(i / 19.0, 2.0);
 					double resistance = 0.5 * ultimateResistance * Math.Pow(displacement / y50, 0.333333);
