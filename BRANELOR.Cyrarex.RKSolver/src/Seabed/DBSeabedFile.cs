@@ -26,10 +26,10 @@ namespace BRANELOR.Cyrarex.RKSolver.Seabed
             {
                 if (file.Exists)
                 {
-                    _errorCode = 5;
+                    _errorCode = ERROR_READ;
                     return;
                 }
-                _errorCode = 2;
+                _errorCode = ERROR_NO_FILE;
                 return;
             }
 
@@ -39,7 +39,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Seabed
             if (startOfSeabeds < 0)
             {
                 // Invalid database, but it exists...
-                _errorCode = 5;
+                _errorCode = ERROR_READ;
                 return;
             }
 
