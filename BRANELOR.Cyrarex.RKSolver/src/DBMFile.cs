@@ -904,7 +904,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                                 }
                                 // Each value is a 4-byte float. For example, node 2, DOF 3 gives
                                 // (1*6 + 2)*4 = 32 bytes into the block.
-                                fileloc += ((node - 1) * 6 + dof - 1) * 4;
+                                fileloc += ((node - 1) * 6 + dof - 1) * BytesPerValue;
                                 using (BinaryReader ar = this.OpenDBBinaryReader())
                                 {
                                     try

@@ -31,7 +31,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         {
             // A length that is not a multiple of 4 is rejected here; a zero length passes this
             // check but would make the remainder step in SeekToNextRecordStart divide by zero.
-            if (RecLen % 4 != 0)
+            if (RecLen % BytesPerValue != 0)
             {
                 throw new InvalidOperationException("Records must be 4 Bytes in length or a multiple thereof.");
             }

@@ -226,7 +226,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
                     long Offset = (_recordsForHeader + _runTimeStatsFlag * _rtsStatsLengthDBF +
                         _recordsForSliceDBF * (slice-1) +
                         _outputRecordNumberOffset[(int)param]) * RecordLenInBytes +
-                        ((item-1) * _valuesPerParameter[(int)param] + dof-1) * 4;
+                        ((item-1) * _valuesPerParameter[(int)param] + dof-1) * BytesPerValue;
                     BinFile.BaseStream.Seek(Offset, SeekOrigin.Begin);
                     Value = BinFile.ReadSingle();
                 }
