@@ -279,7 +279,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                             {
                                 if (entryNodl != null && model.IsNodeLabel(entryNodl.EvaluatedValue))
                                 {
-                                    bcNodeID = (int)model.GetNodeFromLabel(entryNodl.EvaluatedValue);
+                                    bcNodeID = model.GetNodeFromLabel(entryNodl.EvaluatedValue);
                                 }
                             }
 
@@ -303,7 +303,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                             {
                                 if (entryNodl != null && model.IsNodeLabel(entryNodl.EvaluatedValue))
                                 {
-                                    bcNodeID = (int)model.GetNodeFromLabel(entryNodl.EvaluatedValue);
+                                    bcNodeID = model.GetNodeFromLabel(entryNodl.EvaluatedValue);
                                 }
                             }
 
@@ -327,7 +327,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                             {
                                 if (entryNodl != null && model.IsNodeLabel(entryNodl.EvaluatedValue))
                                 {
-                                    bcNodeID = (int)model.GetNodeFromLabel(entryNodl.EvaluatedValue);
+                                    bcNodeID = model.GetNodeFromLabel(entryNodl.EvaluatedValue);
                                 }
                             }
 
@@ -389,7 +389,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                 {
                     if (entryNodl != null && model.IsNodeLabel(entryNodl.EvaluatedValue))
                     {
-                        bcNodeID = (int)model.GetNodeFromLabel(entryNodl.EvaluatedValue);
+                        bcNodeID = model.GetNodeFromLabel(entryNodl.EvaluatedValue);
                     }
                 }
 
@@ -447,7 +447,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     {
                         if (entryNodl != null && model.IsNodeLabel(entryNodl.EvaluatedValue))
                         {
-                            bcNodeID = (int)model.GetNodeFromLabel(entryNodl.EvaluatedValue);
+                            bcNodeID = model.GetNodeFromLabel(entryNodl.EvaluatedValue);
                         }
                     }
 
@@ -509,7 +509,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                     {
                         if (entryNodl != null && model.IsNodeLabel(entryNodl.EvaluatedValue))
                         {
-                            plNodeID = (int)model.GetNodeFromLabel(entryNodl.EvaluatedValue);
+                            plNodeID = model.GetNodeFromLabel(entryNodl.EvaluatedValue);
                         }
                     }
 
@@ -558,7 +558,7 @@ namespace BRANELOR.Cyrarex.RKSolver
                         // is not an integer.
                         if (entryEP1 != null && model.IsNodeLabel(entryEP1.EvaluatedValue))
                         {
-                            plElemID = (int)model.GetNodeFromLabel(entryEP1.EvaluatedValue);
+                            plElemID = model.GetNodeFromLabel(entryEP1.EvaluatedValue);
                         }
                     }
 

@@ -1163,17 +1163,17 @@ namespace BRANELOR.Cyrarex.RKSolver
                     // to the model.
                     return;
                 }
-                Vector3d v1 = new Vector3d((double)seabedPoints[p1, 0], (double)seabedPoints[p1, 1], (double)seabedPoints[p1, 2]);
-                Vector3d v2 = new Vector3d((double)seabedPoints[p2, 0], (double)seabedPoints[p2, 1], (double)seabedPoints[p2, 2]);
-                Vector3d v3 = new Vector3d((double)seabedPoints[p3, 0], (double)seabedPoints[p3, 1], (double)seabedPoints[p3, 2]);
+                Vector3d v1 = new Vector3d(seabedPoints[p1, 0], seabedPoints[p1, 1], seabedPoints[p1, 2]);
+                Vector3d v2 = new Vector3d(seabedPoints[p2, 0], seabedPoints[p2, 1], seabedPoints[p2, 2]);
+                Vector3d v3 = new Vector3d(seabedPoints[p3, 0], seabedPoints[p3, 1], seabedPoints[p3, 2]);
 
                 //Gather the Normals to the visualization;
                 Vector3d n1, n2, n3;
                 if (seabedNormals != null)
                 {
-                    n1 = new Vector3d((double)seabedNormals[p1, 0], (double)seabedNormals[p1, 1], (double)seabedNormals[p1, 2]);
-                    n2 = new Vector3d((double)seabedNormals[p2, 0], (double)seabedNormals[p2, 1], (double)seabedNormals[p2, 2]);
-                    n3 = new Vector3d((double)seabedNormals[p3, 0], (double)seabedNormals[p3, 1], (double)seabedNormals[p3, 2]);
+                    n1 = new Vector3d(seabedNormals[p1, 0], seabedNormals[p1, 1], seabedNormals[p1, 2]);
+                    n2 = new Vector3d(seabedNormals[p2, 0], seabedNormals[p2, 1], seabedNormals[p2, 2]);
+                    n3 = new Vector3d(seabedNormals[p3, 0], seabedNormals[p3, 1], seabedNormals[p3, 2]);
                 }
                 else
                 {

@@ -3017,7 +3017,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
                     break;
 
                 case 2:
-                    description.AddSeabed((double)this._seabedSlope, (double)this._seabedDirection);
+                    description.AddSeabed(this._seabedSlope, this._seabedDirection);
                     break;
 
                 case 3:
@@ -3086,7 +3086,7 @@ namespace BRANELOR.Cyrarex.RKSolver.Database
             // Version 12
             for ( int i = 0; i < this._numBinaryDataBlocks; i++ )
 	        {
-		        int type = (int)this._binBlockType[i];
+		        int type = this._binBlockType[i];
 		        // Keys are stored one-based. The -1 turns a key into an index into the profile
 		        // dimension arrays.
 		        int key = _binBlockKey[i] - 1;
