@@ -53,12 +53,12 @@ namespace BRANELOR.Cyrarex.RKSolver
             var scaledDiameter = diameter * lengthFactor;
             var scaledScourDepth = !scourDepth.HasValue ? 0.0 : scourDepth.Value * lengthFactor;
 
-            var yEvaluationDepths = FragmentedDataSet.GetSpecifiedValues(stiffClayDataByDepth, "EvaluationDepths", true);
+            var yStrengthValues = FragmentedDataSet.GetSpecifiedValues(stiffClayDataByDepth, "EvaluationDepths", true);
             var yDensityValues = FragmentedDataSet.GetSpecifiedValues(stiffClayDataByDepth, "Density", true);
             var yEsValues = FragmentedDataSet.GetSpecifiedValues(stiffClayDataByDepth, "SelectedInitialSecantModulus", true);
             var yInitComputedStrainValues = FragmentedDataSet.GetSpecifiedValues(stiffClayDataByDepth, "SelectedInitialComputedStrain", true);
             // The strength column is scaled as a stress, despite its name.
-            yEvaluationDepths.Scale(lengthFactor, stressFactor );
+            yStrengthValues.Scale(lengthFactor, stressFactor );
             yDensityValues.Scale(lengthFactor, densityFactor);
             yEsValues.Scale(lengthFactor, 1.0);
             yInitComputedStrainValues.Scale(lengthFactor,1.0);
@@ -66,7 +66,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             for (int i = 0; i < numDepths; ++i)
             {
                 var curvePy = CreateCurve(depths[i] * lengthFactor, scaledDiameter, scaledScourDepth, 
-                    yEvaluationDepths, yDensityValues, yEsValues, yInitComputedStrainValues,  Ks, staticLoading);
+                    yStrengthValues, yDensityValues, yEsValues, yInitComputedStrainValues,  Ks, staticLoading);
                 if (curvePy != null)
                 {
                     curvePy.Scale(1.0 / stiffnessFactor, 1.0 / lengthFactor);
@@ -91,7 +91,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <param name="sectionDepth">The section depth.</param>
         /// <param name="D">The diameter.</param>
         /// <param name="scourDepth">The scour depth.</param>
-        /// <param name="yEvaluationDepths">The strength values by depth.</param>
+        /// <param name="yStrengthValues">The strength values by depth.</param>
         /// <param name="yDensityValues">The density values.</param>
         /// <param name="yEsValues">The Es values.</param>
         /// <param name="yInitComputedStrainValues">The initial computed strain values.</param>
@@ -99,7 +99,7 @@ namespace BRANELOR.Cyrarex.RKSolver
         /// <param name="staticLoading">if set to <c>true</c> [static loading].</param>
         /// <returns></returns>
         private static List<Tuple<double, double>> CreateCurve(double sectionDepth, double D,
-            double scourDepth, List<Tuple<double, double>> yEvaluationDepths, List<Tuple<double, double>> yDensityValues, List<Tuple<double, double>> yEsValues,
+            double scourDepth, List<Tuple<double, double>> yStrengthValues, List<Tuple<double, double>> yDensityValues, List<Tuple<double, double>> yEsValues,
             List<Tuple<double, double>> yInitComputedStrainValues, double? Ks, bool staticLoading)
         {
             if (sectionDepth - scourDepth <= 0.0)
@@ -110,9 +110,9 @@ namespace BRANELOR.Cyrarex.RKSolver
 
             // The area-weighted average strength over the whole profile drives the shallow limit,
             // strain and modulus defaults, not just the local value.
-            double averageStrength = TupleDoubleListExtender.GetAreaBasedAverage(yEvaluationDepths);
+            double averageStrength = TupleDoubleListExtender.GetAreaBasedAverage(yStrengthValues);
             var density = Interpolator.Interpolate(yDensityValues, sectionDepth, assumeSorted: true);
-            var strength = Interpolator.Interpolate(yEvaluationDepths, sectionDepth, assumeSorted: true);
+            var strength = Interpolator.Interpolate(yStrengthValues, sectionDepth, assumeSorted: true);
 
             double shallowResistance = 2.0 * averageStrength * D + density * (sectionDepth - scourDepth) * D + 2.83 * averageStrength * (sectionDepth - scourDepth);
             double deepResistance = 11.0 * strength * D;
