@@ -26,7 +26,7 @@ internal sealed class JonswapGammaWave : WaveBase
         ref double waveGamma,
         [System.Runtime.InteropServices.In] bool useGamma,
         ref int gm1N,
-        [System.Runtime.InteropServices.In] int minCycleConstraint);
+        [System.Runtime.InteropServices.In] int waveIndex);
 
     #endregion
 
@@ -134,7 +134,7 @@ internal sealed class JonswapGammaWave : WaveBase
 
     #region WaveBase Methods
 
-    public override int MySendWaveDataToFortran(int minCycleConstraint)
+    public override int MySendWaveDataToFortran(int waveIndex)
     {
         // Passed by ref, so these locals take any value the native call writes back while the
         // stored fields stay unchanged.
@@ -145,7 +145,7 @@ internal sealed class JonswapGammaWave : WaveBase
         // this mapping.
         int retVal =
         wave_jons_ea_hstpgamma(GetSignificantHeight(), GetPeakPeriod(), GetDirection(), GetGammaLow(), GetGammaHigh(), GetSpreadType(), GetSpreadCount()
-            , true, ref tempWaveGamma, true, ref tempGM1N, minCycleConstraint);
+            , true, ref tempWaveGamma, true, ref tempGM1N, waveIndex);
         return retVal;
     }
 

@@ -116,19 +116,19 @@ sealed class JonswapGpWave : WaveBase
         double waterDepth, double waveHt, double TZ, double gamma,
         Int32 numComp,
         Boolean lengthWarnings,
-        ref double tp, Boolean computeSeedNumber, ref Int32 seedNum, Int32 numSteps);
+        ref double tp, Boolean computeSeedNumber, ref Int32 seedNum, Int32 waveIndex);
 
     /// <summary>
     /// Tolerance and flags go by reference into locals, so anything the native code writes back is
     /// not stored on this object.
     /// </summary>
-    public override Int32 MySendWaveDataToFortran(Int32 pointCount)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         double tp = this.GetTolerance();
         Int32 seedNum = this.GetFlags();
         return wave_jons_gp_hstz(GetSignificantHeight(), GetPeakPeriod(), GetGamma(), GetSigma(),
             GetSegments(), true,
-            ref tp, true, ref seedNum, pointCount
+            ref tp, true, ref seedNum, waveIndex
             );
     }
     #endregion

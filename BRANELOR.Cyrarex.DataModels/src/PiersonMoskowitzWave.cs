@@ -131,13 +131,13 @@ sealed class PiersonMoskowitzWave : WaveBase
     static extern Int32 wave_pm_ea_hstp
         (double waterDepth, double waveHt, double waveMinT, double waveMaxT,
         int numComponents, int numSeeds,
-        Boolean computeToleranceLimit, ref double tol, Boolean computeSeedNum, ref Int32 seedNum, Int32 numSteps);
+        Boolean computeToleranceLimit, ref double tol, Boolean computeSeedNum, ref Int32 seedNum, Int32 waveIndex);
 
     /// <summary>
     /// Copies tolerance and flags into locals because the native call takes them by reference and
     /// may write back; the written values are discarded and the stored settings stay unchanged.
     /// </summary>
-    public override Int32 MySendWaveDataToFortran(Int32 numSteps)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         double tol = this.GetTolerance();
         Int32 cc = this.GetFlags();
@@ -150,7 +150,7 @@ sealed class PiersonMoskowitzWave : WaveBase
             this.GetSubdivisions(),
             true, ref tol,
             true, ref cc,
-            numSteps
+            waveIndex
             );
     }
     #endregion

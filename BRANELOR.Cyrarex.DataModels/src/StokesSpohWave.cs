@@ -65,15 +65,15 @@ sealed class StokesSpohWave : WaveBase
     [DllImport("branelor_vw.dll", CallingConvention = CallingConvention.StdCall)]
     static extern Int32 wave_stokesv_spoh(
         double waveHt, double wavePeriod,
-        Boolean computeToleranceLimit, ref double tol, Int32 numSteps);
+        Boolean computeToleranceLimit, ref double tol, Int32 waveIndex);
 
     /// <summary>
     /// The tolerance is passed by reference through a local, so a native update to it is not kept.
     /// </summary>
-    public override Int32 MySendWaveDataToFortran(Int32 numSteps)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         double tol = this.GetTolerance();
-        return wave_stokesv_spoh(GetWaveHeight(), GetWavePeriod(), true, ref tol, numSteps);
+        return wave_stokesv_spoh(GetWaveHeight(), GetWavePeriod(), true, ref tol, waveIndex);
     }
     #endregion
 }

@@ -19,7 +19,7 @@ internal sealed class RegularWave : WaveBase
     /// </summary>
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_regular", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double waveHeight, double wavePeriod, bool WaveHeightChanged, ref double waveAmp, bool userWaveAmp, ref double numOfTimes, int LastUID);
+    private static extern Int32 FArrayToDArray(double waveHeight, double wavePeriod, bool WaveHeightChanged, ref double waveAmp, bool userWaveAmp, ref double numOfTimes, int waveIndex);
 
     #endregion
 
@@ -71,19 +71,17 @@ internal sealed class RegularWave : WaveBase
     }
 
     /// <summary>
-    /// Hands height and period to the native regular-wave routine. Returns the unique id the native
-    /// side assigns to the computed plot data.
+    /// Hands height and period to the native regular-wave routine as wave number waveIndex and
+    /// returns the native status.
     /// </summary>
-    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         double firstOutput = this.GetFirstOutput();
         double secondOutput = this.GetSecondOutput();
 
         // FirstOutput and secondOutput are local copies passed by ref, and whatever the native
-        // call writes into them is discarded. The stored fields keep their previous values. The
-        // native call receives the last unique id and returns the next one, so callers must thread
-        // this return into the following call.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), true, ref firstOutput, true, ref secondOutput, lastUniqueId);
+        // call writes into them is discarded. The stored fields keep their previous values.
+        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), true, ref firstOutput, true, ref secondOutput, waveIndex);
         return uniqueId;
     }
 }
@@ -213,7 +211,7 @@ internal sealed class TorsethaugenEAWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_torsethaugen_ea", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double hs1, double tp1, double hs2, double tp2, Int32 MainPeakDirection1, Int32 MainPeakDirection2, bool WaveHeightChanged, ref double deltaT, bool userWaveAmp, ref Int32 numOfTimes, Int32 LastUID);
+    private static extern Int32 FArrayToDArray(double hs1, double tp1, double hs2, double tp2, Int32 MainPeakDirection1, Int32 MainPeakDirection2, bool WaveHeightChanged, ref double deltaT, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
     #endregion
 
@@ -325,7 +323,7 @@ internal sealed class TorsethaugenEAWave : WaveBase
         this.extraParameter = value;
     }
 
-    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -334,7 +332,7 @@ internal sealed class TorsethaugenEAWave : WaveBase
         // cutoff land in the hs2 and tp2 slots, and directional spread and spectrum type fill the
         // two direction ints. Reordering getters silently changes the inputs. OutputA and outputB
         // are ref locals, and their updates are dropped.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerCutoff(), this.GetUpperCutoff(), this.GetDirectionalSpread(), this.GetSpectrumType(), true, ref outputA, true, ref outputB, lastUniqueId);
+        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerCutoff(), this.GetUpperCutoff(), this.GetDirectionalSpread(), this.GetSpectrumType(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -353,7 +351,7 @@ internal sealed class PiersonMoskowitzGPHsTpWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_pm_gp_hstp", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double hs1, double tp1, double delta, double deltaT, Int32 MainPeakDirection1, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 LastUID);
+    private static extern Int32 FArrayToDArray(double hs1, double tp1, double delta, double deltaT, Int32 MainPeakDirection1, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
     #endregion
 
@@ -439,14 +437,14 @@ internal sealed class PiersonMoskowitzGPHsTpWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
 
         // Gamma and spread fill the native delta and deltaT slots, and mode count fills the
         // direction slot. The positional order must match the native declaration.
-        Int32 uniqueId = FArrayToDArray(this.GetWaveHeight(), this.GetWavePeriod(), this.GetGammaValue(), this.GetSpreadValue(), this.GetModeCount(), true, ref outputA, true, ref outputB, lastUniqueId);
+        Int32 uniqueId = FArrayToDArray(this.GetWaveHeight(), this.GetWavePeriod(), this.GetGammaValue(), this.GetSpreadValue(), this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -464,7 +462,7 @@ internal sealed class StokesEAWWave : WaveBase
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_stokesv_eaw", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
     private static extern Int32 FArrayToDArray(double orderOfDev, double waveHeight, bool WaveHeightChanged,
-        ref double realDepth, double mcserv_waterdepth, double realWaveHeight, Int32 LastUID);
+        ref double realDepth, double mcserv_waterdepth, double realWaveHeight, Int32 waveIndex);
 
     #endregion
 
@@ -528,7 +526,7 @@ internal sealed class StokesEAWWave : WaveBase
         this.parameterB = value;
     }
 
-    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         double outputA = this.GetOutputA();
 
@@ -539,7 +537,7 @@ internal sealed class StokesEAWWave : WaveBase
         Int32 uniqueId = FArrayToDArray(
             this.GetSignificantHeight(), this.GetPeakPeriod(), true, ref outputA,
             this.GetParameterA(),
-            this.GetParameterB() == 0.0 ? this.GetPeakPeriod() : this.GetParameterB(), lastUniqueId);
+            this.GetParameterB() == 0.0 ? this.GetPeakPeriod() : this.GetParameterB(), waveIndex);
         return uniqueId;
     }
 }
@@ -559,7 +557,7 @@ internal sealed class JonswapEAHsTzWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_jons_ea_hstz", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double hs1, double tz1, double delta, double deltaT, Int32 MainPeakDirection1, Int32 MainPeakDirection2, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 LastUID);
+    private static extern Int32 FArrayToDArray(double hs1, double tz1, double delta, double deltaT, Int32 MainPeakDirection1, Int32 MainPeakDirection2, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
     #endregion
 
@@ -656,14 +654,14 @@ internal sealed class JonswapEAHsTzWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
 
         // Alpha and gamma land in the native delta and deltaT slots. ModeA and modeB are sent as
         // the two main peak directions.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetModeA(), this.GetModeB(), true, ref outputA, true, ref outputB, lastUniqueId);
+        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetModeA(), this.GetModeB(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -688,7 +686,7 @@ internal sealed class OchiHubbleGPWave : WaveBase
     [return: MarshalAs(UnmanagedType.I4)]
     private static extern Int32 FArrayToDArray(double wave_height, double lambda_smax, double wave_period, double gamma1,
         double delta, double deltaT, double lambda_swell, double wave_power, Int32 MainPeakDirection1,
-        bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 LastUID);
+        bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
     #endregion
 
@@ -818,7 +816,7 @@ internal sealed class OchiHubbleGPWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -828,7 +826,7 @@ internal sealed class OchiHubbleGPWave : WaveBase
         // native slot.
         Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetParamA(), this.GetParamB(), this.GetParamC(),
             this.GetParamD(), this.GetParamE(),
-            this.GetParamF(), this.GetModeCount(), true, ref outputA, true, ref outputB, lastUniqueId);
+            this.GetParamF(), this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -850,7 +848,7 @@ internal sealed class JonswapGPHsTpGammaWave : WaveBase
     [return: MarshalAs(UnmanagedType.I4)]
     private static extern Int32 FArrayToDArray(double hs, double tp, double gamma, double lambda_swell, double deltaT,
         Int32 MainPeakDirection1, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes,
-        Int32 LastUID);
+        Int32 waveIndex);
 
     #endregion
 
@@ -947,7 +945,7 @@ internal sealed class JonswapGPHsTpGammaWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -955,7 +953,7 @@ internal sealed class JonswapGPHsTpGammaWave : WaveBase
         // Five doubles, then mode count as the direction int. This matches the native hs, tp,
         // gamma, lambda_swell, deltaT order by position only.
         Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetSpreadValue(),
-            this.GetModeCount(), true, ref outputA, true, ref outputB, lastUniqueId);
+            this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -977,7 +975,7 @@ internal sealed class PiersonMoskowitzEAHsTzWave : WaveBase
     [return: MarshalAs(UnmanagedType.I4)]
     private static extern Int32 FArrayToDArray(double hs1, double tz1, double delta, double deltaT,
         Int32 MainPeakDirection1, Int32 MainPeakDirection2,
-        bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 LastUID);
+        bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
     #endregion
 
@@ -1074,14 +1072,14 @@ internal sealed class PiersonMoskowitzEAHsTzWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
 
         // The bounds go into the delta and deltaT slots, and the two modes into the direction
         // slots. The ref outputs are updated only on the locals.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerBound(), this.GetUpperBound(), this.GetDirectionalMode(), this.GetSpectrumMode(), true, ref outputA, true, ref outputB, lastUniqueId);
+        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerBound(), this.GetUpperBound(), this.GetDirectionalMode(), this.GetSpectrumMode(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -1110,7 +1108,7 @@ internal sealed class OchiHubbleEAWave : WaveBase
         double lambda_swell, double wave_power,
         Int32 MainPeakDirection1, Int32 MainPeakDirection2,
         bool WaveHeightChanged, ref double deltaTime,
-        bool userWaveAmp, ref Int32 numOfTimes, Int32 LastUID);
+        bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
     #endregion
 
@@ -1251,7 +1249,7 @@ internal sealed class OchiHubbleEAWave : WaveBase
         this.outputB = value;
     }
 
-    public override Int32 MySendWaveDataToFortran(Int32 lastUniqueId)
+    public override Int32 MySendWaveDataToFortran(Int32 waveIndex)
     {
         int outputB = this.GetOutputB();
         double outputA = this.GetOutputA();
@@ -1260,7 +1258,7 @@ internal sealed class OchiHubbleEAWave : WaveBase
         // exactly. ParamF and paramG default to 0.05 and 0.5.
         Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetParamD(), this.GetParamE(),
             this.GetParamF(), this.GetParamG(), this.GetModeA(), this.GetModeB(),
-            true, ref outputA, true, ref outputB, lastUniqueId);
+            true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
