@@ -14,12 +14,12 @@ internal sealed class RegularWave : WaveBase
     #region CCall
 
     /// <summary>
-    /// Bound by entry point name with StdCall. The managed name FArrayToDArray is reused privately
-    /// in each class, each bound to a different native export.
+    /// Bound by entry point name with StdCall. Each class imports its own native export under the
+    /// export's name.
     /// </summary>
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_regular", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double waveHeight, double wavePeriod, bool WaveHeightChanged, ref double waveAmp, bool userWaveAmp, ref double numOfTimes, int waveIndex);
+    private static extern Int32 wave_regular(double waveHeight, double wavePeriod, bool WaveHeightChanged, ref double waveAmp, bool userWaveAmp, ref double numOfTimes, int waveIndex);
 
     #endregion
 
@@ -81,7 +81,7 @@ internal sealed class RegularWave : WaveBase
 
         // FirstOutput and secondOutput are local copies passed by ref, and whatever the native
         // call writes into them is discarded. The stored fields keep their previous values.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), true, ref firstOutput, true, ref secondOutput, waveIndex);
+        Int32 uniqueId = wave_regular(this.GetSignificantHeight(), this.GetPeakPeriod(), true, ref firstOutput, true, ref secondOutput, waveIndex);
         return uniqueId;
     }
 }
@@ -211,7 +211,7 @@ internal sealed class TorsethaugenEAWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_torsethaugen_ea", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double hs1, double tp1, double hs2, double tp2, Int32 MainPeakDirection1, Int32 MainPeakDirection2, bool WaveHeightChanged, ref double deltaT, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
+    private static extern Int32 wave_torsethaugen_ea(double hs1, double tp1, double hs2, double tp2, Int32 MainPeakDirection1, Int32 MainPeakDirection2, bool WaveHeightChanged, ref double deltaT, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
     #endregion
 
@@ -332,7 +332,7 @@ internal sealed class TorsethaugenEAWave : WaveBase
         // cutoff land in the hs2 and tp2 slots, and directional spread and spectrum type fill the
         // two direction ints. Reordering getters silently changes the inputs. OutputA and outputB
         // are ref locals, and their updates are dropped.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerCutoff(), this.GetUpperCutoff(), this.GetDirectionalSpread(), this.GetSpectrumType(), true, ref outputA, true, ref outputB, waveIndex);
+        Int32 uniqueId = wave_torsethaugen_ea(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerCutoff(), this.GetUpperCutoff(), this.GetDirectionalSpread(), this.GetSpectrumType(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -351,7 +351,7 @@ internal sealed class PiersonMoskowitzGPHsTpWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_pm_gp_hstp", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double hs1, double tp1, double delta, double deltaT, Int32 MainPeakDirection1, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
+    private static extern Int32 wave_pm_gp_hstp(double hs1, double tp1, double delta, double deltaT, Int32 MainPeakDirection1, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
     #endregion
 
@@ -444,7 +444,7 @@ internal sealed class PiersonMoskowitzGPHsTpWave : WaveBase
 
         // Gamma and spread fill the native delta and deltaT slots, and mode count fills the
         // direction slot. The positional order must match the native declaration.
-        Int32 uniqueId = FArrayToDArray(this.GetWaveHeight(), this.GetWavePeriod(), this.GetGammaValue(), this.GetSpreadValue(), this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
+        Int32 uniqueId = wave_pm_gp_hstp(this.GetWaveHeight(), this.GetWavePeriod(), this.GetGammaValue(), this.GetSpreadValue(), this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -461,7 +461,7 @@ internal sealed class StokesEAWWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_stokesv_eaw", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double orderOfDev, double waveHeight, bool WaveHeightChanged,
+    private static extern Int32 wave_stokesv_eaw(double orderOfDev, double waveHeight, bool WaveHeightChanged,
         ref double realDepth, double mcserv_waterdepth, double realWaveHeight, Int32 waveIndex);
 
     #endregion
@@ -534,7 +534,7 @@ internal sealed class StokesEAWWave : WaveBase
         // goes into the first slot and peak period into the second. OutputA is passed by ref, so
         // the native side may write to the local copy. That copy is not stored back into the
         // field.
-        Int32 uniqueId = FArrayToDArray(
+        Int32 uniqueId = wave_stokesv_eaw(
             this.GetSignificantHeight(), this.GetPeakPeriod(), true, ref outputA,
             this.GetParameterA(),
             this.GetParameterB() == 0.0 ? this.GetPeakPeriod() : this.GetParameterB(), waveIndex);
@@ -557,7 +557,7 @@ internal sealed class JonswapEAHsTzWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_jons_ea_hstz", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double hs1, double tz1, double delta, double deltaT, Int32 MainPeakDirection1, Int32 MainPeakDirection2, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
+    private static extern Int32 wave_jons_ea_hstz(double hs1, double tz1, double delta, double deltaT, Int32 MainPeakDirection1, Int32 MainPeakDirection2, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
     #endregion
 
@@ -661,7 +661,7 @@ internal sealed class JonswapEAHsTzWave : WaveBase
 
         // Alpha and gamma land in the native delta and deltaT slots. ModeA and modeB are sent as
         // the two main peak directions.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetModeA(), this.GetModeB(), true, ref outputA, true, ref outputB, waveIndex);
+        Int32 uniqueId = wave_jons_ea_hstz(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetModeA(), this.GetModeB(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -684,7 +684,7 @@ internal sealed class OchiHubbleGPWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_ochi_gp", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double wave_height, double lambda_smax, double wave_period, double gamma1,
+    private static extern Int32 wave_ochi_gp(double wave_height, double lambda_smax, double wave_period, double gamma1,
         double delta, double deltaT, double lambda_swell, double wave_power, Int32 MainPeakDirection1,
         bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
@@ -824,7 +824,7 @@ internal sealed class OchiHubbleGPWave : WaveBase
         // Fourteen positional arguments: the six params follow height and period in order, and
         // mode count is the direction int. Any insertion shifts every later value into the wrong
         // native slot.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetParamA(), this.GetParamB(), this.GetParamC(),
+        Int32 uniqueId = wave_ochi_gp(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetParamA(), this.GetParamB(), this.GetParamC(),
             this.GetParamD(), this.GetParamE(),
             this.GetParamF(), this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
@@ -846,7 +846,7 @@ internal sealed class JonswapGPHsTpGammaWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_jons_gp_hstpgamma", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double hs, double tp, double gamma, double lambda_swell, double deltaT,
+    private static extern Int32 wave_jons_gp_hstpgamma(double hs, double tp, double gamma, double lambda_swell, double deltaT,
         Int32 MainPeakDirection1, bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes,
         Int32 waveIndex);
 
@@ -952,7 +952,7 @@ internal sealed class JonswapGPHsTpGammaWave : WaveBase
 
         // Five doubles, then mode count as the direction int. This matches the native hs, tp,
         // gamma, lambda_swell, deltaT order by position only.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetSpreadValue(),
+        Int32 uniqueId = wave_jons_gp_hstpgamma(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetSpreadValue(),
             this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
@@ -973,7 +973,7 @@ internal sealed class PiersonMoskowitzEAHsTzWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_pm_ea_hstz", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double hs1, double tz1, double delta, double deltaT,
+    private static extern Int32 wave_pm_ea_hstz(double hs1, double tz1, double delta, double deltaT,
         Int32 MainPeakDirection1, Int32 MainPeakDirection2,
         bool WaveHeightChanged, ref double deltaTime, bool userWaveAmp, ref Int32 numOfTimes, Int32 waveIndex);
 
@@ -1079,7 +1079,7 @@ internal sealed class PiersonMoskowitzEAHsTzWave : WaveBase
 
         // The bounds go into the delta and deltaT slots, and the two modes into the direction
         // slots. The ref outputs are updated only on the locals.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerBound(), this.GetUpperBound(), this.GetDirectionalMode(), this.GetSpectrumMode(), true, ref outputA, true, ref outputB, waveIndex);
+        Int32 uniqueId = wave_pm_ea_hstz(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerBound(), this.GetUpperBound(), this.GetDirectionalMode(), this.GetSpectrumMode(), true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
     }
 }
@@ -1103,7 +1103,7 @@ internal sealed class OchiHubbleEAWave : WaveBase
 
     [DllImport(dllName: "branelor_vw.dll", EntryPoint = "wave_ochi_ea", CallingConvention = CallingConvention.StdCall)]
     [return: MarshalAs(UnmanagedType.I4)]
-    private static extern Int32 FArrayToDArray(double hs1, double lambda_smax, double tz1,
+    private static extern Int32 wave_ochi_ea(double hs1, double lambda_smax, double tz1,
         double gamma1, double delta, double deltaT,
         double lambda_swell, double wave_power,
         Int32 MainPeakDirection1, Int32 MainPeakDirection2,
@@ -1256,7 +1256,7 @@ internal sealed class OchiHubbleEAWave : WaveBase
 
         // Eight doubles precede the two ints, and the order must follow the native declaration
         // exactly. ParamF and paramG default to 0.05 and 0.5.
-        Int32 uniqueId = FArrayToDArray(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetParamD(), this.GetParamE(),
+        Int32 uniqueId = wave_ochi_ea(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetParamD(), this.GetParamE(),
             this.GetParamF(), this.GetParamG(), this.GetModeA(), this.GetModeB(),
             true, ref outputA, true, ref outputB, waveIndex);
         return uniqueId;
