@@ -81,8 +81,7 @@ internal sealed class RegularWave : WaveBase
 
         // FirstOutput and secondOutput are local copies passed by ref, and whatever the native
         // call writes into them is discarded. The stored fields keep their previous values.
-        Int32 uniqueId = wave_regular(this.GetSignificantHeight(), this.GetPeakPeriod(), true, ref firstOutput, true, ref secondOutput, waveIndex);
-        return uniqueId;
+        return wave_regular(this.GetSignificantHeight(), this.GetPeakPeriod(), true, ref firstOutput, true, ref secondOutput, waveIndex);
     }
 }
 
@@ -332,8 +331,7 @@ internal sealed class TorsethaugenEAWave : WaveBase
         // cutoff land in the hs2 and tp2 slots, and directional spread and spectrum type fill the
         // two direction ints. Reordering getters silently changes the inputs. OutputA and outputB
         // are ref locals, and their updates are dropped.
-        Int32 uniqueId = wave_torsethaugen_ea(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerCutoff(), this.GetUpperCutoff(), this.GetDirectionalSpread(), this.GetSpectrumType(), true, ref outputA, true, ref outputB, waveIndex);
-        return uniqueId;
+        return wave_torsethaugen_ea(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerCutoff(), this.GetUpperCutoff(), this.GetDirectionalSpread(), this.GetSpectrumType(), true, ref outputA, true, ref outputB, waveIndex);
     }
 }
 
@@ -444,8 +442,7 @@ internal sealed class PiersonMoskowitzGPHsTpWave : WaveBase
 
         // Gamma and spread fill the native delta and deltaT slots, and mode count fills the
         // direction slot. The positional order must match the native declaration.
-        Int32 uniqueId = wave_pm_gp_hstp(this.GetWaveHeight(), this.GetWavePeriod(), this.GetGammaValue(), this.GetSpreadValue(), this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
-        return uniqueId;
+        return wave_pm_gp_hstp(this.GetWaveHeight(), this.GetWavePeriod(), this.GetGammaValue(), this.GetSpreadValue(), this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
     }
 }
 
@@ -534,11 +531,10 @@ internal sealed class StokesEAWWave : WaveBase
         // goes into the first slot and peak period into the second. OutputA is passed by ref, so
         // the native side may write to the local copy. That copy is not stored back into the
         // field.
-        Int32 uniqueId = wave_stokesv_eaw(
+        return wave_stokesv_eaw(
             this.GetSignificantHeight(), this.GetPeakPeriod(), true, ref outputA,
             this.GetParameterA(),
             this.GetParameterB() == 0.0 ? this.GetPeakPeriod() : this.GetParameterB(), waveIndex);
-        return uniqueId;
     }
 }
 
@@ -661,8 +657,7 @@ internal sealed class JonswapEAHsTzWave : WaveBase
 
         // Alpha and gamma land in the native delta and deltaT slots. ModeA and modeB are sent as
         // the two main peak directions.
-        Int32 uniqueId = wave_jons_ea_hstz(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetModeA(), this.GetModeB(), true, ref outputA, true, ref outputB, waveIndex);
-        return uniqueId;
+        return wave_jons_ea_hstz(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetModeA(), this.GetModeB(), true, ref outputA, true, ref outputB, waveIndex);
     }
 }
 
@@ -824,10 +819,9 @@ internal sealed class OchiHubbleGPWave : WaveBase
         // Fourteen positional arguments: the six params follow height and period in order, and
         // mode count is the direction int. Any insertion shifts every later value into the wrong
         // native slot.
-        Int32 uniqueId = wave_ochi_gp(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetParamA(), this.GetParamB(), this.GetParamC(),
+        return wave_ochi_gp(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetParamA(), this.GetParamB(), this.GetParamC(),
             this.GetParamD(), this.GetParamE(),
             this.GetParamF(), this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
-        return uniqueId;
     }
 }
 
@@ -952,9 +946,8 @@ internal sealed class JonswapGPHsTpGammaWave : WaveBase
 
         // Five doubles, then mode count as the direction int. This matches the native hs, tp,
         // gamma, lambda_swell, deltaT order by position only.
-        Int32 uniqueId = wave_jons_gp_hstpgamma(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetSpreadValue(),
+        return wave_jons_gp_hstpgamma(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetSpreadValue(),
             this.GetModeCount(), true, ref outputA, true, ref outputB, waveIndex);
-        return uniqueId;
     }
 }
 
@@ -1079,8 +1072,7 @@ internal sealed class PiersonMoskowitzEAHsTzWave : WaveBase
 
         // The bounds go into the delta and deltaT slots, and the two modes into the direction
         // slots. The ref outputs are updated only on the locals.
-        Int32 uniqueId = wave_pm_ea_hstz(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerBound(), this.GetUpperBound(), this.GetDirectionalMode(), this.GetSpectrumMode(), true, ref outputA, true, ref outputB, waveIndex);
-        return uniqueId;
+        return wave_pm_ea_hstz(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetLowerBound(), this.GetUpperBound(), this.GetDirectionalMode(), this.GetSpectrumMode(), true, ref outputA, true, ref outputB, waveIndex);
     }
 }
 
@@ -1256,10 +1248,9 @@ internal sealed class OchiHubbleEAWave : WaveBase
 
         // Eight doubles precede the two ints, and the order must follow the native declaration
         // exactly. ParamF and paramG default to 0.05 and 0.5.
-        Int32 uniqueId = wave_ochi_ea(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetParamD(), this.GetParamE(),
+        return wave_ochi_ea(this.GetSignificantHeight(), this.GetPeakPeriod(), this.GetAlpha(), this.GetGamma(), this.GetParamD(), this.GetParamE(),
             this.GetParamF(), this.GetParamG(), this.GetModeA(), this.GetModeB(),
             true, ref outputA, true, ref outputB, waveIndex);
-        return uniqueId;
     }
 }
 

@@ -321,10 +321,7 @@ namespace BRANELOR.Cyrarex.DataModels
 
         internal bool HasDirtyChildren()
         {
-            // The variable is unused; the result includes pending lists even when detection is
-            // off.
-            bool ilpd = EnableChangeDetection;
-
+            // The result includes pending lists even when detection is off.
             return _InsertedChildren.Count > 0
                    || _RemovedChildren.Count > 0
                    || Children.FirstOrDefault(e => e != null && e.IsDirty) != null;
@@ -332,8 +329,6 @@ namespace BRANELOR.Cyrarex.DataModels
 
         internal bool HasDirtyChildOfType<T>()
         {
-            bool ilpd = EnableChangeDetection;
-
             // Counts pending inserts and removals of type T as dirt, not only dirty children.
             return _InsertedChildren.FirstOrDefault(e => e is T) != null
                    || _RemovedChildren.FirstOrDefault(e => e is T) != null
@@ -342,8 +337,6 @@ namespace BRANELOR.Cyrarex.DataModels
 
         internal IEnumerable<TChild> DirtyChildren()
         {
-            bool ilpd = EnableChangeDetection;
-
             return
                 Children.Where(e => e != null)
                     .Where(e => e.IsDirty);
@@ -352,8 +345,6 @@ namespace BRANELOR.Cyrarex.DataModels
         internal IEnumerable<T> DirtyChildrenOfType<T>()
             where T : DataModelBase
         {
-            bool ilpd = EnableChangeDetection;
-
             return Children.OfType<T>()
                 .Where(e => e.IsDirty);
         }
@@ -364,8 +355,6 @@ namespace BRANELOR.Cyrarex.DataModels
         /// </summary>
         internal List<TChild> TakeAddedChildren()
         {
-            bool ilpd = EnableChangeDetection;
-
             var res = new List<TChild>(_InsertedChildren);
             _InsertedChildren.Clear();
 
@@ -375,8 +364,6 @@ namespace BRANELOR.Cyrarex.DataModels
         internal List<T> TakeAddedChildrenOfType<T>()
             where T : DataModelBase
         {
-            bool ilpd = EnableChangeDetection;
-
             var res = new List<T>(_InsertedChildren.OfType<T>());
             // Only items of type T are removed; other pending items stay for their own Take calls.
             _InsertedChildren.RemoveAll(e => e is T);
@@ -386,8 +373,6 @@ namespace BRANELOR.Cyrarex.DataModels
 
         internal List<TChild> TakeRemovedChildren()
         {
-            bool ilpd = EnableChangeDetection;
-
             var res = new List<TChild>(_RemovedChildren);
             _RemovedChildren.Clear();
 
@@ -397,8 +382,6 @@ namespace BRANELOR.Cyrarex.DataModels
         internal List<T> TakeRemovedChildrenOfType<T>()
             where T : DataModelBase
         {
-            bool ilpd = EnableChangeDetection;
-
             var res = new List<T>(_RemovedChildren.OfType<T>());
             _RemovedChildren.RemoveAll(e => e is T);
 
