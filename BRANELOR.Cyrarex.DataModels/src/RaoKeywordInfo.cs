@@ -277,13 +277,13 @@ sealed class RaoKeywordInfo : KeywordInfoBase
     /// before being passed.
     /// </summary>
     [DllImport("branelor_vw.dll", EntryPoint = "rao_format_mirror_zerohead_data", CallingConvention = CallingConvention.StdCall)]
-    private static extern int RAO_format_mirror_zerohead_data(double p0, double p1, int p2);
+    private static extern int RAO_format_mirror_zerohead_data(double heading, double fullCircle, int mirror);
 
     [DllImport("branelor_vw.dll", EntryPoint = "rao_format_units_data", CallingConvention = CallingConvention.StdCall)]
-    private static extern int RAO_format_units_data(int p0, int p1, int p2, int p3);
+    private static extern int RAO_format_units_data(int phaseUnits, int waveUnits, int motionUnits, int responseUnits);
 
     [DllImport("branelor_vw.dll", EntryPoint = "rao_format_dirn_data", CallingConvention = CallingConvention.StdCall)]
-    private static extern int RAO_format_dirn_data(int p0, int p1, int p2, int p3, int p4, int p5, int p6, int p7, int p8);
+    private static extern int RAO_format_dirn_data(int headingDirection, int phaseDefinition, int heaveDirection, int rollHeaveDirection, int surgeDirection, int swayDirection, int yawDirection, int rollDirection, int pitchDirection);
     #endregion
 
     /// <summary>
@@ -303,213 +303,213 @@ sealed class RaoKeywordInfo : KeywordInfoBase
     void Extract(KeywordStorage storage)
     {
         List<KeywordLineStorage> lines = storage.GetMatchedLineList();
-        RaoEntrySettings cul_formatterInfo = null;
+        RaoEntrySettings currentSettings = null;
         for (int i = 0; i < lines.Count; i++)
         {
             for (int j = 0; j < lines[i].Content.Count; j++)
             {
-                KeywordEntryStorage each_entry = lines[i].Content[j];
-                string each_entryName = each_entry.EntrySyntax.Name;
+                KeywordEntryStorage entry = lines[i].Content[j];
+                string entryName = entry.EntrySyntax.Name;
                 // The hash only picks the case; each case still compares the full entry name, so a
                 // hash collision with another name falls through without effect.
-                uint hashCode = StringHasher.ComputeHash(each_entryName);
+                uint hashCode = StringHasher.ComputeHash(entryName);
                 switch(hashCode)
                 {
                     case 1007412390u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233762274))
+                        if (entryName != StringResources.LookupString(1233762274))
                             break;
                         // A duplicate table name makes Dictionary.Add throw ArgumentException,
                         // which aborts extraction from the constructor.
-                        cul_formatterInfo = new RaoEntrySettings();
-                        _raoDictionary.Add(each_entry.EvaluatedValue, cul_formatterInfo);
+                        currentSettings = new RaoEntrySettings();
+                        _raoDictionary.Add(entry.EvaluatedValue, currentSettings);
                         break;
                     }
                     case 3484156467u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233762303))
+                        if (entryName != StringResources.LookupString(1233762303))
                             break;
                         // Settings entries that come before any table-name entry have no table to
                         // apply to and are ignored.
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
                             Double angle;
                             // An entry with no numeric value leaves the heading at its current
                             // value, zero by default.
-                            if (!each_entry.EvaluatedValueAsFloat.HasValue)
+                            if (!entry.EvaluatedValueAsFloat.HasValue)
                                 break;
                             // The value is narrowed to float before being stored as double, so the
                             // heading keeps only single precision.
-                            angle = (float)each_entry.EvaluatedValueAsFloat.Value;
-                            cul_formatterInfo.SetHeading(angle);
+                            angle = (float)entry.EvaluatedValueAsFloat.Value;
+                            currentSettings.SetHeading(angle);
                             break;
                         }
                         break;
                     }
                     case 2826018162u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233762253))
+                        if (entryName != StringResources.LookupString(1233762253))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOHeadingMirrors mirrors = ExtractHeadingMirrors(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetMirror(mirrors);
+                            RAOHeadingMirrors mirrors = ExtractHeadingMirrors(entry.EvaluatedValue);
+                            currentSettings.SetMirror(mirrors);
                             break;
                         }
                         break;
                     }
                     case 3378822124u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233762265))
+                        if (entryName != StringResources.LookupString(1233762265))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOHeadingPhaseRDFUnits angleUnits = ExtractAngleUnits(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetPhaseUnits(angleUnits);
+                            RAOHeadingPhaseRDFUnits angleUnits = ExtractAngleUnits(entry.EvaluatedValue);
+                            currentSettings.SetPhaseUnits(angleUnits);
                             break;
                         }
                         break;
                     }
                     case 2043700683u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233762228))
+                        if (entryName != StringResources.LookupString(1233762228))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOWaveUnits waveunits = ExtractWaveUnits(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetWaveUnits(waveunits);
+                            RAOWaveUnits waveunits = ExtractWaveUnits(entry.EvaluatedValue);
+                            currentSettings.SetWaveUnits(waveunits);
                             break;
                         }
                         break;
                     }
                     case 4158435151u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233762180))
+                        if (entryName != StringResources.LookupString(1233762180))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOHeadingPhaseRDFUnits angleUnits = ExtractAngleUnits(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetMotionUnits(angleUnits);
+                            RAOHeadingPhaseRDFUnits angleUnits = ExtractAngleUnits(entry.EvaluatedValue);
+                            currentSettings.SetMotionUnits(angleUnits);
                             break;
                         }
                         break;
                     }
                     case 2253140906u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233762197))
+                        if (entryName != StringResources.LookupString(1233762197))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOHeadingPhaseRDFUnits angleUnits = ExtractAngleUnits(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetResponseUnits(angleUnits);
+                            RAOHeadingPhaseRDFUnits angleUnits = ExtractAngleUnits(entry.EvaluatedValue);
+                            currentSettings.SetResponseUnits(angleUnits);
                             break;
                         }
                         break;
                     }
                     case 3934781755u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233761892))
+                        if (entryName != StringResources.LookupString(1233761892))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOHeadingDirections direction = ExtractHeadingDirection(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetHeadingDirection(direction);
+                            RAOHeadingDirections direction = ExtractHeadingDirection(entry.EvaluatedValue);
+                            currentSettings.SetHeadingDirection(direction);
                             break;
                         }
                         break;
                     }
                     case 416781464u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233761917))
+                        if (entryName != StringResources.LookupString(1233761917))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOWaveHeaveDirections direction = ExtractWaveHeaveDirection(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetHeaveDirection(direction);
+                            RAOWaveHeaveDirections direction = ExtractWaveHeaveDirection(entry.EvaluatedValue);
+                            currentSettings.SetHeaveDirection(direction);
                             break;
                         }
                         break;
                     }
                     case 3592569592u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233761875))
+                        if (entryName != StringResources.LookupString(1233761875))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOPhaseDefinitions definition = ExtractPhaseDefinition(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetPhaseDefinition(definition);
+                            RAOPhaseDefinitions definition = ExtractPhaseDefinition(entry.EvaluatedValue);
+                            currentSettings.SetPhaseDefinition(definition);
                             break;
                         }
                         break;
                     }
                     case 3024756972u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233761834))
+                        if (entryName != StringResources.LookupString(1233761834))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOWaveHeaveDirections direction = ExtractWaveHeaveDirection(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetRollHeaveDirection(direction);
+                            RAOWaveHeaveDirections direction = ExtractWaveHeaveDirection(entry.EvaluatedValue);
+                            currentSettings.SetRollHeaveDirection(direction);
                             break;
                         }
                         break;
                     }
                     case 2291789295u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233761797))
+                        if (entryName != StringResources.LookupString(1233761797))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOSurgeDirections direction = ExtractSurgeDirection(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetSurgeDirection(direction);
+                            RAOSurgeDirections direction = ExtractSurgeDirection(entry.EvaluatedValue);
+                            currentSettings.SetSurgeDirection(direction);
                             break;
                         }
                         break;
                     }
                     case 1922975465u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233761820))
+                        if (entryName != StringResources.LookupString(1233761820))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOSwayDirections direction = ExtractSwayDirection(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetSwayDirection(direction);
+                            RAOSwayDirections direction = ExtractSwayDirection(entry.EvaluatedValue);
+                            currentSettings.SetSwayDirection(direction);
                             break;
                         }
                         break;
                     }
                     case 1336571676u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233762038))
+                        if (entryName != StringResources.LookupString(1233762038))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOYawRollPitchDirections direction = ExtractYawRollPitchDirection(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetYawDirection(direction);
+                            RAOYawRollPitchDirections direction = ExtractYawRollPitchDirection(entry.EvaluatedValue);
+                            currentSettings.SetYawDirection(direction);
                             break;
                         }
                         break;
                     }
                     case 3979091620u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233761987))
+                        if (entryName != StringResources.LookupString(1233761987))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOYawRollPitchDirections direction = ExtractYawRollPitchDirection(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetRollDirection(direction);
+                            RAOYawRollPitchDirections direction = ExtractYawRollPitchDirection(entry.EvaluatedValue);
+                            currentSettings.SetRollDirection(direction);
                             break;
                         }
                         break;
                     }
                     case 3593252671u:
                     {
-                        if (each_entryName != StringResources.LookupString(1233762013))
+                        if (entryName != StringResources.LookupString(1233762013))
                             break;
-                        if (cul_formatterInfo != null)
+                        if (currentSettings != null)
                         {
-                            RAOYawRollPitchDirections direction = ExtractYawRollPitchDirection(each_entry.EvaluatedValue);
-                            cul_formatterInfo.SetPitchDirection(direction);
+                            RAOYawRollPitchDirections direction = ExtractYawRollPitchDirection(entry.EvaluatedValue);
+                            currentSettings.SetPitchDirection(direction);
                             break;
                         }
                         break;

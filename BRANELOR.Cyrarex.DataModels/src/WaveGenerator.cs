@@ -13,7 +13,7 @@ using BRANELOR.Cyrarex.DataModels;
 /// </summary>
 internal sealed class WaveGenerator : KeywordInfoBase
 {
-    private int? mywHomemade;
+    private int? mywMWHmin;
     private double? mywMWH;
     private bool? mywOBWT;
     private bool? mywOCD;
@@ -60,7 +60,7 @@ internal sealed class WaveGenerator : KeywordInfoBase
     {
         // All options start unset. The getters below then report 0 or false, and SubmitData tells
         // the solver that no value was read.
-        mywHomemade = null;
+        mywMWHmin = null;
         WaveSyntax = null;
         mywMWH = null;
         mywOBWT = null;
@@ -80,9 +80,9 @@ internal sealed class WaveGenerator : KeywordInfoBase
     {
         get
         {
-            if (mywHomemade == null)
+            if (mywMWHmin == null)
                 return 0;
-            return mywHomemade.GetValueOrDefault();
+            return mywMWHmin.GetValueOrDefault();
         }
     }
 
@@ -212,7 +212,7 @@ internal sealed class WaveGenerator : KeywordInfoBase
                         // A later valid entry overwrites an earlier one.
                         if (entryData.EvaluatedValueAsInt.HasValue)
                         {
-                            mywHomemade = entryData.EvaluatedValueAsInt;
+                            mywMWHmin = entryData.EvaluatedValueAsInt;
                         }
                         break;
                     case CommonKeywordsEntryName.GWH1_SYM:
@@ -2093,27 +2093,27 @@ internal sealed class WaveGenerator : KeywordInfoBase
         // the flag argument is false.
         int MWH = MWHmin;
         // The first native call gets the total wave count and whether a value was read for
-        // mywHomemade. Any nonzero result stops submission and is returned to the caller as it is.
-        int mySize = GenWaveData(GetWaveCount(), mywHomemade.HasValue, ref MWH);
-        if (mySize != 0)
+        // mywMWHmin. Any nonzero result stops submission and is returned to the caller as it is.
+        int status = GenWaveData(GetWaveCount(), mywMWHmin.HasValue, ref MWH);
+        if (status != 0)
         {
-            return mySize;
+            return status;
         }
 
         // Arrays are allocated only after gen_wave_data succeeds. The sea count and the per-wave
         // data below are sent after this step, so this call must stay ahead of them.
-        mySize = AllocateWaveArrays();
-        if (mySize != 0)
+        status = AllocateWaveArrays();
+        if (status != 0)
         {
-            return mySize;
+            return status;
         }
 
         // The count is read again from the collection, so it equals the value given to
         // gen_wave_data as long as nothing changes the list in between.
-        mySize = GenNumSeas(GetWaveCount());
-        if (mySize != 0)
+        status = GenNumSeas(GetWaveCount());
+        if (status != 0)
         {
-            return mySize;
+            return status;
         }
 
         // Waves are sent in collection order, which is the order the Read methods were called and
@@ -2123,10 +2123,10 @@ internal sealed class WaveGenerator : KeywordInfoBase
             // The solver index is one-based: the first wave goes as 1 and the last as
             // GetWaveCount(). The first nonzero status ends the loop, and later waves are not
             // sent.
-            mySize = GetWaves()[row].MySendWaveDataToFortran(row + 1);
-            if (mySize != 0)
+            status = GetWaves()[row].MySendWaveDataToFortran(row + 1);
+            if (status != 0)
             {
-                return mySize;
+                return status;
             }
         }
 
