@@ -1818,14 +1818,14 @@ namespace BRANELOR.Cyrarex.DynDispImage
         /// This collects node labels by index. m_model must not be null here, which the default
         /// constructor does not guarantee.
         /// </summary>
-        internal System.Collections.Generic.List<string> GetModelSetNames()
+        internal System.Collections.Generic.List<string> GetNodeLabels()
         {
             var nodeLabels = new List<string>();
 
             int nodeLabelCount = m_model.GetNumNodeLabels();
-            for (int nodeLabel = 0; nodeLabel < nodeLabelCount; nodeLabel++)
+            for (int labelIndex = 0; labelIndex < nodeLabelCount; labelIndex++)
             {
-                nodeLabels.Add(m_model.GetNodeLabel(nodeLabel));
+                nodeLabels.Add(m_model.GetNodeLabel(labelIndex));
             }
 
             return nodeLabels;
@@ -1834,14 +1834,14 @@ namespace BRANELOR.Cyrarex.DynDispImage
         /// <summary>
         /// This collects element labels by index and has the same non-null m_model requirement.
         /// </summary>
-        internal System.Collections.Generic.List<string> GetModelItemNames()
+        internal System.Collections.Generic.List<string> GetElementLabels()
         {
             var elementLabels = new List<string>();
 
             int elementLabelCount = m_model.GetNumElementLabels();
-            for (int elementLabel = 0; elementLabel < elementLabelCount; elementLabel++)
+            for (int labelIndex = 0; labelIndex < elementLabelCount; labelIndex++)
             {
-                elementLabels.Add(m_model.GetElementLabel(elementLabel));
+                elementLabels.Add(m_model.GetElementLabel(labelIndex));
             }
 
             return elementLabels;

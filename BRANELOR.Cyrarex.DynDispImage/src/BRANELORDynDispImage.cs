@@ -428,7 +428,7 @@ namespace BRANELOR.Cyrarex.DynDispImage
             m_tapeAdorner = new MeasuringTapeAdorner(this);
             MeasuringTapeControl tape = m_tapeAdorner.GetMeasuringTape();
             tape.DarkBackground = IsDarkBackground(m_content.Background);
-            tape.Units = Model == null ? string.Empty : Model.GetModelDescription();
+            tape.Units = Model == null ? string.Empty : Model.GetDistanceDimensionSuffix();
             tape.ScreenPoint1 = start;
             tape.ScreenPoint2 = start;
             tape.WorldDistance = 0.0;

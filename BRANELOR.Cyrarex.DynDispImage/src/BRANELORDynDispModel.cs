@@ -41,7 +41,7 @@ namespace BRANELOR.Cyrarex.DynDispImage
 		/// <summary>
 		/// Native model handle; -1 means no native model exists for this instance.
 		/// </summary>
-		private int ps;
+		private int modelId;
 
 		/// <summary>The flag last given to DefineUnitSystem, for the distance suffix.</summary>
 		private int unitSystem;
@@ -58,7 +58,7 @@ namespace BRANELOR.Cyrarex.DynDispImage
 		/// </summary>
 		public BRANELORDynDispModel (int TotalElems, int TotalNodes, int AuxElems, int AuxNodes, int WaveHarmsEst, int WaveHarmsAct, int ElemSets, int AddedMasses, int PointLoads, int BoundNodes, int CurrentPts, int Panels, int Vessels, int PositionsStored, int TotalNodeLabels, int TotalElementLabels, int VesselProfiles, int BodyProfiles, int ProfileLines, int ProfilePolys, int FlatGuides) => ModelId = DynDispInterop.SafeCreateNewModel(TotalElems, TotalNodes, AuxElems, AuxNodes, WaveHarmsEst, WaveHarmsAct, ElemSets, AddedMasses, PointLoads, BoundNodes, CurrentPts, Panels, Vessels, PositionsStored, TotalNodeLabels, TotalElementLabels, VesselProfiles, BodyProfiles, ProfileLines, ProfilePolys, FlatGuides);
 
-        public int ModelId { get => ps; set => ps = value; }
+        public int ModelId { get => modelId; set => modelId = value; }
         public bool IsValidModel => (ModelId != -1);
         /// <summary>
         /// False whenever there is no native model, so the native query is only made with a real
@@ -352,12 +352,11 @@ namespace BRANELOR.Cyrarex.DynDispImage
         // Internal methods for diagnostic information
         internal int GetNumNodeLabels() => DynDispInterop.SafeGetNumNodeLabels(ModelId);
         internal int GetNumElementLabels() => DynDispInterop.SafeGetNumElementLabels(ModelId);
-		internal string GetNodeLabel(int num) => DynDispInterop.SafeGetNodeLabel(ModelId, (num));
-		internal string GetElementLabel(int num) => DynDispInterop.SafeGetElementLabel(ModelId, (num));
+		internal string GetNodeLabel(int index) => DynDispInterop.SafeGetNodeLabel(ModelId, index);
+		internal string GetElementLabel(int index) => DynDispInterop.SafeGetElementLabel(ModelId, index);
         /// <summary>
-        /// The native call returns the distance dimension suffix, even though the method is named
-        /// for a model description.
+        /// The distance dimension suffix of the unit system last given to DefineUnitSystem.
         /// </summary>
-        internal string GetModelDescription() => DynDispInterop.SafeGetDistanceDimensionSuffix(unitSystem);
+        internal string GetDistanceDimensionSuffix() => DynDispInterop.SafeGetDistanceDimensionSuffix(unitSystem);
     }
 }

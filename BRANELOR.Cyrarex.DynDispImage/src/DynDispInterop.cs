@@ -1715,14 +1715,13 @@ internal static class DynDispInterop
     private extern static bool SetDefaultView(int viewId, [MarshalAs(UnmanagedType.U4)] ViewTypes defaultView);
 
     /// <summary>
-    /// The parameter is named modelId but goes to the native SetViewCameraDetails as given. The
-    /// camera structure's layout must match the native one.
+    /// The camera structure's layout must match the native one.
     /// </summary>
-    public static bool SafeSetViewCameraDetails(int modelId, ref BRANELORDynDispViewCameraDetails viewCameraDetails)
+    public static bool SafeSetViewCameraDetails(int viewId, ref BRANELORDynDispViewCameraDetails viewCameraDetails)
     {
         try
         {
-            return SetViewCameraDetails(modelId, ref viewCameraDetails);
+            return SetViewCameraDetails(viewId, ref viewCameraDetails);
         }
         catch (Exception ex)
         {
@@ -1732,17 +1731,17 @@ internal static class DynDispInterop
     }
 
     [DllImport("BRANELORDynDisp.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-    private extern static bool SetViewCameraDetails(int modelId, ref BRANELORDynDispViewCameraDetails viewCameraDetails);
+    private extern static bool SetViewCameraDetails(int viewId, ref BRANELORDynDispViewCameraDetails viewCameraDetails);
 
     /// <summary>
     /// Fills the camera structure by ref. It returns false on an exception, leaving the structure
     /// as it was passed in.
     /// </summary>
-    public static bool SafeGetViewCameraDetails(int modelId, ref BRANELORDynDispViewCameraDetails viewCameraDetails)
+    public static bool SafeGetViewCameraDetails(int viewId, ref BRANELORDynDispViewCameraDetails viewCameraDetails)
     {
         try
         {
-            return GetViewCameraDetails(modelId, ref viewCameraDetails);
+            return GetViewCameraDetails(viewId, ref viewCameraDetails);
         }
         catch (Exception ex)
         {
@@ -1752,7 +1751,7 @@ internal static class DynDispInterop
     }
 
     [DllImport("BRANELORDynDisp.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-    private extern static bool GetViewCameraDetails(int modelId, ref BRANELORDynDispViewCameraDetails viewCameraDetails);
+    private extern static bool GetViewCameraDetails(int viewId, ref BRANELORDynDispViewCameraDetails viewCameraDetails);
 
     /// <summary>
     /// Used whenever a mouse button is clicked to perform rotation/pan/zoom within the scene

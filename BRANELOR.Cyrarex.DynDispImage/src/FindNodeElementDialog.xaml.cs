@@ -35,8 +35,8 @@ namespace BRANELOR.Cyrarex.DynDispImage
          {
          m_dynDispCont = dynDispContent;
 
-         this.NodeLabels = m_dynDispCont.GetModelSetNames();
-         this.ElementLabels = m_dynDispCont.GetModelItemNames();
+         this.NodeLabels = m_dynDispCont.GetNodeLabels();
+         this.ElementLabels = m_dynDispCont.GetElementLabels();
 
          if (NodeLabels != null && NodeLabels.Count > 0)
             {
