@@ -1378,7 +1378,7 @@ namespace BRANELOR.Cyrarex.Controls
             else if (e.PropertyName.Equals("DynamicCurrentTime")
                      && DataModel.IsAnimating)
             {
-                /* BUG FIX -- Issue 782:
+                /*
                  * We must only handle changes to current time originating from
                  * ModelVisualDM if the animation timer is ticking.
                  */
