@@ -338,9 +338,9 @@ sealed class RaoKeywordInfo : KeywordInfoBase
                             // value, zero by default.
                             if (!entry.EvaluatedValueAsFloat.HasValue)
                                 break;
-                            // The value is narrowed to float before being stored as double, so the
-                            // heading keeps only single precision.
-                            angle = (float)entry.EvaluatedValueAsFloat.Value;
+                            // The value is a float stored as double, so the heading keeps only
+                            // single precision.
+                            angle = entry.EvaluatedValueAsFloat.Value;
                             currentSettings.SetHeading(angle);
                             break;
                         }

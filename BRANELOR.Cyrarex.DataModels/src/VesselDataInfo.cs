@@ -139,25 +139,25 @@ internal sealed class VesselDataInfo : KeywordInfoBase
                     case "ET":
                         if (curVarStripsElm != null && entry.EvaluatedValueAsFloat.HasValue)
                         {
-                            curVarStripsElm.SetPosX((Double)entry.EvaluatedValueAsFloat.Value);
+                            curVarStripsElm.SetPosX(entry.EvaluatedValueAsFloat.Value);
                         }
                         break;
                     case "DB":
                         if (curVarStripsElm != null && entry.EvaluatedValueAsFloat.HasValue)
                         {
-                            curVarStripsElm.SetPosY((Double)entry.EvaluatedValueAsFloat.Value);
+                            curVarStripsElm.SetPosY(entry.EvaluatedValueAsFloat.Value);
                         }
                         break;
                     case "DL":
                         if (curVarStripsElm != null && entry.EvaluatedValueAsFloat.HasValue)
                         {
-                            curVarStripsElm.SetPosZ((Double)entry.EvaluatedValueAsFloat.Value);
+                            curVarStripsElm.SetPosZ(entry.EvaluatedValueAsFloat.Value);
                         }
                         break;
                     case "DW":
                         if (curVarStripsElm != null && entry.EvaluatedValueAsFloat.HasValue)
                         {
-                            curVarStripsElm.SetAngle((Double)entry.EvaluatedValueAsFloat.Value);
+                            curVarStripsElm.SetAngle(entry.EvaluatedValueAsFloat.Value);
                         }
                         break;
                     default:

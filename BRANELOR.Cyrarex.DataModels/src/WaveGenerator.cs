@@ -223,7 +223,7 @@ internal sealed class WaveGenerator : KeywordInfoBase
                     case CommonKeywordsEntryName.GWH1_H:
                         if (entryData.EvaluatedValueAsFloat.HasValue)
                         {
-                            mywMWH = (double)entryData.EvaluatedValueAsFloat;
+                            mywMWH = entryData.EvaluatedValueAsFloat;
                         }
                         break;
                     case CommonKeywordsEntryName.GWH1_WL_Yes:
@@ -253,9 +253,7 @@ internal sealed class WaveGenerator : KeywordInfoBase
                         // calls add more values.
                         if (isZupWLSpecified && entryData.EvaluatedValueAsFloat.HasValue)
                         {
-                            // Each value is narrowed from its evaluated form to float before it is
-                            // stored.
-                            AllocateWaveBuffer.Add((float)entryData.EvaluatedValueAsFloat.Value);
+                            AllocateWaveBuffer.Add(entryData.EvaluatedValueAsFloat.Value);
                         }
                         break;
                     default:
