@@ -179,7 +179,7 @@ namespace BRANELOR.Cyrarex.Core
         public ObservableStorageCollection<MenuStorageRow> OverflowContent
         {
             get { return _overflowContent; }
-            set { this.SetContent(value); }
+            set { _overflowContent = value; }
         }
 
         #region Topcontainer Changed

@@ -347,6 +347,13 @@ namespace Cyrarex.Tests
                 Rows(gui, "DYNAMIC", "Drag"));
 
             Assert.Equal("$DYNAMIC\n*DRAG\n 0 90\n 1, 1.2 0.8\n 2, 1.5 0.7", Edit(gui, file, "DYNAMIC", "Drag", 2, "Value", "1.5"));
+
+            // The grid's overflow rows are set apart from its rows: setting them leaves the rows.
+            MenuStorage drag = Menu(gui, "DYNAMIC", "Drag");
+            var overflow = new ObservableStorageCollection<MenuStorageRow>(drag);
+            drag.OverflowContent = overflow;
+            Assert.Same(overflow, drag.OverflowContent);
+            Assert.Equal(4, drag.Content.Count);
         }
 
         // MapGridSumWaveScat: each scatter line is a cell of the grid menu; a line naming a file of
