@@ -156,6 +156,7 @@ namespace Cyrarex.Tests
         {
             string sep = Path.DirectorySeparatorChar.ToString();
             Assert.Equal(".." + sep + "b", CommonOperations.NormalizePath("a/../../b"));
+            Assert.Equal("a" + sep + "b", CommonOperations.NormalizePath("a/b/a/.."));
             string root = Path.Combine(_dir, "root", "sub");
             string file = Path.Combine(_dir, "root", "other", "f.txt");
             Assert.Equal(Path.Combine("..", "other", "f.txt"), CommonOperations.GetRelativePath(file, root, true));
@@ -173,7 +174,9 @@ namespace Cyrarex.Tests
             Assert.Matches(re, "run1");
             Assert.DoesNotMatch(re, "run12");
             Assert.DoesNotMatch(re, "a.txt.bak");
+            Assert.Matches(CommonOperations.WildcardToRegex("run"), "run");
             Assert.Equal("a b", CommonOperations.StripQuotes("  \" a b \" "));
+            Assert.Equal("a b", CommonOperations.StripQuotes("'a b'"));
             Assert.False(CommonOperations.IsValidPath("a\0b"));
             File.WriteAllText(Path.Combine(_dir, "run.txt"), "");
             File.WriteAllText(Path.Combine(_dir, "run(1).txt"), "");

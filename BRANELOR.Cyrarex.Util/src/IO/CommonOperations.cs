@@ -199,7 +199,7 @@ namespace BRANELOR.Cyrarex.Util.IO
 					// Elevate one level by removing the element before this one.
 					else
 					if (str == ".." && elements.Count > 0 && elements.Last() != "..")
-						elements.Remove(elements.Last());
+						elements.RemoveAt(elements.Count - 1);
 
 					// Add the current element.
 					else
@@ -485,10 +485,10 @@ namespace BRANELOR.Cyrarex.Util.IO
 		}
 
 		/// <summary>
-		/// A whole line wrapped in double quotes, or in single quotes; for single quotes the
-		/// captured value keeps the quote characters.
+		/// A whole line wrapped in double quotes, or in single quotes; the captured value is what
+		/// lies between them.
 		/// </summary>
-		private static Regex quoteExtractRegex = new Regex(@"^(""(?<quoted_value>[^""]+)""|(?<quoted_value>'[^']+'))$", RegexOptions.Compiled);
+		private static Regex quoteExtractRegex = new Regex(@"^(""(?<quoted_value>[^""]+)""|'(?<quoted_value>[^']+)')$", RegexOptions.Compiled);
 
 		/// <summary>
 		/// Checks if a file path is quoted, with single or double quotes.
@@ -525,8 +525,6 @@ namespace BRANELOR.Cyrarex.Util.IO
 
 			if (m.Success)
 			{
-				// For a single-quoted line the captured value still includes the quotes, so only
-				// double quotes are actually removed.
 				line = m.Groups[quotedValueIndex].Captures[0].Value;
 				if (trimInside)
 					line = line.Trim();
@@ -564,9 +562,9 @@ namespace BRANELOR.Cyrarex.Util.IO
 					resultingRe.Append('|');
 
 				// Escaping first and then replacing the escaped "\*" and "\?" keeps every other
-				// character literal; "*" needs at least one character.
+				// character literal; "*" also matches no character.
 				resultingRe.Append(Regex.Escape(nw)
-					.Replace(@"\*", @"([^\0]+)")	// any string
+					.Replace(@"\*", @"([^\0]*)")	// any string
 					.Replace(@"\?", @".")	// any single char
 				);
 			}
