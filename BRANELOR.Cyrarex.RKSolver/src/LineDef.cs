@@ -935,14 +935,13 @@ namespace BRANELOR.Cyrarex.RKSolver
             // Add feature labels as well
             foreach (string featureName in this.FeaturesMap.Keys)
             {
-                int featureElementNumber = DistanceToElementNumber(this.FeaturesMap[featureName]);
-                solverModel.AddNodeLabel(featureName, featureElementNumber);
+                int featureNodeNumber = FindNode(this.FeaturesMap[featureName]);
+                solverModel.AddNodeLabel(featureName, featureNodeNumber);
 
-                // The result is compared with node numbers, so begin and end labels are added only
-                // for features not at either end of the line.
-                if (featureElementNumber != this.FirstNodeNumber && featureElementNumber != this.FirstNodeNumber + (this.TotalRequiredNodeCount() - 1))
+                // Begin and end labels are added only for features not at either end of the line.
+                if (featureNodeNumber != this.FirstNodeNumber && featureNodeNumber != this.FirstNodeNumber + (this.TotalRequiredNodeCount() - 1))
                 {
-                    int offset = featureElementNumber - this.FirstNodeNumber.Value;
+                    int offset = featureNodeNumber - this.FirstNodeNumber.Value;
                     // The labels name the elements just before and just after the feature.
                     solverModel.AddElementLabel(featureName + LocalizeString.Localize(1907012816), this.FirstElementNumber.Value - 1 + offset);
                     solverModel.AddElementLabel(featureName + LocalizeString.Localize(1907012830), this.FirstElementNumber.Value + offset);

@@ -320,11 +320,9 @@ namespace BRANELOR.Cyrarex.RKSolver
                 tuple.Remove("HINGE_STIFFNESS");
                 tuple.Remove("HINGE_DAMPING");
             }
-            // A spring group is recognised by its position entry, and the spring is created with
-            // no name.
-            if (tuple.ContainsKey("SPRING_POSITION"))
+            if (tuple.ContainsKey("SPRING"))
             {
-                AttachLines(lineName, connectedLine, LineAttachment.AttachmentKind.Spring, null,
+                AttachLines(lineName, connectedLine, LineAttachment.AttachmentKind.Spring, tuple.ItemOrDefault("SPRING"),
                     tuple.ItemOrDefault("SPRING_POSITION"), tuple.ItemOrDefault("SPRING_STIFFNESS"), tuple.ItemOrDefault("SPRING_DAMPING"));
                 tuple.Remove("SPRING");
                 tuple.Remove("SPRING_POSITION");

@@ -197,7 +197,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 
         /// <summary>
         /// The second argument is the depth. The submerged table is used only when a water table
-        /// exists and the depth is shallower than it.
+        /// exists and the depth lies below it.
         /// </summary>
         private static double SandSoilModelDefaultValue(double defineInTermsOf, double water,
             bool waterTable, double waterTableDepth)
@@ -210,7 +210,7 @@ namespace BRANELOR.Cyrarex.RKSolver
             double Dr = SandID(defineInTermsOf);
             double Value;
 
-            if ((waterTable == true) && (water < waterTableDepth))
+            if ((waterTable == true) && (water > waterTableDepth))
                 Value = Interpolator.Interpolate(Sand_ID, B_K_SUB, Dr, true, true, 0.0);
             else
                 Value = Interpolator.Interpolate(Sand_ID, B_K_UN, Dr, true, true, 0.0);

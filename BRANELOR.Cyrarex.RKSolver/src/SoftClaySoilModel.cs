@@ -98,8 +98,9 @@ namespace BRANELOR.Cyrarex.RKSolver
 				double maxDisplacement = 8.0 * y50;
 				double limitDisplacement = 3.0 * y50;
 				double limitResistance = 0.72 * ultimateResistance;
-				// Cyclic curve keeps only points below both caps, then adds the cap point and a
-				// degraded tail at 0.72 * 0.72 of ultimate and 15 * y50.
+				// Cyclic curve keeps only points below both caps, then adds the cap point and a tail
+				// at 15 * y50: degraded to 0.72 * 0.72 of ultimate above the switch depth, held at the
+				// cap below it.
 				for (int i = 0; i < NUM_PY_VALS; i++)
 				{
 					// Quadratic spacing puts more points near zero; i = 19 reaches 8 * y50.
@@ -111,7 +112,7 @@ namespace BRANELOR.Cyrarex.RKSolver
 					}
 				}
 				curvePy.Add(new Tuple<double, double>(limitResistance, limitDisplacement));
-				lastResistance = 0.72 * limitResistance;
+				lastResistance = sectionDepth - scourDepth < y50Max ? 0.72 * limitResistance : limitResistance;
 				lastDisplacement = 15.0 * y50;
 				curvePy.Add(new Tuple<double, double>(lastResistance, lastDisplacement));
 			}

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using BRANELOR.Cyrarex.Core;
 using BRANELOR.Cyrarex.RKSolver;
 using BRANELOR.Cyrarex.RKSolver.Database;
 using BRANELOR.Cyrarex.RKSolver.RKModel;
@@ -346,6 +350,76 @@ namespace Cyrarex.Tests
             foreach (double z in new[] { 3.5, 3.75 })
                 Assert.Equal(0.9 * 2 * (z - 1) * Math.Tanh(4), curves[z][19].Item1, 6);
             Assert.Null(SandSoilModel.GenerateCurves(UnitSystem.Metric, 9.81, 1.0, null, layers, null, null));
+
+            // Without unit weight data, sand below the water table (at 2) takes the submerged
+            // default: phi 35 gives Dr 59.04 and gamma 60 + 24 * 0.904; pu = 4*1*35*4.
+            foreach (var layer in layers)
+            {
+                layer[SandSoilModelFragments._StaticFriction] = 35;
+                layer[SandSoilModelFragments._UnitWeight] = null;
+            }
+            curve = SandSoilModel.GenerateCurves(UnitSystem.Metric, 9.81, 1.0, new[] { 5.0 }, layers, 2.0, 1.0)[5.0];
+            Assert.Equal(4 * 0.9 * 560 / (81.696 * 5) * 1.1, curve[20].Item2, 6);
+        }
+
+        [Fact]
+        public void SoftClayCyclicCurveHoldsTheCapBelowTheSwitchDepth()
+        {
+            // Strength 10 and density 1 (under the ids of their column names) with D = 1 and J = 0.5:
+            // 9 * 10 * 1 meets 3 * 10 + z * (1 + 5) at the switch depth 10.
+            var layers = new[] { 0.0, 100.0 }.Select(depth =>
+            {
+                var layer = new FragmentedDataSet(depth);
+                layer["1907000440"] = 10;
+                layer["1907003105"] = 1;
+                return layer;
+            }).ToArray();
+
+            var curve = SoftClaySoilModel.GenerateCurves(UnitSystem.Metric, 9.81, 1.0, new[] { 20.0 }, layers, 0.5, null, false)[20.0];
+
+            // Beyond 3 * y50 the resistance stays at 0.72 of 9 * 10 * 1.
+            Assert.Equal(0.72 * 90, curve[curve.Count - 2].Item1, 6);
+            Assert.Equal(0.72 * 90, curve[curve.Count - 1].Item1, 6);
+        }
+
+        // Records each call made on the model description and answers with the return type's default.
+        private class ModelRecorder : RealProxy
+        {
+            public readonly List<Tuple<string, object[]>> Calls = new List<Tuple<string, object[]>>();
+
+            public ModelRecorder() : base(typeof(IModelDescription)) { }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                Calls.Add(Tuple.Create(call.MethodName, call.Args));
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                object result = type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+                return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void LinesLabelFeaturesAtTheirNodesAndTieEachSpring()
+        {
+            // L2 lies beside L1; two springs on it at 4 and 6 tie it to L1, a spring without a
+            // position between them ties nothing.
+            KeywordFileStorage file = CoreTests.Parse("$*ENDLINE_DEF\n*LINE_DEF\n" +
+                " DEFINE=L1, END_TYPE=E1, LEN=10, HEAD_END=H1, HEADX=0, HEADY=0, HEADZ=0, NRMAG=10, NRYAW=0, NRPIT=0, DLMAX=1\n" +
+                " DEFINE=L2, END_TYPE=E2, LEN=10, HEAD_END=H2, HEADX=0, HEADY=5, HEADZ=0, NRMAG=10, NRYAW=5, NRPIT=0, DLMAX=1\n" +
+                "*MATERIAL_DEF\n LINE_NAME=L2, CONNECTED_LINE=L1, SPRING=S1, SPRING_POSITION=4\n SPRING=S0\n SPRING=S2, SPRING_POSITION=6");
+            var recorder = new ModelRecorder();
+            new LinesDefs(file, new ModelCountTracker(file)).Generate((IModelDescription)recorder.GetTransparentProxy());
+
+            // L1 holds nodes 1-11 and elements 1-10, L2 nodes 12-22 and elements 11-20.
+            var calls = recorder.Calls.Select(c => c.Item1 + " " + string.Join(",", c.Item2)).ToList();
+            Assert.Contains("AddNodeLabel S1,16", calls);
+            Assert.Contains("AddElementLabel S11907012816,14", calls);
+            Assert.Contains("AddElementLabel S11907012830,15", calls);
+            Assert.Contains("AddNodeLabel S2,18", calls);
+            Assert.Contains("AddNodeLabel E2,22", calls);
+            Assert.Contains("AddNodeEquivalent 16,5", calls);
+            Assert.Contains("AddNodeEquivalent 18,7", calls);
         }
 
         [Fact]
