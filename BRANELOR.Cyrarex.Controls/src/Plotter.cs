@@ -2905,9 +2905,10 @@ namespace BRANELOR.Cyrarex.Controls
       /// <summary>
       /// Rebuilds every set in a group so that all sets have the same number of points. The grid is
       /// laid out by xVals, which starts with the sorted unique X values of the group. firstIndx
-      /// and lastIndx are the grid positions of the current set's first and last X. Grid slots to
-      /// the left of firstIndx are filled with copies of the set's first point, and slots to the
-      /// right of lastIndx with copies of its last point. Example: xVals = {0, 1, 2, 3} and a set
+      /// and lastIndx are the grid positions of the set's first and last X kept in its row: those
+      /// of the first set, moved toward the next set's ends as far as the set reaches. Grid slots
+      /// to the left of firstIndx are filled with copies of the first kept point, and slots to the
+      /// right of lastIndx with copies of the last kept point. Example: xVals = {0, 1, 2, 3} and a set
       /// covering 1..2 gives firstIndx 1 and lastIndx 2. The set becomes {p(1), p(1), p(2), p(2)},
       /// which is four points, the same as xVals.Count. The surface mesh needs this because its
       /// SizeX comes from the first output set.
@@ -2973,10 +2974,10 @@ namespace BRANELOR.Cyrarex.Controls
             newSet.PlotPoint = newplotpoints.ToArray();
             outputSets.Add(newSet);
             // This compares the padded set with the next input set. If the next set's first X or
-            // last X differs, firstIndx or lastIndx moves by one grid slot. setIndex-- then makes
-            // the loop visit the same set index again, and output is appended again. endsMatch stays
-            // true only when both ends already match, and only then does the loop advance without
-            // reprocessing.
+            // last X differs, firstIndx or lastIndx moves by one grid slot. The set's row is then
+            // dropped and setIndex-- makes the loop build it again, so each set gives one row.
+            // endsMatch stays true only when both ends already match, and only then does the loop
+            // advance without reprocessing.
             if (setIndex < origSets.Count - 1)
             {
                var nextSet = origSets[setIndex + 1];
@@ -3010,7 +3011,11 @@ namespace BRANELOR.Cyrarex.Controls
                      endsMatch = false;
                   }
                }
-               if (!endsMatch) setIndex--;
+               if (!endsMatch)
+               {
+                  outputSets.RemoveAt(outputSets.Count - 1);
+                  setIndex--;
+               }
             }
          }
 
